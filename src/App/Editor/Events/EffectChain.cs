@@ -1,0 +1,26 @@
+using Alignments;
+using App.Cheats;
+
+namespace App.Editor.Events
+{
+	public class EffectChain : IComponent
+	{
+		public ActionList<IEntityPolicy> effects = new ActionList<IEntityPolicy>(8);
+
+		/// <summary>
+		/// Effects run in list order against the same entity.
+		/// </summary>
+		public virtual void apply(Entity entity)
+		{
+			for (int i = 0; i < effects.A(); i++)
+			{
+				effects.b(i).apply(entity);
+			}
+		}
+
+		public override void Reset()
+		{
+			effects.b();
+		}
+	} 
+}

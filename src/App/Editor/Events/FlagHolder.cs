@@ -1,0 +1,17 @@
+using App.Cheats;
+
+namespace App.Editor.Events
+{
+	public class FlagHolder : IComponent
+	{
+		public static int TypeIndex = TypeRegistry.A(typeof(FlagHolder)).A();
+
+		public bool flag;
+
+		public override void Reset()
+		{
+			// Reset sets the flag back to false.
+			flag = false;
+		}
+	} 
+}

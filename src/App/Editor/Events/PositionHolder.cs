@@ -1,0 +1,18 @@
+using App.Cheats;
+using UnityEngine;
+
+namespace App.Editor.Events
+{
+	public class PositionHolder : IComponent
+	{
+		public static int TypeIndex = TypeRegistry.A(typeof(PositionHolder)).A();
+
+		public Vector3 position;
+
+		public override void Reset()
+		{
+			// Reset returns the position to the origin.
+			position = Vector3.zero;
+		}
+	} 
+}

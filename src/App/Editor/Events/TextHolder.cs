@@ -1,0 +1,19 @@
+using App.Cheats;
+
+namespace App.Editor.Events
+{
+	public class TextHolder : IComponent
+	{
+		public static int TypeIndex = TypeRegistry.A(typeof(TextHolder)).A();
+
+		public string text;
+
+		/// <summary>
+		/// Reset uses an empty string, not null.
+		/// </summary>
+		public override void Reset()
+		{
+			text = string.Empty;
+		}
+	} 
+}
