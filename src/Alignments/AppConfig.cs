@@ -84,53 +84,53 @@ namespace Alignments
         {
             // Keys are registered by type. An int key is only found through GetInt, never through
             // GetFloat.
-            intValues.a(ni.utils.str.Str.create("boostersCount"), boostersCount);
-            stringValues.a(ni.utils.str.Str.create("comment"), comment);
-            intValues.a(ni.utils.str.Str.create("booster_worker_add"), boosterWorkerAdd);
-            stringValues.a(ni.utils.str.Str.create("WorkerMAName"), workerMaName);
-            floatValues.a(ni.utils.str.Str.create("WorkerSpeed"), workerSpeed);
-            floatValues.a(ni.utils.str.Str.create("CharacterSpeed"), characterSpeed);
-            intValues.a(ni.utils.str.Str.create("NewbieMode3StarsExtraTime"), newbieMode3StarsExtraTime);
-            intValues.a(ni.utils.str.Str.create("LevelCompletedEventDelay"), levelCompletedEventDelay);
-            intValues.a(ni.utils.str.Str.create("buyWorkerTime"), buyWorkerTime);
-            intValues.a(ni.utils.str.Str.create("GiftsAvailableFromLevel"), giftsAvailableFromLevel);
-            intValues.a(ni.utils.str.Str.create("ScienceAvailableFromLevel"), scienceAvailableFromLevel);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_0"), scienceItemCost0);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_1"), scienceItemCost1);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_2"), scienceItemCost2);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_3"), scienceItemCost3);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_4"), scienceItemCost4);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_5"), scienceItemCost5);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_6"), scienceItemCost6);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_7"), scienceItemCost7);
-            intValues.a(ni.utils.str.Str.create("ScienceItemCost_8"), scienceItemCost8);
-            floatValues.a(ni.utils.str.Str.create("ScienceItem0_Coeff"), scienceItem0Coeff);
-            floatValues.a(ni.utils.str.Str.create("ScienceItem1_Coeff"), scienceItem1Coeff);
-            floatValues.a(ni.utils.str.Str.create("ScienceItem2_Coeff"), scienceItem2Coeff);
-            intValues.a(ni.utils.str.Str.create("ScienceItem3_Delta"), scienceItem3Delta);
-            intValues.a(ni.utils.str.Str.create("ScienceItem4_Delta"), scienceItem4Delta);
-            floatValues.a(ni.utils.str.Str.create("ScienceItem5_Coeff"), scienceItem5Coeff);
-            intValues.a(ni.utils.str.Str.create("ScienceItem6_Delta"), scienceItem6Delta);
-            intValues.a(ni.utils.str.Str.create("ScienceItem7_Delta"), scienceItem7Delta);
-            intValues.a(ni.utils.str.Str.create("ScienceItem8_Delta"), scienceItem8Delta);
-            intValues.a(ni.utils.str.Str.create("levelInfoPopupShowTimeout"), levelInfoPopupShowTimeout);
-            intValues.a(ni.utils.str.Str.create("levelInfoPopupHideTimeout"), levelInfoPopupHideTimeout);
-            intValues.a(ni.utils.str.Str.create("levelInfoPopupUpdateTime"), levelInfoPopupUpdateTime);
-            intValues.a(ni.utils.str.Str.create("menuButtonInfoPopupShowTimeout"), menuButtonInfoPopupShowTimeout);
-            intValues.a(ni.utils.str.Str.create("menuButtonInfoPopupHideTimeout"), menuButtonInfoPopupHideTimeout);
-            intValues.a(ni.utils.str.Str.create("levelInfoPopupOffsetY"), levelInfoPopupOffsetY);
-            intValues.a(ni.utils.str.Str.create("mapInfoPopupShowTimeout"), mapInfoPopupShowTimeout);
-            intValues.a(ni.utils.str.Str.create("mapInfoPopupHideTimeout"), mapInfoPopupHideTimeout);
-            intValues.a(ni.utils.str.Str.create("mapInfoPopupOffsetY"), mapInfoPopupOffsetY);
-            intValues.a(ni.utils.str.Str.create("boosterInfoPopupLifetime"), boosterInfoPopupLifetime);
-            intValues.a(ni.utils.str.Str.create("timeToShowAchieveFoundPopup"), timeToShowAchieveFoundPopup);
-            intValues.a(ni.utils.str.Str.create("achieveTooltipOffsetY"), achieveTooltipOffsetY);
-            intValues.a(ni.utils.str.Str.create("maxWorkerIconsToShow"), maxWorkerIconsToShow);
-            stringValues.a(ni.utils.str.Str.create("default_CheckmarkTextKey"), defaultCheckmarkTextKey);
-            stringValues.a(ni.utils.str.Str.create("default_CheckmarkIconRes"), defaultCheckmarkIconRes);
-            stringValues.a(ni.utils.str.Str.create("default_WorkProgressTextKey"), defaultWorkProgressTextKey);
-            stringValues.a(ni.utils.str.Str.create("default_WorkProgressIconRes"), defaultWorkProgressIconRes);
-            boolValues.a(ni.utils.str.Str.create("changeTimeProgressbarColorOnStarsCheckpoints"), changeTimeProgressbarColorOnStarsCheckpoints);
+            intValues.Put(ni.utils.str.Str.create("boostersCount"), boostersCount);
+            stringValues.Put(ni.utils.str.Str.create("comment"), comment);
+            intValues.Put(ni.utils.str.Str.create("booster_worker_add"), boosterWorkerAdd);
+            stringValues.Put(ni.utils.str.Str.create("WorkerMAName"), workerMaName);
+            floatValues.Put(ni.utils.str.Str.create("WorkerSpeed"), workerSpeed);
+            floatValues.Put(ni.utils.str.Str.create("CharacterSpeed"), characterSpeed);
+            intValues.Put(ni.utils.str.Str.create("NewbieMode3StarsExtraTime"), newbieMode3StarsExtraTime);
+            intValues.Put(ni.utils.str.Str.create("LevelCompletedEventDelay"), levelCompletedEventDelay);
+            intValues.Put(ni.utils.str.Str.create("buyWorkerTime"), buyWorkerTime);
+            intValues.Put(ni.utils.str.Str.create("GiftsAvailableFromLevel"), giftsAvailableFromLevel);
+            intValues.Put(ni.utils.str.Str.create("ScienceAvailableFromLevel"), scienceAvailableFromLevel);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_0"), scienceItemCost0);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_1"), scienceItemCost1);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_2"), scienceItemCost2);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_3"), scienceItemCost3);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_4"), scienceItemCost4);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_5"), scienceItemCost5);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_6"), scienceItemCost6);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_7"), scienceItemCost7);
+            intValues.Put(ni.utils.str.Str.create("ScienceItemCost_8"), scienceItemCost8);
+            floatValues.Put(ni.utils.str.Str.create("ScienceItem0_Coeff"), scienceItem0Coeff);
+            floatValues.Put(ni.utils.str.Str.create("ScienceItem1_Coeff"), scienceItem1Coeff);
+            floatValues.Put(ni.utils.str.Str.create("ScienceItem2_Coeff"), scienceItem2Coeff);
+            intValues.Put(ni.utils.str.Str.create("ScienceItem3_Delta"), scienceItem3Delta);
+            intValues.Put(ni.utils.str.Str.create("ScienceItem4_Delta"), scienceItem4Delta);
+            floatValues.Put(ni.utils.str.Str.create("ScienceItem5_Coeff"), scienceItem5Coeff);
+            intValues.Put(ni.utils.str.Str.create("ScienceItem6_Delta"), scienceItem6Delta);
+            intValues.Put(ni.utils.str.Str.create("ScienceItem7_Delta"), scienceItem7Delta);
+            intValues.Put(ni.utils.str.Str.create("ScienceItem8_Delta"), scienceItem8Delta);
+            intValues.Put(ni.utils.str.Str.create("levelInfoPopupShowTimeout"), levelInfoPopupShowTimeout);
+            intValues.Put(ni.utils.str.Str.create("levelInfoPopupHideTimeout"), levelInfoPopupHideTimeout);
+            intValues.Put(ni.utils.str.Str.create("levelInfoPopupUpdateTime"), levelInfoPopupUpdateTime);
+            intValues.Put(ni.utils.str.Str.create("menuButtonInfoPopupShowTimeout"), menuButtonInfoPopupShowTimeout);
+            intValues.Put(ni.utils.str.Str.create("menuButtonInfoPopupHideTimeout"), menuButtonInfoPopupHideTimeout);
+            intValues.Put(ni.utils.str.Str.create("levelInfoPopupOffsetY"), levelInfoPopupOffsetY);
+            intValues.Put(ni.utils.str.Str.create("mapInfoPopupShowTimeout"), mapInfoPopupShowTimeout);
+            intValues.Put(ni.utils.str.Str.create("mapInfoPopupHideTimeout"), mapInfoPopupHideTimeout);
+            intValues.Put(ni.utils.str.Str.create("mapInfoPopupOffsetY"), mapInfoPopupOffsetY);
+            intValues.Put(ni.utils.str.Str.create("boosterInfoPopupLifetime"), boosterInfoPopupLifetime);
+            intValues.Put(ni.utils.str.Str.create("timeToShowAchieveFoundPopup"), timeToShowAchieveFoundPopup);
+            intValues.Put(ni.utils.str.Str.create("achieveTooltipOffsetY"), achieveTooltipOffsetY);
+            intValues.Put(ni.utils.str.Str.create("maxWorkerIconsToShow"), maxWorkerIconsToShow);
+            stringValues.Put(ni.utils.str.Str.create("default_CheckmarkTextKey"), defaultCheckmarkTextKey);
+            stringValues.Put(ni.utils.str.Str.create("default_CheckmarkIconRes"), defaultCheckmarkIconRes);
+            stringValues.Put(ni.utils.str.Str.create("default_WorkProgressTextKey"), defaultWorkProgressTextKey);
+            stringValues.Put(ni.utils.str.Str.create("default_WorkProgressIconRes"), defaultWorkProgressIconRes);
+            boolValues.Put(ni.utils.str.Str.create("changeTimeProgressbarColorOnStarsCheckpoints"), changeTimeProgressbarColorOnStarsCheckpoints);
         }
 
         public static int BoostersCount { get { return boostersCount; } }
@@ -254,11 +254,11 @@ namespace Alignments
         }
 
         /// <summary>
-        /// The result for a key that was never registered depends on LookupMap.B.
+        /// A key that was never registered gives 0, LookupMap.Get's default.
         /// </summary>
         public static int GetInt(ni.utils.str.Str key)
         {
-            return intValues.B(key);
+            return intValues.Get(key);
         }
 
         public static float GetFloat(string key)
@@ -271,7 +271,7 @@ namespace Alignments
         /// </summary>
         public static float GetFloat(ni.utils.str.Str key)
         {
-            return floatValues.B(key);
+            return floatValues.Get(key);
         }
 
         public static bool GetBool(string key)
@@ -284,7 +284,7 @@ namespace Alignments
         /// </summary>
         public static bool GetBool(ni.utils.str.Str key)
         {
-            return boolValues.B(key);
+            return boolValues.Get(key);
         }
 
         public static ni.utils.str.Str GetString(string key)
@@ -297,7 +297,7 @@ namespace Alignments
         /// </summary>
         public static ni.utils.str.Str GetString(ni.utils.str.Str key)
         {
-            return stringValues.B(key);
+            return stringValues.Get(key);
         }
     }
 }

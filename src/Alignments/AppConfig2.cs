@@ -206,173 +206,173 @@ namespace Alignments
 			// GetString("bootManagerClass") and GetBootManagerClass() return the same value. Keep
 			// both key strings in step when renaming.
 			AppConfig2.bootManagerClass = AppConfig2.ReadString("bootManagerClass");
-			AppConfig2.stringValues.a(Str.create("bootManagerClass"), AppConfig2.bootManagerClass);
+			AppConfig2.stringValues.Put(Str.create("bootManagerClass"), AppConfig2.bootManagerClass);
 			AppConfig2.comment = AppConfig2.ReadString("comment");
-			AppConfig2.stringValues.a(Str.create("comment"), AppConfig2.comment);
+			AppConfig2.stringValues.Put(Str.create("comment"), AppConfig2.comment);
 			// A missing or null key yields false, 0, 0f or null rather than an error, so a typo in
 			// a key name here silently produces the default.
 			AppConfig2.collectorsEdition = AppConfig2.ReadBool("CollectorsEdition");
-			AppConfig2.boolValues.a(Str.create("CollectorsEdition"), AppConfig2.collectorsEdition);
+			AppConfig2.boolValues.Put(Str.create("CollectorsEdition"), AppConfig2.collectorsEdition);
 			AppConfig2.collectorsEditionPostfix = AppConfig2.ReadString("CollectorsEditionPostfix");
-			AppConfig2.stringValues.a(Str.create("CollectorsEditionPostfix"), AppConfig2.collectorsEditionPostfix);
+			AppConfig2.stringValues.Put(Str.create("CollectorsEditionPostfix"), AppConfig2.collectorsEditionPostfix);
 			AppConfig2.standardEditionPostfix = AppConfig2.ReadString("StandardEditionPostfix");
-			AppConfig2.stringValues.a(Str.create("StandardEditionPostfix"), AppConfig2.standardEditionPostfix);
+			AppConfig2.stringValues.Put(Str.create("StandardEditionPostfix"), AppConfig2.standardEditionPostfix);
 			AppConfig2.debugMode = AppConfig2.ReadBool("DebugMode");
-			AppConfig2.boolValues.a(Str.create("DebugMode"), AppConfig2.debugMode);
+			AppConfig2.boolValues.Put(Str.create("DebugMode"), AppConfig2.debugMode);
 			AppConfig2.showFps = AppConfig2.ReadBool("ShowFPS");
-			AppConfig2.boolValues.a(Str.create("ShowFPS"), AppConfig2.showFps);
+			AppConfig2.boolValues.Put(Str.create("ShowFPS"), AppConfig2.showFps);
 			AppConfig2.runtimeLogging = AppConfig2.ReadBool("RuntimeLogging");
-			AppConfig2.boolValues.a(Str.create("RuntimeLogging"), AppConfig2.runtimeLogging);
+			AppConfig2.boolValues.Put(Str.create("RuntimeLogging"), AppConfig2.runtimeLogging);
 			AppConfig2.supportRatio21x9 = AppConfig2.ReadBool("SupportRatio21x9");
-			AppConfig2.boolValues.a(Str.create("SupportRatio21x9"), AppConfig2.supportRatio21x9);
+			AppConfig2.boolValues.Put(Str.create("SupportRatio21x9"), AppConfig2.supportRatio21x9);
 			AppConfig2.vSyncCount = AppConfig2.ReadInt("vSyncCount");
-			AppConfig2.intValues.a(Str.create("vSyncCount"), AppConfig2.vSyncCount);
+			AppConfig2.intValues.Put(Str.create("vSyncCount"), AppConfig2.vSyncCount);
 			// Like the star time ratios below, a missing entry reads as 0f, not 1.
 			AppConfig2.threeStarsLevelTimeMul = AppConfig2.ReadFloat("ThreeStarsLevelTimeMul");
-			AppConfig2.floatValues.a(Str.create("ThreeStarsLevelTimeMul"), AppConfig2.threeStarsLevelTimeMul);
+			AppConfig2.floatValues.Put(Str.create("ThreeStarsLevelTimeMul"), AppConfig2.threeStarsLevelTimeMul);
 			// The JSON key uses "XML" in capitals; the lookup key must match it exactly.
 			AppConfig2.useLocalizationXml = AppConfig2.ReadBool("useLocalizationXML");
-			AppConfig2.boolValues.a(Str.create("useLocalizationXML"), AppConfig2.useLocalizationXml);
+			AppConfig2.boolValues.Put(Str.create("useLocalizationXML"), AppConfig2.useLocalizationXml);
 			AppConfig2.showLogger = AppConfig2.ReadBool("ShowLogger");
-			AppConfig2.boolValues.a(Str.create("ShowLogger"), AppConfig2.showLogger);
+			AppConfig2.boolValues.Put(Str.create("ShowLogger"), AppConfig2.showLogger);
 			AppConfig2.targetFrameRate = AppConfig2.ReadInt("TargetFrameRate");
-			AppConfig2.intValues.a(Str.create("TargetFrameRate"), AppConfig2.targetFrameRate);
+			AppConfig2.intValues.Put(Str.create("TargetFrameRate"), AppConfig2.targetFrameRate);
 			AppConfig2.cheatMode = AppConfig2.ReadBool("CheatMode");
-			AppConfig2.boolValues.a(Str.create("CheatMode"), AppConfig2.cheatMode);
+			AppConfig2.boolValues.Put(Str.create("CheatMode"), AppConfig2.cheatMode);
 			AppConfig2.fastRunLevelNumber = AppConfig2.ReadInt("FastRunLevelNumber");
-			AppConfig2.intValues.a(Str.create("FastRunLevelNumber"), AppConfig2.fastRunLevelNumber);
+			AppConfig2.intValues.Put(Str.create("FastRunLevelNumber"), AppConfig2.fastRunLevelNumber);
 			AppConfig2.resourceBalancePanelAmountStep = AppConfig2.ReadInt("ResourceBalancePanelAmountStep");
-			AppConfig2.intValues.a(Str.create("ResourceBalancePanelAmountStep"), AppConfig2.resourceBalancePanelAmountStep);
+			AppConfig2.intValues.Put(Str.create("ResourceBalancePanelAmountStep"), AppConfig2.resourceBalancePanelAmountStep);
 			AppConfig2.savesPathCeWindows = AppConfig2.ReadString("SavesPathCE_Windows");
-			AppConfig2.stringValues.a(Str.create("SavesPathCE_Windows"), AppConfig2.savesPathCeWindows);
+			AppConfig2.stringValues.Put(Str.create("SavesPathCE_Windows"), AppConfig2.savesPathCeWindows);
 			AppConfig2.savesPathSeWindows = AppConfig2.ReadString("SavesPathSE_Windows");
-			AppConfig2.stringValues.a(Str.create("SavesPathSE_Windows"), AppConfig2.savesPathSeWindows);
+			AppConfig2.stringValues.Put(Str.create("SavesPathSE_Windows"), AppConfig2.savesPathSeWindows);
 			AppConfig2.savesPathCeOsx = AppConfig2.ReadString("SavesPathCE_OSX");
-			AppConfig2.stringValues.a(Str.create("SavesPathCE_OSX"), AppConfig2.savesPathCeOsx);
+			AppConfig2.stringValues.Put(Str.create("SavesPathCE_OSX"), AppConfig2.savesPathCeOsx);
 			AppConfig2.savesPathSeOsx = AppConfig2.ReadString("SavesPathSE_OSX");
-			AppConfig2.stringValues.a(Str.create("SavesPathSE_OSX"), AppConfig2.savesPathSeOsx);
+			AppConfig2.stringValues.Put(Str.create("SavesPathSE_OSX"), AppConfig2.savesPathSeOsx);
 			AppConfig2.layersNumber = AppConfig2.ReadInt("LayersNumber");
-			AppConfig2.intValues.a(Str.create("LayersNumber"), AppConfig2.layersNumber);
+			AppConfig2.intValues.Put(Str.create("LayersNumber"), AppConfig2.layersNumber);
 			AppConfig2.levelsNumber = AppConfig2.ReadInt("LevelsNumber");
-			AppConfig2.intValues.a(Str.create("LevelsNumber"), AppConfig2.levelsNumber);
+			AppConfig2.intValues.Put(Str.create("LevelsNumber"), AppConfig2.levelsNumber);
 			AppConfig2.extraLevelsNumber = AppConfig2.ReadInt("ExtraLevelsNumber");
-			AppConfig2.intValues.a(Str.create("ExtraLevelsNumber"), AppConfig2.extraLevelsNumber);
+			AppConfig2.intValues.Put(Str.create("ExtraLevelsNumber"), AppConfig2.extraLevelsNumber);
 			AppConfig2.testLevelsNumber = AppConfig2.ReadInt("TestLevelsNumber");
-			AppConfig2.intValues.a(Str.create("TestLevelsNumber"), AppConfig2.testLevelsNumber);
+			AppConfig2.intValues.Put(Str.create("TestLevelsNumber"), AppConfig2.testLevelsNumber);
 			AppConfig2.maxPlayerProfilesNumber = AppConfig2.ReadInt("MaxPlayerProfilesNumber");
-			AppConfig2.intValues.a(Str.create("MaxPlayerProfilesNumber"), AppConfig2.maxPlayerProfilesNumber);
+			AppConfig2.intValues.Put(Str.create("MaxPlayerProfilesNumber"), AppConfig2.maxPlayerProfilesNumber);
 			AppConfig2.maxPlayerNameLength = AppConfig2.ReadInt("MaxPlayerNameLength");
-			AppConfig2.intValues.a(Str.create("MaxPlayerNameLength"), AppConfig2.maxPlayerNameLength);
+			AppConfig2.intValues.Put(Str.create("MaxPlayerNameLength"), AppConfig2.maxPlayerNameLength);
 			AppConfig2.twoStarsTimeRatio = AppConfig2.ReadFloat("TwoStarsTimeRatio");
-			AppConfig2.floatValues.a(Str.create("TwoStarsTimeRatio"), AppConfig2.twoStarsTimeRatio);
+			AppConfig2.floatValues.Put(Str.create("TwoStarsTimeRatio"), AppConfig2.twoStarsTimeRatio);
 			AppConfig2.oneStarTimeRatio = AppConfig2.ReadFloat("OneStarTimeRatio");
-			AppConfig2.floatValues.a(Str.create("OneStarTimeRatio"), AppConfig2.oneStarTimeRatio);
+			AppConfig2.floatValues.Put(Str.create("OneStarTimeRatio"), AppConfig2.oneStarTimeRatio);
 			AppConfig2.playSound = AppConfig2.ReadBool("PlaySound");
-			AppConfig2.boolValues.a(Str.create("PlaySound"), AppConfig2.playSound);
+			AppConfig2.boolValues.Put(Str.create("PlaySound"), AppConfig2.playSound);
 			AppConfig2.playMusic = AppConfig2.ReadBool("PlayMusic");
-			AppConfig2.boolValues.a(Str.create("PlayMusic"), AppConfig2.playMusic);
+			AppConfig2.boolValues.Put(Str.create("PlayMusic"), AppConfig2.playMusic);
 			AppConfig2.showHints = AppConfig2.ReadBool("ShowHints");
-			AppConfig2.boolValues.a(Str.create("ShowHints"), AppConfig2.showHints);
+			AppConfig2.boolValues.Put(Str.create("ShowHints"), AppConfig2.showHints);
 			AppConfig2.locale = AppConfig2.ReadString("Locale");
-			AppConfig2.stringValues.a(Str.create("Locale"), AppConfig2.locale);
+			AppConfig2.stringValues.Put(Str.create("Locale"), AppConfig2.locale);
 			AppConfig2.useDigitGrouping = AppConfig2.ReadBool("UseDigitGrouping");
-			AppConfig2.boolValues.a(Str.create("UseDigitGrouping"), AppConfig2.useDigitGrouping);
+			AppConfig2.boolValues.Put(Str.create("UseDigitGrouping"), AppConfig2.useDigitGrouping);
 			AppConfig2.showSplash1 = AppConfig2.ReadBool("ShowSplash1");
-			AppConfig2.boolValues.a(Str.create("ShowSplash1"), AppConfig2.showSplash1);
+			AppConfig2.boolValues.Put(Str.create("ShowSplash1"), AppConfig2.showSplash1);
 			AppConfig2.showSplash2 = AppConfig2.ReadBool("ShowSplash2");
-			AppConfig2.boolValues.a(Str.create("ShowSplash2"), AppConfig2.showSplash2);
+			AppConfig2.boolValues.Put(Str.create("ShowSplash2"), AppConfig2.showSplash2);
 			AppConfig2.showSplash3 = AppConfig2.ReadBool("ShowSplash3");
-			AppConfig2.boolValues.a(Str.create("ShowSplash3"), AppConfig2.showSplash3);
+			AppConfig2.boolValues.Put(Str.create("ShowSplash3"), AppConfig2.showSplash3);
 			AppConfig2.showSplash4 = AppConfig2.ReadBool("ShowSplash4");
-			AppConfig2.boolValues.a(Str.create("ShowSplash4"), AppConfig2.showSplash4);
+			AppConfig2.boolValues.Put(Str.create("ShowSplash4"), AppConfig2.showSplash4);
 			AppConfig2.splashTimeout = AppConfig2.ReadInt("SplashTimeout");
-			AppConfig2.intValues.a(Str.create("SplashTimeout"), AppConfig2.splashTimeout);
+			AppConfig2.intValues.Put(Str.create("SplashTimeout"), AppConfig2.splashTimeout);
 			AppConfig2.showLevelGrid = AppConfig2.ReadBool("ShowLevelGrid");
-			AppConfig2.boolValues.a(Str.create("ShowLevelGrid"), AppConfig2.showLevelGrid);
+			AppConfig2.boolValues.Put(Str.create("ShowLevelGrid"), AppConfig2.showLevelGrid);
 			AppConfig2.dialogClickDelay = AppConfig2.ReadInt("DialogClickDelay");
-			AppConfig2.intValues.a(Str.create("DialogClickDelay"), AppConfig2.dialogClickDelay);
+			AppConfig2.intValues.Put(Str.create("DialogClickDelay"), AppConfig2.dialogClickDelay);
 			AppConfig2.companyName = AppConfig2.ReadString("CompanyName");
-			AppConfig2.stringValues.a(Str.create("CompanyName"), AppConfig2.companyName);
+			AppConfig2.stringValues.Put(Str.create("CompanyName"), AppConfig2.companyName);
 			AppConfig2.productName = AppConfig2.ReadString("ProductName");
-			AppConfig2.stringValues.a(Str.create("ProductName"), AppConfig2.productName);
+			AppConfig2.stringValues.Put(Str.create("ProductName"), AppConfig2.productName);
 			AppConfig2.splashLevel = AppConfig2.ReadString("splashLevel");
-			AppConfig2.stringValues.a(Str.create("splashLevel"), AppConfig2.splashLevel);
+			AppConfig2.stringValues.Put(Str.create("splashLevel"), AppConfig2.splashLevel);
 			AppConfig2.splashLevel2 = AppConfig2.ReadString("splashLevel2");
-			AppConfig2.stringValues.a(Str.create("splashLevel2"), AppConfig2.splashLevel2);
+			AppConfig2.stringValues.Put(Str.create("splashLevel2"), AppConfig2.splashLevel2);
 			AppConfig2.splashLevel3 = AppConfig2.ReadString("splashLevel3");
-			AppConfig2.stringValues.a(Str.create("splashLevel3"), AppConfig2.splashLevel3);
+			AppConfig2.stringValues.Put(Str.create("splashLevel3"), AppConfig2.splashLevel3);
 			AppConfig2.splashLevel4 = AppConfig2.ReadString("splashLevel4");
-			AppConfig2.stringValues.a(Str.create("splashLevel4"), AppConfig2.splashLevel4);
+			AppConfig2.stringValues.Put(Str.create("splashLevel4"), AppConfig2.splashLevel4);
 			AppConfig2.startLevel = AppConfig2.ReadString("startLevel");
-			AppConfig2.stringValues.a(Str.create("startLevel"), AppConfig2.startLevel);
+			AppConfig2.stringValues.Put(Str.create("startLevel"), AppConfig2.startLevel);
 			AppConfig2.startLevelCollectorsEdition = AppConfig2.ReadString("startLevelCollectorsEdition");
-			AppConfig2.stringValues.a(Str.create("startLevelCollectorsEdition"), AppConfig2.startLevelCollectorsEdition);
+			AppConfig2.stringValues.Put(Str.create("startLevelCollectorsEdition"), AppConfig2.startLevelCollectorsEdition);
 			AppConfig2.debugTechnicalUiSprite = AppConfig2.ReadString("debugTechnicalUISprite");
-			AppConfig2.stringValues.a(Str.create("debugTechnicalUISprite"), AppConfig2.debugTechnicalUiSprite);
+			AppConfig2.stringValues.Put(Str.create("debugTechnicalUISprite"), AppConfig2.debugTechnicalUiSprite);
 			AppConfig2.checkMarkScale = AppConfig2.ReadFloat("CheckMarkScale");
-			AppConfig2.floatValues.a(Str.create("CheckMarkScale"), AppConfig2.checkMarkScale);
+			AppConfig2.floatValues.Put(Str.create("CheckMarkScale"), AppConfig2.checkMarkScale);
 			AppConfig2.smallSelectorScaleX = AppConfig2.ReadFloat("SmallSelectorScaleX");
-			AppConfig2.floatValues.a(Str.create("SmallSelectorScaleX"), AppConfig2.smallSelectorScaleX);
+			AppConfig2.floatValues.Put(Str.create("SmallSelectorScaleX"), AppConfig2.smallSelectorScaleX);
 			AppConfig2.smallSelectorScaleY = AppConfig2.ReadFloat("SmallSelectorScaleY");
-			AppConfig2.floatValues.a(Str.create("SmallSelectorScaleY"), AppConfig2.smallSelectorScaleY);
+			AppConfig2.floatValues.Put(Str.create("SmallSelectorScaleY"), AppConfig2.smallSelectorScaleY);
 			AppConfig2.hoverColorOffsetRed = AppConfig2.ReadFloat("HoverColorOffsetRed");
-			AppConfig2.floatValues.a(Str.create("HoverColorOffsetRed"), AppConfig2.hoverColorOffsetRed);
+			AppConfig2.floatValues.Put(Str.create("HoverColorOffsetRed"), AppConfig2.hoverColorOffsetRed);
 			AppConfig2.hoverColorOffsetGreen = AppConfig2.ReadFloat("HoverColorOffsetGreen");
-			AppConfig2.floatValues.a(Str.create("HoverColorOffsetGreen"), AppConfig2.hoverColorOffsetGreen);
+			AppConfig2.floatValues.Put(Str.create("HoverColorOffsetGreen"), AppConfig2.hoverColorOffsetGreen);
 			AppConfig2.hoverColorOffsetBlue = AppConfig2.ReadFloat("HoverColorOffsetBlue");
-			AppConfig2.floatValues.a(Str.create("HoverColorOffsetBlue"), AppConfig2.hoverColorOffsetBlue);
+			AppConfig2.floatValues.Put(Str.create("HoverColorOffsetBlue"), AppConfig2.hoverColorOffsetBlue);
 			AppConfig2.hoverColorMultiplier = AppConfig2.ReadString("HoverColorMultiplier");
-			AppConfig2.stringValues.a(Str.create("HoverColorMultiplier"), AppConfig2.hoverColorMultiplier);
+			AppConfig2.stringValues.Put(Str.create("HoverColorMultiplier"), AppConfig2.hoverColorMultiplier);
 			AppConfig2.darkenHslaHue = AppConfig2.ReadFloat("DarkenHSLAHue");
-			AppConfig2.floatValues.a(Str.create("DarkenHSLAHue"), AppConfig2.darkenHslaHue);
+			AppConfig2.floatValues.Put(Str.create("DarkenHSLAHue"), AppConfig2.darkenHslaHue);
 			AppConfig2.darkenHslaSaturation = AppConfig2.ReadFloat("DarkenHSLASaturation");
-			AppConfig2.floatValues.a(Str.create("DarkenHSLASaturation"), AppConfig2.darkenHslaSaturation);
+			AppConfig2.floatValues.Put(Str.create("DarkenHSLASaturation"), AppConfig2.darkenHslaSaturation);
 			AppConfig2.darkenHslaLightness = AppConfig2.ReadFloat("DarkenHSLALightness");
-			AppConfig2.floatValues.a(Str.create("DarkenHSLALightness"), AppConfig2.darkenHslaLightness);
+			AppConfig2.floatValues.Put(Str.create("DarkenHSLALightness"), AppConfig2.darkenHslaLightness);
 			AppConfig2.autoGeneratedCodeDestination = AppConfig2.ReadString("AutoGeneratedCodeDestination");
-			AppConfig2.stringValues.a(Str.create("AutoGeneratedCodeDestination"), AppConfig2.autoGeneratedCodeDestination);
+			AppConfig2.stringValues.Put(Str.create("AutoGeneratedCodeDestination"), AppConfig2.autoGeneratedCodeDestination);
 			AppConfig2.sourceFolder = AppConfig2.ReadString("SourceFolder");
-			AppConfig2.stringValues.a(Str.create("SourceFolder"), AppConfig2.sourceFolder);
+			AppConfig2.stringValues.Put(Str.create("SourceFolder"), AppConfig2.sourceFolder);
 			AppConfig2.mainCameraSaturation = AppConfig2.ReadFloat("MainCameraSaturation");
-			AppConfig2.floatValues.a(Str.create("MainCameraSaturation"), AppConfig2.mainCameraSaturation);
+			AppConfig2.floatValues.Put(Str.create("MainCameraSaturation"), AppConfig2.mainCameraSaturation);
 			// The OS X variant is a separate key; both saturations are always loaded regardless of
 			// platform.
 			AppConfig2.mainCameraSaturationOsx = AppConfig2.ReadFloat("MainCameraSaturation_OSX");
-			AppConfig2.floatValues.a(Str.create("MainCameraSaturation_OSX"), AppConfig2.mainCameraSaturationOsx);
+			AppConfig2.floatValues.Put(Str.create("MainCameraSaturation_OSX"), AppConfig2.mainCameraSaturationOsx);
 			AppConfig2.cameraStretch = AppConfig2.ReadBool("CameraStretch");
-			AppConfig2.boolValues.a(Str.create("CameraStretch"), AppConfig2.cameraStretch);
+			AppConfig2.boolValues.Put(Str.create("CameraStretch"), AppConfig2.cameraStretch);
 			AppConfig2.adjustCamera = AppConfig2.ReadBool("AdjustCamera");
-			AppConfig2.boolValues.a(Str.create("AdjustCamera"), AppConfig2.adjustCamera);
+			AppConfig2.boolValues.Put(Str.create("AdjustCamera"), AppConfig2.adjustCamera);
 			AppConfig2.defaultButtonHoverSound = AppConfig2.ReadString("DefaultButtonHoverSound");
-			AppConfig2.stringValues.a(Str.create("DefaultButtonHoverSound"), AppConfig2.defaultButtonHoverSound);
+			AppConfig2.stringValues.Put(Str.create("DefaultButtonHoverSound"), AppConfig2.defaultButtonHoverSound);
 			AppConfig2.defaultButtonClickSound = AppConfig2.ReadString("DefaultButtonClickSound");
-			AppConfig2.stringValues.a(Str.create("DefaultButtonClickSound"), AppConfig2.defaultButtonClickSound);
+			AppConfig2.stringValues.Put(Str.create("DefaultButtonClickSound"), AppConfig2.defaultButtonClickSound);
 			AppConfig2.defaultCheckboxHoverSound = AppConfig2.ReadString("DefaultCheckboxHoverSound");
-			AppConfig2.stringValues.a(Str.create("DefaultCheckboxHoverSound"), AppConfig2.defaultCheckboxHoverSound);
+			AppConfig2.stringValues.Put(Str.create("DefaultCheckboxHoverSound"), AppConfig2.defaultCheckboxHoverSound);
 			AppConfig2.defaultCheckboxClickSound = AppConfig2.ReadString("DefaultCheckboxClickSound");
-			AppConfig2.stringValues.a(Str.create("DefaultCheckboxClickSound"), AppConfig2.defaultCheckboxClickSound);
+			AppConfig2.stringValues.Put(Str.create("DefaultCheckboxClickSound"), AppConfig2.defaultCheckboxClickSound);
 			AppConfig2.meshAnimatorShader = AppConfig2.ReadString("MeshAnimatorShader");
-			AppConfig2.stringValues.a(Str.create("MeshAnimatorShader"), AppConfig2.meshAnimatorShader);
+			AppConfig2.stringValues.Put(Str.create("MeshAnimatorShader"), AppConfig2.meshAnimatorShader);
 			AppConfig2.niDropDownListSelectOnScroll = AppConfig2.ReadBool("NIDropDownListSelectOnScroll");
-			AppConfig2.boolValues.a(Str.create("NIDropDownListSelectOnScroll"), AppConfig2.niDropDownListSelectOnScroll);
+			AppConfig2.boolValues.Put(Str.create("NIDropDownListSelectOnScroll"), AppConfig2.niDropDownListSelectOnScroll);
 			AppConfig2.dropDownListMeshSelectOnScroll = AppConfig2.ReadBool("DropDownListMeshSelectOnScroll");
-			AppConfig2.boolValues.a(Str.create("DropDownListMeshSelectOnScroll"), AppConfig2.dropDownListMeshSelectOnScroll);
+			AppConfig2.boolValues.Put(Str.create("DropDownListMeshSelectOnScroll"), AppConfig2.dropDownListMeshSelectOnScroll);
 			AppConfig2.createPlayerWindowPath0 = AppConfig2.ReadString("CreatePlayerWindowPath0");
-			AppConfig2.stringValues.a(Str.create("CreatePlayerWindowPath0"), AppConfig2.createPlayerWindowPath0);
+			AppConfig2.stringValues.Put(Str.create("CreatePlayerWindowPath0"), AppConfig2.createPlayerWindowPath0);
 			AppConfig2.createPlayerWindowPath1 = AppConfig2.ReadString("CreatePlayerWindowPath1");
-			AppConfig2.stringValues.a(Str.create("CreatePlayerWindowPath1"), AppConfig2.createPlayerWindowPath1);
+			AppConfig2.stringValues.Put(Str.create("CreatePlayerWindowPath1"), AppConfig2.createPlayerWindowPath1);
 			AppConfig2.deletePlayerWindowPath = AppConfig2.ReadString("DeletePlayerWindowPath");
-			AppConfig2.stringValues.a(Str.create("DeletePlayerWindowPath"), AppConfig2.deletePlayerWindowPath);
+			AppConfig2.stringValues.Put(Str.create("DeletePlayerWindowPath"), AppConfig2.deletePlayerWindowPath);
 			AppConfig2.infoWindowPath = AppConfig2.ReadString("InfoWindowPath");
-			AppConfig2.stringValues.a(Str.create("InfoWindowPath"), AppConfig2.infoWindowPath);
+			AppConfig2.stringValues.Put(Str.create("InfoWindowPath"), AppConfig2.infoWindowPath);
 			AppConfig2.confirmationWindowPath = AppConfig2.ReadString("ConfirmationWindowPath");
-			AppConfig2.stringValues.a(Str.create("ConfirmationWindowPath"), AppConfig2.confirmationWindowPath);
+			AppConfig2.stringValues.Put(Str.create("ConfirmationWindowPath"), AppConfig2.confirmationWindowPath);
 			AppConfig2.tutorialArrowResourceName = AppConfig2.ReadString("TutorialArrowResourceName");
-			AppConfig2.stringValues.a(Str.create("TutorialArrowResourceName"), AppConfig2.tutorialArrowResourceName);
+			AppConfig2.stringValues.Put(Str.create("TutorialArrowResourceName"), AppConfig2.tutorialArrowResourceName);
 			AppConfig2.smallSelectorMaName = AppConfig2.ReadString("SmallSelectorMAName");
-			AppConfig2.stringValues.a(Str.create("SmallSelectorMAName"), AppConfig2.smallSelectorMaName);
+			AppConfig2.stringValues.Put(Str.create("SmallSelectorMAName"), AppConfig2.smallSelectorMaName);
 			AppConfig2.bigSelectorMaName = AppConfig2.ReadString("BigSelectorMAName");
-			AppConfig2.stringValues.a(Str.create("BigSelectorMAName"), AppConfig2.bigSelectorMaName);
+			AppConfig2.stringValues.Put(Str.create("BigSelectorMAName"), AppConfig2.bigSelectorMaName);
 		}
 
 		/// <summary>
@@ -852,9 +852,9 @@ namespace Alignments
 
 		public static int GetInt(Str key)
 		{
-			// Only keys registered in the static constructor are present; what B returns for an
-			// unknown key depends on LookupMap.
-			return AppConfig2.intValues.B(key);
+			// Only keys registered in the static constructor are present; an unknown key gives
+			// LookupMap.Get's default, 0.
+			return AppConfig2.intValues.Get(key);
 		}
 
 		public static float GetFloat(string key)
@@ -864,7 +864,7 @@ namespace Alignments
 
 		public static float GetFloat(Str key)
 		{
-			return AppConfig2.floatValues.B(key);
+			return AppConfig2.floatValues.Get(key);
 		}
 
 		public static bool GetBool(string key)
@@ -874,7 +874,7 @@ namespace Alignments
 
 		public static bool GetBool(Str key)
 		{
-			return AppConfig2.boolValues.B(key);
+			return AppConfig2.boolValues.Get(key);
 		}
 
 		public static Str GetString(string key)
@@ -884,7 +884,7 @@ namespace Alignments
 
 		public static Str GetString(Str key)
 		{
-			return AppConfig2.stringValues.B(key);
+			return AppConfig2.stringValues.Get(key);
 		}
 	}
 }

@@ -103,12 +103,12 @@ namespace App
                         for(int i=0;i<entities.Count;i++)
                         {
                             EntityBase e=entities[i];
-                            SerializerHolder c           =   e.get<SerializerHolder>(SerializerHolder.TypeIndex);
+                            SerializerHolder c           =   e.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex);
                             // Compares by reference, so a match depends on both Strs being the
                             // same instance, not just equal text.
-                            if(c!=null && (object)objectType==(object)c.serializer.getObjectType() && e.has(MeshAnimationState.TypeIndex))
+                            if(c!=null && (object)objectType==(object)c.serializer.getObjectType() && e.HasEntityComponent(MeshAnimationState.TypeIndex))
                             {
-                                MeshAnimator anim    =   e.get<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
+                                MeshAnimator anim    =   e.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
                                 if(anim!=null)
                                 {
                                     anim.setSequenceFPS(sequence,fps);

@@ -69,7 +69,7 @@ namespace App
             /// </summary>
             public  bool                    TryBindEntity(EntityBase e)
             {
-                MeshAnimationState c   =   e.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                MeshAnimationState c   =   e.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                 if(c!=null)            return BindAnimator(c.meshAnimator);
                 return false;
             }
@@ -151,7 +151,7 @@ namespace App
                     meshAnimator.stopAnimation  =   stopAnimationCheckbox.isChecked();
                     // Assumes the entity has a StopHandlerComponent. Without one, g is null and
                     // the call throws.
-                    StopHandlerComponent g               =   meshAnimator.getEntity().get<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                    StopHandlerComponent g               =   meshAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                     if(stopAnimationCheckbox.isChecked())   g.StopWithCallback(null);
                     else                                    g.RequestStop();
                 }

@@ -40,10 +40,10 @@ namespace App
                 bool allTheSame     =   true;
                 
                 // Assumes a non-empty selection. entities[0] throws when nothing is selected.
-                string category = AnimatorRegistry.getCategory(entities[0].get<TransformComponent>(TransformComponent.TypeIndex).GetTarget().getName());
+                string category = AnimatorRegistry.getCategory(entities[0].GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject().getName());
                 for (int i=0;i<entities.Count;i++)
                 {
-                    if(category != AnimatorRegistry.getCategory(entities[i].get<TransformComponent>(TransformComponent.TypeIndex).GetTarget().getName()))
+                    if(category != AnimatorRegistry.getCategory(entities[i].GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject().getName()))
                     {
                         allTheSame=false;
                         break;
@@ -64,7 +64,7 @@ namespace App
                 moveToCategoryDropDownList.setOnSelectItemDelegate  (delegate(){
                                                                         for (int i=0;i<entities.Count;i++)
                                                                         {
-                                                                            AnimatorRegistry.setObjectCategoryToRegistry(entities[i].get<TransformComponent>(TransformComponent.TypeIndex).GetTarget().getName().String,moveToCategoryDropDownList.getSelectedItem().String);
+                                                                            AnimatorRegistry.setObjectCategoryToRegistry(entities[i].GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject().getName().String,moveToCategoryDropDownList.getSelectedItem().String);
                                                                         }
                                                                     });
             }
@@ -81,7 +81,7 @@ namespace App
             {
                 List<Entity> entities    =   CheatCommands.GetEditorSession().GetSelectedEntities();
                 for (int i=0;i<entities.Count;i++)  {
-                    AnimatorRegistry.removeObjectCategoryFromRegistry(entities[i].get<TransformComponent>(TransformComponent.TypeIndex).GetTarget().getName().String);
+                    AnimatorRegistry.removeObjectCategoryFromRegistry(entities[i].GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject().getName().String);
                 }
                 AnimatorRegistry.saveRegistry();
             }

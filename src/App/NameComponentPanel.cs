@@ -39,7 +39,7 @@ namespace App
             {
                 if(UpdateFoldState())     return true;
                 
-                EntityNameIndex c   =   e.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+                EntityNameIndex c   =   e.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
                 if(c!=null)
                 {
                     // Passes true, so the change delegates may fire and write the names straight
@@ -60,12 +60,12 @@ namespace App
                 Entity entity=CheatCommands.GetEditorSession().GetSelectedEntity();
                 if(entity!=null)
                 {
-                    EntityNameIndex c   =   entity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+                    EntityNameIndex c   =   entity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
                     if(c!=null)            c.BindEntity(entity,Str.create(text.Trim()));
                 }
                 // Runs even when nothing is selected, so the indicators are refreshed in every
                 // case.
-                CheatCommands.GetEditorSession().objectSelector.updateDescriptorIndicators();
+                CheatCommands.GetEditorSession().editorHud.updateDescriptorIndicators();
             }
             
             private static void             onDescriptionLocaleInputFieldValue(string text)
@@ -73,7 +73,7 @@ namespace App
                 EntityBase entity=CheatCommands.GetEditorSession().GetSelectedEntity();
                 if(entity!=null)
                 {
-                    EntityNameIndex c   =   entity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+                    EntityNameIndex c   =   entity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
                     if(c!=null)            c.TargetName    =   Str.create(text.Trim());
                 }
             }

@@ -66,7 +66,7 @@ namespace App
 				EntityBase entity=CheatCommands.GetEditorSession().GetSelectedEntity();
 				if(entity!=null)
 				{
-					return entity.get<EntityTagger>(EntityTagger.TypeIndex);
+					return entity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
 				}
 				return null;
 			}

@@ -26,7 +26,7 @@ namespace CommandQueues
             {
                 Command command = (Command)commandFactory.C();
                 command.SetFinishTarget(target);
-                pending.b(command);
+                pending.Add(command);
             }
             else
             {
@@ -40,7 +40,7 @@ namespace CommandQueues
             {
                 Command command = (Command)commandFactory.C();
                 command.SetCancelTarget(target);
-                pending.b(command);
+                pending.Add(command);
             }
             else
             {
@@ -50,7 +50,7 @@ namespace CommandQueues
 
         public bool HasPending()
         {
-            return pending.A() > 0;
+            return pending.GetCount() > 0;
         }
 
         /// <summary>
@@ -59,9 +59,9 @@ namespace CommandQueues
         /// </summary>
         public void Flush()
         {
-            for (int index = 0; index < pending.A(); index++)
+            for (int index = 0; index < pending.GetCount(); index++)
             {
-                Command command = pending.a(index);
+                Command command = pending.GetAt(index);
                 switch (command.kind)
                 {
                     case Command.CommandKind.Finish:
@@ -73,7 +73,7 @@ namespace CommandQueues
                 }
                 commandFactory.a(command);
             }
-            pending.b();
+            pending.Clear();
         }
     }
 }
@@ -127,12 +127,12 @@ namespace Serialization.Values
             this.A(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)null, (IPoolSizer)null);
         }
 
-        public object CreateCommandNamed(string name)
+        public object CreateNamed(string name)
         {
             return new Command();
         }
 
-        public object CreateCommand()
+        public object Create()
         {
             return new Command();
         }

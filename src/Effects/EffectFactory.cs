@@ -6,6 +6,7 @@ using ni.game.based.text;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.str;
+using ni.utils.color;
 using ScreenEvents;
 using App.Cheats;
 using App.Editor.Events;
@@ -26,31 +27,31 @@ namespace Effects
             // The base scale is captured once. Every update multiplies this captured value instead
             // of the current one, so the factors below are absolute multipliers of the starting
             // scale and do not compound.
-            float scaleX = target.TransformDataComponent.d();
-            float scaleY = target.TransformDataComponent.E();
+            float scaleX = target.TransformDataComponent.getScaleX();
+            float scaleY = target.TransformDataComponent.getScaleY();
             Tween[] steps;
 
             if (withBounce) {
                 steps = new Tween[] {
-                        new FloatTween(duration, 0.6f, 1.06f, EaseCurves2.dce, (object value) => {
+                        new FloatTween(duration, 0.6f, 1.06f, EaseCurves2.EaseInOut, (object value) => {
                     float factor = (float)value;
-                    target.TransformDataComponent.a(scaleX * factor, scaleY * factor);
+                    target.TransformDataComponent.setScale(scaleX * factor, scaleY * factor);
                     // h() is called after every scale write, as in the other methods that change
                     // TransformDataComponent directly.
-                    target.TransformDataComponent.h();
+                    target.TransformDataComponent.applyTransform();
                 }, isPooling),
-                        new FloatTween(0.1f, 1.06f, 1f, EaseCurves2.dce, (object value) => {
+                        new FloatTween(0.1f, 1.06f, 1f, EaseCurves2.EaseInOut, (object value) => {
                     float factor = (float)value;
-                    target.TransformDataComponent.a(scaleX * factor, scaleY * factor);
-                    target.TransformDataComponent.h();
+                    target.TransformDataComponent.setScale(scaleX * factor, scaleY * factor);
+                    target.TransformDataComponent.applyTransform();
                 }, isPooling)
                     };
             } else {
                 steps = new Tween[] {
-                        new FloatTween(duration, 0.6f, 1, EaseCurves2.dce, (object value) => {
+                        new FloatTween(duration, 0.6f, 1, EaseCurves2.EaseInOut, (object value) => {
                     float factor = (float)value;
-                    target.TransformDataComponent.a(scaleX * factor, scaleY * factor);
-                    target.TransformDataComponent.h();
+                    target.TransformDataComponent.setScale(scaleX * factor, scaleY * factor);
+                    target.TransformDataComponent.applyTransform();
                 }, isPooling)
                     };
             }
@@ -64,11 +65,11 @@ namespace Effects
             // The captured Y position is treated as the rest position, and the value animates as
             // an offset from -0.3 back to 0. The object ends exactly where it was when the tween
             // was built.
-            float baseY = target.TransformDataComponent.bmy;
+            float baseY = target.TransformDataComponent.y;
 
-            FloatTween tween = new FloatTween(duration, -0.3f, 0, EaseCurves2.dce, (object value) => {
-                target.TransformDataComponent.bmy = baseY + (float)value;
-                target.TransformDataComponent.h();
+            FloatTween tween = new FloatTween(duration, -0.3f, 0, EaseCurves2.EaseInOut, (object value) => {
+                target.TransformDataComponent.y = baseY + (float)value;
+                target.TransformDataComponent.applyTransform();
             }, isPooling);
 
             return new TweenSequence((Tween)tween, isPooling);
@@ -88,10 +89,10 @@ namespace Effects
             // the first frame already shows the lowered pose before the tween runs.
             target.transform.localPosition = new Vector3(startPosition.x, startPosition.y - 0.3f, startPosition.z);
 
-            target.TransformDataComponent.bmy = startPosition.y - 0.3f;
+            target.TransformDataComponent.y = startPosition.y - 0.3f;
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(0.5f, 0f, 1f, EaseCurves.a,
+                    new FloatTween(0.5f, 0f, 1f, EaseCurves.EaseOut,
                             (object value) => {
                                 float progress = (float)value;
                                 // Progress 0 to 1 maps scale from 0.6 to 1.06, the same range
@@ -100,20 +101,20 @@ namespace Effects
                                 float scale = 0.6f + 0.46f * progress;
 
                                 target.transform.localScale = new Vector3(scale, scale, 1);
-                                target.TransformDataComponent.a(scale, scale);
+                                target.TransformDataComponent.setScale(scale, scale);
 
                                 float offsetY = -0.3f + 0.3f * progress;
                                 target.transform.localPosition = new Vector3(startPosition.x, startPosition.y + offsetY, startPosition.z);
                                 // Position and scale are written to both the Unity transform and
                                 // the transform data so the two stay in step throughout the
                                 // effect.
-                                target.TransformDataComponent.A(startPosition.x, startPosition.y + offsetY);
+                                target.TransformDataComponent.setPosition(startPosition.x, startPosition.y + offsetY);
                             }, false),
-                    new FloatTween(0.1f, 1.06f, 1f, EaseCurves3.A,
+                    new FloatTween(0.1f, 1.06f, 1f, EaseCurves3.Calculate,
                             (object value) => {
                                 float scale = (float)value;
                                 target.transform.localScale = new Vector3(scale, scale, 1);
-                                target.TransformDataComponent.a(scale, scale);
+                                target.TransformDataComponent.setScale(scale, scale);
                             }, false)
                 };
 
@@ -130,9 +131,9 @@ namespace Effects
             if (foreground != null) {
                 return SinkEffect(foreground, false);
             } else {
-                // When there is no child named "foreground", a tween from FloatTween.c() is
+                // When there is no child named "foreground", a tween from FloatTween.GetDefault() is
                 // returned, so callers always receive a tween.
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
         }
 
@@ -141,19 +142,19 @@ namespace Effects
          */
         public static Tween ScaleXYEffect(Transform target, bool isPooling) {
             if (target == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             float scaleX = target.localScale.x;
             float scaleY = target.localScale.y;
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(0.5f, 0.6f, 1.2f, EaseCurves2.dce,
+                    new FloatTween(0.5f, 0.6f, 1.2f, EaseCurves2.EaseInOut,
                             (object value) => {
                                 float factor = (float)value;
                                 target.localScale = new Vector3(scaleX * factor, scaleY * factor, 1);
                             }, isPooling),
-                    new FloatTween(0.1f, 1.2f, 1f, EaseCurves3.A,
+                    new FloatTween(0.1f, 1.2f, 1f, EaseCurves3.Calculate,
                             (object value) => {
                                 float factor = (float)value;
                                 target.localScale = new Vector3(scaleX * factor, scaleY * factor, 1);
@@ -170,14 +171,14 @@ namespace Effects
 
             Transform transform = target;
             if (transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             float scaleX = transform.localScale.x;
             float scaleY = transform.localScale.y;
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(duration, 0.01f, 1, EaseCurves.a,
+                    new FloatTween(duration, 0.01f, 1, EaseCurves.EaseOut,
                             (object value) => {
                                 // The transform is checked again on each update, because the
                                 // object can be destroyed while the tween is still running.
@@ -198,7 +199,7 @@ namespace Effects
             Vector3 startScale = target.transform.localScale;
 
             // Only X and Y are scaled; the original Z scale is kept.
-            return new FloatTween(0.9f, 0.6f, 1, EaseCurves.a,
+            return new FloatTween(0.9f, 0.6f, 1, EaseCurves.EaseOut,
                     (object value) => {
                         float factor = (float)value;
                         target.transform.localScale = new Vector3(startScale.x * factor, startScale.y * factor, startScale.z);
@@ -211,14 +212,14 @@ namespace Effects
         public static Tween ScaleXYOnceEffect(Transform target, bool isPooling, float duration = 0.5f) {
             Transform transform = target;
             if (transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             float scaleX = transform.localScale.x;
             float scaleY = transform.localScale.y;
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(duration, 1, 0.01f, EaseCurves.a,
+                    new FloatTween(duration, 1, 0.01f, EaseCurves.EaseOut,
                             (object value) => {
                                 if (transform != null) {
                                     float factor = (float)value;
@@ -235,20 +236,20 @@ namespace Effects
          */
         public static Tween EntityScaleEffect(Entity entity, float from, float to, bool isPooling = false, float duration = 0.5f) {
             if (!EntityUtils.isEntityValid(entity)) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
             // Scale is relative to the entity's scale at build time: `from` and `to` are
             // multipliers, not absolute scales.
-            return new FloatTween(duration, from, to, EaseCurves2.dce, (object value) => {
+            return new FloatTween(duration, from, to, EaseCurves2.EaseInOut, (object value) => {
                 float factor = (float)value;
-                transformData.B(scaleX * factor);
-                transformData.b(scaleY * factor);
+                transformData.setScaleX(scaleX * factor);
+                transformData.setScaleY(scaleY * factor);
             }, isPooling);
         }
 
@@ -258,12 +259,12 @@ namespace Effects
         public static Tween TransformScaleEffect(Transform target, float from, float to, bool isPooling = false, float duration = 0.5f) {
             Transform _transform = target;
             if (_transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             Vector3 startScale = _transform.localScale;
 
-            return new FloatTween(duration, from, to, EaseCurves2.dce, (object value) => {
+            return new FloatTween(duration, from, to, EaseCurves2.EaseInOut, (object value) => {
                 if (_transform != null) {
                     float factor = (float)value;
                     _transform.localScale = new Vector3(startScale.x * factor, startScale.y * factor, startScale.z);
@@ -278,12 +279,12 @@ namespace Effects
         public static Tween UniformScaleEffect(Transform target, float from, float to, bool isPooling = false, float duration = 0.5f) {
             Transform _transform = target;
             if (_transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             // Unlike TransformScaleEffect, this sets an absolute scale and resets Z to 1, ignoring
             // the starting scale.
-            return new FloatTween(duration, from, to, EaseCurves2.dce, (object value) => {
+            return new FloatTween(duration, from, to, EaseCurves2.EaseInOut, (object value) => {
                 if (_transform != null) {
                     float scale = (float)value;
                     _transform.localScale = new Vector3(scale, scale, 1);
@@ -298,7 +299,7 @@ namespace Effects
             Vector3 startAngles = target.localRotation.eulerAngles;
             Transform transform = target;
 
-            return new FloatTween(duration, 0, turns, EaseCurves3.A,
+            return new FloatTween(duration, 0, turns, EaseCurves3.Calculate,
                     (object value) => {
                         // `turns` counts full revolutions: 1 adds 360 degrees to the starting Z
                         // angle, and 0.5 adds 180.
@@ -313,7 +314,7 @@ namespace Effects
             Vector3 startAngles = target.localRotation.eulerAngles;
             Transform transform = target;
 
-            return new FloatTween(duration, 0, turns, EaseCurves3.A,
+            return new FloatTween(duration, 0, turns, EaseCurves3.Calculate,
                     (object value) => {
                         transform.localRotation = Quaternion.Euler(startAngles.x, startAngles.y, startAngles.z - (float)value * 360);
                     }, isPooling);
@@ -324,7 +325,7 @@ namespace Effects
          */
         public static FloatTween RotateEulerEffect(BaseObject target, float fromAngle, float toAngle, float duration = 0.8f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             Vector3 startAngles = target.transform.localRotation.eulerAngles;
@@ -344,8 +345,8 @@ namespace Effects
             Vector3 startScale = target.transform.localScale;
 
             // The tween's own range is 1 to 1, so all visible motion comes from the ease function
-            // z.B(1.2f, 0.5f).
-            return new FloatTween(1.5f, 1f, 1f, global::App.Cheats.z.B(1.2f, 0.5f),
+            // ElasticEasing.EaseInOutCurve(1.2f, 0.5f).
+            return new FloatTween(1.5f, 1f, 1f, global::App.Cheats.ElasticEasing.EaseInOutCurve(1.2f, 0.5f),
                     (object value) => {
                         if (target != null) {
                             float factor = (float)value;
@@ -365,7 +366,7 @@ namespace Effects
             Transform transform = target;
 
             if (transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             // The start position is captured in world space when the tween is built, so the motion
@@ -374,7 +375,7 @@ namespace Effects
             float startY = transform.position.y;
             float startZ = transform.position.z;
 
-            return new FloatTween(duration, 0, 1, EaseCurves.a, (object value) => {
+            return new FloatTween(duration, 0, 1, EaseCurves.EaseOut, (object value) => {
                 float progress = (float)value;
                 // X and Y are rounded to 2 decimal places on every update; Z is not rounded.
                 transform.position = new Vector3(
@@ -392,14 +393,14 @@ namespace Effects
             Transform transform = target;
 
             if (transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             float startX = transform.position.x;
             float startY = transform.position.y;
             float startZ = transform.position.z;
 
-            return new FloatTween(duration, 0, 1, EaseCurves.a, (object value) => {
+            return new FloatTween(duration, 0, 1, EaseCurves.EaseOut, (object value) => {
                 float progress = (float)value;
                 transform.position = new Vector3(
                     NIMathUtils.roundXdigits(startX + (destination.x - startX) * progress, 2),
@@ -414,24 +415,24 @@ namespace Effects
          */
         public static FloatTween MoveDataPositionEffect(Entity entity, Vector3 destination, bool isPooling = false, float duration = 0.5f) {
             if (!EntityUtils.isEntityValid(entity)) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            float startX = transformData.bmx;
-            float startY = transformData.bmy;
+            float startX = transformData.x;
+            float startY = transformData.y;
             // Z is set to the destination right away instead of being interpolated; only X and Y
             // animate.
-            transformData.bmz = destination.z;
+            transformData.z = destination.z;
 
-            return new FloatTween(duration, 0, 1, EaseCurves.a, (object value) => {
+            return new FloatTween(duration, 0, 1, EaseCurves.EaseOut, (object value) => {
                 float progress = (float)value;
-                transformData.bmx = NIMathUtils.roundXdigits(startX + (destination.x - startX) * progress, 2);
-                transformData.bmy = NIMathUtils.roundXdigits(startY + (destination.y - startY) * progress - 2 * Mathf.Sin(Mathf.PI * progress), 2);
+                transformData.x = NIMathUtils.roundXdigits(startX + (destination.x - startX) * progress, 2);
+                transformData.y = NIMathUtils.roundXdigits(startY + (destination.y - startY) * progress - 2 * Mathf.Sin(Mathf.PI * progress), 2);
             }, isPooling);
         }
 
@@ -440,25 +441,25 @@ namespace Effects
          */
         public static FloatTween HopDataPositionEffect(Entity entity, Vector3 destination, bool isPooling = false, float duration = 0.5f) {
             if (!EntityUtils.isEntityValid(entity)) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            float startX = transformData.bmx;
-            float startY = transformData.bmy;
-            transformData.bmz = destination.z;
+            float startX = transformData.x;
+            float startY = transformData.y;
+            transformData.z = destination.z;
 
-            return new FloatTween(duration, 0, 1, EaseCurves.a, (object value) => {
+            return new FloatTween(duration, 0, 1, EaseCurves.EaseOut, (object value) => {
                 float progress = (float)value;
                 // The X arc offset peaks at 1.5 units at mid-flight and the Y offset at 2 units,
                 // so the path bows down and to the left while still ending exactly on the
                 // destination.
-                transformData.bmx = NIMathUtils.roundXdigits(startX + (destination.x - startX) * progress - 1.5f * Mathf.Sin(Mathf.PI * progress), 2);
-                transformData.bmy = NIMathUtils.roundXdigits(startY + (destination.y - startY) * progress - 2 * Mathf.Sin(Mathf.PI * progress), 2);
+                transformData.x = NIMathUtils.roundXdigits(startX + (destination.x - startX) * progress - 1.5f * Mathf.Sin(Mathf.PI * progress), 2);
+                transformData.y = NIMathUtils.roundXdigits(startY + (destination.y - startY) * progress - 2 * Mathf.Sin(Mathf.PI * progress), 2);
             }, isPooling);
         }
 
@@ -468,7 +469,7 @@ namespace Effects
         public static Tween SlideEffect(Transform target, Vector2 from,
                 Vector2 to, bool isPooling = false, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             Vector2 start = from;
@@ -494,7 +495,7 @@ namespace Effects
         public static Tween AlphaEffect(IAlphable target, bool isPooling,
                 float fromAlpha, float toAlpha, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             return new FloatTween(duration, fromAlpha, toAlpha, ease, (object value) => {
@@ -509,11 +510,11 @@ namespace Effects
          */
         public static Tween TextColorEffect(TextObjectTMP textObject, bool isPooling, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             Color color = textObject.getTextMesh().color;
-            Effects.j hsb = Effects.i.a(color);
+            Vector3 hsb = ColorUtil.rgb2hsv(color);
             float baseAlpha = color.a;
             float halfAlpha = 0.5f * baseAlpha;
             // alphaDelta is negative: for a base alpha of 1, the half alpha is 0.5 and the delta
@@ -523,8 +524,8 @@ namespace Effects
             // brightness, while alpha goes from the base value to half of it. The second step runs
             // the same progress back from 1 to 0, so the colour returns to the bright, fully
             // opaque start.
-            float startBrightness = hsb.B * 1.3f;
-            float brightness = hsb.B;
+            float startBrightness = hsb.z * 1.3f;
+            float brightness = hsb.z;
             float brightnessDelta = brightness - startBrightness;
 
             Tween[] steps = new Tween[]{
@@ -535,7 +536,7 @@ namespace Effects
                                 // The colour is rebuilt from HSB captured at build time, so
                                 // changes made to the text colour while the effect runs are
                                 // overwritten on every update.
-                                Color current = Effects.i.A(new Effects.j(hsb.A, hsb.a, startBrightness + brightnessDelta * progress), 1f);
+                                Color current = ColorUtil.hsv2rgb(hsb.x, hsb.y, startBrightness + brightnessDelta * progress);
                                 current.a = baseAlpha + alphaDelta * progress;
                                 textObject.getTextMesh().color = current;
                             }
@@ -544,16 +545,16 @@ namespace Effects
                             if (textObject != null)
                             {
                                 float progress = (float)value;
-                                Color current = Effects.i.A(new Effects.j(hsb.A, hsb.a, startBrightness + brightnessDelta * progress), 1f);
+                                Color current = ColorUtil.hsv2rgb(hsb.x, hsb.y, startBrightness + brightnessDelta * progress);
                                 current.a = baseAlpha + alphaDelta * progress;
                                 textObject.getTextMesh().color = current;
                             }
                         }, isPooling)
                     };
 
-            // The sequence is flagged through a(true), as is done for the other there-and-back
-            // sequences in this class.
-            return new TweenSequence(steps, isPooling).a(true);
+            // The sequence is set looping, as are the other there-and-back sequences in this
+            // class.
+            return new TweenSequence(steps, isPooling).SetLooping(true);
         }
 
         /**
@@ -562,7 +563,7 @@ namespace Effects
         public static Tween RendererAlphaEffect(RendererHolder renderer,
                 bool isPooling, float from, float to, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             return new FloatTween(duration, from, to, ease, (object value) => {
@@ -581,7 +582,7 @@ namespace Effects
         public static Tween HsbaEffect(RendererHolder renderer, bool isPooling, Vector3 target,
                 float from, float to, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             // Only the W component captured here is kept. X, Y and Z are replaced by target scaled
@@ -606,7 +607,7 @@ namespace Effects
         public static Tween HsbaLerpEffect(RendererHolder renderer, bool isPooling, Vector3 target,
                 float from, float to, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             // Each component is interpolated linearly from its value at build time toward target,
@@ -631,7 +632,7 @@ namespace Effects
         public static Tween RgbtEffect(RendererHolder renderer, bool isPooling, Vector4 target,
                 float from, float to, float duration = 0.5f, EaseFunction ease = null) {
             if (ease == null) {
-                ease = EaseCurves3.A;
+                ease = EaseCurves3.Calculate;
             }
 
             Vector4 startRgbt = renderer.getRGBT();
@@ -655,24 +656,24 @@ namespace Effects
          */
         public static Tween FadeOutEffect(EntityBase entity, bool isPooling) {
             if (entity == null || !entity.isAlive()) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            BaseObject view = transformData.b();
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
+            BaseObject view = transformData.getBaseObject();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
             bool hasRenderer = view.rendererHolder != null;
 
             Tween[] steps = new Tween[]{
-                        new FloatTween(0.5f, 0.6f, 1.2f, EaseCurves2.dce, (object value) => {
+                        new FloatTween(0.5f, 0.6f, 1.2f, EaseCurves2.EaseInOut, (object value) => {
                             float factor = (float)value;
                             if (transformData != null)
                             {
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             }
                             else
                             {
@@ -702,24 +703,24 @@ namespace Effects
          */
         public static Tween FadeInEffect(EntityBase entity, float from, float to, bool changeAlpha, bool isPooling) {
             if (entity == null || !entity.isAlive()) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
-            BaseObject view = transformData.b();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
+            BaseObject view = transformData.getBaseObject();
             bool fadeAlpha = changeAlpha && view.rendererHolder != null;
 
             Tween[] steps = new Tween[]{
-                           new FloatTween(0.5f, from, to * 1.05f, EaseCurves2.dce, (object value) =>
+                           new FloatTween(0.5f, from, to * 1.05f, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                                 // When to equals from, the division would be by zero, so alpha is
                                 // left unchanged instead.
                                 if (fadeAlpha && to != from)
@@ -733,19 +734,19 @@ namespace Effects
                                     view.rendererHolder.setAlpha(alpha);
                                 }
                             }, isPooling),
-                           new FloatTween(0.1f, to * 1.05f, to, EaseCurves2.dce, (object value) =>
+                           new FloatTween(0.1f, to * 1.05f, to, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
                                 if (transformData != null)
                                 {
-                                    transformData.B(scaleX * factor);
-                                    transformData.b(scaleY * factor);
+                                    transformData.setScaleX(scaleX * factor);
+                                    transformData.setScaleY(scaleY * factor);
                                 }
                                 else
                                 {
                                     // transformData was already checked non-null before the
                                     // sequence was built, so this branch does not run.
-                                    transformData.b().transform.localScale = new Vector3(scaleX * factor, scaleY * factor, 1);
+                                    transformData.getBaseObject().transform.localScale = new Vector3(scaleX * factor, scaleY * factor, 1);
                                 }
                                 if (fadeAlpha && to != from)
                                 {
@@ -765,14 +766,14 @@ namespace Effects
                 bool isPooling = false, float duration = 0.5f, EaseFunction ease = null) {
             Vector3 start = from;
             if (ease == null) {
-                ease = EaseCurves2.dce;
+                ease = EaseCurves2.EaseInOut;
             }
             if (entity == null || !entity.isAlive()) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
             // The move is interpolated as start plus progress times delta from `from`, not from
             // the entity's current position.
@@ -782,7 +783,7 @@ namespace Effects
                         new FloatTween(duration, 0f, 1f, ease,
                             (object value) =>
                             {
-                                transformData.A(start + ((float)value * delta));
+                                transformData.setPosition(start + ((float)value * delta));
                             }, isPooling)
                     };
 
@@ -794,32 +795,32 @@ namespace Effects
          */
         public static Tween DoubleScaleEffect(EntityBase entity, bool isPooling) {
             if (entity == null || !entity.isAlive()) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
 
             Tween[] steps = new Tween[]{
-                        new FloatTween(0.5f, 1f, 1.2f, EaseCurves2.dce, (object value) =>
+                        new FloatTween(0.5f, 1f, 1.2f, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             }, isPooling),
-                        new FloatTween(0.5f, 1.2f, 1f, EaseCurves2.dce, (object value) =>
+                        new FloatTween(0.5f, 1.2f, 1f, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             }, isPooling)
                     };
 
-            return new TweenSequence(steps, isPooling).a(true);
+            return new TweenSequence(steps, isPooling).SetLooping(true);
         }
 
         /**
@@ -827,32 +828,32 @@ namespace Effects
          */
         public static Tween DoubleScaleDataEffect(Entity entity, bool isPooling, float normalScale = 1f, float peakScale = 1.2f, float duration = 1) {
             if (!EntityUtils.isEntityValid(entity)) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
 
             // Each half takes duration/2, so the default duration of 1 gives 0.5 seconds up and
             // 0.5 seconds down.
             Tween[] steps = new Tween[] {
-                    new FloatTween(duration / 2f, normalScale, peakScale, EaseCurves2.dce, (object value) => {
+                    new FloatTween(duration / 2f, normalScale, peakScale, EaseCurves2.EaseInOut, (object value) => {
                         float factor = (float)value;
-                        transformData.B(scaleX * factor);
-                        transformData.b(scaleY * factor);
+                        transformData.setScaleX(scaleX * factor);
+                        transformData.setScaleY(scaleY * factor);
                     }, isPooling),
-                    new FloatTween(duration / 2f, peakScale, normalScale, EaseCurves2.dce, (object value) => {
+                    new FloatTween(duration / 2f, peakScale, normalScale, EaseCurves2.EaseInOut, (object value) => {
                         float factor = (float)value;
-                        transformData.B(scaleX * factor);
-                        transformData.b(scaleY * factor);
+                        transformData.setScaleX(scaleX * factor);
+                        transformData.setScaleY(scaleY * factor);
                     }, isPooling),
                 };
 
-            return new TweenSequence(steps, isPooling).a(true);
+            return new TweenSequence(steps, isPooling).SetLooping(true);
         }
 
         /**
@@ -865,19 +866,19 @@ namespace Effects
         public static Tween StretchEffect(Transform target, bool isPooling, float normalScale = 1f, float peakScale = 1.2f, float duration = 1) {
             Transform transform = target;
             if (transform == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             Vector3 startScale = transform.localScale;
             Tween[] steps = new Tween[] {
-                    new FloatTween(duration / 2f, normalScale, peakScale, EaseCurves2.dce,
+                    new FloatTween(duration / 2f, normalScale, peakScale, EaseCurves2.EaseInOut,
                             (object value) => {
                                 if (transform != null) {
                                     float factor = (float)value;
                                     transform.localScale = new Vector3(startScale.x * factor, startScale.y * factor, startScale.z);
                                 }
                             }, isPooling),
-                    new FloatTween(duration / 2f, peakScale, normalScale, EaseCurves2.dce,
+                    new FloatTween(duration / 2f, peakScale, normalScale, EaseCurves2.EaseInOut,
                             (object value) => {
                                 if (transform != null) {
                                     float factor = (float)value;
@@ -886,7 +887,7 @@ namespace Effects
                             }, isPooling),
                 };
 
-            return new TweenSequence(steps, isPooling).a(true);
+            return new TweenSequence(steps, isPooling).SetLooping(true);
         }
 
         /**
@@ -894,29 +895,29 @@ namespace Effects
          */
         public static Tween StretchDataEffect(EntityBase entity, bool isPooling) {
             if (entity == null || !entity.isAlive()) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(0.1f, 1f, 1.4f, EaseCurves2.dce, (object value) =>
+                    new FloatTween(0.1f, 1f, 1.4f, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             },
                             isPooling),
-                    new FloatTween(0.1f, 1.4f, 1f, EaseCurves2.dce, (object value) =>
+                    new FloatTween(0.1f, 1.4f, 1f, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             },
                             isPooling)
                 };
@@ -929,23 +930,23 @@ namespace Effects
          */
         public static Tween TripleScaleEffect(EntityBase entity, bool isPooling) {
             if (entity == null || !entity.isAlive()) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            TransformComponent transformData = entity.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent transformData = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (transformData == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            float scaleX = transformData.d();
-            float scaleY = transformData.E();
+            float scaleX = transformData.getScaleX();
+            float scaleY = transformData.getScaleY();
 
             float minScale = 0.8f;
             float maxScale = 1.1f;
 
             // The size is measured once, when the tween is built, so later changes to the object's
             // bounds do not affect this bounce.
-            Bounds bounds = transformData.b().calculateMaxAABB();
+            Bounds bounds = transformData.getBaseObject().calculateMaxAABB();
             float width = bounds.max.x - bounds.min.x;
             float height = bounds.max.y - bounds.min.y;
 
@@ -968,23 +969,23 @@ namespace Effects
             }
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(0.1f, 1f, minScale, EaseCurves2.dce, (object value) =>
+                    new FloatTween(0.1f, 1f, minScale, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             }, isPooling),
-                    new FloatTween(0.2f, minScale, maxScale, EaseCurves2.dce, (object value) =>
+                    new FloatTween(0.2f, minScale, maxScale, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             }, isPooling),
-                    new FloatTween(0.1f, maxScale, 1.0f, EaseCurves2.dce, (object value) =>
+                    new FloatTween(0.1f, maxScale, 1.0f, EaseCurves2.EaseInOut, (object value) =>
                             {
                                 float factor = (float)value;
-                                transformData.B(scaleX * factor);
-                                transformData.b(scaleY * factor);
+                                transformData.setScaleX(scaleX * factor);
+                                transformData.setScaleY(scaleY * factor);
                             }, isPooling)
                 };
 
@@ -996,10 +997,10 @@ namespace Effects
          */
         public static Tween GlowEffect(BaseObject target, bool isPooling) {
             if (target == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
-            // GlowRendererEffect handles a null rendererHolder by returning FloatTween.c(), so
+            // GlowRendererEffect handles a null rendererHolder by returning FloatTween.GetDefault(), so
             // this method returns a tween in every case.
             return GlowRendererEffect(target.rendererHolder, isPooling);
         }
@@ -1009,11 +1010,11 @@ namespace Effects
          */
         public static Tween GlowRendererEffect(RendererHolder renderer, bool isPooling) {
             if (renderer == null) {
-                return FloatTween.c();
+                return FloatTween.GetDefault();
             }
 
             Tween[] steps = new Tween[] {
-                    new FloatTween(0.5f, 0f, 0.4f, EaseCurves2.dce,
+                    new FloatTween(0.5f, 0f, 0.4f, EaseCurves2.EaseInOut,
                             (object value) => {
                                 // The effect HSBA is read again on every update, so only the third
                                 // component is driven and the other components stay free for other
@@ -1023,7 +1024,7 @@ namespace Effects
                                         new Vector4(hsba.x, hsba.y, (float)value, hsba.w)
                                     );
                             }, isPooling),
-                    new FloatTween(0.5f, 0.4f, 0f, EaseCurves2.dce,
+                    new FloatTween(0.5f, 0.4f, 0f, EaseCurves2.EaseInOut,
                             (object value) => {
                                 Vector4 hsba = renderer.getEffectHSBA();
                                 renderer.setEffectHSBA(
@@ -1032,7 +1033,7 @@ namespace Effects
                             }, isPooling)
                 };
 
-            return new TweenSequence(steps, isPooling).a(true);
+            return new TweenSequence(steps, isPooling).SetLooping(true);
         }
     }
 }

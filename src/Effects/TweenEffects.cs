@@ -26,7 +26,7 @@ namespace Effects
 			float _alphaEnd = 1f;
 			Tween[] array = new Tween[]
 			{
-				new FloatTween(1f, 0.9f, 1f, new EaseFunction(EaseCurves.a), delegate(object pp_value)
+				new FloatTween(1f, 0.9f, 1f, new EaseFunction(EaseCurves.EaseOut), delegate(object pp_value)
 				{
 					if (display != null)
 					{
@@ -52,7 +52,7 @@ namespace Effects
 			target.transform.localPosition = new Vector3(position.x, position.y - 0.3f, position.z);
 			Tween[] array = new Tween[]
 			{
-				new FloatTween(0.5f, 0.6f, 1.06f, new EaseFunction(EaseCurves.a), delegate(object value)
+				new FloatTween(0.5f, 0.6f, 1.06f, new EaseFunction(EaseCurves.EaseOut), delegate(object value)
 				{
 					float num = (float)value;
 					if (target != null)
@@ -60,7 +60,7 @@ namespace Effects
 						target.transform.localScale = new Vector3(num, num, target.transform.localScale.z);
 					}
 				}, false),
-				new FloatTween(0.1f, 1.06f, 1f, new EaseFunction(EaseCurves3.A), delegate(object value)
+				new FloatTween(0.1f, 1.06f, 1f, new EaseFunction(EaseCurves3.Calculate), delegate(object value)
 				{
 					float num = (float)value;
 					if (target != null)
@@ -79,7 +79,7 @@ namespace Effects
 			}, false));
 			// The callback given here destroys both the scale sequence and the separate rise tween
 			// before it calls onComplete, so neither tween outlives the effect.
-			tween.A(new TweenCallback(delegate
+			tween.SetOnComplete(new TweenCallback(delegate
 			{
 				tween.destroy(false);
 				tween2.destroy(false);

@@ -44,7 +44,7 @@ namespace Effects
 			for (int i = tweens.Count - 1; i >= 0; i--)
 			{
 				Tween tween = tweens[i];
-				if (tween.C())
+				if (tween.IsUnscaled())
 				{
 					tweens.RemoveAt(i);
 					tweenSet.Remove(tween);
@@ -69,7 +69,7 @@ namespace Effects
 				Tween tween = tweens[currentIndex];
 				// Null entries are dropped here as well. Removing at the current index is safe
 				// because the walk moves downwards.
-				if (tween == null || tween.B())
+				if (tween == null || tween.IsComplete())
 				{
 					tweens.RemoveAt(currentIndex);
 					tweenSet.Remove(tween);

@@ -87,14 +87,17 @@ namespace ScreenEvents
 		public void update(bool suppressCompletedDelegate = false)
 		{
 			bool isUnscaled = this.IsUnscaled();
+			// The flag marks gameplay tweens (the ones TweenManager.destroyGameplayTweens drops):
+			// they follow the game clock, which stops while gameplay is paused; the others follow
+			// the real clock.
 			float time;
 			if (isUnscaled)
 			{
-				time = ClickBlocker.C();
+				time = ClickBlocker.E(true);
 			}
 			else
 			{
-				time = ClickBlocker.b();
+				time = ClickBlocker.E(false);
 			}
 			float now = time;
 			// Same timing as FloatTween: elapsed <= 0 marks a first update and seeds elapsed and

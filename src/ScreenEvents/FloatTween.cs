@@ -169,6 +169,14 @@ namespace ScreenEvents
 			return this.overflow;
 		}
 
+		/// <summary>
+		/// The time left until the tween ends.
+		/// </summary>
+		public float dcy()
+		{
+			return this.duration - this.elapsed;
+		}
+
 		public void Complete(bool suppressCompletedDelegate = false)
 		{
 			// MaxValue forces Apply down the finished branch, and overflow becomes roughly
@@ -180,14 +188,17 @@ namespace ScreenEvents
 		public void update(bool suppressCompletedDelegate = false)
 		{
 			bool isUnscaled = this.IsUnscaled();
+			// The flag marks gameplay tweens (the ones TweenManager.destroyGameplayTweens drops):
+			// they follow the game clock, which stops while gameplay is paused; the others follow
+			// the real clock.
 			float time;
 			if (isUnscaled)
 			{
-				time = ClickBlocker.C();
+				time = ClickBlocker.E(true);
 			}
 			else
 			{
-				time = ClickBlocker.b();
+				time = ClickBlocker.E(false);
 			}
 			float now = time;
 			// elapsed <= 0 marks a first update, either new or after Reset. elapsed is seeded and

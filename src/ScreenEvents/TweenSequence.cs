@@ -98,7 +98,7 @@ namespace ScreenEvents
 			return tween;
 		}
 
-		public void Step(bool suppressCompletedDelegate = false)
+		public void Complete(bool suppressCompletedDelegate = false)
 		{
 			if (this.index < this.children.Count)
 			{
@@ -144,6 +144,8 @@ namespace ScreenEvents
 
 		public void update(bool suppressCompletedDelegate = false)
 		{
+			// With addRemainder a looping sequence starts its next round within the same call.
+			bool wrapped = false;
 			if (this.index < this.children.Count)
 			{
 				for (;;)
@@ -169,6 +171,11 @@ namespace ScreenEvents
 					if (this.looping)
 					{
 						this.Reset();
+						if (this.addRemainder && !wrapped)
+						{
+							wrapped = true;
+							continue;
+						}
 						return;
 					}
 					this.isComplete = true;
@@ -206,6 +213,18 @@ namespace ScreenEvents
 		{
 		}
 
+		public TweenSequence setAddRemainder(bool addRemainder)
+		{
+			this.addRemainder = addRemainder;
+			return this;
+		}
+
+		public Tween To(float duration, object endValue, EaseFunction easing = null, TweenValueCallback setter = null)
+		{
+			// Continues from the last child, as AppendTo does.
+			return this.children[this.children.Count - 1].To(duration, endValue, easing, setter);
+		}
+
 		private int index;
 
 		private bool isComplete;
@@ -213,6 +232,8 @@ namespace ScreenEvents
 		private float overflow;
 
 		private bool looping;
+
+		private bool addRemainder;
 
 		private readonly bool unscaled;
 

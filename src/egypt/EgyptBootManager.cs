@@ -264,7 +264,7 @@ namespace egypt
 
 			myLoadingText = BaseObject.createObject<TextObjectTMP>();
 			myLoadingText.name = "LoadingText";
-			PositionUtils.bringToFront(myLoadingText.getRectTransform(), 1f);
+			PositionUtils.SetLocalPositionZ(myLoadingText.getRectTransform(), 1f);
 			myLoadingText.setAlignment("Center");
 			myLoadingText.setFontStyle(Str.create("BrushtypeSemiboldNormalYellow44_OutlineDarkRed"));
 			myLoadingText.setText("%loading%");
@@ -286,14 +286,14 @@ namespace egypt
 
 			GameContext.Events.registerListener(delegate (EntityClickEvent evt)
 			{
-				var easterEggComponent = evt.myEntity.tryGet<EntityNameIndex>(EntityNameIndex.TypeIndex);
+				var easterEggComponent = evt.myEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
 				// Clicking the easter egg removes its collider, so it only reacts once.
 				if (easterEggComponent?.Name == str_easterEgg)
 				{
-					var targetComponent = evt.myEntity.tryGet<TransformComponent>(TransformComponent.TypeIndex);
+					var targetComponent = evt.myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 					if (targetComponent != null)
 					{
-						var script = targetComponent.getObject();
+						var script = targetComponent.getBaseObject();
 						script.removeCollider();
 					}
 				}
@@ -372,7 +372,7 @@ namespace egypt
 				if (myWaitForFirstClick)
 				{
 					myWaitForFirstClick = false;
-					GameContext.PrimaryTicker.planExecution(100, delegate ()
+					GameContext.PrimaryTicker.Add(100, delegate ()
 					{
 						ClickBlocker.setPaused(false);
 					}, "unpause", false, 0);
@@ -394,15 +394,15 @@ namespace egypt
 		public static void unbindHandler(Entity entity, GameObjectDescriptor god)
 		{
 			ObjectSelector.removeObjectSelector(SetSelectorByObjName.str_SetSelectorByObjName, entity);
-			TransformComponent shared = entity.tryGet<TransformComponent>(TransformComponent.TypeIndex);
-			shared.getObject().setLBClickListener(null);
+			TransformComponent shared = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+			shared.getBaseObject().setLBClickListener(null);
 
 			removeIndicators(entity, god);
 		}
 
 		private static void removeIndicators(Entity entity, GameObjectDescriptor god)
 		{
-			MeshAnimationState shared = entity.tryGet<MeshAnimationState>(MeshAnimationState.TypeIndex);
+			MeshAnimationState shared = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 			BaseObject eobj = shared.meshAnimator;
 			BaseObject indicator = eobj.getReferencePart(SystemStrings.str_indicator);
 			if (indicator != null && indicator.isAlive())
@@ -426,8 +426,8 @@ namespace egypt
 				Vector2 from = new Vector2(indicatorPosition.x, indicatorPosition.y);
 				// Bobs 0.16 units up and back, 1.05 s each way, looping.
 				Vector2 to = new Vector2(indicatorPosition.x, indicatorPosition.y + 0.16f);
-				Tween tween1 = EffectFactory.SlideEffect(indicator.transform, from, to, true, 1.05f, EaseFunctions.easeInOut);
-				Tween tween2 = EffectFactory.SlideEffect(indicator.transform, to, from, true, 1.05f, EaseFunctions.easeInOut);
+				Tween tween1 = EffectFactory.SlideEffect(indicator.transform, from, to, true, 1.05f, EaseFunctions.EaseInOut);
+				Tween tween2 = EffectFactory.SlideEffect(indicator.transform, to, from, true, 1.05f, EaseFunctions.EaseInOut);
 				TweenSequence seq = new TweenSequence(new Tween[] { tween1, tween2 }, true);
 				seq.setAddRemainder(true);
 
@@ -440,36 +440,36 @@ namespace egypt
 				// TweenComponent as well.
 				indicator.addDestroyHandler(delegate
 				{
-					TweenComponent component = entity.tryGet<TweenComponent>(TweenComponent.TypeIndex);
+					TweenComponent component = entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex);
 					component.destroyTween(SystemStrings.str_indicator);
 				});
 
-				TweenComponent tweenComponent = entity.tryGet<TweenComponent>(TweenComponent.TypeIndex);
+				TweenComponent tweenComponent = entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex);
 				if (tweenComponent != null)
 				{
-					entity.tryGet<TweenComponent>(TweenComponent.TypeIndex).addTween(SystemStrings.str_indicator, seq);
+					entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex).addTween(SystemStrings.str_indicator, seq);
 				}
 			}
 		}
 
 		private static void arrangeIndicators(Entity entity, GameObjectDescriptor god)
 		{
-			TransformComponent transformComponent = entity.tryGet<TransformComponent>(TransformComponent.TypeIndex);
-			BaseObject indicatedObject = transformComponent.getObject();
+			TransformComponent transformComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+			BaseObject indicatedObject = transformComponent.getBaseObject();
 
 			Bounds indicatedBounds = indicatedObject.calculateFrameAABB();
 			float minX, maxX;
 			// When the object is mirrored (negative sign), the bounds are swapped, so minX stays
 			// at or below maxX in world terms.
-			if (transformComponent.getSign() > 0)
+			if (transformComponent.getFlipCoeff() > 0)
 			{
-				minX = indicatedBounds.min.x * transformComponent.getSign();
-				maxX = indicatedBounds.max.x * transformComponent.getSign();
+				minX = indicatedBounds.min.x * transformComponent.getFlipCoeff();
+				maxX = indicatedBounds.max.x * transformComponent.getFlipCoeff();
 			}
 			else
 			{
-				minX = indicatedBounds.max.x * transformComponent.getSign();
-				maxX = indicatedBounds.min.x * transformComponent.getSign();
+				minX = indicatedBounds.max.x * transformComponent.getFlipCoeff();
+				maxX = indicatedBounds.min.x * transformComponent.getFlipCoeff();
 			}
 
 			BaseObject indicator = indicatedObject.getReferencePart(SystemStrings.str_indicator);
@@ -490,7 +490,7 @@ namespace egypt
 			{
 				// With no "indicator" dot, the indicator sits at the horizontal centre of the
 				// bounds, on the scaled top edge.
-				indicatorsPosition = new Vector3(transformComponent.myPosX + maxX - (maxX - minX) / 2, transformComponent.myPosY + indicatedBounds.max.y * transformComponent.getScale(), -90);
+				indicatorsPosition = new Vector3(transformComponent.x + maxX - (maxX - minX) / 2, transformComponent.y + indicatedBounds.max.y * transformComponent.getScaleY(), -90);
 			}
 
 			Bounds indicatorBounds = indicator.calculateFrameAABB();
@@ -608,10 +608,10 @@ namespace egypt
 						GameContext.Windows.openWindowWithShadingTween<GiftsWindow>(str_DataWindows_gifts, WindowType.System, true);
 						break;
 					case "GOTO_OPTIONS":
-						GameContext.Windows.openWindowWithFog<EgyptOptionsWindow>(str_DataWindows_options, WindowType.System, EffectFactory.SinkEffect);
+						GameContext.Windows.openWindowWithFog<EgyptOptionsWindow>(str_DataWindows_options, WindowType.System, w => EffectFactory.SinkEffect(w));
 						break;
 					case "GOTO_ACHIEVES":
-						GameContext.Windows.openWindowWithFog<AchievesWindow>(str_DataWindows_achieves, WindowType.System, EffectFactory.SinkEffect);
+						GameContext.Windows.openWindowWithFog<AchievesWindow>(str_DataWindows_achieves, WindowType.System, w => EffectFactory.SinkEffect(w));
 						break;
 					case "GOTO_SCIENCE":
 						GameContext.Windows.openWindowWithShadingTween<ScienceWindow>(str_DataWindows_ScienceBox, WindowType.System, true);
@@ -652,7 +652,7 @@ namespace egypt
 			}
 
 			myAchieveFoundTooltip = GameContext.Windows.openWindow<egypt.ui.AchieveFoundWindow>(str_DataWindows_AchieveFound, WindowType.SystemTop, null, false);
-			myAchieveFoundTooltip.myPositionOffset = new Vector3(0.29f, (float)AppConfig.AchieveTooltipOffsetY(), -1f);
+			myAchieveFoundTooltip.myPositionOffset = new Vector3(0.29f, (float)AppConfig.AchieveTooltipOffsetY, -1f);
 			myAchieveFoundTooltip.hideNow();
 			GameContext.AddRootChild(myAchieveFoundTooltip);
 
@@ -718,7 +718,7 @@ namespace egypt
 						// Planned with delay 0 so the stars, best time and science points are
 						// written on a later tick, after the "levelCompleted" ActionEvent fired
 						// above has been handled.
-						GameContext.PrimaryTicker.planExecution(0, delegate
+						GameContext.PrimaryTicker.Add(0, delegate
 						{
 							if (levelNum >= 0)
 							{
@@ -808,7 +808,7 @@ namespace egypt
 						showUI(true);
 						// start and dt are read back to back, so dt is about 0 and actualDelay is
 						// effectively the configured delay, clamped to at least 0.
-						int delay = AppConfig.LevelCompletedEventDelay();
+						int delay = AppConfig.LevelCompletedEventDelay;
 						float start = Time.realtimeSinceStartup;
 						int dt = (int)((Time.realtimeSinceStartup - start) * 1000f);
 						int actualDelay = delay - dt;
@@ -818,7 +818,7 @@ namespace egypt
 						// This runs on the secondary ticker. The destroy handler below cancels it
 						// if the level object is destroyed first, so the popup never opens over a
 						// level that is gone.
-						Job jobLevelCompleted = GameContext.SecondaryTicker.planExecution(actualDelay, delegate
+						Job jobLevelCompleted = GameContext.SecondaryTicker.Add(actualDelay, delegate
 						{
 							ClickBlocker.setPaused(true);
 
@@ -845,7 +845,7 @@ namespace egypt
 						}, "LevelCompletedJob", false, 0);
 						levelObject.addDestroyHandler(delegate
 						{
-							GameContext.SecondaryTicker.cancelExecution(jobLevelCompleted);
+							GameContext.SecondaryTicker.Cancel(jobLevelCompleted);
 						});
 						break;
 				}
@@ -863,14 +863,14 @@ namespace egypt
 
 			GameContext.ObjectDescriptors.registerRoleTypeHandler(SystemStrings.str_character, delegate (Entity character, Str role)
 			{
-				WorkComponent workComponent = character.tryGet<WorkComponent>(WorkComponent.TypeIndex);
+				WorkComponent workComponent = character.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
 				// Components are reused when the entity already has them. Otherwise pooled ones
 				// are obtained, so a role handler that runs again does not add duplicates.
 				if (workComponent == null)
-					workComponent = character.tryGet<WorkComponent>(GameContext.ParticlePool.obtain<WorkComponent>());
-				PositionProvider movingComponent = character.tryGet<PositionProvider>(PositionProvider.TypeIndex);
+					workComponent = character.AddComponent<WorkComponent>(GameContext.ParticlePool.CreateComponent<WorkComponent>());
+				PositionProvider movingComponent = character.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
 				if (movingComponent == null)
-					movingComponent = character.tryGet<PositionProvider>(GameContext.ParticlePool.obtain<PositionProvider>());
+					movingComponent = character.AddComponent<PositionProvider>(GameContext.ParticlePool.CreateComponent<PositionProvider>());
 
 				if (role == SystemStrings.str_worker)
 				{
@@ -879,7 +879,7 @@ namespace egypt
 						// Worker run speed is built from the config base speed, the character and
 						// worker coefficients, and the research item 0 bonus. Each factor is read
 						// per call, so later changes to the coefficients take effect right away.
-						return AppConfig.WorkerSpeed() * EELevelObject.myCharacterRunSpeedCoeff * EELevelObject.myWorkerRunSpeedCoeff * (EgyptLogicHelper.isScienceItemExplored(0) ? AppConfig.ScienceItem0Coeff() : 1f);
+						return AppConfig.WorkerSpeed * EELevelObject.myCharacterRunSpeedCoeff * EELevelObject.myWorkerRunSpeedCoeff * (EgyptLogicHelper.isScienceItemExplored(0) ? AppConfig.ScienceItem0Coeff : 1f);
 					};
 					workComponent.myJobSpeed = delegate ()
 					{
@@ -890,7 +890,7 @@ namespace egypt
 				{
 					movingComponent.provider = delegate ()
 					{
-						return AppConfig.CharacterSpeed() * EELevelObject.myCharacterRunSpeedCoeff * EELevelObject.myWorkerRunSpeedCoeff;
+						return AppConfig.CharacterSpeed * EELevelObject.myCharacterRunSpeedCoeff * EELevelObject.myWorkerRunSpeedCoeff;
 					};
 					workComponent.myJobSpeed = delegate ()
 					{
@@ -901,15 +901,15 @@ namespace egypt
 
 			GameContext.ObjectDescriptors.registerRoleTypeHandler(Str.create("people"), delegate (Entity character, Str role)
 			{
-				WorkComponent workComponent = character.tryGet<WorkComponent>(WorkComponent.TypeIndex);
+				WorkComponent workComponent = character.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
 				if (workComponent == null)
-					workComponent = character.tryGet<WorkComponent>(GameContext.ParticlePool.obtain<WorkComponent>());
-				PositionProvider movingComponent = character.tryGet<PositionProvider>(PositionProvider.TypeIndex);
+					workComponent = character.AddComponent<WorkComponent>(GameContext.ParticlePool.CreateComponent<WorkComponent>());
+				PositionProvider movingComponent = character.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
 				if (movingComponent == null)
-					movingComponent = character.tryGet<PositionProvider>(GameContext.ParticlePool.obtain<PositionProvider>());
+					movingComponent = character.AddComponent<PositionProvider>(GameContext.ParticlePool.CreateComponent<PositionProvider>());
 				movingComponent.provider = delegate ()
 				{
-					return AppConfig.CharacterSpeed() * EELevelObject.myCharacterRunSpeedCoeff;
+					return AppConfig.CharacterSpeed * EELevelObject.myCharacterRunSpeedCoeff;
 				};
 				workComponent.myJobSpeed = delegate ()
 				{
@@ -934,22 +934,22 @@ namespace egypt
 
 		public void playFireworksSound(int delay)
 		{
-			GameContext.PrimaryTicker.planExecution(delay,
+			GameContext.PrimaryTicker.Add(delay,
 				delegate
 				{
 					GameContext.SceneRouter.playSound("fireworks1", false, 8, false);
 				}, "FireLaunch", false, 0);
-			GameContext.PrimaryTicker.planExecution(delay + 1500,
+			GameContext.PrimaryTicker.Add(delay + 1500,
 				delegate
 				{
 					GameContext.SceneRouter.playSound("fireworks2", false, 8, false);
 				}, "FireBoom1", false, 0);
-			GameContext.PrimaryTicker.planExecution(delay + 2250,
+			GameContext.PrimaryTicker.Add(delay + 2250,
 				delegate
 				{
 					GameContext.SceneRouter.playSound("fireworks2", false, 8, false);
 				}, "FireBoom2", false, 0);
-			GameContext.PrimaryTicker.planExecution(delay + 2500,
+			GameContext.PrimaryTicker.Add(delay + 2500,
 				delegate
 				{
 					GameContext.SceneRouter.playSound("fireworks3", false, 8, false);
@@ -983,7 +983,7 @@ namespace egypt
 			myScreenBorderObjectLeft.setFrame(0);
 			myScreenBorderObjectLeft.registerForUpdates();
 			myScreenBorderObjectLeft.name = "screenBorderObjectLeft";
-			TransformComponent spriteComponent = myScreenBorderObjectLeft.getEntity().tryGet<TransformComponent>(TransformComponent.TypeIndex);
+			TransformComponent spriteComponent = myScreenBorderObjectLeft.getEntity().GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 			// The width is taken before any scaling. Later resizes scale against this value.
 			myScreenBorderObjectOriginalWidth = myScreenBorderObjectLeft.getBoundsMaxX(spriteComponent) - myScreenBorderObjectLeft.getBoundsMinX(spriteComponent);
 			myScreenBordersHolder.addChild(myScreenBorderObjectLeft, new Vector3(CameraUtils.getMinX16x9() + myScreenBorderObjectLeft.getBoundsMinX(spriteComponent), 0, 0), false);
@@ -993,10 +993,10 @@ namespace egypt
 			myScreenBorderObjectRight.setFrame(0);
 			myScreenBorderObjectRight.registerForUpdates();
 			myScreenBorderObjectRight.name = "screenBorderObjectRight";
-			spriteComponent = myScreenBorderObjectRight.getEntity().tryGet<TransformComponent>(TransformComponent.TypeIndex);
+			spriteComponent = myScreenBorderObjectRight.getEntity().GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 			// The right border reuses the left art, mirrored on X.
-			spriteComponent.multiplyXBy(-1);
-			spriteComponent.updateTransform();
+			spriteComponent.setScaleX(-1);
+			spriteComponent.applyTransform();
 			myScreenBordersHolder.addChild(myScreenBorderObjectRight, new Vector3(CameraUtils.getMaxX16x9() + myScreenBorderObjectRight.getBoundsMaxX(spriteComponent), 0, 0), false);
 
 			updateOuterBordersSizeAndPosition();
@@ -1008,39 +1008,39 @@ namespace egypt
 
 			if (myScreenBorderObjectLeft != null)
 			{
-				TransformComponent spriteComponent = myScreenBorderObjectLeft.getEntity().tryGet<TransformComponent>(TransformComponent.TypeIndex);
+				TransformComponent spriteComponent = myScreenBorderObjectLeft.getEntity().GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
 				// The side borders stretch only when the area outside 16:9 is wider than the art.
 				// Otherwise they keep their natural width, and the right border stays mirrored
 				// (-1).
 				if (nonTransGap > myScreenBorderObjectOriginalWidth)
 				{
-					spriteComponent.multiplyXBy(nonTransGap / myScreenBorderObjectOriginalWidth);
+					spriteComponent.setScaleX(nonTransGap / myScreenBorderObjectOriginalWidth);
 				}
 				else
 				{
-					spriteComponent.multiplyXBy(1);
+					spriteComponent.setScaleX(1);
 				}
 
-				spriteComponent.myPosX = CameraUtils.getMinX16x9() + myScreenBorderObjectLeft.getBoundsMinX(spriteComponent);
-				spriteComponent.updateTransform();
+				spriteComponent.x = CameraUtils.getMinX16x9() + myScreenBorderObjectLeft.getBoundsMinX(spriteComponent);
+				spriteComponent.applyTransform();
 			}
 
 			if (myScreenBorderObjectRight != null)
 			{
-				TransformComponent spriteComponent = myScreenBorderObjectRight.getEntity().tryGet<TransformComponent>(TransformComponent.TypeIndex);
+				TransformComponent spriteComponent = myScreenBorderObjectRight.getEntity().GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
 				if (nonTransGap > myScreenBorderObjectOriginalWidth)
 				{
-					spriteComponent.multiplyXBy(-nonTransGap / myScreenBorderObjectOriginalWidth);
+					spriteComponent.setScaleX(-nonTransGap / myScreenBorderObjectOriginalWidth);
 				}
 				else
 				{
-					spriteComponent.multiplyXBy(-1);
+					spriteComponent.setScaleX(-1);
 				}
 
-				spriteComponent.myPosX = CameraUtils.getMaxX16x9() + myScreenBorderObjectRight.getBoundsMaxX(spriteComponent);
-				spriteComponent.updateTransform();
+				spriteComponent.x = CameraUtils.getMaxX16x9() + myScreenBorderObjectRight.getBoundsMaxX(spriteComponent);
+				spriteComponent.applyTransform();
 			}
 		}
 
@@ -1054,12 +1054,12 @@ namespace egypt
 
 		public static AuthorsWindow openAuthorsWindow()
 		{
-			return GameContext.Windows.openWindowWithFog<EgyptAuthorsWindow>(str_DataWindows_authors, WindowType.System, EffectFactory.SinkEffect);
+			return GameContext.Windows.openWindowWithFog<EgyptAuthorsWindow>(str_DataWindows_authors, WindowType.System, w => EffectFactory.SinkEffect(w));
 		}
 
 		public static void openChangePlayerWindow()
 		{
-			GameContext.Windows.openWindowWithFog<EgyptChangePlayerWindow>(str_DataWindows_changePlayerWindow, WindowType.System, EffectFactory.SinkEffect);
+			GameContext.Windows.openWindowWithFog<EgyptChangePlayerWindow>(str_DataWindows_changePlayerWindow, WindowType.System, w => EffectFactory.SinkEffect(w));
 		}
 
 		public static void addGlobalResource()
@@ -1164,7 +1164,7 @@ namespace egypt
 					infoWindow.setInfoText("%USER_PROFILES_INFO_FILE_ERROR%");
 					infoWindow.setClosedDelegate(delegate
 					{
-						GameContext.PrimaryTicker.planExecution(0, delegate
+						GameContext.PrimaryTicker.Add(0, delegate
 						{
 							BaseBootManager.tryToChangePlayer(GameContext.Stats.getPlayerName(), null);
 							((MainMenuWindow)windowObject).setUserName(GameContext.Stats.getUserProfileName());
@@ -1215,7 +1215,7 @@ namespace egypt
 						// Input stays blocked until the first click in the level. processShortcuts
 						// then plans ClickBlocker.setPaused(false) 100 ms later.
 						ClickBlocker.setPaused(true);
-						GameContext.PrimaryTicker.planExecution(100, delegate ()
+						GameContext.PrimaryTicker.Add(100, delegate ()
 						{
 							AchieveManager.startListen();
 							myWaitForFirstClick = true;
@@ -1235,7 +1235,7 @@ namespace egypt
 					if (!anEvent.levelObject.isCompleted())
 					{
 						AchieveManager.save("achieve");
-						GameContext.Stats.setBool(false);
+						GameContext.Stats.Save(false);
 					}
 				});
 
@@ -1245,9 +1245,9 @@ namespace egypt
 				if (EgyptLogicHelper.isScienceItemExplored(6))
 				{
 					GameContext.GameLogic.setVariableValue(EgyptStrings.str_item_gold_gold_production_1,
-						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_gold_gold_production_1)) + AppConfig.ScienceItem6Delta());
+						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_gold_gold_production_1)) + AppConfig.ScienceItem6Delta);
 					GameContext.GameLogic.setVariableValue(EgyptStrings.str_item_gold_gold_production_2,
-						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_gold_gold_production_2)) + AppConfig.ScienceItem6Delta());
+						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_gold_gold_production_2)) + AppConfig.ScienceItem6Delta);
 				}
 				else
 				{
@@ -1260,13 +1260,13 @@ namespace egypt
 				if (EgyptLogicHelper.isScienceItemExplored(8))
 				{
 					GameContext.GameLogic.setVariableValue(EgyptStrings.str_item_stone_mine_production_1,
-						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_stone_mine_production_1)) + AppConfig.ScienceItem8Delta());
+						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_stone_mine_production_1)) + AppConfig.ScienceItem8Delta);
 					GameContext.GameLogic.setVariableValue(EgyptStrings.str_item_stone_mine_production_2,
-						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_stone_mine_production_2)) + AppConfig.ScienceItem8Delta());
+						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_stone_mine_production_2)) + AppConfig.ScienceItem8Delta);
 					GameContext.GameLogic.setVariableValue(EgyptStrings.str_item_food_food_production_1,
-						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_food_food_production_1)) + AppConfig.ScienceItem8Delta());
+						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_food_food_production_1)) + AppConfig.ScienceItem8Delta);
 					GameContext.GameLogic.setVariableValue(EgyptStrings.str_item_food_food_production_2,
-						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_food_food_production_2)) + AppConfig.ScienceItem8Delta());
+						TypeConvert.asInt(GameContext.GameLogic.getVariableDefaultValue(EgyptStrings.str_item_food_food_production_2)) + AppConfig.ScienceItem8Delta);
 				}
 				else
 				{
@@ -1294,10 +1294,10 @@ namespace egypt
 						for (int j = entities.Count - 1; j >= 0; --j)
 						{
 							Entity entity = entities[j];
-							TransformComponent sharedScript = entity.tryGet<TransformComponent>(TransformComponent.TypeIndex);
-							if (sharedScript.getObject() != null)
+							TransformComponent sharedScript = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+							if (sharedScript.getBaseObject() != null)
 							{
-								if (sharedScript.getObject().name == "MA: casket2" || sharedScript.getObject().name == "MA: casket1")
+								if (sharedScript.getBaseObject().name == "MA: casket2" || sharedScript.getBaseObject().name == "MA: casket1")
 								{
 									EntityUtils.destroyEntity(entity);
 									break;
@@ -1347,15 +1347,15 @@ namespace egypt
 			{
 				if (objectDescriptor.getRoleType() == EgyptStrings.str_item && EgyptLogicHelper.isScienceItemExplored(1))
 				{
-					return AppConfig.ScienceItem1Coeff();
+					return AppConfig.ScienceItem1Coeff;
 				}
 				else if (objectDescriptor.getRoleType() == EgyptStrings.str_building && EgyptLogicHelper.isScienceItemExplored(2))
 				{
-					return AppConfig.ScienceItem2Coeff();
+					return AppConfig.ScienceItem2Coeff;
 				}
 				else if (objectDescriptor.getRoleType() == EgyptStrings.str_sculpture && EgyptLogicHelper.isScienceItemExplored(5))
 				{
-					return AppConfig.ScienceItem5Coeff();
+					return AppConfig.ScienceItem5Coeff;
 				}
 			}
 

@@ -99,7 +99,7 @@ namespace egypt {
 		/// </summary>
 		public override float getLevel3StarsTime() {
 			if (GameContext.GetCurrentGameplayMode() == EgyptStrings.str_newbie) {
-				return base.getLevel3StarsTime() + AppConfig.NewbieMode3StarsExtraTime();
+				return base.getLevel3StarsTime() + AppConfig.NewbieMode3StarsExtraTime;
 			} else {
 				return base.getLevel3StarsTime();
 			}
@@ -135,7 +135,7 @@ namespace egypt {
 		protected override void onEntityLoaded(int layer, EntityBase entity) {
 			base.onEntityLoaded(layer, entity);
 			
-			EntityNameIndex handleDescriptor = entity.a<EntityNameIndex>(EntityNameIndex.TypeIndex);
+			EntityNameIndex handleDescriptor = entity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
 			// Entities loaded while gameplay is already running are ignored, so only the initial
 			// level load can set myWorkerBase.
 			if( GameContext.IsGameplayRunning() ) return;
@@ -208,7 +208,7 @@ namespace egypt {
 				myPauseWindowListener = GameContext.Events.registerListener<ni.ui.PauseWindowEvent>(evt => {
 					if (evt.isOpen) {
 						if (myStartDialogJob != null && !myStartDialogJob.IsFinished) {
-							GameContext.PrimaryTicker.A(myStartDialogJob);
+							GameContext.PrimaryTicker.Cancel(myStartDialogJob);
 						}
 						wasTutorialFogScreen = TutorialManager.isFogScreenOpened();
 						if (wasTutorialFogScreen) {
@@ -219,7 +219,7 @@ namespace egypt {
 						// is reopened only if it was open before the pause and is not open now,
 						// which avoids opening it twice.
 						if (myStartDialogJob != null && myStartDialogJob.IsFinished) {
-							GameContext.PrimaryTicker.a(myStartDialogJob);
+							GameContext.PrimaryTicker.Resume(myStartDialogJob);
 						}
 						if (wasTutorialFogScreen && !TutorialManager.isFogScreenOpened()) {
 							TutorialManager.openFogScreen();
@@ -229,8 +229,8 @@ namespace egypt {
                 myStartDialog = getDialog("startDialog");
                 // Waits 1200 ms before starting the dialog. The job removes itself and clears the
                 // field first, so later cleanup does not try to remove it again.
-                myStartDialogJob = GameContext.PrimaryTicker.A(1200, delegate() {
-					GameContext.PrimaryTicker.A(myStartDialogJob);
+                myStartDialogJob = GameContext.PrimaryTicker.Add(1200, delegate() {
+					GameContext.PrimaryTicker.Cancel(myStartDialogJob);
 					myStartDialogJob = null;
 					if (myStartDialog != null) {
 						GameContext.BootManager().processDialog(myStartDialog, onStartDialogCompleted);
@@ -297,7 +297,7 @@ namespace egypt {
 					myLevelStartWindow.hideNow();
 				}
 
-				GameContext.PrimaryTicker.A(myStartDialogJob);
+				GameContext.PrimaryTicker.Cancel(myStartDialogJob);
 				myStartDialogJob = null;
 				if (myStartDialog != null) {
 					myStartDialog.destroy();
@@ -311,11 +311,11 @@ namespace egypt {
 
             CalcVarBase workerCount = GameContext.GameLogic.getVariable(SystemStrings.str_worker);
 			GameContext.ObjectDescriptors.registerRoleFabric(SystemStrings.str_worker, new GameObjectDescriptorManager.EntityFabric(() => {
-				Entity result = new MeshAnimatorSerializer(AppConfig.WorkerMaName(), SystemStrings.str_run0).createEntity(null);
+				Entity result = new MeshAnimatorSerializer(AppConfig.WorkerMaName, SystemStrings.str_run0).createEntity(null);
 
 				UnitsManager.insertBrain(result, ni.ai.b3.AIEngine.getBTree( SystemStrings.str_runToWork ) );
 				
-				MeshAnimationState graph = result.a<MeshAnimationState>( MeshAnimationState.TypeIndex );
+				MeshAnimationState graph = result.GetComponent<MeshAnimationState>( MeshAnimationState.TypeIndex );
 				ni.animation.mesh.MeshAnimator animator = graph.meshAnimator;
 				animator.setSequence( SystemStrings.str_run0, false );
 				
@@ -340,21 +340,21 @@ namespace egypt {
 			listenEvents<ni.game.logic.TriggerCompletedEvent>(evt => {
 				if (evt.TRIGGER_ACTION == "gin") {
 					EntityList ginWater = GameContext.ParticlePool.a(GameContext.ParticlePool.A( new System.Type[] { typeof( EntityNameIndex ), typeof( MeshAnimationState ), typeof( TextHolder ), typeof( TweenComponent ) } ).a());
-					for (int i = 0; i < ginWater.A(); i++) {
-						Entity ginWaterEntity = (Entity) ginWater.b(i).E();
-						EntityNameIndex gDescr = ginWaterEntity.a<EntityNameIndex>(EntityNameIndex.TypeIndex);
+					for (int i = 0; i < ginWater.GetCount(); i++) {
+						Entity ginWaterEntity = (Entity) ginWater.GetAt(i).getEntity();
+						EntityNameIndex gDescr = ginWaterEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
 						if (gDescr.Name == EgyptStrings.str_ginWater) {
-							string rect = ginWaterEntity.a<TextHolder>( TextHolder.TypeIndex ).text;
+							string rect = ginWaterEntity.GetComponent<TextHolder>( TextHolder.TypeIndex ).text;
 							UnityEngine.Vector4 rect2 = ni.utils.str.StringUtils.stringToVector4 (rect);
-							float u1 = HsbaConverter.A( ( int ) rect2.x );
-							float v1 = HsbaConverter.a( ( int ) rect2.y );
-							float u2 = HsbaConverter.B( ( int ) rect2.z );
-							float v2 = HsbaConverter.b( ( int ) rect2.w );
-							TransformComponent useColliderIn = ginWaterEntity.a<TransformComponent>( TransformComponent.bmo );
-							Tween start = EffectFactory.HsbaLerpEffect( useColliderIn.b().rendererHolder, true, new UnityEngine.Vector4( u1, v1, u2, v2 ), 0, 1, 3, null );
+							float u1 = HsbaConverter.convertHue( ( int ) rect2.x );
+							float v1 = HsbaConverter.convertSaturation( ( int ) rect2.y );
+							float u2 = HsbaConverter.convertLightness( ( int ) rect2.z );
+							float v2 = HsbaConverter.convertAlpha( ( int ) rect2.w );
+							TransformComponent useColliderIn = ginWaterEntity.GetComponent<TransformComponent>( TransformComponent.TypeIndex );
+							Tween start = EffectFactory.HsbaLerpEffect( useColliderIn.getBaseObject().rendererHolder, true, new UnityEngine.Vector4( u1, v1, u2, v2 ), 0, 1, 3, null );
 							TweenManager.Add(start);
-							TweenComponent colliderGrid = ginWaterEntity.a<TweenComponent>( TweenComponent.bno );
-							colliderGrid.A( EgyptStrings.str_ginWater, start );
+							TweenComponent colliderGrid = ginWaterEntity.GetComponent<TweenComponent>( TweenComponent.TypeIndex );
+							colliderGrid.addTween( EgyptStrings.str_ginWater, start );
 						}
 					}
 				}
@@ -399,23 +399,23 @@ namespace egypt {
 				// Highlights the worker base after 500 ms: fades the selector in over 1 s, holds 2
 				// s, fades out over 1 s, then removes it. The sequence is built once and replayed
 				// on later calls.
-				GameContext.SecondaryTicker.A( 500, delegate() {
+				GameContext.SecondaryTicker.Add( 500, delegate() {
 					addSpecialSelector(myWorkerBase);
 
 					if (mySpecialSelectorTween == null) {
-						mySpecialSelectorTween = new TweenSequence(new Tween[] {EffectFactory.AlphaEffect(mySpecialSelector.rendererHolder, true, 0, 1, 1, EaseFunctions.A), 
-							new DelayTween(2, 0), EffectFactory.AlphaEffect(mySpecialSelector.rendererHolder, true, 1, 0, 1, EaseFunctions.a)}, true);
-						mySpecialSelectorTween.A(delegate() {
+						mySpecialSelectorTween = new TweenSequence(new Tween[] {EffectFactory.AlphaEffect(mySpecialSelector.rendererHolder, true, 0, 1, 1, EaseFunctions.EaseIn), 
+							new DelayTween(2, 0), EffectFactory.AlphaEffect(mySpecialSelector.rendererHolder, true, 1, 0, 1, EaseFunctions.EaseOut)}, true);
+						mySpecialSelectorTween.SetOnComplete(delegate() {
 							removeSpecialSelector();
 						});
 					}
-					mySpecialSelectorTween.a();
+					mySpecialSelectorTween.Reset();
 					TweenManager.Add(mySpecialSelectorTween);
 				}, "workbase blinking");
 			}
 
 			this.listenEvents<ni.game.logic.workqueue.CantDoActionsEvent>(evt => {
-				GameContext.SceneRouter.A("path_blocked", false);
+				GameContext.SceneRouter.playSound("path_blocked", false);
 			});
 
 			this.listenEvents<ni.game.logic.TriggerEvent>(evt => {
@@ -433,18 +433,18 @@ namespace egypt {
 				if (currentCountCompletedTasks > previousCountCompletedTasks) {
 					//some tasks are recently completed
 					architectStartDance();
-					GameContext.SceneRouter.A("task_completed", false);
+					GameContext.SceneRouter.playSound("task_completed", false);
 				}
                 previousCountCompletedTasks = currentCountCompletedTasks;
             });
 			
 			this.listenEvents<ni.game.logic.workqueue.CheckMarkEvent>(evt => {
 				if (evt.isAdded){
-					GameContext.SceneRouter.A("queue_add", false);
+					GameContext.SceneRouter.playSound("queue_add", false);
 				}
 				
 				if (evt.isCanceled){
-					GameContext.SceneRouter.A("queue_remove", false);
+					GameContext.SceneRouter.playSound("queue_remove", false);
 				}
 			});
 			
@@ -456,19 +456,19 @@ namespace egypt {
 						// design of this check.
 						randomIndex = ni.utils.math.NIMathUtils.randomNormal (0, 3);
 						if (randomIndex > 0) {
-							GameContext.SceneRouter.A ("architect_voice_" + randomIndex, false);
+							GameContext.SceneRouter.playSound ("architect_voice_" + randomIndex, false);
 						}
 						break;
 					case "sculptor":
 						randomIndex = ni.utils.math.NIMathUtils.randomNormal (0, 3);
 						if (randomIndex > 0) {
-							GameContext.SceneRouter.A ("sculptor_voice_" + randomIndex, false);
+							GameContext.SceneRouter.playSound ("sculptor_voice_" + randomIndex, false);
 						}
 						break;
 					case "guardsman":
 						randomIndex = ni.utils.math.NIMathUtils.randomNormal (0, 3);
 						if (randomIndex > 0) {
-							GameContext.SceneRouter.A ("guardsman_voice_" + randomIndex, false);
+							GameContext.SceneRouter.playSound ("guardsman_voice_" + randomIndex, false);
 						}
 						break;
 				}
@@ -479,10 +479,10 @@ namespace egypt {
 			List<Entity> architects = GameContext.ObjectDescriptors.getEntitiesWithRole(EgyptStrings.str_architect);
 			if (architects.Count > 0) {
 				Entity architect = architects[0];
-				MeshAnimationState mac = architect.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+				MeshAnimationState mac = architect.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 				// The architect dances only while parked and not already dancing, and returns to
 				// idle0 when the dance ends.
-				if (architect.a<WorkDataComponent>(WorkDataComponent.TypeId).data.B(SystemStrings.str_worker_parked) != null && mac.meshAnimator.getCurrentSequenceName(false) != EgyptStrings.str_idle4dance) {
+				if (architect.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId).data.Get(SystemStrings.str_worker_parked) != null && mac.meshAnimator.getCurrentSequenceName(false) != EgyptStrings.str_idle4dance) {
 					mac.meshAnimator.setSequence(EgyptStrings.str_idle4dance, true);
 					mac.meshAnimator.setEndAnimationHook(delegate() {
 						mac.meshAnimator.setSequence(SystemStrings.str_idle0, false);
@@ -496,7 +496,7 @@ namespace egypt {
 				myPauseWindowListener.unlisten();
 			}
 			
-			GameContext.PrimaryTicker.A(myStartDialogJob);
+			GameContext.PrimaryTicker.Cancel(myStartDialogJob);
 			myStartDialogJob = null;
 			TutorialManager.closeFogScreen();
 
@@ -513,7 +513,7 @@ namespace egypt {
 			if (myStartLevelText == null) {
 				myStartLevelText = BaseObject.createObject<TextObjectTMP>(null, true);
 				myStartLevelText.name = "ClickToStartText";
-				PositionUtils.A(myStartLevelText.getRectTransform(), 1f);
+				PositionUtils.SetLocalPositionZ(myStartLevelText.getRectTransform(), 1f);
 				myStartLevelText.setAlignment("Center");
                 myStartLevelText.setFontStyle(Str.create("BrushtypeSemiboldNormalYellow44_OutlineDarkRed"));
                 myStartLevelText.setText("%click_to_continue%");
@@ -565,7 +565,7 @@ namespace egypt {
                 myGameplayPauseEventListenerHolder = GameContext.Events.registerListener<GameplayPauseEvent>(delegate(GameplayPauseEvent evt) {
                     // The first unblocked pause event after the prompt hides it and fires
                     // "gameplay:started" exactly once, guarded by myStartGameplay.
-                    if( !ClickBlocker.G() && !myStartGameplay ) {
+                    if( !ClickBlocker.isActive() && !myStartGameplay ) {
                         myStartLevelText.setActive(false);
                         TweenManager.Remove(myStartLevelTextTransformTween);
                         TweenManager.Remove(myStartLevelTextBlinkingTween);
@@ -613,11 +613,11 @@ namespace egypt {
 			
 			myLevelStartWindow.showNow();
 
-            GameContext.SceneRouter.A("task_completed", false);
+            GameContext.SceneRouter.playSound("task_completed", false);
 
 			LogicHelper.removeDarkenFromWindow(myLevelStartWindow);
 			
-			myLevelStartWindowTween.a();
+			myLevelStartWindowTween.Reset();
 			TweenManager.Add(myLevelStartWindowTween);
 		}
 
@@ -632,7 +632,7 @@ namespace egypt {
 		/// getBoosterButtonIndex. A level with more boosters than BoostersCount() would index past
 		/// the end.
 		/// </summary>
-		private Job[] myBoosterEndJobs = new Job[AppConfig.BoostersCount() + 1];
+		private Job[] myBoosterEndJobs = new Job[AppConfig.BoostersCount + 1];
 		private readonly Dictionary<Str, IListenerHolder> myBoosterClickListeners = new Dictionary<Str, IListenerHolder>();
 		private readonly Dictionary<Str, Job> myBoosterClickJobs = new Dictionary<Str, Job>();
 		private static JsonSerializer myEasterEggItemJsonTutorial;
@@ -653,22 +653,22 @@ namespace egypt {
                 });
 			}
 
-			StopHandlerComponent highlightingSelector = mySpecialSelector.getEntity().a<StopHandlerComponent>( StopHandlerComponent.TypeId );
+			StopHandlerComponent highlightingSelector = mySpecialSelector.getEntity().GetComponent<StopHandlerComponent>( StopHandlerComponent.TypeId );
 			highlightingSelector.RequestStop();
 			getGridLayer().addChild( mySpecialSelector, new UnityEngine.Vector3(), false );
 
-			TransformComponent vec4 = targetEntity.a<TransformComponent>( TransformComponent.bmo );
+			TransformComponent vec4 = targetEntity.GetComponent<TransformComponent>( TransformComponent.TypeIndex );
 			// A stored selector z from the blackboard is used as a world position; without it the
 			// selector sits just in front of the target in local space, offset 0.1 on z.
 			object z = EntityUtils.getObjectFromBlackboard(targetEntity, SystemStrings.str_lastSelectorZ);
 			if (z != null) {
-				mySpecialSelector.transform.position = new UnityEngine.Vector3(vec4.bmx, vec4.bmy, (float)z);
+				mySpecialSelector.transform.position = new UnityEngine.Vector3(vec4.x, vec4.y, (float)z);
 			} else {
-				mySpecialSelector.transform.localPosition = new UnityEngine.Vector3(vec4.bmx, vec4.bmy, vec4.bmz + 0.1f);
+				mySpecialSelector.transform.localPosition = new UnityEngine.Vector3(vec4.x, vec4.y, vec4.z + 0.1f);
 			}
 			mySpecialSelector.rendererHolder.setAlpha(1);
 			mySpecialSelector.setActive (true);
-			mySpecialSelector.getEntity().a<ClickComponent>( ClickComponent.bnz ).bob = true;
+			mySpecialSelector.getEntity().GetComponent<ClickComponent>( ClickComponent.TypeIndex ).runAtUpdatersList = true;
 
 			highlightingSelector.isEnabled = true;
 		}
@@ -683,8 +683,8 @@ namespace egypt {
 				// The selector is reparented to the root before being deactivated, so it outlives
 				// the grid layer and can be reused by the next addSpecialSelector.
 				GameContext.AddRootChild(mySpecialSelector);
-				mySpecialSelector.getEntity().a<ClickComponent>( ClickComponent.bnz ).bob = false;
-				mySpecialSelector.getEntity().a<StopHandlerComponent>( StopHandlerComponent.TypeId ).isEnabled = false;
+				mySpecialSelector.getEntity().GetComponent<ClickComponent>( ClickComponent.TypeIndex ).runAtUpdatersList = false;
+				mySpecialSelector.getEntity().GetComponent<StopHandlerComponent>( StopHandlerComponent.TypeId ).isEnabled = false;
 				mySpecialSelector.setActive(false);
 			}
 		}
@@ -694,7 +694,7 @@ namespace egypt {
 			// When hints are switched off, the script's type is changed so tutorial disabling does
 			// not hit it, and it jumps to just before its end-tutorial commands, or ends when
 			// there are none or they are already passed.
-			if( !GameContext.Stats.a( "CURRENT_HINT_CHECKBOX_STATE", true ) ) {
+			if( !GameContext.Stats.getBool( "CURRENT_HINT_CHECKBOX_STATE", true ) ) {
 				manuscript.setType(str_tutorial_);
 				ManuscriptEngine.enableScriptsForType( SystemStrings.str_tutorial, false );
                 
@@ -720,7 +720,7 @@ namespace egypt {
 				case "booster.worker.add":
                     // Adds the configured number of extra workers. onFinishBooster removes exactly
                     // one, so the counts only balance when BoosterWorkerAdd() returns 1.
-                    UnitWorkQueue.registerWorkersAmount( SystemStrings.str_worker, AppConfig.BoosterWorkerAdd() );
+                    UnitWorkQueue.registerWorkersAmount( SystemStrings.str_worker, AppConfig.BoosterWorkerAdd );
                     // Announces the new at-base count so listeners such as the worker counter can
                     // refresh after the registration change.
                     GameContext.Events.fireEvent(new ni.game.logic.workqueue.WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
@@ -732,7 +732,7 @@ namespace egypt {
 				// Cancels any pending end job for this button before starting a new one, so
 				// restarting a booster does not leave an earlier timer that fires a second finish.
 				if( myBoosterEndJobs[buttonIndex] != null ) {
-					GameContext.SecondaryTicker.A( myBoosterEndJobs[buttonIndex] );
+					GameContext.SecondaryTicker.Cancel( myBoosterEndJobs[buttonIndex] );
 					myBoosterEndJobs[buttonIndex] = null;
 				}
 				
@@ -740,12 +740,12 @@ namespace egypt {
 				// schedules an end job and the booster end event is never fired from this method.
 				int time = getBoosterTimeInMilliseconds( boosterName );
 				if( time > 0 ) {
-					myBoosterEndJobs[buttonIndex] = GameContext.SecondaryTicker.A( time, delegate() {
+					myBoosterEndJobs[buttonIndex] = GameContext.SecondaryTicker.Add( time, delegate() {
 						// The job removes itself from the ticker and clears its slot before firing
 						// the finish event, so a handler that restarts the booster finds an empty
 						// slot.
 						if( myBoosterEndJobs[buttonIndex] != null ) {
-							GameContext.SecondaryTicker.A( myBoosterEndJobs[buttonIndex] );
+							GameContext.SecondaryTicker.Cancel( myBoosterEndJobs[buttonIndex] );
 							myBoosterEndJobs[buttonIndex] = null;
 						}
 
@@ -769,7 +769,7 @@ namespace egypt {
 				// Clicks only schedule one 200 ms job per booster; further clicks are ignored
 				// until removeClickListener clears the entry.
 				if (!myBoosterClickJobs.ContainsKey(boosterName)) {
-					myBoosterClickJobs.Add(boosterName, GameContext.PrimaryTicker.A(200, delegate() {
+					myBoosterClickJobs.Add(boosterName, GameContext.PrimaryTicker.Add(200, delegate() {
 						GameContext.Events.fireEvent(new ni.game.gameresources.events.BoosterEvent(boosterName, false, false));
 					}, "FireBoosterEventJob"));
 				}
@@ -783,7 +783,7 @@ namespace egypt {
 				myBoosterClickListeners.Remove(boosterName);
 			}
 			if (myBoosterClickJobs.ContainsKey(boosterName)) {
-				GameContext.PrimaryTicker.A(myBoosterClickJobs[boosterName]);
+				GameContext.PrimaryTicker.Cancel(myBoosterClickJobs[boosterName]);
 				myBoosterClickJobs.Remove(boosterName);
 			}
 		}
@@ -820,7 +820,7 @@ namespace egypt {
 				List<Entity> entities = getEntities( layer );
 				for (int i = 0; i < entities.Count; i ++) {
 					Entity entity = entities[i];
-					MeshAnimationState graph = entity.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+					MeshAnimationState graph = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 					ni.animation.mesh.MeshAnimator animator = graph.meshAnimator;
 					ni.game.logic.GameObjectDescriptor gameObjectDescriptor = GameContext.ObjectDescriptors.getGameObjectDescriptor(entity);
 					if (gameObjectDescriptor != null) {
@@ -836,9 +836,9 @@ namespace egypt {
 						if (ffm != null) {
 							FeatureList features = ffm.getFeaturesInMenu();
 							ni.game.logic.features.ActorWorkFeature awf2 = null;
-							for (int j = 0; j < features.A(); j ++) {
-								if (features.b(j).GetType() == typeof(ni.game.logic.features.ActorWorkFeature)) {
-									awf2 = (ni.game.logic.features.ActorWorkFeature) features.b(j);
+							for (int j = 0; j < features.GetCount(); j ++) {
+								if (features.GetAt(j).GetType() == typeof(ni.game.logic.features.ActorWorkFeature)) {
+									awf2 = (ni.game.logic.features.ActorWorkFeature) features.GetAt(j);
 									break;
 								}
 							}
@@ -859,7 +859,7 @@ namespace egypt {
 									animator.setSequence(Str.create("work2"), false);
 									animator.transform.position = pos;
 									upgrade = true;
-									RendererHolder2 vm = entity.a<RendererHolder2>( RendererHolder2.TypeIndex );
+									RendererHolder2 vm = entity.GetComponent<RendererHolder2>( RendererHolder2.TypeIndex );
 									vm.renderer = animator.rendererHolder;
 								}
 							}

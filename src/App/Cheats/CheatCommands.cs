@@ -183,7 +183,7 @@ namespace App.Cheats
       {
         foreach (CalcVarBase resource in GameContext.GameLogic.getVariables(SystemStrings.str_resource))
         {
-          resource.inc((object)1000);
+          resource.inc(1000);
         }
         UnitWorkQueue.registerWorkersAmount(SystemStrings.str_worker, 20);
         GameContext.Events.fireEvent<WorkersAmountAtBaseChangedEvent>(new WorkersAmountAtBaseChangedEvent(SystemStrings.str_worker, UnitWorkQueue.getWorkersAtBaseCount(SystemStrings.str_worker)));
@@ -197,9 +197,9 @@ namespace App.Cheats
     {
       // The stat key is the current gameplay mode followed by "_GLOBAL_FAITH_IN_GODS"; each press
       // adds 50 to the stored value.
-      int faith = GameContext.Stats.A(GameContext.GetCurrentGameplayMode() + "_GLOBAL_FAITH_IN_GODS");
-      GameContext.Stats.A(GameContext.GetCurrentGameplayMode() + "_GLOBAL_FAITH_IN_GODS", faith + 50);
-      GameContext.Stats.A(false);
+      int faith = GameContext.Stats.getInt(GameContext.GetCurrentGameplayMode() + "_GLOBAL_FAITH_IN_GODS");
+      GameContext.Stats.setInt(GameContext.GetCurrentGameplayMode() + "_GLOBAL_FAITH_IN_GODS", faith + 50);
+      GameContext.Stats.Save(false);
     }
     private static void ToggleUI()
     {
@@ -217,9 +217,9 @@ namespace App.Cheats
       {
         ComponentList<SpotObject> spots = level.getSpots();
         // Removes the blockers from every spot's data in the level.
-        for (int i = 0; i < spots.A(); i++)
+        for (int i = 0; i < spots.GetCount(); i++)
         {
-          spots.b(i).a<SpotHolder>(SpotHolder.TypeIndex).spot.mySpotData.removeBlockers();
+          spots.GetAt(i).GetComponent<SpotHolder>(SpotHolder.TypeIndex).spot.mySpotData.removeBlockers();
         }
       }
     }
@@ -273,7 +273,7 @@ namespace App.Cheats
     }
     private static void TogglePause()
     {
-      ClickBlocker.D(!ClickBlocker.f());
+      ClickBlocker.setPaused(!ClickBlocker.f());
     }
     private static bool CanPause()
     {
@@ -288,7 +288,7 @@ namespace App.Cheats
       float duration = 1.5f;
       float from = 1f;
       float to = 0f;
-      Tween tween = new FloatTween(duration, from, to, new EaseFunction(EaseCurves2.A), new TweenValueCallback(ApplySlowTimeScale), false);
+      Tween tween = new FloatTween(duration, from, to, new EaseFunction(EaseCurves2.EaseIn), new TweenValueCallback(ApplySlowTimeScale), false);
       TweenManager.Add(tween);
     }
     private static bool CanSlowTime()
@@ -300,7 +300,7 @@ namespace App.Cheats
       float duration = 1.5f;
       float from = 0f;
       float to = 1f;
-      Tween tween = new FloatTween(duration, from, to, new EaseFunction(EaseCurves2.a), new TweenValueCallback(ApplyFastTimeScale), false);
+      Tween tween = new FloatTween(duration, from, to, new EaseFunction(EaseCurves2.EaseOut), new TweenValueCallback(ApplyFastTimeScale), false);
       TweenManager.Add(tween);
     }
     private static bool CanSpeedUpTime()

@@ -1,7 +1,6 @@
 using Alignments;
 using App.Editor.Events;
 using ni.animation.mesh;
-using ni.debug;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.ui;
@@ -27,9 +26,9 @@ namespace App.Cheats
 			{
 				for ( var i = 0; i < sequence.myCameras.GetCount(); i++ )
 				{
-					if ( sequence.myCameras.Get( i ) != null )
+					if ( sequence.myCameras.GetAt( i ) != null )
 					{
-						AddKeyFrameToSequence( keyFrame, sequence.myCameras.Get( i ) );
+						AddKeyFrameToSequence( keyFrame, sequence.myCameras.GetAt( i ) );
 					}
 				}
 			}
@@ -51,22 +50,22 @@ namespace App.Cheats
 		/// </summary>
 		public static KeyFrame FillKeyFrame( KeyFrame keyFrame, Str partName, EntityBase entity, int frame = 0 )
 		{
-			var animationState = entity.GetEntityComponent<MeshAnimationState>( MeshAnimationState.TypeIndex );
+			var animationState = entity.GetComponent<MeshAnimationState>( MeshAnimationState.TypeIndex );
 			var myAnimator = animationState.meshAnimator;
 			keyFrame.myPartName = partName;
 			keyFrame.myFrame = frame;
 			keyFrame.mySequence = myAnimator.getCurrentSequenceName();
 			keyFrame.myCamera = myAnimator.getCameraIndex();
 			keyFrame.myPart = myAnimator;
-			var transformComponent = entity.GetEntityComponent<TransformComponent>( TransformComponent.TypeIndex );
+			var transformComponent = entity.GetComponent<TransformComponent>( TransformComponent.TypeIndex );
 			var transformPart = new KeyParameter.TransformParameter();
 			transformPart.X = transformComponent.x;
 			transformPart.Y = transformComponent.y;
 			transformPart.Z = transformComponent.z;
-			transformPart.ScaleX = transformComponent.GetScaleX();
-			transformPart.ScaleY = transformComponent.GetScaleY();
-			transformPart.Angle = transformComponent.GetAngle();
-			transformPart.XZAngle = transformComponent.GetXZAngle();
+			transformPart.ScaleX = transformComponent.getScaleX();
+			transformPart.ScaleY = transformComponent.getScaleY();
+			transformPart.Angle = transformComponent.getZAngle();
+			transformPart.XZAngle = transformComponent.getXZAngle();
 			keyFrame.addTweenParameters( transformPart );
 			var hsba = myAnimator.rendererHolder.getHSBA();
 			var rgbt = myAnimator.rendererHolder.getRGBT();
@@ -87,7 +86,7 @@ namespace App.Cheats
 			keyFrame.myCommands = new ActionList<KeyFrameCommand>( 8 );
 			// Play or Stop is recorded only when the entity has a stop handler; visibility is
 			// always recorded.
-			var stopHandler = entity.GetEntityComponent<StopHandlerComponent>( StopHandlerComponent.TypeId );
+			var stopHandler = entity.GetComponent<StopHandlerComponent>( StopHandlerComponent.TypeId );
 			if ( stopHandler != null )
 			{
 				if ( stopHandler.IsRunning() )
@@ -126,7 +125,7 @@ namespace App.Cheats
 		{
 			for ( var i = 0; i < keyFrame.myCommands.GetCount(); i++ )
 			{
-				if ( keyFrame.myCommands.Get( i ).GetType() == typeof( VisibleCommand ) )
+				if ( keyFrame.myCommands.GetAt( i ).GetType() == typeof( VisibleCommand ) )
 				{
 					keyFrame.myCommands.RemoveAt( i );
 					break;

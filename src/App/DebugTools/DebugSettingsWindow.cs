@@ -115,9 +115,9 @@ namespace App.DebugTools
 			if (levelObject != null)
 			{
 				var spots = levelObject.getSpots();
-				if (spots.A() > 0)
+				if (spots.GetCount() > 0)
 				{
-					var holder = spots.b(0).a<SpotHolder>(SpotHolder.TypeIndex);
+					var holder = spots.GetAt(0).GetComponent<SpotHolder>(SpotHolder.TypeIndex);
 					Renderer spotRenderer = holder.spot.GetComponent<MeshRenderer>();
 					visible = spotRenderer.enabled;
 				}
@@ -139,9 +139,9 @@ namespace App.DebugTools
 				if (levelObject != null)
 				{
 					var spots = levelObject.getSpots();
-					for (var i = 0; i < spots.A(); i++)
+					for (var i = 0; i < spots.GetCount(); i++)
 					{
-						var holder = spots.b(i).a<SpotHolder>(SpotHolder.TypeIndex);
+						var holder = spots.GetAt(i).GetComponent<SpotHolder>(SpotHolder.TypeIndex);
 						Renderer spotRenderer = holder.spot.GetComponent<MeshRenderer>();
 						spotRenderer.enabled = showSpotsCheckbox.isChecked();
 					}
@@ -228,10 +228,10 @@ namespace App.DebugTools
 					for (var i = 0; i < entities.Count; i++)
 					{
 						EntityBase entity = entities[i];
-						var tweenComponent = entity.a<TweenComponent>(TweenComponent.bno);
+						var tweenComponent = entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex);
 						if (tweenComponent != null)
 						{
-							var indicatorTween = tweenComponent.A(ni.game.logic.SystemStrings.str_indicator);
+							var indicatorTween = tweenComponent.getTween(ni.game.logic.SystemStrings.str_indicator);
 							if (indicatorTween != null)
 							{
 								if (indicatorsEnabled)

@@ -32,26 +32,26 @@ namespace App.DebugTools
 		public new void GetWidth()
 		{
 			// Nothing is shown or changed when zero or several entities are selected.
-			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected();
+			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();
 			if (selected == null) {
 				return;
 			}
 
-			global::App.Editor.Events.MeshAnimationState animationState = selected.FindComponent<global::App.Editor.Events.MeshAnimationState>(global::App.Editor.Events.MeshAnimationState.TypeIndex);
+			global::App.Editor.Events.MeshAnimationState animationState = selected.GetComponent<global::App.Editor.Events.MeshAnimationState>(global::App.Editor.Events.MeshAnimationState.TypeIndex);
 			if (animationState == null) {
 				return;
 			}
 
 			// Assumes the selected entity has an EntityNameIndex and a TransformComponent; either
 			// one missing throws here or below.
-			global::App.Editor.Events.EntityNameIndex nameIndex = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected().FindComponent<global::App.Editor.Events.EntityNameIndex>(global::App.Editor.Events.EntityNameIndex.TypeIndex);
-			global::App.Editor.Events.TransformComponent transformComponent = selected.FindComponent<global::App.Editor.Events.TransformComponent>(global::App.Editor.Events.TransformComponent.TypeIndex);
+			global::App.Editor.Events.EntityNameIndex nameIndex = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity().GetComponent<global::App.Editor.Events.EntityNameIndex>(global::App.Editor.Events.EntityNameIndex.TypeIndex);
+			global::App.Editor.Events.TransformComponent transformComponent = selected.GetComponent<global::App.Editor.Events.TransformComponent>(global::App.Editor.Events.TransformComponent.TypeIndex);
 
-			ni.utils.str.Str objectName = transformComponent.GetBaseObject().getName();
+			ni.utils.str.Str objectName = transformComponent.getBaseObject().getName();
 			string sequenceKey;
 			// Animated objects are keyed by their current sequence, all others by play0. Example:
 			// object "door" playing "open" gives "door#open".
-			if (transformComponent.GetBaseObject() is ni.animation.mesh.MeshAnimator) {
+			if (transformComponent.getBaseObject() is ni.animation.mesh.MeshAnimator) {
 				sequenceKey = objectName.String + "#" + animationState.meshAnimator.getCurrentSequenceName(false);
 			} else {
 				sequenceKey = objectName.String + "#play0";

@@ -31,7 +31,7 @@ namespace App.DebugTools
 		{
 			Window = GameContext.Windows.createAsControl<ni.ui.UIWindowBaseObject>( "EditorLocalDotsProperties" );
 			Window.loadFromFile( windowPath );
-			addChild( Window, default( Vector3 ), _Core: false );
+			addChild( Window, default( Vector3 ), ignoreResize: false );
 			
 			positionZSpin = getChildByName<NISpinControl>( "PositionZSpin" );
 			// Only Z is edited here; X and Y of the dot position are kept as they are.

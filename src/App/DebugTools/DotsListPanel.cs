@@ -60,7 +60,7 @@ namespace App.DebugTools
 
 		private void OnSelectItem()
 		{
-			global::App.Editor.Events.Entity selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected();
+			global::App.Editor.Events.Entity selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();
 			if (selected != null) {
 				int selectedIndex = this.dotsList.getSelectedItemIndex();
 				// Choosing the placeholder goes back to selecting the whole entity.

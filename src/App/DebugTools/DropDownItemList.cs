@@ -44,7 +44,7 @@ namespace App.DebugTools
 				if ( meshHolder )
 				{
 					var animator = ni.animation.AnimatorRegistry.createFromResource( resourceName );
-					var stopHandler = animator.getEntity().GetEntityComponent<StopHandlerComponent>( StopHandlerComponent.TypeId );
+					var stopHandler = animator.getEntity().GetComponent<StopHandlerComponent>( StopHandlerComponent.TypeId );
 					if ( stopHandler != null )
 					{
 						stopHandler.StopWithCallback( null );
@@ -52,7 +52,7 @@ namespace App.DebugTools
 					var meshAnimator = animator as ni.animation.mesh.MeshAnimator;
 					if ( meshAnimator )
 					{
-						meshAnimator.setSequence( animator.getDefaultSequence(), _sendModify: false );
+						meshAnimator.setSequence( animator.getDefaultSequence(), forceSwitching: false );
 					}
 					meshHolder.addChild( animator );
 					var bounds = animator.calculateMaxAABB();
@@ -98,7 +98,7 @@ namespace App.DebugTools
 				{
 					itemResourceNames[ index ] = spotsArray;
 					var spot = ni.game.based.BaseObject.createObject<ni.game.based.Spot>();
-					spot.setup( 0.16f, objectsResourceSwitch: true );
+					spot.setup( 0.16f, createAndRegisterCollider: true );
 					spot.setType( spotType );
 					meshHolder.addChild( spot );
 					itemObjects[ index ] = spot;

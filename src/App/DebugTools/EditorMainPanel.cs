@@ -7,7 +7,6 @@ using ni.game.based.ui;
 using ni.camera;
 using ni.utils.str;
 using ni.events;
-using ni.game.based.events;
 using ni.utils;
 using ni.animation;
 using ni.game.gameresources.events;
@@ -104,10 +103,10 @@ namespace App.DebugTools
 
                 // The saved X is used if present; otherwise the window sits flush with the right
                 // edge. Example: right edge 5 and width 4 give X = 3.
-                float num = SettingsStorage.Get("AdditionalWindowPositionX", ni.camera.CameraUtils.getRightTopPoint().x - additionalWindow.getWindowSize().x / 2f);
+                float num = SettingsStorage.GetFloat("AdditionalWindowPositionX", ni.camera.CameraUtils.getRightTopPoint().x - additionalWindow.getWindowSize().x / 2f);
                 additionalWindow.transform.position = PositionUtils.WithX(additionalWindow.transform.position, num);
                 // The X is written back so the default is stored the first time too.
-                SettingsStorage.Set("AdditionalWindowPositionX", num, true);
+                SettingsStorage.SetFloat("AdditionalWindowPositionX", num, true);
             }
         }
 
@@ -127,7 +126,7 @@ namespace App.DebugTools
             spriteObject.setSprite(ni.utils.str.Str.create("Textures/editor/plus_icon"), false);
             this.showEditorButton.addChild(spriteObject, default(Vector3), false);
             // The small negative Z draws the plus icon in front of its button.
-            PositionUtils.SetZ(spriteObject.transform, -0.001f);
+            PositionUtils.SetLocalPositionZ(spriteObject.transform, -0.001f);
             this.levelEditorWindow.addChild(this.showEditorButton, default(Vector3), false);
             this.showEditorButton.setActive(false);
 
@@ -191,7 +190,7 @@ namespace App.DebugTools
             this.showBorderCheckbox = this.getChildByName<NICheckbox>("ShowBorderCheckbox");
             if (this.showBorderCheckbox != null)
             {
-                this.showBorderCheckbox.setChecked(SettingsStorage.Get("ShowBorderInEditor", false));
+                this.showBorderCheckbox.setChecked(SettingsStorage.GetBool("ShowBorderInEditor", false));
                 // The saved state is sent to the editor session at once, because the click handler
                 // only runs on later changes.
                 CheatCommands.GetEditorSession().SetBorderVisible(this.showBorderCheckbox.isChecked());
@@ -200,20 +199,20 @@ namespace App.DebugTools
             this.showTechnicalUiCheckbox = this.getChildByName<NICheckbox>("ShowTechnicalUICheckbox");
             if (this.showTechnicalUiCheckbox != null)
             {
-                this.showTechnicalUiCheckbox.setChecked(SettingsStorage.Get("ShowTechnicalUI", true));
+                this.showTechnicalUiCheckbox.setChecked(SettingsStorage.GetBool("ShowTechnicalUI", true));
                 CheatCommands.GetEditorSession().SetZoneVisible(this.showTechnicalUiCheckbox.isChecked());
                 this.showTechnicalUiCheckbox.addListener(OnShowTechnicalUiPressed);
             }
             this.GlobalShowSpotsCheckbox = this.getChildByName<NICheckbox>("GlobalShowSpotsCheckbox");
             if (this.GlobalShowSpotsCheckbox != null)
             {
-                this.GlobalShowSpotsCheckbox.setChecked(SettingsStorage.Get("GlobalShowSpotsCheckbox", true));
+                this.GlobalShowSpotsCheckbox.setChecked(SettingsStorage.GetBool("GlobalShowSpotsCheckbox", true));
                 this.GlobalShowSpotsCheckbox.addListener(OnGlobalShowSpotsPressed);
             }
             this.ShowHotzoneCheckbox = this.getChildByName<NICheckbox>("ShowHotzoneCheckbox");
             if (this.ShowHotzoneCheckbox != null)
             {
-                this.ShowHotzoneCheckbox.setChecked(SettingsStorage.Get("ShowHotzoneCheckbox", false));
+                this.ShowHotzoneCheckbox.setChecked(SettingsStorage.GetBool("ShowHotzoneCheckbox", false));
                 this.ShowHotzoneCheckbox.addListener(OnShowHotzonePressed);
             }
             this.showPropertiesCheckbox = this.getChildByName<NICheckbox>("ShowPropertiesCheckbox");
@@ -222,13 +221,13 @@ namespace App.DebugTools
             GameContext.PrimaryTicker.Add(0, new JobCallback(this.InitShowPropertiesCheckbox), "InitShowPropertiesCheckboxJob", false, 0);
             this.showPropertiesCheckbox.addListener(OnShowPropertiesPressed);
             this.renderingWindowCheckbox = this.getChildByName<NICheckbox>("RenderingWindowCheckbox");
-            this.renderingWindowCheckbox.setChecked(SettingsStorage.Get("ShowRenderingWindow", false));
+            this.renderingWindowCheckbox.setChecked(SettingsStorage.GetBool("ShowRenderingWindow", false));
             this.renderingWindowCheckbox.addListener(OnRenderingWindowPressed);
             this.ExitButton = this.getChildByName<NIButton>("ExitButton");
             this.ShowObjectsInfoCheckbox = this.getChildByName<NICheckbox>("ShowObjectsInfoCheckbox");
             if (this.ShowObjectsInfoCheckbox != null)
             {
-                this.ShowObjectsInfoCheckbox.setChecked(SettingsStorage.Get("ShowObjectsInfo", true));
+                this.ShowObjectsInfoCheckbox.setChecked(SettingsStorage.GetBool("ShowObjectsInfo", true));
                 this.ShowObjectsInfoCheckbox.addListener(OnShowObjectsInfoPressed);
             }
             this.hideButton = this.getChildByName<NIButton>("HideButton");
@@ -399,25 +398,25 @@ namespace App.DebugTools
         private void OnShowBorderPressed(NIButtonBase button)
         {
             CheatCommands.GetEditorSession().SetBorderVisible(this.showBorderCheckbox.isChecked());
-            SettingsStorage.Set("ShowBorderInEditor", this.showBorderCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("ShowBorderInEditor", this.showBorderCheckbox.isChecked(), true);
         }
 
         private void OnShowTechnicalUiPressed(NIButtonBase button)
         {
             CheatCommands.GetEditorSession().SetZoneVisible(this.showTechnicalUiCheckbox.isChecked());
-            SettingsStorage.Set("ShowTechnicalUI", this.showTechnicalUiCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("ShowTechnicalUI", this.showTechnicalUiCheckbox.isChecked(), true);
         }
 
         private void OnGlobalShowSpotsPressed(NIButtonBase button)
         {
             // The setting is saved before HideLayers runs.
-            SettingsStorage.Set("GlobalShowSpotsCheckbox", this.GlobalShowSpotsCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("GlobalShowSpotsCheckbox", this.GlobalShowSpotsCheckbox.isChecked(), true);
             CheatCommands.GetEditorSession().HideLayers();
         }
 
         private void OnShowHotzonePressed(NIButtonBase button)
         {
-            SettingsStorage.Set("ShowHotzoneCheckbox", this.ShowHotzoneCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("ShowHotzoneCheckbox", this.ShowHotzoneCheckbox.isChecked(), true);
         }
 
         /// <summary>
@@ -426,7 +425,7 @@ namespace App.DebugTools
         /// </summary>
         private void InitShowPropertiesCheckbox()
         {
-            if (SettingsStorage.Get("ShowAdditionalWindow", true))
+            if (SettingsStorage.GetBool("ShowAdditionalWindow", true))
             {
                 this.showPropertiesCheckbox.setChecked(true);
                 this.EnableAdditionalWindow(false);
@@ -451,7 +450,7 @@ namespace App.DebugTools
                 this.DisableAdditionalWindow(false);
             }
             // Saved after the window state is applied, in both branches.
-            SettingsStorage.Set("ShowAdditionalWindow", this.showPropertiesCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("ShowAdditionalWindow", this.showPropertiesCheckbox.isChecked(), true);
         }
 
         private void OnRenderingWindowPressed(NIButtonBase button)
@@ -462,17 +461,17 @@ namespace App.DebugTools
 
         private void OnShowObjectsInfoPressed(NIButtonBase button)
         {
-            SettingsStorage.Set("ShowObjectsInfo", this.ShowObjectsInfoCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("ShowObjectsInfo", this.ShowObjectsInfoCheckbox.isChecked(), true);
         }
 
         private void InitDefaultDecorCheckbox()
         {
-            this.defaultDecorCheckbox.setChecked(SettingsStorage.Get("DefaultDecor", true));
+            this.defaultDecorCheckbox.setChecked(SettingsStorage.GetBool("DefaultDecor", true));
         }
 
         private void OnDefaultDecorPressed(NIButtonBase button)
         {
-            SettingsStorage.Set("DefaultDecor", this.defaultDecorCheckbox.isChecked(), true);
+            SettingsStorage.SetBool("DefaultDecor", this.defaultDecorCheckbox.isChecked(), true);
         }
 
         /// <summary>

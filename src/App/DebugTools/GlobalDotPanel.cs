@@ -111,9 +111,9 @@ namespace App.DebugTools
 				}
 
 				// Assumes an entity is selected; a null selection throws here.
-				global::App.Editor.Events.SerializerHolder serializer = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected().FindComponent<global::App.Editor.Events.SerializerHolder>(global::App.Editor.Events.SerializerHolder.TypeIndex);
+				global::App.Editor.Events.SerializerHolder serializer = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity().GetComponent<global::App.Editor.Events.SerializerHolder>(global::App.Editor.Events.SerializerHolder.TypeIndex);
 				if (serializer != null) {
-					global::App.Cheats.CheatCommands.GetEditorSession().UpdateSpotForDot(global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected(), this.TargetDot);
+					global::App.Cheats.CheatCommands.GetEditorSession().UpdateSpotForDot(global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity(), this.TargetDot);
 				}
 
 				this.Owner.resetButton.setActive(this.Owner.globalCheckbox.isChecked());
@@ -121,7 +121,7 @@ namespace App.DebugTools
 				// The dot types are saved before the HUD refreshes, and the spot colour is updated
 				// last so it reflects the new type.
 				global::App.Editor.Events.DotRegistry.SaveDotTypes();
-				global::App.Cheats.CheatCommands.GetEditorSession().editorHud.Refresh();
+				global::App.Cheats.CheatCommands.GetEditorSession().editorHud.RefreshLayout();
 				if (serializer != null) {
 					global::App.Cheats.CheatCommands.GetEditorSession().updateSpotForDotColor(this.TargetDot);
 				}
@@ -129,15 +129,15 @@ namespace App.DebugTools
 
 			internal void ResetPosition(ni.game.based.ui.NIButtonBase button)
 			{
-				if (global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected() != null) {
-					global::App.Editor.Events.SerializerHolder serializer = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected().FindComponent<global::App.Editor.Events.SerializerHolder>(global::App.Editor.Events.SerializerHolder.TypeIndex);
+				if (global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity() != null) {
+					global::App.Editor.Events.SerializerHolder serializer = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity().GetComponent<global::App.Editor.Events.SerializerHolder>(global::App.Editor.Events.SerializerHolder.TypeIndex);
 					if (serializer != null) {
 						// Restores the position stored under the dot's id; it does nothing if that
 						// id is not registered.
 						ni.game.spots.Dot registeredDot = global::App.Editor.Events.DotRegistry.GetRegisteredDot(this.TargetDot.myId);
 						if (registeredDot != null) {
 							this.TargetDot.myPosition = registeredDot.myPosition;
-							global::App.Cheats.CheatCommands.GetEditorSession().UpdateSpotForDot(global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected(), this.TargetDot);
+							global::App.Cheats.CheatCommands.GetEditorSession().UpdateSpotForDot(global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity(), this.TargetDot);
 							global::App.Cheats.CheatCommands.GetEditorSession().updateSpotForDotColor(this.TargetDot);
 						}
 					}

@@ -3,7 +3,6 @@ using egypt.logic;
 using ni.game.based;
 using ni.game.based.ui;
 using ni.game.gameresources.events;
-using ni.game.logic.components;
 using ni.ui;
 
 namespace App.DebugTools

@@ -79,9 +79,9 @@ namespace App.DebugTools
             reset();
             // Only entities that have this component can be edited. Any other entity makes the
             // method return false.
-            var spotInfo = entity.a<TransformComponent>(TransformComponent.bmo);
+            var spotInfo = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (spotInfo != null)
-                return ShowForObject(spotInfo.b());
+                return ShowForObject(spotInfo.getBaseObject());
 
             return false;
         }

@@ -233,7 +233,7 @@ namespace App.DebugTools
 			CheatCommands.GetEditorSession().A(true);
 			// Repeating job that previews the sampled hue on each tick. The click handler stops
 			// it.
-			pipetteProcessJob = GameContext.PrimaryTicker.A(40, pipetteGrabProcess, "PipetteJob", true, 0);
+			pipetteProcessJob = GameContext.PrimaryTicker.Add(40, pipetteGrabProcess, "PipetteJob", true, 0);
 			// Each click on a pipette button starts a new job and a new listener. Only the most
 			// recent ones are kept in the fields.
 			pipetteProcessListenerHolder = GameContext.Events.registerListener<MouseClickEvent>(onClickWhileGrabbing);
@@ -243,7 +243,7 @@ namespace App.DebugTools
 		{
 			ApplyPipetteFilter();
 			CheatCommands.GetEditorSession().A(true);
-			pipetteProcessJob = GameContext.PrimaryTicker.A(40, pipetteGrabToProcess, "PipetteJob", true, 0);
+			pipetteProcessJob = GameContext.PrimaryTicker.Add(40, pipetteGrabToProcess, "PipetteJob", true, 0);
 			pipetteProcessListenerHolder = GameContext.Events.registerListener<MouseClickEvent>(onClickWhileGrabbingTo);
 		}
 
@@ -332,7 +332,7 @@ namespace App.DebugTools
 				// Order matters here. The job is stopped first, then the final value is committed
 				// with true, then the session is ended and the listener removed. Clicks other than
 				// left-clicks keep grabbing.
-				GameContext.PrimaryTicker.A(pipetteProcessJob);
+				GameContext.PrimaryTicker.Cancel(pipetteProcessJob);
 				fromHueSpinControl.setValue(SamplePipetteHue(), true);
 				EndPipette();
 				pipetteProcessListenerHolder.unlisten();
@@ -343,7 +343,7 @@ namespace App.DebugTools
 		{
 			if (p.isLeftButtonClick)
 			{
-				GameContext.PrimaryTicker.A(pipetteProcessJob);
+				GameContext.PrimaryTicker.Cancel(pipetteProcessJob);
 				toHueSpinControl.setValue(SamplePipetteHue(), true);
 				EndPipette();
 				pipetteProcessListenerHolder.unlisten();

@@ -1,18 +1,12 @@
 namespace App.DebugTools {
     using App.Jobs;
-    using ni.emscripten;
     using ni.ui;
     using System.Collections.Generic;
     using ni.game.based;
-    using ni.game.gameresources.sMessages;
     using ni.game.logic;
-    using ni.game.windows;
-    using ni.game.windows.utils;
-    using ni.utils.attributes;
     using ni.utils.debug;
     using ni.utils.math;
     using ni.utils.str;
-    using ni.utils.template;
     using UnityEngine;
     using ni.game.based.text;
 

@@ -34,8 +34,8 @@ namespace App.DebugTools
 					var boundingBox = infoText.getBounds();
 					infoMultiline.setPartHeight( 2, boundingBox.size.y );
 					infoMultiline.applyModifications();
-					PositionUtils.SetY( infoText.transform, -infoMultiline.getWindowHeight() / 2 );
-					PositionUtils.SetY( infoMultiline.transform,  infoMultiline.getWindowHeight() + 0.32f );
+					PositionUtils.SetLocalPositionY( infoText.transform, -infoMultiline.getWindowHeight() / 2 );
+					PositionUtils.SetLocalPositionY( infoMultiline.transform,  infoMultiline.getWindowHeight() + 0.32f );
 				}
 			}
 		}

@@ -41,7 +41,7 @@ namespace App.DebugTools
 				return true;
 			}
 
-			global::App.Editor.Events.EntityTagger tagger = spot.FindComponent<global::App.Editor.Events.EntityTagger>(global::App.Editor.Events.EntityTagger.TypeIndex);
+			global::App.Editor.Events.EntityTagger tagger = spot.GetComponent<global::App.Editor.Events.EntityTagger>(global::App.Editor.Events.EntityTagger.TypeIndex);
 			if (tagger != null) {
 				// Passing false is meant to set the values without running the change handlers,
 				// which would write the scale back.
@@ -61,8 +61,8 @@ namespace App.DebugTools
 		private static void OnScaleXChanged(float value)
 		{
 			// Assumes a single entity is selected; with none this throws.
-			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected();
-			global::App.Editor.Events.EntityTagger tagger = selected.FindComponent<global::App.Editor.Events.EntityTagger>(global::App.Editor.Events.EntityTagger.TypeIndex);
+			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();
+			global::App.Editor.Events.EntityTagger tagger = selected.GetComponent<global::App.Editor.Events.EntityTagger>(global::App.Editor.Events.EntityTagger.TypeIndex);
 			if (tagger != null) {
 				tagger.SetXScale(value);
 			}
@@ -70,8 +70,8 @@ namespace App.DebugTools
 
 		private static void OnScaleYChanged(float value)
 		{
-			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected();
-			global::App.Editor.Events.EntityTagger tagger = selected.FindComponent<global::App.Editor.Events.EntityTagger>(global::App.Editor.Events.EntityTagger.TypeIndex);
+			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();
+			global::App.Editor.Events.EntityTagger tagger = selected.GetComponent<global::App.Editor.Events.EntityTagger>(global::App.Editor.Events.EntityTagger.TypeIndex);
 			if (tagger != null) {
 				tagger.SetYScale(value);
 			}

@@ -32,9 +32,9 @@ namespace App.DebugTools
 				return true;
 			}
 
-			global::Serialization.Values.LayerComponent layerComponent = spot.FindComponent<global::Serialization.Values.LayerComponent>(global::Serialization.Values.LayerComponent.TypeIndex);
+			global::Serialization.Values.LayerComponent layerComponent = spot.GetComponent<global::Serialization.Values.LayerComponent>(global::Serialization.Values.LayerComponent.TypeIndex);
 			if (layerComponent != null) {
-				this.layerSpin.setValue(layerComponent.layer, false);
+				this.layerSpin.setValue(layerComponent.layerNumber, false);
 				return true;
 			}
 
@@ -48,7 +48,7 @@ namespace App.DebugTools
 		private static void OnLayerChanged(float value)
 		{
 			int layer = (int)value;
-			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSingleSelected();
+			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();
 			// Also makes the new layer the editor's current one.
 			global::App.Cheats.CheatCommands.GetEditorSession().SetCurrentLayer(layer, true);
 			// Assumes the level object is an EELevelObject; any other type gives null and throws

@@ -55,7 +55,7 @@ namespace App.DebugTools
             this.propertiesWindow.hideNow();
 
             this.renderingWindow = GameContext.Windows.openWindow<RenderingWindow>(ni.utils.str.Str.create("Data/Windows/EditorRenderingWindow"), WindowType.SystemTopNoModal, null, false);
-            this.renderingWindow.setActive(SettingsStorage.Get("ShowRenderingWindow", false));
+            this.renderingWindow.setActive(SettingsStorage.GetBool("ShowRenderingWindow", false));
 
             this.layersWindow = GameContext.Windows.openWindow<LayersWindow>(ni.utils.str.Str.create("Data/Windows/EditorLayersWindow"), WindowType.SystemTopNoModal, null, false);
             this.layersWindow.hideNow();
@@ -240,7 +240,7 @@ namespace App.DebugTools
         public void SetRenderingWindowActive(bool show)
         {
             this.renderingWindow.setActive(show);
-            SettingsStorage.Set("ShowRenderingWindow", show, true);
+            SettingsStorage.SetBool("ShowRenderingWindow", show, true);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace App.DebugTools
             this.layersWindow.transform.position = PositionUtils.WithX(this.layersWindow.transform.position, ni.camera.CameraUtils.getRightTopPoint().x - this.layersWindow.getWindowSize().x / 2f);
             this.globalsWindow.transform.position = PositionUtils.WithX(this.globalsWindow.transform.position, ni.camera.CameraUtils.getRightTopPoint().x - this.globalsWindow.getWindowSize().x / 2f);
             // Uses the properties window width for the shared saved X of all side windows.
-            SettingsStorage.Set("AdditionalWindowPositionX", ni.camera.CameraUtils.getRightTopPoint().x - this.propertiesWindow.getWindowSize().x / 2f, true);
+            SettingsStorage.SetFloat("AdditionalWindowPositionX", ni.camera.CameraUtils.getRightTopPoint().x - this.propertiesWindow.getWindowSize().x / 2f, true);
         }
 
         private void OnMouseClick(ni.ui.MouseClickEvent param1)

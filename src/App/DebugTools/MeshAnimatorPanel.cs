@@ -157,10 +157,10 @@ namespace App.DebugTools
                 // Each HSBA handler rebuilds the whole vector from all four spins, taking only the
                 // changed channel from the event value, because setHSBA replaces all four
                 // components at once.
-                float num = HsbaConverter.A((int)value);
-                float num2 = HsbaConverter.a((int)saturationSpin.getValue());
-                float num3 = HsbaConverter.B((int)lightnessSpin.getValue());
-                float num4 = HsbaConverter.b((int)alphaSpin.getValue());
+                float num = HsbaConverter.convertHue((int)value);
+                float num2 = HsbaConverter.convertSaturation((int)saturationSpin.getValue());
+                float num3 = HsbaConverter.convertLightness((int)lightnessSpin.getValue());
+                float num4 = HsbaConverter.convertAlpha((int)alphaSpin.getValue());
                 meshAnimator.rendererHolder.setHSBA(new Vector4(num, num2, num3, num4));
                 GameContext.Events.fireEvent(new ColorChangedEvent());
             }
@@ -170,10 +170,10 @@ namespace App.DebugTools
         {
             if (meshAnimator != null)
             {
-                float num = HsbaConverter.A((int)hueSpin.getValue());
-                float num2 = HsbaConverter.a((int)value);
-                float num3 = HsbaConverter.B((int)lightnessSpin.getValue());
-                float num4 = HsbaConverter.b((int)alphaSpin.getValue());
+                float num = HsbaConverter.convertHue((int)hueSpin.getValue());
+                float num2 = HsbaConverter.convertSaturation((int)value);
+                float num3 = HsbaConverter.convertLightness((int)lightnessSpin.getValue());
+                float num4 = HsbaConverter.convertAlpha((int)alphaSpin.getValue());
                 meshAnimator.rendererHolder.setHSBA(new Vector4(num, num2, num3, num4));
                 GameContext.Events.fireEvent(new ColorChangedEvent());
             }
@@ -183,10 +183,10 @@ namespace App.DebugTools
         {
             if (meshAnimator != null)
             {
-                float num = HsbaConverter.A((int)hueSpin.getValue());
-                float num2 = HsbaConverter.a((int)saturationSpin.getValue());
-                float num3 = HsbaConverter.B((int)value);
-                float num4 = HsbaConverter.b((int)alphaSpin.getValue());
+                float num = HsbaConverter.convertHue((int)hueSpin.getValue());
+                float num2 = HsbaConverter.convertSaturation((int)saturationSpin.getValue());
+                float num3 = HsbaConverter.convertLightness((int)value);
+                float num4 = HsbaConverter.convertAlpha((int)alphaSpin.getValue());
                 meshAnimator.rendererHolder.setHSBA(new Vector4(num, num2, num3, num4));
                 GameContext.Events.fireEvent(new ColorChangedEvent());
             }
@@ -196,10 +196,10 @@ namespace App.DebugTools
         {
             if (meshAnimator != null)
             {
-                float num = HsbaConverter.A((int)hueSpin.getValue());
-                float num2 = HsbaConverter.a((int)saturationSpin.getValue());
-                float num3 = HsbaConverter.B((int)lightnessSpin.getValue());
-                float num4 = HsbaConverter.b((int)value);
+                float num = HsbaConverter.convertHue((int)hueSpin.getValue());
+                float num2 = HsbaConverter.convertSaturation((int)saturationSpin.getValue());
+                float num3 = HsbaConverter.convertLightness((int)lightnessSpin.getValue());
+                float num4 = HsbaConverter.convertAlpha((int)value);
                 meshAnimator.rendererHolder.setHSBA(new Vector4(num, num2, num3, num4));
                 GameContext.Events.fireEvent(new ColorChangedEvent());
             }
@@ -288,7 +288,7 @@ namespace App.DebugTools
                 meshAnimator.stopAnimation = stopAnimationCheckbox.isChecked();
                 // The entity is expected to carry a StopHandlerComponent; the result is used
                 // without a null check.
-                StopHandlerComponent stopHandler = meshAnimator.getEntity().a<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent stopHandler = meshAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 // Checking the box stops at once with no callback, while clearing it calls
                 // RequestStop instead.
                 if (stopAnimationCheckbox.isChecked())
@@ -387,7 +387,7 @@ namespace App.DebugTools
         {
             // Returns false when the entity has no MeshAnimationState; otherwise the result comes
             // from LoadAnimator.
-            MeshAnimationState state = entity.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+            MeshAnimationState state = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
             if (state != null)
             {
                 return LoadAnimator(state.meshAnimator);
@@ -427,10 +427,10 @@ namespace App.DebugTools
                 Vector4 hSBA = animator.rendererHolder.getHSBA();
                 // Stored HSBA components are converted to spin units through HsbaConverter, which
                 // the handlers use in the opposite direction.
-                hueSpin.setValue(HsbaConverter.A(hSBA.x), false);
-                saturationSpin.setValue(HsbaConverter.a(hSBA.y), false);
-                lightnessSpin.setValue(HsbaConverter.B(hSBA.z), false);
-                alphaSpin.setValue(HsbaConverter.b(hSBA.w), false);
+                hueSpin.setValue(HsbaConverter.convertHue(hSBA.x), false);
+                saturationSpin.setValue(HsbaConverter.convertSaturation(hSBA.y), false);
+                lightnessSpin.setValue(HsbaConverter.convertLightness(hSBA.z), false);
+                alphaSpin.setValue(HsbaConverter.convertAlpha(hSBA.w), false);
                 Vector4 rGBT = animator.rendererHolder.getRGBT();
                 // Stored tint values are in 0..1 and are scaled to the spin ranges: 255 for
                 // colours, 100 for alpha.

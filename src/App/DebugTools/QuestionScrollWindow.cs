@@ -170,8 +170,8 @@ namespace App.DebugTools
 
 				if (messageText != null) {
 					messageText.setText (MessageText, string.Empty);
-					PositionUtils.c (messageText.transform, -0.95f);
-					PositionUtils.c (titleLabel.transform, -0.8f);
+					PositionUtils.SetLocalPositionY (messageText.transform, -0.95f);
+					PositionUtils.SetLocalPositionY (titleLabel.transform, -0.8f);
 
 					float textHeight = messageText.getTextHeight ();
 
@@ -184,9 +184,9 @@ namespace App.DebugTools
 
 						// These offsets are measured down from the top by the full window height.
 						// The text sits 0.89 above the bottom edge and the rewards 1.2 above it.
-						PositionUtils.c (clickToContinueText.transform, -bigScroll.getWindowHeight () + 0.89f);
+						PositionUtils.SetLocalPositionY (clickToContinueText.transform, -bigScroll.getWindowHeight () + 0.89f);
 						if (resourceItems.Count > 0 && resourceItems [0] != null) {
-							PositionUtils.c (resourceItems [0].transform, -bigScroll.getWindowHeight () + 1.2f);
+							PositionUtils.SetLocalPositionY (resourceItems [0].transform, -bigScroll.getWindowHeight () + 1.2f);
 						}
 					}
 					// When both scrolls exist, the positions computed from bigScroll2 replace the
@@ -195,9 +195,9 @@ namespace App.DebugTools
 						bigScroll2.setPartHeight (2, textHeight + 0.14f);
 						bigScroll2.applyModifications ();
 
-						PositionUtils.c (clickToContinueText.transform, -bigScroll2.getWindowHeight () + 0.89f);
+						PositionUtils.SetLocalPositionY (clickToContinueText.transform, -bigScroll2.getWindowHeight () + 0.89f);
 						if (resourceItems.Count > 0 && resourceItems [0] != null) {
-							PositionUtils.c (resourceItems [0].transform, -bigScroll2.getWindowHeight () + 1.2f);
+							PositionUtils.SetLocalPositionY (resourceItems [0].transform, -bigScroll2.getWindowHeight () + 1.2f);
 						}
 					}
 				}
@@ -208,41 +208,41 @@ namespace App.DebugTools
 
 		private void ShowBigScroll ()
 		{
-			GameContext.SceneRouter.A ("flying scrolls_1", false, 8, false);
-			ClickBlocker.C (true);
+			GameContext.SceneRouter.playSound ("flying scrolls_1", false, 8, false);
+			ClickBlocker.setActive (true);
 
 			FloatTween[] squeeze = new FloatTween[] {
-				new FloatTween (0.5f, 1f, 0.8f, new EaseFunction (EaseCurves3.A), v => transform.localScale = PositionUtils.A (transform.localScale, (float) v), false),
-				new FloatTween (0.5f, 0.8f, 1.04f, new EaseFunction (EaseCurves.dcd), v => transform.localScale = PositionUtils.A (transform.localScale, (float) v), false),
-				new FloatTween (0.12f, 1.04f, 1f, new EaseFunction (EaseCurves3.A), v => transform.localScale = PositionUtils.A (transform.localScale, (float) v), false)
+				new FloatTween (0.5f, 1f, 0.8f, new EaseFunction (EaseCurves3.Calculate), v => transform.localScale = PositionUtils.WithX (transform.localScale, (float) v), false),
+				new FloatTween (0.5f, 0.8f, 1.04f, new EaseFunction (EaseCurves.EaseInOut), v => transform.localScale = PositionUtils.WithX (transform.localScale, (float) v), false),
+				new FloatTween (0.12f, 1.04f, 1f, new EaseFunction (EaseCurves3.Calculate), v => transform.localScale = PositionUtils.WithX (transform.localScale, (float) v), false)
 			};
 
 			FloatTween[] stretch = new FloatTween[] {
-				new FloatTween (0.5f, 1f, 0.8f, new EaseFunction (EaseCurves3.A), v => transform.localScale = PositionUtils.a (transform.localScale, (float) v), false),
-				new FloatTween (0.5f, 0.8f, 1f, new EaseFunction (EaseCurves3.A), v => transform.localScale = PositionUtils.a (transform.localScale, (float) v), false)
+				new FloatTween (0.5f, 1f, 0.8f, new EaseFunction (EaseCurves3.Calculate), v => transform.localScale = PositionUtils.WithY (transform.localScale, (float) v), false),
+				new FloatTween (0.5f, 0.8f, 1f, new EaseFunction (EaseCurves3.Calculate), v => transform.localScale = PositionUtils.WithY (transform.localScale, (float) v), false)
 			};
 
 			FloatTween[] moveX = new FloatTween[] {
-				new FloatTween (1f, transform.localPosition.x, targetPosition.x, new EaseFunction (EaseCurves.dcd), v => PositionUtils.b (transform, (float) v), false)
+				new FloatTween (1f, transform.localPosition.x, targetPosition.x, new EaseFunction (EaseCurves.EaseInOut), v => PositionUtils.SetLocalPositionX (transform, (float) v), false)
 			};
 
 			// The window's center moves to half the window height above targetPosition.y, so the
 			// scroll hangs down from that point.
 			FloatTween[] moveY = new FloatTween[] {
-				new FloatTween (1f, transform.localPosition.y, targetPosition.y + bigScroll.getWindowHeight () / 2f, new EaseFunction (EaseCurves3.A), v => PositionUtils.c (transform, (float) v), false)
+				new FloatTween (1f, transform.localPosition.y, targetPosition.y + bigScroll.getWindowHeight () / 2f, new EaseFunction (EaseCurves3.Calculate), v => PositionUtils.SetLocalPositionY (transform, (float) v), false)
 			};
 
 			// The swap runs for about 1s, matching the 1s move: the small scroll fades out over
 			// 0.5s, the big scroll is switched in at alpha 0, fades in over 0.249s, then the
 			// content is shown and bigScroll2 fades out over 0.249s.
 			FloatTween[] swapScrolls = new FloatTween[] {
-				new FloatTween (0.5f, 1f, 0f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.5f, 1f, 0f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float alpha = (float) v;
 					QuestionScroll.setAlpha (alpha);
 					lightScroll.setAlpha (alpha);
 					lightGlow.setAlpha (alpha);
 				}, false),
-				new FloatTween (0.001f, 0f, 0f, new EaseFunction (EaseCurves3.A), v => {
+				new FloatTween (0.001f, 0f, 0f, new EaseFunction (EaseCurves3.Calculate), v => {
 					QuestionScroll.setActive (false);
 					bigScroll.setActive (true);
 					messageText.setActive (false);
@@ -258,14 +258,14 @@ namespace App.DebugTools
 						bigScrollParts [i].setAlpha (0f);
 					}
 				}, false),
-				new FloatTween (0.249f, 0f, 1f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.249f, 0f, 1f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float alpha = (float) v;
 					bigScroll.setAlpha (alpha);
 					for (int i = 0; i < bigScrollParts.Count; i++) {
 						bigScrollParts [i].setAlpha (alpha);
 					}
 				}, false),
-				new FloatTween (0.001f, 0f, 0f, new EaseFunction (EaseCurves3.A), v => {
+				new FloatTween (0.001f, 0f, 0f, new EaseFunction (EaseCurves3.Calculate), v => {
 					bigScroll2.setActive (true);
 					messageText.setActive (true);
 					clickToContinueText.setActive (true);
@@ -276,20 +276,20 @@ namespace App.DebugTools
 						resourceItems [i].setActive (true);
 					}
 				}, false),
-				new FloatTween (0.249f, 1f, 0f, new EaseFunction (EaseCurves.dcd), v => bigScroll2.setAlpha ((float) v), false)
+				new FloatTween (0.249f, 1f, 0f, new EaseFunction (EaseCurves.EaseInOut), v => bigScroll2.setAlpha ((float) v), false)
 			};
 
 			// Runs only after the swap has finished. The window is re-added as a Popup, and only
 			// then is the close-click listener attached, so a click during the opening cannot
 			// close it.
-			swapScrolls [swapScrolls.Length - 1].A (new TweenCallback (() => {
+			swapScrolls [swapScrolls.Length - 1].SetOnComplete (new TweenCallback (() => {
 				GameContext.Windows.removeWindow (this);
 				GameContext.Windows.addWindow (this, WindowType.Popup);
 				clickListener = listenEvents<MouseClickEvent> (OnClickToClose);
 				GameContext.Events.fireEvent (new ActionEvent ("bigScroll:WaitForClickToClose", this));
 			}));
 
-			ClickBlocker.C (true);
+			ClickBlocker.setActive (true);
 
 			Tween squeezeTween = TweenManager.Add (new TweenSequence (squeeze, false));
 			Tween stretchTween = TweenManager.Add (new TweenSequence (stretch, false));
@@ -310,33 +310,33 @@ namespace App.DebugTools
 
 		private void HideBigScroll ()
 		{
-			ClickBlocker.C (false);
+			ClickBlocker.setActive (false);
 
 			FloatTween[] scaleUp = new FloatTween[] {
-				new FloatTween (0.25f, 1f, 1.2f, new EaseFunction (EaseCurves3.A), v => transform.localScale = PositionUtils.A (transform.localScale, (float) v), false)
+				new FloatTween (0.25f, 1f, 1.2f, new EaseFunction (EaseCurves3.Calculate), v => transform.localScale = PositionUtils.WithX (transform.localScale, (float) v), false)
 			};
 
 			FloatTween[] stretchUp = new FloatTween[] {
-				new FloatTween (0.25f, 1f, 1.2f, new EaseFunction (EaseCurves3.A), v => transform.localScale = PositionUtils.a (transform.localScale, (float) v), false)
+				new FloatTween (0.25f, 1f, 1.2f, new EaseFunction (EaseCurves3.Calculate), v => transform.localScale = PositionUtils.WithY (transform.localScale, (float) v), false)
 			};
 
 			float startY = transform.localPosition.y;
 			FloatTween[] flyAway = new FloatTween[] {
-				new FloatTween (1.25f, startY, startY + 2.5f, new EaseFunction (EaseCurves3.A), v => PositionUtils.c (transform, (float) v), false)
+				new FloatTween (1.25f, startY, startY + 2.5f, new EaseFunction (EaseCurves3.Calculate), v => PositionUtils.SetLocalPositionY (transform, (float) v), false)
 			};
 
 			// The fade-out takes about 0.25s, the same as the scale tweens. Its final callback
 			// destroys the window, and the destroy handler then stops flyAway, which is still
 			// running.
 			FloatTween[] fadeOut = new FloatTween[] {
-				new FloatTween (0.129f, 0f, 1f, new EaseFunction (EaseCurves3.A), v => bigScroll2.setAlpha ((float) v), false),
-				new FloatTween (0.001f, 0f, 0f, new EaseFunction (EaseCurves3.A), v => {
+				new FloatTween (0.129f, 0f, 1f, new EaseFunction (EaseCurves3.Calculate), v => bigScroll2.setAlpha ((float) v), false),
+				new FloatTween (0.001f, 0f, 0f, new EaseFunction (EaseCurves3.Calculate), v => {
 					messageText.setActive (false);
 					titleLabel.setActive (false);
 					ReleaseResourceItems ();
 					bigScroll2.setActive (false);
 				}, false),
-				new FloatTween (0.12f, 1f, 0f, new EaseFunction (EaseCurves3.A), v => {
+				new FloatTween (0.12f, 1f, 0f, new EaseFunction (EaseCurves3.Calculate), v => {
 					if (bigScroll != null) {
 						bigScroll.setAlpha ((float) v);
 					}
@@ -346,7 +346,7 @@ namespace App.DebugTools
 			// Fired at the start of the hide animation, not at its end.
 			GameContext.Events.fireEvent (new ActionEvent ("bigScroll:Away", this));
 
-			fadeOut [fadeOut.Length - 1].A (new TweenCallback (() => {
+			fadeOut [fadeOut.Length - 1].SetOnComplete (new TweenCallback (() => {
 				// Cleared before destroy, so the next scroll can be clicked even if destruction
 				// has side effects.
 				IsClosing = false;
@@ -383,7 +383,7 @@ namespace App.DebugTools
 		public void PlayAppearAnimation ()
 		{
 			GameContext.Events.fireEvent (new ActionEvent ("questionScroll:Appear", this));
-			GameContext.SceneRouter.A ("flying scrolls", false, 8, false);
+			GameContext.SceneRouter.playSound ("flying scrolls", false, 8, false);
 			// A second flying sound is scheduled on the secondary ticker, 1000 units after the
 			// first.
 			GameContext.SecondaryTicker.Add (1000, new JobCallback (PlayFlyingSound), "flySound2Job", false, 0);
@@ -392,25 +392,25 @@ namespace App.DebugTools
 			float targetX = CameraUtils.getMinX () + QuestionScroll.getBoundsSize ().x / 2f;
 
 			FloatTween[] bounce = new FloatTween[] {
-				new FloatTween (0.25f, 0.4f, 1.1f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.25f, 0.4f, 1.1f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float scale = (float) v;
 					transform.localScale = new Vector3 (scale, scale, transform.localScale.z);
 				}, false),
-				new FloatTween (0.25f, 1.1f, 1f, new EaseFunction (EaseCurves3.A), v => {
+				new FloatTween (0.25f, 1.1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => {
 					float scale = (float) v;
 					transform.localScale = new Vector3 (scale, scale, transform.localScale.z);
 				}, false),
-				new FloatTween (0.5f, 1f, 1f, new EaseFunction (EaseCurves3.A), v => { }, false),
-				new FloatTween (0.25f, 1f, 0.6f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.5f, 1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => { }, false),
+				new FloatTween (0.25f, 1f, 0.6f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float scale = (float) v;
 					transform.localScale = new Vector3 (scale, scale, transform.localScale.z);
 				}, false),
-				new FloatTween (0.25f, 1f, 1f, new EaseFunction (EaseCurves3.A), v => { }, false),
-				new FloatTween (0.25f, 0.6f, 1.1f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.25f, 1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => { }, false),
+				new FloatTween (0.25f, 0.6f, 1.1f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float scale = (float) v;
 					transform.localScale = new Vector3 (scale, scale, transform.localScale.z);
 				}, false),
-				new FloatTween (0.25f, 1.1f, 1f, new EaseFunction (EaseCurves3.A), v => {
+				new FloatTween (0.25f, 1.1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => {
 					float scale = (float) v;
 					transform.localScale = new Vector3 (scale, scale, transform.localScale.z);
 				}, false)
@@ -419,32 +419,32 @@ namespace App.DebugTools
 			// fly lasts 1.75s in total, the same as fade. bounce runs for 2.0s, so it ends shortly
 			// after the scroll has arrived.
 			FloatTween[] fly = new FloatTween[] {
-				new FloatTween (0.25f, 0f, 0.5f, new EaseFunction (EaseCurves.dcd), v => PositionUtils.c (transform, (float) v), false),
-				new FloatTween (0.25f, 0.5f, 1f, new EaseFunction (EaseCurves.dcd), v => PositionUtils.c (transform, (float) v), false),
-				new FloatTween (0.5f, 1f, 1f, new EaseFunction (EaseCurves3.A), v => { }, false),
-				new FloatTween (0.75f, 0f, 1f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.25f, 0f, 0.5f, new EaseFunction (EaseCurves.EaseInOut), v => PositionUtils.SetLocalPositionY (transform, (float) v), false),
+				new FloatTween (0.25f, 0.5f, 1f, new EaseFunction (EaseCurves.EaseInOut), v => PositionUtils.SetLocalPositionY (transform, (float) v), false),
+				new FloatTween (0.5f, 1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => { }, false),
+				new FloatTween (0.75f, 0f, 1f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float progress = (float) v;
-					PositionUtils.b (transform, progress * targetX);
-					PositionUtils.c (transform, 1f + progress * (TargetY - 1f));
+					PositionUtils.SetLocalPositionX (transform, progress * targetX);
+					PositionUtils.SetLocalPositionY (transform, 1f + progress * (TargetY - 1f));
 				}, false)
 			};
 
 			FloatTween[] fade = new FloatTween[] {
-				new FloatTween (0.25f, 0f, 1f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.25f, 0f, 1f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float alpha = (float) v;
 					QuestionScroll.setAlpha (alpha);
 					lightScroll.setAlpha (alpha);
 					lightGlow.setAlpha (alpha);
 				}, false),
-				new FloatTween (0.75f, 1f, 1f, new EaseFunction (EaseCurves3.A), v => { }, false),
-				new FloatTween (0.25f, 1f, 0f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.75f, 1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => { }, false),
+				new FloatTween (0.25f, 1f, 0f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float alpha = (float) v;
 					QuestionScroll.setAlpha (alpha);
 					lightScroll.setAlpha (alpha);
 					lightGlow.setAlpha (alpha);
 				}, false),
-				new FloatTween (0.25f, 1f, 1f, new EaseFunction (EaseCurves3.A), v => { }, false),
-				new FloatTween (0.25f, 0f, 1f, new EaseFunction (EaseCurves.dcd), v => {
+				new FloatTween (0.25f, 1f, 1f, new EaseFunction (EaseCurves3.Calculate), v => { }, false),
+				new FloatTween (0.25f, 0f, 1f, new EaseFunction (EaseCurves.EaseInOut), v => {
 					float alpha = (float) v;
 					QuestionScroll.setAlpha (alpha);
 					lightScroll.setAlpha (alpha);
@@ -453,29 +453,29 @@ namespace App.DebugTools
 			};
 
 			FloatTween[] lightScrollBlink = new FloatTween[] {
-				new FloatTween (0.5f, 0f, 1f, new EaseFunction (EaseCurves3.A), v => lightScroll.setAlpha ((float) v), false),
-				new FloatTween (0.5f, 1f, 0f, new EaseFunction (EaseCurves3.A), v => lightScroll.setAlpha ((float) v), false)
+				new FloatTween (0.5f, 0f, 1f, new EaseFunction (EaseCurves3.Calculate), v => lightScroll.setAlpha ((float) v), false),
+				new FloatTween (0.5f, 1f, 0f, new EaseFunction (EaseCurves3.Calculate), v => lightScroll.setAlpha ((float) v), false)
 			};
 
 			FloatTween[] lightBlink = new FloatTween[] {
-				new FloatTween (1.1f, 0f, 1f, new EaseFunction (EaseCurves3.A), v => lightGlow.setAlpha ((float) v), false),
-				new FloatTween (1.1f, 1f, 0f, new EaseFunction (EaseCurves3.A), v => lightGlow.setAlpha ((float) v), false)
+				new FloatTween (1.1f, 0f, 1f, new EaseFunction (EaseCurves3.Calculate), v => lightGlow.setAlpha ((float) v), false),
+				new FloatTween (1.1f, 1f, 0f, new EaseFunction (EaseCurves3.Calculate), v => lightGlow.setAlpha ((float) v), false)
 			};
 
 			Vector3 lightRotation = lightScroll.transform.localRotation.eulerAngles;
 
 			FloatTween[] lightSpin = new FloatTween[] {
-				new FloatTween (4f, 0f, 360f, new EaseFunction (EaseCurves3.A), v => lightGlow.transform.localRotation = Quaternion.Euler (lightRotation.x, lightRotation.y, (float) v), false)
+				new FloatTween (4f, 0f, 360f, new EaseFunction (EaseCurves3.Calculate), v => lightGlow.transform.localRotation = Quaternion.Euler (lightRotation.x, lightRotation.y, (float) v), false)
 			};
 
 			// The looping light effects, hovering and clicking are enabled only once the flight
 			// has finished.
-			fly [fly.Length - 1].A (new TweenCallback (() => {
+			fly [fly.Length - 1].SetOnComplete (new TweenCallback (() => {
 				// These looping sequences never end on their own, so they are stopped only by the
 				// destroy handler.
-				Tween spinTween = TweenManager.Add (new TweenSequence (lightSpin, false).a (true));
-				Tween lightScrollTween = TweenManager.Add (new TweenSequence (lightScrollBlink, false).a (true));
-				Tween lightTween = TweenManager.Add (new TweenSequence (lightBlink, false).a (true));
+				Tween spinTween = TweenManager.Add (new TweenSequence (lightSpin, false).SetLooping (true));
+				Tween lightScrollTween = TweenManager.Add (new TweenSequence (lightScrollBlink, false).SetLooping (true));
+				Tween lightTween = TweenManager.Add (new TweenSequence (lightBlink, false).SetLooping (true));
 				addDestroyHandler (new HookHandler (() => {
 					spinTween.destroy (false);
 					lightScrollTween.destroy (false);
@@ -507,8 +507,8 @@ namespace App.DebugTools
 			// left as it is.
 			if (position != transform.localPosition) {
 				QuestionScroll.setHoverable (false);
-				FloatTween moveTween = new FloatTween (0.75f, transform.localPosition.y, position.y, new EaseFunction (EaseCurves3.A), v => PositionUtils.c (transform, (float) v), false);
-				moveTween.A (new TweenCallback (() => QuestionScroll.setHoverable (true)));
+				FloatTween moveTween = new FloatTween (0.75f, transform.localPosition.y, position.y, new EaseFunction (EaseCurves3.Calculate), v => PositionUtils.SetLocalPositionY (transform, (float) v), false);
+				moveTween.SetOnComplete (new TweenCallback (() => QuestionScroll.setHoverable (true)));
 				TweenManager.Add (moveTween);
 				addDestroyHandler (new HookHandler (() => moveTween.destroy (false)), null);
 			}
@@ -518,7 +518,7 @@ namespace App.DebugTools
 
 		private static void PlayFlyingSound ()
 		{
-			GameContext.SceneRouter.A ("flying scrolls", false, 8, false);
+			GameContext.SceneRouter.playSound ("flying scrolls", false, 8, false);
 		}
 	}
 }

@@ -12,14 +12,12 @@ using ni.utils.math;
 using ni.utils.calc;
 using ni.ui;
 using ni.game.vars;
-using ni.utils.time;
 using ni.ui.cursor;
 using ni.ui.shortcuts;
 using ni.game.based;
 
 using System;
 using ni.serialization;
-using ni.init;
 
 using App.Editor.Events;
 using Alignments;
@@ -254,23 +252,23 @@ namespace App.Jobs
             return styles;
         }
 
-        public static int GetGameplayModeCount() { return gameplayModeNames.A(); }
+        public static int GetGameplayModeCount() { return gameplayModeNames.GetCount(); }
         static ActionList<Str> gameplayModeNames;
         static ActionList<bool> gameplayModeVisible;
         static ActionList<bool> gameplayModeEnabled;
         public static void RegisterGameplayMode(int index, Str name, bool visible, bool enabled)
         {
-            gameplayModeNames.A(index, name);
-            gameplayModeVisible.A(index, visible);
-            gameplayModeEnabled.A(index, enabled);
+            gameplayModeNames.Set(index, name);
+            gameplayModeVisible.Set(index, visible);
+            gameplayModeEnabled.Set(index, enabled);
         }
         public static Str GetGameplayModeName(int index)
         {
-            return gameplayModeNames.a(index);
+            return gameplayModeNames.GetAt(index);
         }
         public static bool IsGameplayModeEnabled(int index)
         {
-            return gameplayModeEnabled.b(index);
+            return gameplayModeEnabled.GetAt(index);
         }
         /// <summary>
         /// The index is read from the GameplayLogic variable. The name, visibility and enabled
@@ -282,7 +280,7 @@ namespace App.Jobs
 
         public static bool IsCurrentModeVisible()
         {
-            return gameplayModeVisible.b(GetCurrentGameplayModeIndex());
+            return gameplayModeVisible.GetAt(GetCurrentGameplayModeIndex());
         }
 
         /// <summary>
@@ -295,8 +293,8 @@ namespace App.Jobs
             if (index >= 0)
             {
                 GameplayLogic.setVariableValue(SystemStrings.str_gameplayModeIndex, index);
-                Stats.A("gameplayMode", str.String);
-                Stats.A(true);
+                Stats.setString("gameplayMode", str.String);
+                Stats.Save(true);
                 Events.fireEvent<GameplayModeChangedEvent>(
                     new GameplayModeChangedEvent(str)
                 );
@@ -384,7 +382,7 @@ namespace App.Jobs
             Windows.Tick();
             PrimaryTicker.C();
             SecondaryTicker.C();
-            ParticlePool.update(ClickBlocker.a());
+            ParticlePool.update(ClickBlocker.d(true));
             FrameUpdater.CheckDisplayChanges();
         }
 
@@ -401,7 +399,7 @@ namespace App.Jobs
             }
 
             DotRegistry.LoadFromConfig();
-            TransformComponent.I();
+            TransformComponent.Initialize();
             ni.game.logic.ObjectSelector.loadRegistry();
 
         }

@@ -116,7 +116,7 @@ namespace App.Jobs
 
 		public int GetCount()
 		{
-			return myQueue.a();
+			return myQueue.count();
 		}
 
 		private Job scheduleJob(long time, Job job)

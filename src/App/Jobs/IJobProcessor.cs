@@ -257,7 +257,7 @@ namespace App.Jobs
 
 		public int GetQueuedCount()
 		{
-			return myQueue.a();
+			return myQueue.count();
 		}
 
 		public void AddListener(ElapsedCallback listener)
@@ -297,11 +297,11 @@ namespace App.Jobs
 		public List<Job> GetJobs()
 		{
 			var result = new List<Job>();
-			WorkQueueEntry entry = myQueue.D();
+			WorkQueueEntry entry = myQueue.peek();
 
 			while (entry != null)
 			{
-				result.Add((Job) entry.A());
+				result.Add((Job) entry.getValue());
 				entry = myQueue.C(entry);
 			}
 
@@ -318,8 +318,8 @@ namespace App.Jobs
 
 		public long GetTime()
 		{
-			// Truncates the seconds clock to whole seconds: 2.7 seconds gives 2.
-			return Convert.ToInt64(myTime * 1000f) / 1000L;
+			// Milliseconds of the clock at the last tick: 2.7 seconds gives 2700.
+			return Convert.ToInt64(myTime * 1000f);
 		}
 
 		private static readonly FrameBudget ourWatcher = new FrameBudget("JobProcessorWatcher");

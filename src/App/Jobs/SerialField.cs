@@ -26,7 +26,7 @@ namespace App.Jobs
 		/// </summary>
 		public void SaveTo(LookupMap<string, System.Object> map) 
 		{
-			map.Set(name, GetValue());
+			map.Put(name, GetValue());
 		}
 
 		public FieldContext GetContext() 

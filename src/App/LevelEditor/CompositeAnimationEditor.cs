@@ -141,9 +141,9 @@ namespace App.LevelEditor
                 Sequence sequenceItem = this.copiedParts.getSequence(allParts[i].GetText());
                 if ((sequenceItem.myCameras != null))
                 {
-                    for (int j = 0; (j < sequenceItem.myCameras.Count()); j = (j + 1))
+                    for (int j = 0; (j < sequenceItem.myCameras.GetCount()); j = (j + 1))
                     {
-                        if ((sequenceItem.myCameras.Get(j) != null))
+                        if ((sequenceItem.myCameras.GetAt(j) != null))
                         {
                             KeyFrame kf = KeyFrameBuilder.CreateKeyFrame(sequence, item, scenesIndex);
                             if (addCamera)
@@ -152,10 +152,10 @@ namespace App.LevelEditor
                                 kf.myCamera = j;
                             }
 
-                            KeyFrameBuilder.AddKeyFrameToSequence(kf, sequenceItem.myCameras.Get(j));
+                            KeyFrameBuilder.AddKeyFrameToSequence(kf, sequenceItem.myCameras.GetAt(j));
                             if (copyTransform)
                             {
-                                KeyFrameBuilder.SetKeyFrameVisibility(kf, ((ItemRowPanel)allParts[i].GetChildren()[j]).GetTotalWeight());
+                                KeyFrameBuilder.SetKeyFrameVisibility(kf, ((ItemRowPanel)((WeightedPanel)allParts[i]).GetChildren()[j]).GetTotalWeight());
                             }
                         }
                     }
@@ -189,11 +189,11 @@ namespace App.LevelEditor
                 }
                 else
                 {
-                    for (int k = 0; (k < sequence.myCameras.Count()); k = (k + 1))
+                    for (int k = 0; (k < sequence.myCameras.GetCount()); k = (k + 1))
                     {
-                        if ((sequence.myCameras.Get(k) != null))
+                        if ((sequence.myCameras.GetAt(k) != null))
                         {
-                            this.AddFrameKeysToSequence(frameIndex, sequence.myCameras.Get(k), k);
+                            this.AddFrameKeysToSequence(frameIndex, sequence.myCameras.GetAt(k), k);
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace App.LevelEditor
                     if ((sequencePart != null))
                     {
                         Sequence cameraSequence = sequencePart.getSequence(sequencePart.getCurrentSequenceName(false));
-                        if (((cameraSequence.myCameras != null) && (cameraSequence.myCameras.Get(cameraIndex) != null)))
+                        if (((cameraSequence.myCameras != null) && (cameraSequence.myCameras.GetAt(cameraIndex) != null)))
                         {
                             item.myCamera = cameraIndex;
                         }
@@ -253,9 +253,9 @@ namespace App.LevelEditor
                 if ((sequence.myCameras != null))
                 {
                     int index = copiedParts.getCameraIndex();
-                    if (sequence.myCameras.Get(index) != null)
+                    if (sequence.myCameras.GetAt(index) != null)
                     {
-                        sequence = sequence.myCameras.Get(index);
+                        sequence = sequence.myCameras.GetAt(index);
                     }
                 }
 
@@ -263,11 +263,11 @@ namespace App.LevelEditor
             }
             else
             {
-                for (int k = 0; (k < sequence.myCameras.Count()); k = (k + 1))
+                for (int k = 0; (k < sequence.myCameras.GetCount()); k = (k + 1))
                 {
-                    if ((sequence.myCameras.Get(k) != null))
+                    if ((sequence.myCameras.GetAt(k) != null))
                     {
-                        this.CreateFrame(partsList, sequence.myCameras.Get(k), k);
+                        this.CreateFrame(partsList, sequence.myCameras.GetAt(k), k);
                     }
                 }
             }
@@ -300,9 +300,9 @@ namespace App.LevelEditor
                 }
                 else
                 {
-                    for (int j = 0; (j < tweenKeyBuffer.Count()); j = (j + 1))
+                    for (int j = 0; (j < tweenKeyBuffer.GetCount()); j = (j + 1))
                     {
-                        item = tweenKeyBuffer.Get(j);
+                        item = tweenKeyBuffer.GetAt(j);
                         item.clearTweenParameters();
                         KeyFrameBuilder.FillKeyFrame(item, sequenceName, cloneDict.Get(sequenceName), GetFrame());
                     }
@@ -318,7 +318,7 @@ namespace App.LevelEditor
                         // never assigned, so the camera tag is only set when a key exists. Only
                         // that key is tagged; when several keys were found, the earlier ones are
                         // not.
-                        if (((cameraSequence.myCameras != null) && (item != null) && (cameraSequence.myCameras.Get(cameraIndex) != null)))
+                        if (((cameraSequence.myCameras != null) && (item != null) && (cameraSequence.myCameras.GetAt(cameraIndex) != null)))
                         {
                             item.myCamera = cameraIndex;
                         }
@@ -341,21 +341,21 @@ namespace App.LevelEditor
         private void CreateDefaultFrame(List<SequencePart> partsList)
         {
             ActionList<Str> allsequences = copiedParts.getSequences();
-            for (int i = 0; (i < allsequences.Count()); i = (i + 1))
+            for (int i = 0; (i < allsequences.GetCount()); i = (i + 1))
             {
-                Sequence a = copiedParts.getSequence(allsequences.Get(i));
+                Sequence a = copiedParts.getSequence(allsequences.GetAt(i));
                 if ((a.myCameras != null))
                 {
-                    for (int j = 0; (j < a.myCameras.Count()); j = (j + 1))
+                    for (int j = 0; (j < a.myCameras.GetCount()); j = (j + 1))
                     {
-                        if ((a.myCameras.Get(j) != null && a.myCameras.Get(j).myKeyFrames == null))
+                        if ((a.myCameras.GetAt(j) != null && a.myCameras.GetAt(j).myKeyFrames == null))
                         {
                             for (int k = 0; (k < partsList.Count); k = (k + 1))
                             {
                                 KeyFrame keyFrame = KeyFrameBuilder.CreateKeyFrame(partsList[k].mySequenceName, cloneDict.Get(partsList[k].mySequenceName), 0);
-                                keyFrame.mySequence = allsequences.Get(i);
+                                keyFrame.mySequence = allsequences.GetAt(i);
                                 keyFrame.myCamera = j;
-                                KeyFrameBuilder.AddKeyFrameToSequence(keyFrame, a.myCameras.Get(j));
+                                KeyFrameBuilder.AddKeyFrameToSequence(keyFrame, a.myCameras.GetAt(j));
                             }
                         }
                     }
@@ -365,7 +365,7 @@ namespace App.LevelEditor
                     for (int l = 0; (l < partsList.Count); l = (l + 1))
                     {
                         KeyFrame keyFrame = KeyFrameBuilder.CreateKeyFrame(partsList[l].mySequenceName, cloneDict.Get(partsList[l].mySequenceName), 0);
-                        keyFrame.mySequence = allsequences.Get(i);
+                        keyFrame.mySequence = allsequences.GetAt(i);
                         // Sequences without cameras get camera index 6 on their keys.
                         keyFrame.myCamera = 6;
                         KeyFrameBuilder.AddKeyFrameToSequence(keyFrame, a);
@@ -400,15 +400,15 @@ namespace App.LevelEditor
         private Entity CreateCopyPart(Str sequence)
         {
             Entity result = CreateEmptyObject();
-            MeshAnimationState m = result.GetComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
+            MeshAnimationState m = result.AddComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
             m.meshAnimator = (MeshAnimator)AnimatorRegistry.createFromResource(sequence, true, false);
-            RendererHolder2 r = result.GetComponent<RendererHolder2>(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
+            RendererHolder2 r = result.AddComponent<RendererHolder2>(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
             r.renderer = m.meshAnimator.rendererHolder;
             this.copiedParts = m.meshAnimator;
             copiedParts._sys_setComposite(true);
             copiedParts.setSequence(copiedParts.getDefaultSequence(), false);
             TransformComponent v = result.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
-            v.SetTarget(copiedParts);
+            v.setBaseObject(copiedParts);
             GameContext.ParticlePool.Register(result);
             return result;
         }
@@ -419,12 +419,12 @@ namespace App.LevelEditor
             {
                 Entity result = CreateEmptyObject();
                 TransformComponent v3 = result.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
-                MeshAnimationState m = result.GetComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
+                MeshAnimationState m = result.AddComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
                 m.isEnabled = false;
                 m.meshAnimator = (MeshAnimator)AnimatorRegistry.createFromResource(sequence, true, false);
-                RendererHolder2 r = result.GetComponent<RendererHolder2>(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
+                RendererHolder2 r = result.AddComponent<RendererHolder2>(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
                 r.renderer = m.meshAnimator.rendererHolder;
-                v3.SetTarget(m.meshAnimator);
+                v3.setBaseObject(m.meshAnimator);
                 v3.transformable = true;
                 MeshAnimator newPart = m.meshAnimator;
                 GameContext.ParticlePool.Register(result);
@@ -459,7 +459,7 @@ namespace App.LevelEditor
                     position = (new Vector3(mouse.x, mouse.y, GetNewPartDepth()));
                 }
 
-                v3.SetPosition(position);
+                v3.setPosition(position);
                 // The part is registered with the composite before it enters cloneParts,
                 // myPartsOrder and cloneDict. All three of these, plus the composite's part list,
                 // must stay in step, because frame and save code walk them by name.
@@ -481,12 +481,12 @@ namespace App.LevelEditor
             // bound for any part type.
             if (((object)sequencePart.mySequencePart).GetType().IsSubclassOf(typeof(MeshAnimator)) || ((object)sequencePart.mySequencePart).GetType() == typeof(MeshAnimator))
             {
-                MeshAnimationState m = result.GetComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
+                MeshAnimationState m = result.AddComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
                 m.isEnabled = false;
                 m.meshAnimator = (object)sequencePart.mySequencePart as MeshAnimator;
             }
 
-            RendererHolder2 r = result.GetComponent<RendererHolder2>(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
+            RendererHolder2 r = result.AddComponent<RendererHolder2>(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
             r.renderer = sequencePart.mySequencePart.rendererHolder;
             if (ni.game.based.BaseObject.isTechPartType(sequencePart.mySequencePart.PartType))
             {
@@ -498,12 +498,12 @@ namespace App.LevelEditor
             EntityNameIndex o = result.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
             o.BindEntity(result, sequencePart.mySequenceName);
             TransformComponent v = result.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
-            v.SetTarget(sequencePart.mySequencePart);
-            v.SetPosition(sequencePart.mySequencePart.transform.localPosition);
+            v.setBaseObject(sequencePart.mySequencePart);
+            v.setPosition(sequencePart.mySequencePart.transform.localPosition);
             Vector3 ls = sequencePart.mySequencePart.transform.localScale;
-            v.SetRotation(TransformComponent.ToAngle(sequencePart.mySequencePart.transform.localEulerAngles.z));
-            v.SetRotationY(TransformComponent.ToAngle(sequencePart.mySequencePart.transform.localEulerAngles.y));
-            v.SetScale(ls.x, ls.y);
+            v.setZAngle(TransformComponent.ToAngle(sequencePart.mySequencePart.transform.localEulerAngles.z));
+            v.setXZAngle(TransformComponent.ToAngle(sequencePart.mySequencePart.transform.localEulerAngles.y));
+            v.setScale(ls.x, ls.y);
             // Loaded parts start non-transformable. They only become editable when selected.
             v.transformable = false;
             GameContext.ParticlePool.Register(result);
@@ -558,11 +558,11 @@ namespace App.LevelEditor
             TransformComponent v = part.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             // On selection the component is resynced from the live object, so the handle starts at
             // the pose currently shown.
-            v.SetPosition(v.GetTarget().transform.localPosition);
-            Vector3 vect = v.GetTarget().transform.localScale;
-            v.SetRotation(TransformComponent.ToAngle(v.GetTarget().transform.localEulerAngles.z));
-            v.SetRotationY(TransformComponent.ToAngle(v.GetTarget().transform.localEulerAngles.y));
-            v.SetScale(vect.x, vect.y);
+            v.setPosition(v.getBaseObject().transform.localPosition);
+            Vector3 vect = v.getBaseObject().transform.localScale;
+            v.setZAngle(TransformComponent.ToAngle(v.getBaseObject().transform.localEulerAngles.z));
+            v.setXZAngle(TransformComponent.ToAngle(v.getBaseObject().transform.localEulerAngles.y));
+            v.setScale(vect.x, vect.y);
             v.transformable = true;
             if (update)
             {
@@ -621,7 +621,7 @@ namespace App.LevelEditor
             // in the order, IndexOf gives -1 and this loop does not run.
             for (int i = mainPartIndex - 1; (i >= 0); i = (i - 1))
             {
-                ni.game.based.BaseObject part = cloneDict.Get(myPartsOrder[i]).GetComponent<TransformComponent>(TransformComponent.TypeIndex).GetTarget();
+                ni.game.based.BaseObject part = cloneDict.Get(myPartsOrder[i]).GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject();
                 Vector3 where = new Vector3(part.transform.localPosition.x, part.transform.localPosition.y, (distanceS * (mainPartIndex - i)));
                 part.transform.localPosition = where;
             }
@@ -630,7 +630,7 @@ namespace App.LevelEditor
             // part is distanceS further away, so the list order alone decides the drawing depth.
             for (int j = mainPartIndex; (j < myPartsOrder.Count); j = (j + 1))
             {
-                ni.game.based.BaseObject part = cloneDict.Get(myPartsOrder[j]).GetComponent<TransformComponent>(TransformComponent.TypeIndex).GetTarget();
+                ni.game.based.BaseObject part = cloneDict.Get(myPartsOrder[j]).GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject();
                 Vector3 where = new Vector3(part.transform.localPosition.x, part.transform.localPosition.y, (-distanceS * (j - mainPartIndex)));
                 part.transform.localPosition = where;
             }
@@ -650,7 +650,7 @@ namespace App.LevelEditor
                 case KeyCode.S:
                     if (GameContext.Windows.isAnyControlPressed())
                     {
-                        SaveComposite(Str.create(scene.MyToolBox.nameField.getText()), myCategory, true);
+                        SaveComposite(Str.create(scene.MyToolBox.nameField.getValue()), myCategory, true);
                     }
 
                     break;
@@ -704,8 +704,8 @@ namespace App.LevelEditor
                     // The order matters. The target is destroyed and removed from the composite
                     // before the entity is released. The name is read first, because the name is
                     // the key into myPartsOrder and cloneDict.
-                    v.GetTarget().destroy();
-                    this.copiedParts.removePart(v.GetTarget());
+                    v.getBaseObject().destroy();
+                    this.copiedParts.removePart(v.getBaseObject());
                     EntityNameIndex o = obj.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
                     Str name = o.Name;
                     GameContext.ParticlePool.Release(obj);
@@ -743,7 +743,7 @@ namespace App.LevelEditor
             {
                 TransformComponent v = cloneParts[q].GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                 RendererHolder2 r = cloneParts[q].GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
-                if (ni.game.based.BaseObject.isTechPartType(v.GetTarget().PartType))
+                if (ni.game.based.BaseObject.isTechPartType(v.getBaseObject().PartType))
                 {
                     if (activeState)
                     {
@@ -776,9 +776,9 @@ namespace App.LevelEditor
             {
                 EntityBase which = cloneParts[i];
                 TransformComponent v = which.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
-                if (v.GetTarget() != null)
+                if (v.getBaseObject() != null)
                 {
-                    v.GetTarget().destroy();
+                    v.getBaseObject().destroy();
                 }
 
                 GameContext.ParticlePool.Release(which);
@@ -915,29 +915,29 @@ namespace App.LevelEditor
             // sequences remain.
             emptyObject._sys_removeSequence(ni.game.logic.SystemStrings.str_idle0);
             ActionList<Str> allSequences = p.getSequences();
-            for (int i = 0; (i < allSequences.Count()); i = (i + 1))
+            for (int i = 0; (i < allSequences.GetCount()); i = (i + 1))
             {
-                Str sequenceName = allSequences.Get(i);
+                Str sequenceName = allSequences.GetAt(i);
                 Sequence sequence = p.getSequence(sequenceName);
                 if ((sequence.myCameras != null))
                 {
                     Sequence newSequence = new Sequence();
                     newSequence.myCameras = new ActionList<Sequence>(8);
-                    for (int j = 0; (j < sequence.myCameras.Count()); j = (j + 1))
+                    for (int j = 0; (j < sequence.myCameras.GetCount()); j = (j + 1))
                     {
-                        if ((sequence.myCameras.Get(j) != null))
+                        if ((sequence.myCameras.GetAt(j) != null))
                         {
                             newSequence.myCameras.Set(j, new Sequence());
                             // Mirrored sequences always play at 30 fps and hold exactly one
                             // placeholder frame; the real length is kept in
                             // myFramesCountForComposite.
-                            newSequence.myCameras.Get(j).myFPS = 30;
-                            newSequence.myCameras.Get(j).myFrames = new Frame[1];
+                            newSequence.myCameras.GetAt(j).myFPS = 30;
+                            newSequence.myCameras.GetAt(j).myFrames = new Frame[1];
                             Frame f = new Frame();
-                            newSequence.myCameras.Get(j).myFrames[0] = f;
-                            if ((sequence.myCameras.Get(j).myFrames != null))
+                            newSequence.myCameras.GetAt(j).myFrames[0] = f;
+                            if ((sequence.myCameras.GetAt(j).myFrames != null))
                             {
-                                newSequence.myCameras.Get(j).myFramesCountForComposite = sequence.myCameras.Get(j).myFrames.Length;
+                                newSequence.myCameras.GetAt(j).myFramesCountForComposite = sequence.myCameras.GetAt(j).myFrames.Length;
                             }
                         }
                     }
@@ -970,12 +970,12 @@ namespace App.LevelEditor
 
             if ((sequence.myCameras != null))
             {
-                for (int i = 0; (i < sequence.myCameras.Count()); i = (i + 1))
+                for (int i = 0; (i < sequence.myCameras.GetCount()); i = (i + 1))
                 {
                     // Camera slots are saved as separate sequences named "name/index". Example:
                     // camera 2 of "walk" becomes "walk/2". Empty slots return early at the null
                     // check.
-                    this.SerializeAnimation(animator, sequence.myCameras.Get(i), (sequenceName + "/" + i));
+                    this.SerializeAnimation(animator, sequence.myCameras.GetAt(i), (sequenceName + "/" + i));
                 }
 
                 return;
@@ -1000,13 +1000,13 @@ namespace App.LevelEditor
             frameSerializer.CU = 1f;
             frameSerializer.CV = 1f;
             sequenceSerializer.addFrame(frameSerializer);
-            if (((sequence.myKeyFrames != null) && (sequence.myKeyFrames.Count() > 0)))
+            if (((sequence.myKeyFrames != null) && (sequence.myKeyFrames.GetCount() > 0)))
             {
                 ni.serialization.JsonSerializer.Array keyframes = sequenceSerializer.Serializer.addArray("keyframes", null);
-                for (int j = 0; (j < sequence.myKeyFrames.Count()); j = (j + 1))
+                for (int j = 0; (j < sequence.myKeyFrames.GetCount()); j = (j + 1))
                 {
                     ni.serialization.JsonSerializer keyframe = keyframes.addItem();
-                    KeyFrame kf = sequence.myKeyFrames.Get(j);
+                    KeyFrame kf = sequence.myKeyFrames.GetAt(j);
                     // The part reference is resolved against the composite just before writing, so
                     // each key points at a part that currently exists.
                     kf.myPart = kf.getPart(copiedParts);
@@ -1034,9 +1034,9 @@ namespace App.LevelEditor
             AnimatorObjectSerializer animator = new AnimatorObjectSerializer(animationName, categoryName, true);
             root.addObject(animator);
             ActionList<Str> allSequences = copiedParts.getSequences();
-            for (int i = 0; (i < allSequences.Count()); i = (i + 1))
+            for (int i = 0; (i < allSequences.GetCount()); i = (i + 1))
             {
-                Str sequenceName = allSequences.Get(i);
+                Str sequenceName = allSequences.GetAt(i);
                 Sequence sequence = this.copiedParts.getSequence(sequenceName);
                 this.SerializeAnimation(animator, sequence, sequenceName.String);
             }
@@ -1054,12 +1054,12 @@ namespace App.LevelEditor
                     if ((q != null))
                     {
                         ActionList<KeyFrameCommand> commands = q.myCommands;
-                        if (((commands != null) && (commands.Count() > 0)))
+                        if (((commands != null) && (commands.GetCount() > 0)))
                         {
                             ni.serialization.JsonSerializer.Array keyframes = partSerializer.Serializer.addArray("commands", null);
-                            for (int o = 0; o < commands.Count(); o++)
+                            for (int o = 0; o < commands.GetCount(); o++)
                             {
-                                commands.Get(o).serialize(keyframes.addItem());
+                                commands.GetAt(o).serialize(keyframes.addItem());
                             }
                         }
                     }
@@ -1106,11 +1106,11 @@ namespace App.LevelEditor
             {
                 EntityBase part = cloneParts[i];
                 TransformComponent v = part.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
-                v.SetPosition(v.GetTarget().transform.localPosition);
-                Vector3 vect = v.GetTarget().transform.localScale;
-                v.SetRotation(TransformComponent.ToAngle(v.GetTarget().transform.localEulerAngles.z));
-                v.SetRotationY(TransformComponent.ToAngle(v.GetTarget().transform.localEulerAngles.y));
-                v.SetScale(vect.x, vect.y);
+                v.setPosition(v.getBaseObject().transform.localPosition);
+                Vector3 vect = v.getBaseObject().transform.localScale;
+                v.setZAngle(TransformComponent.ToAngle(v.getBaseObject().transform.localEulerAngles.z));
+                v.setXZAngle(TransformComponent.ToAngle(v.getBaseObject().transform.localEulerAngles.y));
+                v.setScale(vect.x, vect.y);
             }
         }
 
@@ -1196,7 +1196,7 @@ namespace App.LevelEditor
                 RendererHolder2 r = this.myActiveParts[0].GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
                 // type must name a member of PartTypeEnum exactly; Enum.Parse throws otherwise.
                 // Nothing happens unless exactly one part is selected.
-                v.GetTarget().PartType = (ni.game.based.PartTypeEnum)System.Enum.Parse(typeof(ni.game.based.PartTypeEnum), type.String);
+                v.getBaseObject().PartType = (ni.game.based.PartTypeEnum)System.Enum.Parse(typeof(ni.game.based.PartTypeEnum), type.String);
                 if (ni.game.based.BaseObject.isTechPartType((ni.game.based.PartTypeEnum)System.Enum.Parse(typeof(ni.game.based.PartTypeEnum), type.String)))
                 {
                     r.renderer.setAlpha(0.5f);
@@ -1225,8 +1225,8 @@ namespace App.LevelEditor
         {
             EntityBase compositePartA = cloneDict.Get(a);
             EntityBase compositePartB = cloneDict.Get(o);
-            ni.game.based.BaseObject objectA = compositePartA.GetComponent<TransformComponent>(TransformComponent.TypeIndex).GetTarget();
-            ni.game.based.BaseObject objectB = compositePartB.GetComponent<TransformComponent>(TransformComponent.TypeIndex).GetTarget();
+            ni.game.based.BaseObject objectA = compositePartA.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject();
+            ni.game.based.BaseObject objectB = compositePartB.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject();
             if (NIMathUtils.equal(objectA.transform.localPosition.z, objectB.transform.localPosition.z))
             {
                 return 0;

@@ -21,7 +21,7 @@ namespace Serialization.Values
 
         public override ni.ai.b3.NodeResult doJob(Entity e, ni.ai.b3.Blackboard blackboard, ni.ai.b3.NodeResult result = ni.ai.b3.NodeResult.Running)
         {
-            SpotPathState spotPathState = e.a<SpotPathState>(SpotPathState.TypeIndex);
+            SpotPathState spotPathState = e.GetComponent<SpotPathState>(SpotPathState.TypeIndex);
             spotPathState.isCompleted = this.myFlag;
             return ni.ai.b3.NodeResult.Success;
         }

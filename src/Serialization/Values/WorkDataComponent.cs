@@ -20,7 +20,7 @@ namespace Serialization.Values
 
         public override void Reset()
         {
-            data.A();
+            data.Clear();
         }
     }
 }

@@ -34,15 +34,15 @@ namespace Serialization.Values
 
         private void rotateTowardsCenter(EntityBase entity, EntityBase target)
         {
-            TransformComponent targetTransform = target.a<TransformComponent>(TransformComponent.bmo);
-            Bounds bounds = targetTransform.b().calculateMaxAABB();
+            TransformComponent targetTransform = target.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            Bounds bounds = targetTransform.getBaseObject().calculateMaxAABB();
             float minX = bounds.min.x;
             float maxX = bounds.max.x;
             float minY = bounds.min.y;
             float maxY = bounds.max.y;
             Vector2 center = new Vector2(
-                maxX - (maxX - minX) / 2f + targetTransform.bmx,
-                maxY - (maxY - minY) / 2f + targetTransform.bmy);
+                maxX - (maxX - minX) / 2f + targetTransform.x,
+                maxY - (maxY - minY) / 2f + targetTransform.y);
             ni.utils.EntityUtils.rotateEntityToPoint(entity, center);
         }
 
@@ -83,33 +83,33 @@ namespace Serialization.Values
             // has not been set up yet. That lets each worker run the setup block only once.
             Blackboard.StackEntry me2 = blackboard.getCurrentNode();
 
-            WorkDataComponent workerData = me.a<WorkDataComponent>(WorkDataComponent.TypeId);
-            WorkComponent meWorkComponent = me.a<WorkComponent>(WorkComponent.bns);
-            AddEntityToQueueEvent evt = meWorkComponent.bnt;
+            WorkDataComponent workerData = me.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkComponent meWorkComponent = me.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
+            AddEntityToQueueEvent evt = meWorkComponent.workRequest;
             Entity entity = evt.myEntity;
             ni.game.logic.features.ActorWorkFeature evtActorWorkFeature = evt.myActorWorkFeature;
             List<Str> evtActorRoles = evtActorWorkFeature.getActorRoles();
-            WorkDataComponent targetData = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-            MeshAnimationState me_AnimationComponent = me.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+            WorkDataComponent targetData = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            MeshAnimationState me_AnimationComponent = me.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
             ni.animation.mesh.MeshAnimator animator = me_AnimationComponent.meshAnimator;
-            FeatureCallbacks me_DimensionComponent = me.a<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
-            FeatureCallbacks evtDimensionComponent = entity.a<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks me_DimensionComponent = me.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks evtDimensionComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             Str actorRole = me_DimensionComponent.descriptor.getRole();
             // Work time in seconds, scaled by a global coefficient and by the worker's speed
             // factor. For example, 5000 * 1.0 * 2 / 1000 gives 10 seconds.
-            float evtEntityDuration = evtActorWorkFeature.getWorkTime() * GameContext.BootManager().getWorkTimeCoeff(entity) * meWorkComponent.bnx.Invoke() / 1000f;
+            float evtEntityDuration = evtActorWorkFeature.getWorkTime() * GameContext.BootManager().getWorkTimeCoeff(entity) * meWorkComponent.myJobSpeed.Invoke() / 1000f;
 
             if (me2.IntValue == 0)
             {
                 // The first time through, update the work personnel calculations and start the animation.
-                if (targetData.data.B(actorRole) == null)
+                if (targetData.data.Get(actorRole) == null)
                 {
                     // Seeds the per-role counter so the cast below has a value. The count is used
                     // as the index into this role's actor data.
-                    targetData.data.A(actorRole, (object)0);
+                    targetData.data.Put(actorRole, (object)0);
                 }
-                ActorData actorData = evtActorWorkFeature.getActorData(actorRole, (int)targetData.data.B(actorRole));
-                targetData.data.A(actorRole, (object)((int)targetData.data.B(actorRole) + 1));
+                ActorData actorData = evtActorWorkFeature.getActorData(actorRole, (int)targetData.data.Get(actorRole));
+                targetData.data.Put(actorRole, (object)((int)targetData.data.Get(actorRole) + 1));
                 // Shared arrival counter on the queue event. The first arriver claims the target,
                 // and the last one to arrive starts the work.
                 me2.IntValue = ++evt.myWorkersAtWorkPlace;
@@ -123,8 +123,8 @@ namespace Serialization.Values
                 if (me2.IntValue == evt.getTotalActorsAmount())
                 {
                     // First time lets fire the BeforeWorkEvent
-                    targetData.data.A(str_lastTimeSnapshot, (object)ClickBlocker.E(true));
-                    targetData.data.A(SystemStrings.str_workPercentage, (object)0f);
+                    targetData.data.Put(str_lastTimeSnapshot, (object)ClickBlocker.E(true));
+                    targetData.data.Put(SystemStrings.str_workPercentage, (object)0f);
 
                     GameContext.Events.fireEvent(new BeforeWorkOnItemEvent(entity));
                     // Let all Busy workers perform their prework action
@@ -156,15 +156,15 @@ namespace Serialization.Values
                     GameContext.Events.fireEvent(new StartWorkOnItemEvent(entity));
                 }
                 animator.setSequence(actorData.myActorSequence, false);
-                workerData.data.A(SystemStrings.str_actorSequenceOnWork, (object)actorData.myActorSequence);
-                workerData.data.A(SystemStrings.str_actorSequenceOnFinish, (object)actorData.myActorSequenceOnFinish);
+                workerData.data.Put(SystemStrings.str_actorSequenceOnWork, (object)actorData.myActorSequence);
+                workerData.data.Put(SystemStrings.str_actorSequenceOnFinish, (object)actorData.myActorSequenceOnFinish);
                 float currentSequenceFPS = animator.getCurrentSequenceFPS();
                 // Slows the animation by the same factor that lengthens the work time. The
                 // original FPS is stored so it can be restored when the work stops.
-                animator.setCurrentSequenceFPS((int)(currentSequenceFPS / meWorkComponent.bnx.Invoke()));
+                animator.setCurrentSequenceFPS((int)(currentSequenceFPS / meWorkComponent.myJobSpeed.Invoke()));
                 // Clearing the process state makes the tick fall into the timed work branch.
-                workerData.data.b(SystemStrings.str_workingProcess);
-                workerData.data.A(str_originalWorkFPS, (object)currentSequenceFPS);
+                workerData.data.Remove(SystemStrings.str_workingProcess);
+                workerData.data.Put(str_originalWorkFPS, (object)currentSequenceFPS);
 
                 // Possibly rotate the actor/target towards each other.
                 rotateActorAndTarget(
@@ -199,21 +199,21 @@ namespace Serialization.Values
             {
                 return ni.ai.b3.NodeResult.Running;
             }
-            Str str1 = (Str)workerData.data.B(SystemStrings.str_workingProcess);
+            Str str1 = (Str)workerData.data.Get(SystemStrings.str_workingProcess);
             // If the work is being stopped...
             if ((object)str1 == (object)SystemStrings.str_stopping)
             {
                 // Waits for the animator to leave the work sequence before FPS is restored and the
                 // state is marked stopped.
-                if ((object)animator.getCurrentSequenceName(true) != workerData.data.B(SystemStrings.str_actorSequenceOnWork))
+                if ((object)animator.getCurrentSequenceName(true) != workerData.data.Get(SystemStrings.str_actorSequenceOnWork))
                 {
-                    if (workerData.data.a(str_originalWorkFPS))
+                    if (workerData.data.ContainsKey(str_originalWorkFPS))
                     {
-                        targetData.data.A(actorRole, null);
-                        animator.setCurrentSequenceFPS(TypeConvert.asInt(workerData.data.B(str_originalWorkFPS)));
-                        workerData.data.b(str_originalWorkFPS);
+                        targetData.data.Put(actorRole, null);
+                        animator.setCurrentSequenceFPS(TypeConvert.asInt(workerData.data.Get(str_originalWorkFPS)));
+                        workerData.data.Remove(str_originalWorkFPS);
                     }
-                    workerData.data.A(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
+                    workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
                 }
                 return ni.ai.b3.NodeResult.Running;
             }
@@ -224,7 +224,7 @@ namespace Serialization.Values
                 {
                     return ni.ai.b3.NodeResult.Success;
                 }
-                targetData.data.b(SystemStrings.str_acceptedForWork);
+                targetData.data.Remove(SystemStrings.str_acceptedForWork);
                 removeProgressBar(targetData);
 
                 GameContext.Events.fireEvent(new WorkCompletedEvent(entity));
@@ -239,16 +239,16 @@ namespace Serialization.Values
                 // 0 is used to find the dot name.
                 for (int index = 0; index < evtActorWorkFeature.getActorRoles().Count; ++index)
                 {
-                    myDots.b();
+                    myDots.Clear();
                     DotRegistry.LoadDotsByName(
                         (EntityBase)entity,
                         evtActorWorkFeature.getActorData(evtActorWorkFeature.getActorRoles()[index], 0).myInteractionDot,
                         myDots);
 
-                    DotRegistry dotRegistry = entity.a<DotRegistry>(DotRegistry.TypeIndex);
-                    for (int dotIndex = 0; dotIndex < myDots.A(); ++dotIndex)
+                    DotRegistry dotRegistry = entity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
+                    for (int dotIndex = 0; dotIndex < myDots.GetCount(); ++dotIndex)
                     {
-                        dotRegistry.EnableDot(myDots.b(dotIndex).myId);
+                        dotRegistry.EnableDot(myDots.GetAt(dotIndex).myId);
                     }
                 }
 
@@ -261,8 +261,8 @@ namespace Serialization.Values
                     // a spray. The z offset of -300 draws the particles in front of the target.
                     featureBase.doActions(entity, new Callback(() =>
                     {
-                        TransformComponent entityTransform = entity.a<TransformComponent>(TransformComponent.bmo);
-                        ParticlesIndex particlesIndex = entity.a<ParticlesIndex>(ParticlesIndex.TypeIndex);
+                        TransformComponent entityTransform = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+                        ParticlesIndex particlesIndex = entity.GetComponent<ParticlesIndex>(ParticlesIndex.TypeIndex);
                         if (particlesIndex != null)
                         {
                             ParticlesObject particles = particlesIndex.GetParticles(SystemStrings.str_workCompleted);
@@ -275,7 +275,7 @@ namespace Serialization.Values
                                 particles.stop();
                                 particles.play();
                             }
-                            Vector3 position = entityTransform.b().transform.position;
+                            Vector3 position = entityTransform.getBaseObject().transform.position;
                             particles.transform.position = new Vector3(position.x, position.y, position.z - 300f);
                         }
                     }));
@@ -290,10 +290,10 @@ namespace Serialization.Values
                 if (evtReturnedFeature != null)
                 {
                     // Stored on the worker so a later step can apply the returned-to-base feature.
-                    workerData.data.a(SystemStrings.str_returnedToBase, (object)evtReturnedFeature);
+                    workerData.data.Put(SystemStrings.str_returnedToBase, (object)evtReturnedFeature);
                 }
 
-                workerData.data.b(SystemStrings.str_workPercentage);
+                workerData.data.Remove(SystemStrings.str_workPercentage);
                 GameContext.Events.fireEvent(new FinishWorkOnItemEvent(entity));
                 // And we are done!
                 return ni.ai.b3.NodeResult.Success;
@@ -301,8 +301,8 @@ namespace Serialization.Values
             else
             {
                 // If we are in the main work process stage...
-                object obj1 = targetData.data.B(SystemStrings.str_workPercentage);
-                object obj2 = targetData.data.B(str_lastTimeSnapshot);
+                object obj1 = targetData.data.Get(SystemStrings.str_workPercentage);
+                object obj2 = targetData.data.Get(str_lastTimeSnapshot);
                 float num1;
                 if (obj1 == null)
                 {
@@ -325,34 +325,34 @@ namespace Serialization.Values
                     if (me2.IntValue == evtActorWorkFeature.getTotalActorsCount())
                     {
                         float percentageNow = 1f - currentWorkersDuration / evtEntityDuration;
-                        targetData.data.A(SystemStrings.str_workPercentage, (object)percentageNow);
-                        targetData.data.A(str_lastTimeSnapshot, (object)realTimeSnapshot);
+                        targetData.data.Put(SystemStrings.str_workPercentage, (object)percentageNow);
+                        targetData.data.Put(str_lastTimeSnapshot, (object)realTimeSnapshot);
                         updateProgressBarState(targetData, percentageNow);
                     }
                     return ni.ai.b3.NodeResult.Running;
                 }
                 // Entering the stopping state before the stop request means later ticks no longer
                 // run the timer.
-                workerData.data.A(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopping);
+                workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopping);
                 if (evtActorWorkFeature.mySoundDuringAction)
                 {
                     PlaySoundAction.stopAudioSource(me, evtActorWorkFeature.mySoundLabel);
                 }
 
-                StopHandlerComponent stopHandler = me.a<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent stopHandler = me.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 // When the stop finishes, this restores the original FPS if it is still stored and
                 // clears the role counter. It then marks the worker stopped, which lets the
                 // completion branch run.
                 stopHandler.StopWithCallback(new Callback(() =>
                 {
-                    if (workerData.data.a(str_originalWorkFPS))
+                    if (workerData.data.ContainsKey(str_originalWorkFPS))
                     {
-                        targetData.data.A(actorRole, null);
-                        animator.setCurrentSequenceFPS(TypeConvert.asInt(workerData.data.B(str_originalWorkFPS)));
-                        workerData.data.b(str_originalWorkFPS);
+                        targetData.data.Put(actorRole, null);
+                        animator.setCurrentSequenceFPS(TypeConvert.asInt(workerData.data.Get(str_originalWorkFPS)));
+                        workerData.data.Remove(str_originalWorkFPS);
                     }
                     stopHandler.RequestStop();
-                    workerData.data.A(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
+                    workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
                 }));
                 return ni.ai.b3.NodeResult.Running;
             }
@@ -364,20 +364,20 @@ namespace Serialization.Values
         /// </summary>
         private ni.ai.b3.NodeResult checkMoveTowardsWorkPlace(Entity e, Blackboard blackboard, ni.ai.b3.NodeResult result = ni.ai.b3.NodeResult.Running)
         {
-            WorkDataComponent myWorkingComponent = e.a<WorkDataComponent>(WorkDataComponent.TypeId);
-            WorkComponent workComponent = e.a<WorkComponent>(WorkComponent.bns);
-            AddEntityToQueueEvent evt = workComponent.bnt;
+            WorkDataComponent myWorkingComponent = e.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkComponent workComponent = e.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
+            AddEntityToQueueEvent evt = workComponent.workRequest;
             Entity evtSelf = evt.myEntity;
-            Str str1 = (Str)myWorkingComponent.data.B(SystemStrings.str_workingProcess);
+            Str str1 = (Str)myWorkingComponent.data.Get(SystemStrings.str_workingProcess);
             if ((object)str1 != (object)SystemStrings.str_arrived)
             {
                 // If this is the first time we are checking, inform listeners of the arrival event.
                 GameContext.Events.fireEvent(new WorkerArrivedEvent(e, evtSelf, blackboard));
-                myWorkingComponent.data.A(SystemStrings.str_workingProcess, (object)SystemStrings.str_arrived);
+                myWorkingComponent.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_arrived);
             }
-            if (workComponent.bnw)
+            if (workComponent.workCanceled)
             {
-                myWorkingComponent.data.b(SystemStrings.str_workingProcess);
+                myWorkingComponent.data.Remove(SystemStrings.str_workingProcess);
                 return ni.ai.b3.NodeResult.Success;
             }
             return ni.ai.b3.NodeResult.Running;
@@ -388,7 +388,7 @@ namespace Serialization.Values
         /// </summary>
         public override ni.ai.b3.NodeResult doJob(Entity me, Blackboard blackboard, ni.ai.b3.NodeResult result = ni.ai.b3.NodeResult.Running)
         {
-            AddEntityToQueueEvent evt = me.a<WorkComponent>(WorkComponent.bns).bnt;
+            AddEntityToQueueEvent evt = me.GetComponent<WorkComponent>(WorkComponent.TypeIndex).workRequest;
             if (evt.myIsActorWorkFeature)
             {
                 return processWork(me, blackboard, result);
@@ -416,19 +416,19 @@ namespace Serialization.Values
         /// </summary>
         private static void removeProgressBar(WorkDataComponent cityData)
         {
-            ProgressBarControl progressBarControl = cityData.data.B(str_conquerProgressBar) as ProgressBarControl;
+            ProgressBarControl progressBarControl = cityData.data.Get(str_conquerProgressBar) as ProgressBarControl;
             if (progressBarControl != null)
             {
                 myActiveProgressBarControls.Remove(progressBarControl);
                 progressBarControl.setActive(false);
                 ProgressBarControl.pushToPool(progressBarControl);
-                cityData.data.b(str_conquerProgressBar);
+                cityData.data.Remove(str_conquerProgressBar);
             }
         }
 
         public static ProgressBarControl GetProgressBar(WorkDataComponent cityData)
         {
-            return cityData.data.B(str_conquerProgressBar) as ProgressBarControl;
+            return cityData.data.Get(str_conquerProgressBar) as ProgressBarControl;
         }
 
         public static void AssignProgressBar(EntityBase city, ProgressBarControl progressBar)
@@ -451,16 +451,16 @@ namespace Serialization.Values
             ProgressBarControl fromPool = ProgressBarControl.getFromPool("UnitWorkProgressBarControl");
             myActiveProgressBarControls.Add(fromPool);
             fromPool.setActive(true);
-            citySelfWorkComponent.data.A(str_conquerProgressBar, (object)fromPool);
+            citySelfWorkComponent.data.Put(str_conquerProgressBar, (object)fromPool);
 
-            TransformComponent cityTransformComponent = city.a<TransformComponent>(TransformComponent.bmo);
+            TransformComponent cityTransformComponent = city.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             // Places the bar 0.08 above the top of the animation frame. The x and y values are
             // rounded to 2 digits, and z sits in front of the grid layer, shifted by the bar's own
             // zIndex.
             float iconY = cityAnimationState.meshAnimator.getFrameTopY(cityTransformComponent) + 0.08f;
             LevelObject level = LevelObject.getLevelObject();
             fromPool.transform.position = new Vector3(
-                NIMathUtils.roundXdigits(cityTransformComponent.bmx, 2),
+                NIMathUtils.roundXdigits(cityTransformComponent.x, 2),
                 NIMathUtils.roundXdigits(iconY, 2),
                 level.getGridLayer().transform.position.z - 90.0f - fromPool.zIndex);
         }

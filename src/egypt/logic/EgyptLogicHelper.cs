@@ -8,8 +8,6 @@ using egypt.ui;
 using ni.utils.math;
 using ni.utils.str;
 using ni.utils;
-using ni.game.scene;
-using ni.game.logic.components;
 using System;
 using UnityEngine.UI;
 using UnityEngine;
@@ -177,7 +175,7 @@ namespace egypt.logic
 		{
 			// Progress flags are keyed by gameplay mode, so each mode keeps its own exploration,
 			// gift and points state.
-			return GameContext.Stats.isFlagEnabled(GameContext.GetCurrentGameplayMode() + "_SCIENCE_EXPLORED_" + itemNum);
+			return GameContext.Stats.getBool(GameContext.GetCurrentGameplayMode() + "_SCIENCE_EXPLORED_" + itemNum);
 		}
 
 		private static Str[] myWorkerIdleSequences = new Str[]{ SystemStrings.str_idle0, SystemStrings.str_idle1, Str.create("work5") };
@@ -205,12 +203,12 @@ namespace egypt.logic
 		{
 			// Found state, used by OpenGiftAction to skip a gift, is a stats flag and is separate
 			// from the "pharaongift" logic variable.
-			return GameContext.Stats.enabledFlags(GameContext.GetCurrentGameplayMode() + "_GIFT_FOUND_" + giftIndexString, false);
+			return GameContext.Stats.getBool(GameContext.GetCurrentGameplayMode() + "_GIFT_FOUND_" + giftIndexString, false);
 		}
 
 		public static void setGiftFound(string giftIndexString)
 		{
-			GameContext.Stats.setFlag(GameContext.GetCurrentGameplayMode() + "_GIFT_FOUND_" + giftIndexString, true);
+			GameContext.Stats.setBool(GameContext.GetCurrentGameplayMode() + "_GIFT_FOUND_" + giftIndexString, true);
 		}
 
 		/// <summary>
@@ -218,18 +216,18 @@ namespace egypt.logic
 		/// </summary>
 		public static bool isGiftShown(int giftIndex)
 		{
-			return GameContext.Stats.enabledFlags(GameContext.GetCurrentGameplayMode() + "_GIFT_SHOWN_" + giftIndex, false);
+			return GameContext.Stats.getBool(GameContext.GetCurrentGameplayMode() + "_GIFT_SHOWN_" + giftIndex, false);
 		}
 		
 		public static void setGiftShown(int giftIndex)
 		{
-			GameContext.Stats.setFlag(GameContext.GetCurrentGameplayMode() + "_GIFT_SHOWN_" + giftIndex, true);
+			GameContext.Stats.setBool(GameContext.GetCurrentGameplayMode() + "_GIFT_SHOWN_" + giftIndex, true);
 		}
 
 		public static void setTotalCoinsText (TextObjectTMP textObject)
 		{
 			if (textObject != null) {
-				int scienceTotalCoins = GameContext.Stats.getFlag (GameContext.GetCurrentGameplayMode() +
+				int scienceTotalCoins = GameContext.Stats.getInt (GameContext.GetCurrentGameplayMode() +
 					"_SCIENCE_POINTS");
 				textObject.setTextAsIs (StringUtils.formatInt (scienceTotalCoins));
 			}

@@ -93,7 +93,7 @@ namespace egypt.ui
                     case "levelCompleted":
                         // Deferred to the next tick so the hide does not run inside event
                         // dispatch.
-                        GameContext.PrimaryTicker.register(0, () => cancelShow(), "CancelShowAchieveFoundWindowJob");
+                        GameContext.PrimaryTicker.Add(0, () => cancelShow(), "CancelShowAchieveFoundWindowJob");
                         break;
                 }
             });
@@ -126,7 +126,7 @@ namespace egypt.ui
             {
                 // Polls every 2500 ms. Each poll shows the next achievement only while no popup,
                 // player control lock or tutorial is active, and stops once the queue is empty.
-                myShowQueueJob = GameContext.SecondaryTicker.register(2500, () =>
+                myShowQueueJob = GameContext.SecondaryTicker.Add(2500, () =>
                 {
                     if (!isWindowShown && !ClickBlocker.isPlayerControlActive() && !TutorialManager.isTutorialActive())
                     {
@@ -147,7 +147,7 @@ namespace egypt.ui
 
         private void destroyShowJob()
         {
-            GameContext.SecondaryTicker.cancel(myShowQueueJob);
+            GameContext.SecondaryTicker.Cancel(myShowQueueJob);
             myShowQueueJob = null;
         }
 
@@ -155,7 +155,7 @@ namespace egypt.ui
         {
             // Starts at 0.6 scale to match the first tween's start value.
             transform.localScale = new Vector3(0.6f, 0.6f, transform.localScale.z);
-            PositionUtils.setTopLayer(transform, -0.3f);
+            PositionUtils.SetLocalPositionY(transform, -0.3f);
             if(myTween1 == null)
             {
                 
@@ -167,7 +167,7 @@ namespace egypt.ui
                         0.5f,
                         0.6f,
                         1.06f,
-                        EaseCurves.InQuart,
+                        EaseCurves.EaseIn,
 
                         delegate (object value)
                         {
@@ -182,7 +182,7 @@ namespace egypt.ui
                         0.1f,
                         1.06f,
                         1f,
-                        EaseCurves3.Linear,
+                        EaseCurves3.Calculate,
 
                         delegate (object value)
                         {
@@ -196,7 +196,7 @@ namespace egypt.ui
                 myTween1 = new TweenSequence(sequence, false);
             }
 
-            myTween1.play();
+            myTween1.Reset();
 
             TweenManager.Add(myTween1);
 
@@ -217,7 +217,7 @@ namespace egypt.ui
                     false
                 );
             }
-            myTween2.play();
+            myTween2.Reset();
             TweenManager.Add(myTween2);
 
             if(myClickToContinueTextTween == null)
@@ -230,7 +230,7 @@ namespace egypt.ui
 
             // Delays click-to-close so the popup can't be dismissed by a click in flight. The
             // listener is created once, then re-enabled on later shows.
-            myStartClickListenerJob = GameContext.PrimaryTicker.register(AppConfig.TimeToShowAchieveFoundPopup(), delegate
+            myStartClickListenerJob = GameContext.PrimaryTicker.Add(AppConfig.TimeToShowAchieveFoundPopup, delegate
             {
                 if (myClickEventListenerHolder == null)
                 {
@@ -266,7 +266,7 @@ namespace egypt.ui
             }
 
             // Cancels a pending arm if the window hides before the delay ends.
-            GameContext.PrimaryTicker.cancel(myStartClickListenerJob);
+            GameContext.PrimaryTicker.Cancel(myStartClickListenerJob);
             
             if(myClickEventListenerHolder != null)
             {

@@ -74,13 +74,13 @@ namespace egypt.ui
 
                     float totalHeight = lineHeight1 + lineHeight2 + lineSpacing;
                     
-                    textName.transform.localPosition = PositionUtils.setY(textName.transform.localPosition, totalHeight / 2 - lineHeight1);
-                    textDesc.transform.localPosition = PositionUtils.setY(textDesc.transform.localPosition, -totalHeight / 2 + lineHeight2);
+                    textName.transform.localPosition = PositionUtils.WithY(textName.transform.localPosition, totalHeight / 2 - lineHeight1);
+                    textDesc.transform.localPosition = PositionUtils.WithY(textDesc.transform.localPosition, -totalHeight / 2 + lineHeight2);
                     
                     // The transform data component is given the same Y as the transform, so a
                     // later layout pass from it keeps the centred positions.
-                    textName.TransformDataComponent.posY = totalHeight / 2 - lineHeight1;
-                    textDesc.TransformDataComponent.posY = -totalHeight / 2 + lineHeight2;
+                    textName.TransformDataComponent.y = totalHeight / 2 - lineHeight1;
+                    textDesc.TransformDataComponent.y = -totalHeight / 2 + lineHeight2;
 
                     if (logo != null)
                     {

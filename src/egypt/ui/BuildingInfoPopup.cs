@@ -8,7 +8,6 @@ using ni.game.logic;
 using ni.ui;
 using ni.utils.str;
 using ni.utils.calc;
-using ni.game.windows;
 using UnityEngine;
 using System.Collections.Generic;
 using ni.utils.math;
@@ -93,7 +92,7 @@ namespace egypt.ui
 		void destroyShowJob()
 		{
             // The show job is static, so destroying any instance cancels it for all instances.
-            GameContext.SecondaryTicker.cancelJob(myShowQueueJob);
+            GameContext.SecondaryTicker.Cancel(myShowQueueJob);
             myShowQueueJob = null;
 		}
 
@@ -123,18 +122,18 @@ namespace egypt.ui
 
 			if (myTween1 == null)
 				myTween1 = new TweenSequence(new Tween[] {
-												new FloatTween(0.5f, 0.6f, 1.06f, EaseCurves.easeOutQuart, delegate(object value)
+												new FloatTween(0.5f, 0.6f, 1.06f, EaseCurves.EaseOut, delegate(object value)
 												{
 													float tweenValue = (float)value;
 													transform.localScale = new Vector3(tweenValue, tweenValue, transform.localScale.z);
 												}, false),
-												new FloatTween(0.1f, 1.06f, 1, EaseCurves3.easeInQuad, delegate (object value)
+												new FloatTween(0.1f, 1.06f, 1, EaseCurves3.Calculate, delegate (object value)
 												{
 													float tweenValue = (float)value;
 													transform.localScale = new Vector3(tweenValue, tweenValue, transform.localScale.z);
 												}, false)
 											}, false);
-			myTween1.play();
+			myTween1.Reset();
 
 			TweenManager.Add(myTween1);
 
@@ -145,7 +144,7 @@ namespace egypt.ui
 						// is shown.
 						transform.localPosition = new Vector3(myPositionOffset.x, myPositionOffset.y + (float)value, myPositionOffset.z);
 					}, false);
-			myTween2.play();
+			myTween2.Reset();
 
 			TweenManager.Add(myTween2);
 
@@ -221,7 +220,7 @@ namespace egypt.ui
 								resourceItems.Add(getResourceItem(EgyptStrings.str_gold, value));
 
 								if (upgradeTime > 0)
-									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
+									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.Localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
 							}
 
 							showResourceItems(resourceItems, i - 1);
@@ -262,7 +261,7 @@ namespace egypt.ui
 								// Column 0 is the base building, so a build time is shown only for
 								// upgrade columns.
 								if (i > 0 && upgradeTime > 0)
-									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
+									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.Localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
 							}
 							baseValue = GameContext.GameLogic.tryGetVariable(Str.create("item_food_" + objName + "_" + i));
 							if (baseValue != null)
@@ -272,7 +271,7 @@ namespace egypt.ui
 								resourceItems.Add(getResourceItem(EgyptStrings.str_food, value));
 
 								if (i > 0 && upgradeTime > 0)
-									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
+									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.Localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
 							}
 							baseValue = GameContext.GameLogic.tryGetVariable(Str.create("item_stone_" + objName + "_" + i));
 							if (baseValue != null)
@@ -282,7 +281,7 @@ namespace egypt.ui
 								resourceItems.Add(getResourceItem(EgyptStrings.str_stone, value));
 
 								if (i > 0 && upgradeTime > 0)
-									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
+									resourceItems.Add(getResourceItem(null, StringUtils.formatInt(upgradeTime / 1000) + GameContext.Platform.Localize(EgyptStrings.str_secondsKey), EgyptStrings.str_sourcesico4));
 							}
 
 							showResourceItems(resourceItems, i);

@@ -149,10 +149,10 @@ namespace egypt.ui
 		private bool myIsShowEnabled;
 		private bool myListenEvents;
 
-		protected int levelInfoPopupHideTimeout => AppConfig.LevelInfoPopupHideTimeout();
-		protected int levelInfoPopupShowTimeout => AppConfig.LevelInfoPopupShowTimeout();
-		protected int levelInfoPopupUpdateTime => AppConfig.LevelInfoPopupUpdateTime();
-		protected int levelInfoPopupOffsetY => AppConfig.LevelInfoPopupOffsetY();
+		protected int levelInfoPopupHideTimeout => AppConfig.LevelInfoPopupHideTimeout;
+		protected int levelInfoPopupShowTimeout => AppConfig.LevelInfoPopupShowTimeout;
+		protected int levelInfoPopupUpdateTime => AppConfig.LevelInfoPopupUpdateTime;
+		protected int levelInfoPopupOffsetY => AppConfig.LevelInfoPopupOffsetY;
 
 		public LevelInfoPopupType myType;
 		private static Str strSpot = Str.create("spot");
@@ -203,7 +203,7 @@ namespace egypt.ui
 				// The Y extent of the frame AABB is used as half the entity's height. The popup
 				// goes above the entity's top, or below its bottom when the gap to the camera's
 				// top edge is under 0.4.
-				float entityRadius = transformDataComponent.getMV3DProxy().calculateFrameAABB().extents.y;
+				float entityRadius = transformDataComponent.getBaseObject().calculateFrameAABB().extents.y;
 				float entityBottom = pos.y - entityRadius;
 
 				float newY;
@@ -224,7 +224,7 @@ namespace egypt.ui
 													  clampY(newY),
 													  this.transform.position.z);
 
-				TransformDataComponent.clampPosition(this.transform.localPosition);
+				TransformDataComponent.setPosition(this.transform.localPosition);
 			}
 		}
 
@@ -315,9 +315,9 @@ namespace egypt.ui
 				if (actorWorkFeature != null)
 				{
 					WorkDataComponent descriptionsComponent = myLastEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
-					if (descriptionsComponent != null && descriptionsComponent.data.getDescription(SystemStrings.str_descriptionText) != null)
+					if (descriptionsComponent != null && descriptionsComponent.data.Get(SystemStrings.str_descriptionText) != null)
 					{
-						myDescription = ((Str) descriptionsComponent.data.getDescription(SystemStrings.str_descriptionText)).String;
+						myDescription = ((Str) descriptionsComponent.data.Get(SystemStrings.str_descriptionText)).String;
 					}
 					else
 					{
@@ -603,7 +603,7 @@ namespace egypt.ui
 
 			FormattedLine line2 = getLine(lineIndex);
 			line2.addIcon(value);
-			string timeWordLocale = GameContext.Platform.localize(str_timeWordLocale);
+			string timeWordLocale = GameContext.Platform.Localize(str_timeWordLocale);
 			string addText;
 			// Example: 5 gold every 10 s plus 1 item every 30 s gives "5 (10 <seconds>) + 1 (30
 			// <seconds>)".
@@ -876,7 +876,7 @@ namespace egypt.ui
 
 			listenEvents<CheckMarkEvent>(delegate(CheckMarkEvent evt)
 			{
-				if (myListenEvents && myLastEntity == evt.targetEntity.E())
+				if (myListenEvents && myLastEntity == evt.targetEntity.getEntity())
 				{
 					hidePopup(true);
 				}
@@ -884,7 +884,7 @@ namespace egypt.ui
 
 			listenEvents<EntityHoverLeaveEvent>(delegate(EntityHoverLeaveEvent evt)
 			{
-				if (myListenEvents && evt.entity != null && myLastEntity == evt.entity.E())
+				if (myListenEvents && evt.entity != null && myLastEntity == evt.entity.getEntity())
 				{
 					hidePopup(false);
 				}
@@ -892,7 +892,7 @@ namespace egypt.ui
 
 			listenEvents<EntityBindActionEvent>(delegate(EntityBindActionEvent evt)
 			{
-				if (myListenEvents && !evt.myIsBind && myLastEntity == evt.myEntity.E())
+				if (myListenEvents && !evt.myIsBind && myLastEntity == evt.myEntity.getEntity())
 				{
 					hidePopup(true);
 				}
@@ -900,7 +900,7 @@ namespace egypt.ui
 
 			listenEvents<EntityDestroyedEvent>(delegate(EntityDestroyedEvent evt)
 			{
-				if (myListenEvents && myLastEntity == evt.entity)
+				if (myListenEvents && myLastEntity == evt.destroyedEntity)
 				{
 					hidePopup(true);
 				}
@@ -908,7 +908,7 @@ namespace egypt.ui
 
 			listenEvents<EntityShowHideEvent>(delegate(EntityShowHideEvent evt)
 			{
-				if (myListenEvents && myLastEntity == evt.myEntity.E())
+				if (myListenEvents && myLastEntity == evt.myEntity.getEntity())
 				{
 					hidePopup(true);
 				}
@@ -930,7 +930,7 @@ namespace egypt.ui
 			{
 				if (!UnitWorkQueue.isEntityMarked(evt.myEntity))
 				{
-					if (myListenEvents && myLastEntity == evt.myEntity.E())
+					if (myListenEvents && myLastEntity == evt.myEntity.getEntity())
 					{
 						setPopupType();
 					}
@@ -976,10 +976,10 @@ namespace egypt.ui
 		{
 			if (myFunctionJobTryUpdate != null)
 			{
-				GameContext.PrimaryTicker.removeJob(myFunctionJobTryUpdate);
+				GameContext.PrimaryTicker.Cancel(myFunctionJobTryUpdate);
 				myFunctionJobTryUpdate = null;
 			}
-			myFunctionJobTryUpdate = GameContext.PrimaryTicker.addJob(100, delegate
+			myFunctionJobTryUpdate = GameContext.PrimaryTicker.Add(100, delegate
 			{
 				if (isActive())
 				{
@@ -989,7 +989,7 @@ namespace egypt.ui
 					updatePopupInfo();
 				}
 
-				GameContext.PrimaryTicker.removeJob(myFunctionJobTryUpdate);
+				GameContext.PrimaryTicker.Cancel(myFunctionJobTryUpdate);
 				myFunctionJobTryUpdate = null;
 			}, "123", true, 0);
 		}
@@ -1217,7 +1217,7 @@ namespace egypt.ui
 			myLastEntity = entity;
 			myPopupTiming.queueShowPopup(delegate
 			{
-				myUpdateInfoPopupJob = GameContext.SecondaryTicker.addJob(levelInfoPopupUpdateTime, infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
+				myUpdateInfoPopupJob = GameContext.SecondaryTicker.Add(levelInfoPopupUpdateTime, infoPopupUpdater, "UpdateInfoPopupJob", true, 0);
 
 				updatePopupInfo();
 				showNow();
@@ -1233,7 +1233,7 @@ namespace egypt.ui
 		{
 			if (myUpdateInfoPopupJob != null)
 			{
-				GameContext.SecondaryTicker.removeJob(myUpdateInfoPopupJob);
+				GameContext.SecondaryTicker.Cancel(myUpdateInfoPopupJob);
 				myUpdateInfoPopupJob = null;
 			}
 		}
@@ -1270,7 +1270,7 @@ namespace egypt.ui
 			TransformComponent component = myLastEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 			if (component != null)
 			{
-				return component.getMV3DProxy().transform.position;
+				return component.getBaseObject().transform.position;
 			}
 
 			return Vector3.zero;

@@ -15,7 +15,6 @@ using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.logic;
 using ni.serialization;
-using ni.stat;
 using ni.ui;
 using ni.utils.calc;
 using ni.utils.math;
@@ -140,7 +139,7 @@ namespace egypt.ui
             if (myMapInfoPopup == null)
             {
                 myMapInfoPopup = BaseObject.createObject<MapInfoPopup>();
-                myMapInfoPopup.initialize(AppConfig.MapInfoPopupShowTimeout(), AppConfig.MapInfoPopupHideTimeout(), 0.25f);
+                myMapInfoPopup.initialize(AppConfig.MapInfoPopupShowTimeout, AppConfig.MapInfoPopupHideTimeout, 0.25f);
                 GameContext.AddRootChild(myMapInfoPopup);
             }
             // Hide immediately, since the popup may still be showing from a previous map window.
@@ -149,7 +148,7 @@ namespace egypt.ui
             if (myBonusButtonInfoPopup == null)
             {
                 myBonusButtonInfoPopup = BaseObject.createObject<BonusButtonInfoPopup>();
-                myBonusButtonInfoPopup.initialize(AppConfig.MapInfoPopupShowTimeout(), AppConfig.MapInfoPopupHideTimeout(), 0.25f);
+                myBonusButtonInfoPopup.initialize(AppConfig.MapInfoPopupShowTimeout, AppConfig.MapInfoPopupHideTimeout, 0.25f);
                 GameContext.AddRootChild(myBonusButtonInfoPopup);
             }
             myBonusButtonInfoPopup.hidePopup(true);            
@@ -158,7 +157,7 @@ namespace egypt.ui
             
             initBack();
             
-            string infoText = GameContext.Platform.getPhrase(PASSED_LEVELS);
+            string infoText = GameContext.Platform.Localize(PASSED_LEVELS);
             // Total shown is the extra-mode level count when extra mode is on, else the normal
             // level count.
             infoText = string.Format(infoText, StringUtils.formatAsInt(LogicHelper.getPassedLevelsCount()), (LogicHelper.isExtraMode()
@@ -306,9 +305,9 @@ namespace egypt.ui
             });
             
             // The map music scene is not restarted when coming from the lobby.
-            if (GameContext.Stats.getOption("LAST_MAP_ENTER_ACTION") != "GOTO_MAP_FROM_LOBBY")
+            if (GameContext.Stats.getString("LAST_MAP_ENTER_ACTION") != "GOTO_MAP_FROM_LOBBY")
             {
-                GameContext.SceneRouter.play("map_play", false, 8, false);
+                GameContext.SceneRouter.playSound("map_play", false, 8, false);
             }
             
             myPharaonMeshAnimatorObject = getChildByName<MeshAnimatorObject>("pharaoh");
@@ -331,7 +330,7 @@ namespace egypt.ui
                 return true;
             }
             
-            return LogicHelper.getFirstNotPassedLevel() >= AppConfig.ScienceAvailableFromLevel();
+            return LogicHelper.getFirstNotPassedLevel() >= AppConfig.ScienceAvailableFromLevel;
         }
         
         private bool isGiftsAvailable()
@@ -341,7 +340,7 @@ namespace egypt.ui
                 return true;
             }
             
-            return LogicHelper.getFirstNotPassedLevel() >= AppConfig.GiftsAvailableFromLevel();
+            return LogicHelper.getFirstNotPassedLevel() >= AppConfig.GiftsAvailableFromLevel;
         }
 
         private MeshAnimatorObject myPharaonMeshAnimatorObject = null;
@@ -388,18 +387,18 @@ namespace egypt.ui
 				if (levelNum == levelToPlay)
 				{
 					//Выделяем полем
-					GameContext.PrimaryTicker.schedule(0, delegate
+					GameContext.PrimaryTicker.Add(0, delegate
 					                                                               {
 					                                                                   EntityBase highLightMesh = new MeshAnimatorSerializer(str_highlightName, SystemStrings.str_idle0).createEntity(null);
-					                                                                   TransformComponent highLightTransform = highLightMesh.getComponent<TransformComponent>(TransformComponent.NAME);
-					                                                                   StopHandlerComponent stopHandlerComponent = highLightMesh.getComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
+					                                                                   TransformComponent highLightTransform = highLightMesh.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+					                                                                   StopHandlerComponent stopHandlerComponent = highLightMesh.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 					                                                                   stopHandlerComponent.isForced = false;
 					
 					                                                                   TransformComponent buttonTransform = b.TransformDataComponent;
 					                                                                   // Attached to the map, not the button, so it scrolls
 					                                                                   // with the map; it sits just under the button (y -
 					                                                                   // 0.6) and slightly behind it (z + 0.001).
-					                                                                   myBackMap.addChild(highLightTransform.getKernel(), new Vector3(buttonTransform.x - 0.02f, buttonTransform.y - 0.6f, buttonTransform.z + 0.001f));
+					                                                                   myBackMap.addChild(highLightTransform.getBaseObject(), new Vector3(buttonTransform.x - 0.02f, buttonTransform.y - 0.6f, buttonTransform.z + 0.001f));
 					                                                                   highLightTransform.setScale(1f, 0.6f);
 					                                                               }, "highlight button");
 				}
@@ -499,7 +498,7 @@ namespace egypt.ui
                             var myMeshAnimator = myGiftsButton.myMeshAnimator;
                             myGiftsButtonBlinkingTween = EffectFactory.GlowEffect(myMeshAnimator, false);
                         }
-                        myGiftsButtonBlinkingTween.startTween();
+                        myGiftsButtonBlinkingTween.Reset();
                         TweenManager.Add(myGiftsButtonBlinkingTween);
                         // Destroy handlers are added on every activation; destroying the tween
                         // more than once is left to LogicHelper.
@@ -525,7 +524,7 @@ namespace egypt.ui
                         var myMeshAnimator = myPlayButton.myMeshAnimator;
                         myPlayButtonBlinkingTween = EffectFactory.GlowEffect(myMeshAnimator, false);
                     }
-                    myPlayButtonBlinkingTween.startTween();
+                    myPlayButtonBlinkingTween.Reset();
                     TweenManager.Add(myPlayButtonBlinkingTween);
                     myPlayButton.addDestroyHandler(() =>
                     {
@@ -627,7 +626,7 @@ namespace egypt.ui
 			newX = Mathf.Clamp(newX, -myAvailableBackOffsetX, myAvailableBackOffsetX);
 			newY = Mathf.Clamp(newY, -myAvailableBackOffsetY, myAvailableBackOffsetY);
 			
-			myBackMap.transform.position = PositionUtils.setY(PositionUtils.setX(myBackMap.transform.position, newX), newY);
+			myBackMap.transform.position = PositionUtils.WithY(PositionUtils.WithX(myBackMap.transform.position, newX), newY);
 			
 			// Movement is compared at 0.01-unit precision; (int) truncation means 1.239 and 1.231
 			// both count as 123.

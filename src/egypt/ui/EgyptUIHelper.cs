@@ -97,14 +97,14 @@ namespace egypt.ui
                 var textWidth = System.Math.Max(infoText.getTextWidth() - 5.6f, minPartWidth);
                 backgroundMultiline.setPartWidth(2, textWidth);
                 backgroundMultiline.applyModifications();
-                backgroundMultiline.transform.position = PositionUtils.setX(backgroundMultiline.transform.position, -backgroundMultiline.getWindowWidth()/2);
+                backgroundMultiline.transform.position = PositionUtils.WithX(backgroundMultiline.transform.position, -backgroundMultiline.getWindowWidth()/2);
             }
 
             if (infoText != null)
             {
                 // Reads backgroundMultiline even when it was null above, so the two arguments are
                 // expected together.
-                infoText.transform.localPosition = PositionUtils.setX(infoText.transform.localPosition, backgroundMultiline.getWindowWidth()/2);
+                infoText.transform.localPosition = PositionUtils.WithX(infoText.transform.localPosition, backgroundMultiline.getWindowWidth()/2);
             }
         }
         

@@ -47,8 +47,8 @@ namespace egypt.ui
 				// Popup
 				FaceTutorialPopup popup = GameContext.Windows.openWindow<FaceTutorialPopup>(str_DataWindows_FaceTutorialPopup, WindowType.Tooltip);
 				popup.transform.localRotation = Quaternion.Euler(0f, 0f, 10f);
-				popup.TransformDataComponent.useGlobalBlock = true;
-				popup.TransformDataComponent.setRotationMinZ(10f);
+				popup.TransformDataComponent.isDirty = true;
+				popup.TransformDataComponent.setZAngle(10f);
 				popup.setText(myText);
 
 				// The popup sits 0.7 units plus its own height above the face, and 0.1 units

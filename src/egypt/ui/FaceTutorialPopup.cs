@@ -63,14 +63,14 @@ namespace egypt.ui
 			// The text is centred horizontally in the resized background, and the same value is
 			// stored as the minimum so the transform data keeps it.
 			float x = myMultilineBack.getWindowWidth() / 2f;
-			myText.transform.localPosition = PositionUtils.changeX(myText.transform.localPosition, x);
-			myText.TransformDataComponent.positionMinX = x;
+			myText.transform.localPosition = PositionUtils.WithX(myText.transform.localPosition, x);
+			myText.TransformDataComponent.x = x;
 
 			// Vertically the text is centred and then raised by 0.22; for a background 2 units
 			// high y is -1 + 0.22 = -0.78.
 			float y = -myMultilineBack.getWindowHeight() / 2f + 0.22f;
-			myText.transform.localPosition = PositionUtils.changeY(myText.transform.localPosition, y);
-			myText.TransformDataComponent.positionMinY = y;
+			myText.transform.localPosition = PositionUtils.WithY(myText.transform.localPosition, y);
+			myText.TransformDataComponent.y = y;
 		}
 	}
 }

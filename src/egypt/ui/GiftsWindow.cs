@@ -110,7 +110,7 @@ namespace egypt.ui
 				// The rotation is taken from the icon's original local z position.
 				giftIcon.TransformDataComponent.setEulerRotation(new Vector3(0f, 0f, myGiftIconOriginalPositions[i].z));
 
-				giftIcon.TransformDataComponent.setRotationMinMax();
+				giftIcon.TransformDataComponent.applyTransform();
 
 				int index = i;
 				giftIcon.addOnHoverEnterDelegate(() =>
@@ -153,7 +153,7 @@ namespace egypt.ui
 			if (myGiftsInfoPopup == null)
 			{
 				myGiftsInfoPopup = createObject<MapInfoPopup>();
-				myGiftsInfoPopup.initialize(AppConfig.MapInfoPopupShowTimeout(), AppConfig.MapInfoPopupHideTimeout(), 0.25f);
+				myGiftsInfoPopup.initialize(AppConfig.MapInfoPopupShowTimeout, AppConfig.MapInfoPopupHideTimeout, 0.25f);
 				GameContext.AddRootChild(myGiftsInfoPopup);
 			}
 			myGiftsInfoPopup.hidePopup(true);
@@ -196,7 +196,7 @@ namespace egypt.ui
 				Tween tween = EffectFactory.HopPositionEffect(ma.transform, myGifts[index].transform.position, false, 1.5f);
 				// The gift is marked shown and counted only when the animation ends, so closing
 				// the window mid-flight leaves it unshown.
-				tween.setOnComplete(() =>
+				tween.SetOnComplete(() =>
 				{
 					showGift(index);
 					EgyptLogicHelper.setGiftShown(index);
@@ -214,7 +214,7 @@ namespace egypt.ui
 				// The variable is cleared so the same gift does not fire the click again.
 				GameContext.GameLogic.setVariableValue(evt.varName, 0);
 
-				GameContext.SceneRouter.playSoundImmediate("gift_box", false, 8, false);
+				GameContext.SceneRouter.playSound("gift_box", false, 8, false);
 			});
 
 			addDestroyHandler(onCloseWindow);
@@ -224,7 +224,7 @@ namespace egypt.ui
 
 		private void onCloseWindow()
 		{
-			GameContext.Stats.setVisible(false);
+			GameContext.Stats.Save(false);
 		}
 		
 		private void updateGiftPositions()
@@ -276,10 +276,10 @@ namespace egypt.ui
 			gift.applyConfig();
 			// The stored original position is passed here as Euler angles.
 			gift.TransformDataComponent.setEulerRotation(myGiftIconOriginalPositions[index]);
-			gift.TransformDataComponent.setRotationMinMax(0.25f, 0.25f);
-			gift.TransformDataComponent.setRotationMinMax();
+			gift.TransformDataComponent.setScale(0.25f, 0.25f);
+			gift.TransformDataComponent.applyTransform();
 
-			gift.TransformDataComponent.useGlobalBlock = true;
+			gift.TransformDataComponent.isDirty = true;
 
 			Tween tween = EffectFactory.EntityScaleEffect(gift.getEntity(), 1f, 4f, false, .5f);
 			TweenManager.Add(tween);

@@ -1,26 +1,14 @@
 namespace egypt.ui {
     using Effects;
-    using ni.debug;
     using ni.ui;
     using ni.game.based;
     using ni.events;
     using ni.camera;
-    using ni.game.windows;
     using ni.game.logic;
     using UnityEngine;
     using ni.utils.math;
-    using ni.game.storage.based;
-    using ni.game.storage;
-    using ni.settings;
-    using ni.storage;
-    using ni.game.gameresources.sMessages;
-    using ni.utils.tweens;
-    using ni.game.gameresources.uis;
     using ni.animation;
     using ni.utils.str;
-    using ni.game.worldmap;
-    using ni.game.gameresources.amp;
-    using ni.context;
 
     public class LevelBorder : UIWindowBase {
         private MeshAnimatorObject myBorderLeft;

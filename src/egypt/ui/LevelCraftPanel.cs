@@ -7,23 +7,14 @@ namespace egypt.ui {
     using Effects;
     using Serialization.Values;
     using ni.animation;
-    using ni.controller.commands;
-    using ni.controller.settings.mappings;
     using ni.events;
     using ni.game.based;
     using ni.game.gameresources.events;
-    using ni.game.gameresources.uis;
     using ni.game.logic;
-    using ni.game.windows.craftPanel;
-    using ni.game.windows.utils;
-    using ni.settings;
     using ni.ui;
     using ni.utils.calc;
-    using ni.utils.hints;
     using ni.utils.math;
-    using ni.utils.preload;
     using ni.utils.str;
-    using ni.utils.variable;
     using UnityEngine;
 
     public partial class LevelCraftPanel : UIWindowBase {
@@ -72,13 +63,13 @@ namespace egypt.ui {
                 this.removeSpecialResourceComponent(varName);
                 return;
             }
-            SpecialResourceComponent specialResourceComponent = this.mySpecialResourceComponentsMap.get(varName);
+            SpecialResourceComponent specialResourceComponent = this.mySpecialResourceComponentsMap.Get(varName);
             if (specialResourceComponent == null) {
                 specialResourceComponent = GameContext.Windows.createAsControl<SpecialResourceComponent>("SpecialResourceComponent");
                 specialResourceComponent.loadFromFile(LevelCraftPanel.str_SpecialResourceComponentPath);
                 specialResourceComponent.setIcon(LogicHelper.getIcon2Name(varName), this.isHoverableIcons);
                 specialResourceComponent.setVarName(varName);
-                this.mySpecialResourceComponentsMap.put(varName, specialResourceComponent);
+                this.mySpecialResourceComponentsMap.Put(varName, specialResourceComponent);
                 this.mySpecialResourceList.Add(varName);
                 // getY runs after the name is added to the list, so the spacing already counts the
                 // new entry.
@@ -88,10 +79,10 @@ namespace egypt.ui {
                 if (currentlyDisplayed < maxDisplayed) {
                     this.currentlyDisplayed++;
                     Tween tween = EffectFactory.ScaleXYDelayEffect(specialResourceComponent.transform, this.isUseGameplayTime, 0.5f);
-                    tween.start();
+                    tween.Reset();
                     // Fires an action event named after the resource once the show tween ends, so
                     // other logic can wait for that specific icon to appear.
-                    tween.addCompleteHandler(delegate { GameContext.Events.fireEvent(new ActionEvent("shown_specialResourceComponent:" + varName)); });
+                    tween.SetOnComplete(delegate { GameContext.Events.fireEvent(new ActionEvent("shown_specialResourceComponent:" + varName)); });
                     TweenManager.Add(tween);
                     // Destroying the component also destroys its tween, so a component removed
                     // mid-animation leaves nothing running in the tween manager.
@@ -121,9 +112,9 @@ namespace egypt.ui {
         }
 
         public void removeSpecialResourceComponent(Str varName) {
-            SpecialResourceComponent specialResourceComponent = this.mySpecialResourceComponentsMap.get(varName);
+            SpecialResourceComponent specialResourceComponent = this.mySpecialResourceComponentsMap.Get(varName);
             if (specialResourceComponent != null) {
-                this.mySpecialResourceComponentsMap.remove(varName);
+                this.mySpecialResourceComponentsMap.Remove(varName);
                 this.mySpecialResourceList.Remove(varName);
                 specialResourceComponent.destroy();
                 this.updateSpecialResourceComponentsPosition();
@@ -137,7 +128,7 @@ namespace egypt.ui {
         private void updateSpecialResourceComponentsNames() {
             for (int i = 0; i < this.mySpecialResourceList.Count; i++) {
                 ni.utils.str.Str name = this.mySpecialResourceList[i];
-                SpecialResourceComponent component = this.mySpecialResourceComponentsMap.get(name);
+                SpecialResourceComponent component = this.mySpecialResourceComponentsMap.Get(name);
                 component.name = "SpecialResourceComponent_" + i;
             }
         }
@@ -151,7 +142,7 @@ namespace egypt.ui {
             this.currentlyDisplayed = 0;
             while (enumerator.MoveNext()) {
                 if (currentlyDisplayed < maxDisplayed) {
-                    SpecialResourceComponent specialResourceComponent = this.mySpecialResourceComponentsMap.get((ni.utils.str.Str)enumerator.Current); 
+                    SpecialResourceComponent specialResourceComponent = this.mySpecialResourceComponentsMap.Get((ni.utils.str.Str)enumerator.Current); 
                     specialResourceComponent.setActive(true);
                     specialResourceComponent.transform.localPosition = new Vector3(topX, getY(this.currentlyDisplayed));
                     this.currentlyDisplayed++;
@@ -205,7 +196,7 @@ namespace egypt.ui {
                 this.mySpecialResourceIcon.setMesh(resName);
                 // Stops the icon's mesh animation and hides its shadow, so it stays a still
                 // picture in the panel.
-                StopHandlerComponent stopHandler = this.mySpecialResourceIcon.myMeshAnimator.getEntity().getComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent stopHandler = this.mySpecialResourceIcon.myMeshAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 stopHandler.SetRunning(false);
                 BaseObject shadow = this.mySpecialResourceIcon.myMeshAnimator.getShadow();
                 if (shadow != null) {

@@ -180,7 +180,7 @@ namespace egypt.ui
             myProgressBarIcon = getChildByName<MeshAnimatorObject>("ProgressBarIcon");
             myProgressBarIconBack1 = getChildByName<MeshAnimatorObject>("ProgressBarIconBack1");
             myProgressBarIconTween = EffectFactory.RotateNegZEffect(myProgressBarIconBack1.transform, true, 1, 5)
-                .setRepeat(true);
+                .SetLooping(true);
             myProgressBarText = getChildByName<TextObjectTMP>("ProgressBarText");
 
             listenEvents<LevelLoadedEvent>((evt) =>
@@ -288,7 +288,7 @@ namespace egypt.ui
 
             myIcon.setActive(true);
 
-            myInfoText.setTextAsIs(GameContext.Platform.localize(EntityUtils.getRoleDescription(myTargetEntity)));
+            myInfoText.setTextAsIs(GameContext.Platform.Localize(EntityUtils.getRoleDescription(myTargetEntity)));
             myInfoText.setActive(true);
         }
 
@@ -437,7 +437,7 @@ namespace egypt.ui
         {
             if (!ReferenceEquals(myCloseJob, null))
             {
-                GameContext.PrimaryTicker.remove(myCloseJob);
+                GameContext.PrimaryTicker.Cancel(myCloseJob);
                 myCloseJob = null;
             }
 
@@ -463,7 +463,7 @@ namespace egypt.ui
                         var levelWindowDescription = level.getLevelWindowDescription();
                         if (!string.IsNullOrEmpty(levelWindowDescription))
                         {
-                            myInfoTextBig.setTextAsIs(GameContext.Platform.localizeString(levelWindowDescription));
+                            myInfoTextBig.setTextAsIs(GameContext.Platform.Localize(levelWindowDescription));
                             myInfoTextBig.setActive(true);
                         }
 
@@ -507,14 +507,14 @@ namespace egypt.ui
 
                         myDelayProgressbarActionJob = DelayProgressbarAction.getProgressbarJob(myTargetEntity);
                         myWorkProgressBar =
-                            UnitWorkNode.GetProgressBar(myTargetEntity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId));
+                            UnitWorkNode.GetProgressBar(myTargetEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId));
 
                         // One repeating job is created per panel and reused through resetRepeat.
                         // The bar source is chosen in order: the work progress bar, then the delay
                         // action job, then the minimum value.
                         if (ReferenceEquals(myProgressbarUpdateJob, null))
                         {
-                            myProgressbarUpdateJob = GameContext.SecondaryTicker.add(20, () =>
+                            myProgressbarUpdateJob = GameContext.SecondaryTicker.Add(20, () =>
                             {
                                 if (myWorkProgressBar != null)
                                 {
@@ -522,7 +522,7 @@ namespace egypt.ui
                                 }
                                 else if (myDelayProgressbarActionJob != null)
                                 {
-                                    myProgressBar.setValue(myDelayProgressbarActionJob.GetProgress(GameContext.SecondaryTicker.getCurrentTime()), false);
+                                    myProgressBar.setValue(myDelayProgressbarActionJob.GetProgress(GameContext.SecondaryTicker.GetTime()), false);
                                 }
                                 else
                                 {
@@ -532,7 +532,7 @@ namespace egypt.ui
                         }
                         else
                         {
-                            GameContext.SecondaryTicker.resetRepeat(myProgressbarUpdateJob);
+                            GameContext.SecondaryTicker.Resume(myProgressbarUpdateJob);
                         }
                     }
 
@@ -616,7 +616,7 @@ namespace egypt.ui
                         if (EgyptLogicHelper.isBuildPlace(myTargetEntity) || EgyptLogicHelper.isBuildPlace((Entity) newEntity.getParent()))
                         {
                             UnitWorkNode.AssignProgressBar(newEntity,
-                                UnitWorkNode.GetProgressBar(myTargetEntity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId)));
+                                UnitWorkNode.GetProgressBar(myTargetEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId)));
 
                             initialize(newEntity);
 
@@ -695,13 +695,13 @@ namespace egypt.ui
                         myProgressBarStr = AppConfig.GetString(EntityUtils.getRole(evt.targetEntity) + "_CheckmarkTextKey");
                         if (Str.isNullOrEmpty(myProgressBarStr))
                         {
-                            myProgressBarStr = AppConfig.DefaultCheckmarkTextKey();
+                            myProgressBarStr = AppConfig.DefaultCheckmarkTextKey;
                         }
 
                         myProgressBarIconRes = AppConfig.GetString(EntityUtils.getRole(evt.targetEntity) + "_CheckmarkIconRes");
                         if (Str.isNullOrEmpty(myProgressBarIconRes))
                         {
-                            myProgressBarIconRes = AppConfig.DefaultCheckmarkIconRes();
+                            myProgressBarIconRes = AppConfig.DefaultCheckmarkIconRes;
                         }
 
                         initialize(evt.targetEntity);
@@ -741,8 +741,8 @@ namespace egypt.ui
                             if (Str.isNullOrEmpty(myProgressBarStr) &&
                                 Str.isNullOrEmpty(myProgressBarIconRes))
                             {
-                                myProgressBarStr = AppConfig.DefaultWorkProgressTextKey();
-                                myProgressBarIconRes = AppConfig.DefaultWorkProgressIconRes();
+                                myProgressBarStr = AppConfig.DefaultWorkProgressTextKey;
+                                myProgressBarIconRes = AppConfig.DefaultWorkProgressIconRes;
                             }
 
                             initialize(myTargetEntity);
@@ -804,7 +804,7 @@ namespace egypt.ui
                 myEntityRemovedEventListenerHolder =
                     GameContext.Events.registerListener<EntityDestroyedEvent>((evt) =>
                     {
-                        if (ReferenceEquals(evt.myEntity, myTargetEntity))
+                        if (ReferenceEquals(evt.destroyedEntity, myTargetEntity))
                         {
                             clearPanel();
                             freeTargetEntity();
@@ -1112,7 +1112,7 @@ namespace egypt.ui
         /// </summary>
         private void showCurrentProfit()
         {
-            var gameObjectComponent = myTargetEntity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            var gameObjectComponent = myTargetEntity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             if (gameObjectComponent != null)
             {
                 var gameObjectDescriptor = gameObjectComponent.descriptor;
@@ -1443,7 +1443,7 @@ namespace egypt.ui
                             return;
                         }
 
-                        myCloseJob = GameContext.PrimaryTicker.add(400, () =>
+                        myCloseJob = GameContext.PrimaryTicker.Add(400, () =>
                         {
                             freeTargetEntity();
                             myCloseJob = null;
@@ -1480,12 +1480,12 @@ namespace egypt.ui
                 if (EntityUtils.getFeaturesMenuFeature(entity) != null)
                 {
                     TransformComponent transformComponent =
-                        myTargetEntity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+                        myTargetEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                     if (transformComponent != null &&
-                        transformComponent.getSceneObject() != null)
+                        transformComponent.getBaseObject() != null)
                     {
-                        transformComponent.getSceneObject().removeCollider();
-                        transformComponent.getSceneObject().registerForUpdates();
+                        transformComponent.getBaseObject().removeCollider();
+                        transformComponent.getBaseObject().registerForUpdates();
                     }
 
                     var levelObject = LevelObject.getLevelObject() as EgyptLevel;
@@ -1507,10 +1507,10 @@ namespace egypt.ui
             if (EntityUtils.isEntityValid(myTargetEntity) && isSelectableEntity(myTargetEntity))
             {
                 TransformComponent transformComponent =
-                    myTargetEntity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
-                if (transformComponent != null && transformComponent.getSceneObject() != null)
+                    myTargetEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+                if (transformComponent != null && transformComponent.getBaseObject() != null)
                 {
-                    transformComponent.getSceneObject().addCollider(null);
+                    transformComponent.getBaseObject().addCollider(null);
                 }
             }
 
@@ -1530,7 +1530,7 @@ namespace egypt.ui
         private bool isSelectableEntity(Entity entity)
         {
             ActorWorkFeature actorWorkFeature = EntityUtils.getActorWorkFeature(entity);
-            FeatureCallbacks gameObject = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks gameObject = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             if (gameObject == null)
             {
                 return false;
@@ -1584,9 +1584,9 @@ namespace egypt.ui
 
             // Buttons are created in reverse menu order, so list index 0 holds the last feature.
             // Each keeps its original index for child names.
-            for (int i = features.getCount() - 1; i >= 0; i--)
+            for (int i = features.GetCount() - 1; i >= 0; i--)
             {
-                FeatureBase feature = features.get(i);
+                FeatureBase feature = features.GetAt(i);
                 MenuButtonComponent menuButton = MenuButtonComponent.getOrCreate(feature);
                 menuButton.initialize(feature, myTargetEntity, isInProgress);
                 myMenuButtons.Add(menuButton);
@@ -1680,7 +1680,7 @@ namespace egypt.ui
                 myTaskUIContainers[i].setActive(false);
             }
 
-            GameContext.SecondaryTicker.remove(myProgressbarUpdateJob);
+            GameContext.SecondaryTicker.Cancel(myProgressbarUpdateJob);
             myDelayProgressbarActionJob = null;
             myCurrentPanelType = Enum.None;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ni.csharp.linq;
 using ni.events;
 using ni.game.based;
 using ni.game.logic;
@@ -9,9 +8,7 @@ using ni.game.logic.workqueue;
 using ni.utils.math;
 using ni.utils.str;
 using ni.game.logic.actions;
-using ni.game.based.geom;
 using ni.utils;
-using ni.utils.injection;
 using ni.game.gameresources.events;
 using ni.utils.calc;
 using ni.ui;
@@ -106,7 +103,7 @@ namespace egypt.ui
 			{
 				// The tooltip sits 0.58 units above the first worker base. Its z is 90 in front of
 				// the grid layer so it draws over the map.
-				var wbv = worker [0].myWorkerBaseEntity.getFeature<TransformComponent> (TransformComponent.FEATURE_ID).getView ().transform.position;
+				var wbv = worker [0].myWorkerBaseEntity.GetComponent<TransformComponent> (TransformComponent.TypeIndex).getBaseObject ().transform.position;
 				var lo = LevelObject.getLevelObject ();
 				myWorkerIconsTooltip.transform.position = new Vector3 (wbv.x, wbv.y + 0.58f, lo.getGridLayer().transform.position.z - 90);
 				myWorkerIconsTooltip.setIconsCount(UnitWorkQueue.getWorkersAtBaseCount (SystemStrings.str_worker));
@@ -159,18 +156,18 @@ namespace egypt.ui
 				// The label stays hidden until its delayed job runs.
 				tooltip.setActive (false);
 
-				GameContext.SecondaryTicker.addJob (300 * i, () => {
+				GameContext.SecondaryTicker.Add (300 * i, () => {
 					tooltip.setActive (true);
 					tooltip.setAlpha (1f);
 					// The label rises 1 unit above the target over 0.8, and its alpha fades from 1
 					// to 0 over 0.25. Once the sequence ends, the label goes back to its pool.
 					Tween tween = new TweenSequence (new FloatTween[] {
-									EffectFactory.MovePositionEffect (tooltip.transform, PositionUtils.setY (tooltip.transform.position, targetPosition.y + 1f), true, 0.8f),
-									new FloatTween (0.25f, 1f, 0f, EaseCurves3.linear, (object value) => {
+									EffectFactory.MovePositionEffect (tooltip.transform, PositionUtils.WithY (tooltip.transform.position, targetPosition.y + 1f), true, 0.8f),
+									new FloatTween (0.25f, 1f, 0f, EaseCurves3.Calculate, (object value) => {
 										tooltip.setAlpha ((float)value);
 									}, false)
 								}, true);
-					tween.setOnCompleteCB(() => {
+					tween.SetOnComplete(() => {
 						freeFlyingResourceWindow (resource.getName (), tooltip);
 					});
 					// The tween is kept so level unload can remove it before it finishes.
@@ -185,11 +182,11 @@ namespace egypt.ui
 		/// </summary>
 		private Stack<FlyingResourceCountWindow> getFlyingResourcePool (Str resName)
 		{
-			var pool = myFlyingResPool.get (resName);
+			var pool = myFlyingResPool.Get(resName);
 			if (pool == null)
 			{
 				pool = new Stack<FlyingResourceCountWindow> ();
-				myFlyingResPool.put (resName, pool);
+				myFlyingResPool.Put(resName, pool);
 			}
 			return pool;
 		}
@@ -527,7 +524,7 @@ namespace egypt.ui
 			hideAllPopups ();
 			// Scrolls stack downward from y 3 in steps of 1.3. The third scroll, at index 2,
 			// targets 3 - 2.6 = 0.4.
-			godBox.targetY = myGodBoxY0 + myGodBoxesList.Count * myGodBoxYStep;
+			godBox.TargetY = myGodBoxY0 + myGodBoxesList.Count * myGodBoxYStep;
 			// The first scroll of a new stack resets the shared closing flag.
 			if (myGodBoxesList.Count == 0)
 				QuestionScrollWindow.IsClosing = false;
@@ -547,7 +544,7 @@ namespace egypt.ui
 		/// </summary>
 		public void moveGodBoxes() {
 			for (int i = 0; i < myGodBoxesList.Count; i++) {
-				myGodBoxesList [i].MoveTo (PositionUtils.setY (myGodBoxesList [i].transform.localPosition, myGodBoxY0 + i * myGodBoxYStep));
+				myGodBoxesList [i].MoveTo (PositionUtils.WithY (myGodBoxesList [i].transform.localPosition, myGodBoxY0 + i * myGodBoxYStep));
 			}
 		}
 		public void hideAllPopups () {

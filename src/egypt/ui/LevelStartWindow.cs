@@ -51,7 +51,7 @@ namespace egypt.ui
 				myStartButton.setEnabled(true);
 
 				// The localized "%level_number%" pattern takes the level number as {0}.
-				setTextAsIs("Title", string.Format(GameContext.Platform.getText (Str.create("%level_number%")), ld.getLevelNum().ToString()));
+				setTextAsIs("Title", string.Format(GameContext.Platform.Localize (Str.create("%level_number%")), ld.getLevelNum().ToString()));
 
 				var message = ld.getLevelWindowTitle();
 				if(!string.IsNullOrEmpty(message))
@@ -63,7 +63,7 @@ namespace egypt.ui
 
 				// The description moves up or down to follow the title's actual text height,
 				// keeping the gap from the layout.
-				myDescriptionText.transform.localPosition = PositionUtils.setY(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
+				myDescriptionText.transform.localPosition = PositionUtils.WithY(myDescriptionTextPosition, myDescriptionTitle.transform.localPosition.y - myDescriptionTitle.getTextHeight() - myHeigthBetweenLines);
 
 				Str level_icon = EgyptUIHelper.getlevelIcon(ld);
 				MeshAnimatorObject icon = getChildByName<MeshAnimatorObject>("Icon");
@@ -82,7 +82,7 @@ namespace egypt.ui
 					if (i < ctasks)
 					{
 						Task t = ld.getTask (i);
-						string tit = GameContext.Platform.localize (t.getLocalizedName ());
+						string tit = GameContext.Platform.Localize (t.getLocalizedName ());
 						// Task names with a {0} placeholder are filled with the value of the first
 						// sub-condition, formatted as an integer.
 						if (tit.Contains ("{0}"))

@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ni.camera;
-using ni.csharp.linq;
 using ni.events;
 using ni.game.based.text;
 using ni.game.logic;
 using ni.game.logic.workqueue;
 using ni.utils.calc;
 using ni.utils.math;
-using ni.utils.res;
 using ni.utils.str;
-using ni.utils.injection;
 using ni.game.based.ui;
 using ni.game.based;
 using ni.ui;
@@ -150,7 +147,7 @@ namespace egypt.ui
 					{
 						myPanel.myResourceTweens.TryGetValue (varName, out tween);
 					}
-					tween.reset ();
+					tween.Reset ();
 					TweenManager.Add (tween);
 				}
 			}

@@ -167,7 +167,7 @@ namespace egypt.ui
 
 			if (GameContext.IsCurrentModeVisible())
 			{
-				if (AppConfig.ChangeTimeProgressbarColorOnStarsCheckpoints())
+				if (AppConfig.ChangeTimeProgressbarColorOnStarsCheckpoints)
 				{
 					// Each level starts at three stars with the default colour, so the first drop
 					// below three recolours the bar.
@@ -176,7 +176,7 @@ namespace egypt.ui
 				}
 
                 // Updates every 250 ms on the secondary ticker.
-                myTimeProgressbarUpdateJob = GameContext.SecondaryTicker.schedule(250, () =>
+                myTimeProgressbarUpdateJob = GameContext.SecondaryTicker.Add(250, () =>
 				{
 					if (myEgyptLevel != null && myTimeProgressBar != null)
 					{
@@ -194,17 +194,17 @@ namespace egypt.ui
 							{
 								myTimeProgressBarBlinkingTween = new TweenSequence(
                                         EffectFactory.AlphaEffect(myTimeProgressBar.myMeshAnimator.rendererHolder, false, 1f, 0, 1f, null),
-                                        false).setLoop(true);
+                                        false).SetLooping(true);
 							}
 
-                            myTimeProgressBarBlinkingTween.restart();
+                            myTimeProgressBarBlinkingTween.Reset();
 							TweenManager.Add(myTimeProgressBarBlinkingTween);
 						}
 
 						// Can go below zero on the last tick; that tick also cancels the job.
 						myTimeProgressBar.setValue(fillTimeMs, false);
 
-						if (AppConfig.ChangeTimeProgressbarColorOnStarsCheckpoints())
+						if (AppConfig.ChangeTimeProgressbarColorOnStarsCheckpoints)
 						{
 							int currentStars = EgyptLogicHelper.getLevelStarsAmount((int)(spendTimeMs), myEgyptLevel);
 
@@ -268,7 +268,7 @@ namespace egypt.ui
 			// ticker again.
 			if (myTimeProgressbarUpdateJob != null)
 			{
-				GameContext.SecondaryTicker.cancel(myTimeProgressbarUpdateJob);
+				GameContext.SecondaryTicker.Cancel(myTimeProgressbarUpdateJob);
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace egypt.ui
 			{
 				setActive(true);
 
-				string localizedTaskText = GameContext.Platform.getLocalizedString(task.getLocalizedName());
+				string localizedTaskText = GameContext.Platform.Localize(task.getLocalizedName());
 
 				// A "{0}" slot in the name means the task shows live progress, filled from the
 				// first sub-condition as current then target.
@@ -385,7 +385,7 @@ namespace egypt.ui
 					string finishVal = StringUtils.formatAsInt(task.getSubCondition(0).getValue());
 					string val = StringUtils.formatAsInt(task.getSubCondition(0).getCalcVar().getValue());
 
-                    string tmpResVal = string.Format(GameContext.Platform.getLocalizedString(EgyptStrings.str_taskTemplateKey), val, finishVal);
+                    string tmpResVal = string.Format(GameContext.Platform.Localize(EgyptStrings.str_taskTemplateKey), val, finishVal);
                     string taskText = string.Format(localizedTaskText, tmpResVal);
                     myTaskText.setTextAsIs(taskText);
                     setTaskCompleteLinePosition();
@@ -398,7 +398,7 @@ namespace egypt.ui
                         {
                             int needValue = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getValue());
                             int curValue = TypeConvert.asInt(evt.TRIGGER_SUB_CONDITION.getCalcVar().getValue());
-                            string tmpRes = string.Format(GameContext.Platform.getLocalizedString(EgyptStrings.str_taskTemplateKey), StringUtils.formatInt(curValue), StringUtils.formatInt(needValue));
+                            string tmpRes = string.Format(GameContext.Platform.Localize(EgyptStrings.str_taskTemplateKey), StringUtils.formatInt(curValue), StringUtils.formatInt(needValue));
                             string newTaskText = string.Format(localizedTaskText, tmpRes);
                             myTaskText.setTextAsIs(newTaskText);
                             setTaskCompleteLinePosition();
@@ -461,14 +461,14 @@ namespace egypt.ui
 
                     // The zoom tween is cached on the line's entity under the "show" key and
                     // replayed with restart.
-                    var tweener = myTaskCompleteLine.getEntity().get<TweenComponent>(TweenComponent.ComponentId);
-					var tween = tweener.get(ni.game.logic.SystemStrings.str_show);
+                    var tweener = myTaskCompleteLine.getEntity().GetComponent<TweenComponent>(TweenComponent.TypeIndex);
+					var tween = tweener.getTween(ni.game.logic.SystemStrings.str_show);
 				    if (tween == null)
 				    {
 				        tween = zoomEffect();
-				        tweener.put(ni.game.logic.SystemStrings.str_show, tween);
+				        tweener.addTween(ni.game.logic.SystemStrings.str_show, tween);
 				    }
-                    tween.restart();
+                    tween.Reset();
 				    TweenManager.Add(tween);
 				}
 				else
@@ -492,7 +492,7 @@ namespace egypt.ui
 
                 // Scales the line from almost zero to the full text width in 0.5 s; the start of
                 // 0.01 keeps the scale from being zero.
-                return new FloatTween(tweenTime, 0.01f, 1, EaseCurves.linear, value =>
+                return new FloatTween(tweenTime, 0.01f, 1, EaseCurves3.Calculate, value =>
 				{
 					if (myTaskCompleteLine != null)
 					{

@@ -124,7 +124,7 @@ namespace egypt.ui
 			for (int i = 0; i < 3; i++)
 			{
 				// Stars start 0.1 in front; the X tween restores the original z when it ends.
-				myStars[i].transform.localPosition = PositionUtils.withZ(myStarLocalPositions[i], myStarLocalPositions[i].z + 0.1f);
+				myStars[i].transform.localPosition = PositionUtils.WithZ(myStarLocalPositions[i], myStarLocalPositions[i].z + 0.1f);
 
 				if (i < starsCount)
 				{
@@ -138,47 +138,47 @@ namespace egypt.ui
                     
 
                     Tween starTweenX = new TweenSequence(new Tween[] {
-                        new FloatTween(0.5f * tweenDurationInSeconds, pos0.x, sign, EaseCurves.linear,
+                        new FloatTween(0.5f * tweenDurationInSeconds, pos0.x, sign, EaseCurves3.Calculate,
                         value =>
                         {
                             float val = (float) value;
                             star.transform.localPosition = new Vector3(val, star.transform.localPosition.y, pos0.z + 0.1f);
                             // Transform and TransformDataComponent are written together so both
                             // stay in step.
-                            star.TransformDataComponent.setPosition(new Vector3(val, star.TransformDataComponent.localY, pos0.z + 0.1f));
+                            star.TransformDataComponent.setPosition(new Vector3(val, star.TransformDataComponent.y, pos0.z + 0.1f));
                         }, false),
-                        new FloatTween(0.5f * tweenDurationInSeconds, sign, pos0.x,  EaseCurves.easeOut,
+                        new FloatTween(0.5f * tweenDurationInSeconds, sign, pos0.x,  EaseCurves.EaseOut,
                         value =>
                         {
                             float val = (float) value;
                             star.transform.localPosition = new Vector3(val, star.transform.localPosition.y, pos0.z);
-                            star.TransformDataComponent.setPosition(new Vector3(val, star.TransformDataComponent.localY, pos0.z));
+                            star.TransformDataComponent.setPosition(new Vector3(val, star.TransformDataComponent.y, pos0.z));
                         }, false)
                     }, false);
 
                     myTweens.Add(starTweenX);
 
                     Tween starTweenY = new TweenSequence(new Tween[] {
-                        new FloatTween(0.5f * tweenDurationInSeconds, pos0.y + 2, pos0.y + 3, EaseCurves.linear,
+                        new FloatTween(0.5f * tweenDurationInSeconds, pos0.y + 2, pos0.y + 3, EaseCurves3.Calculate,
                         value =>
                         {
                             float val = (float) value;
                             star.transform.localPosition = new Vector3(star.transform.localPosition.x, val, star.transform.localPosition.z);
-                            star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.localX, val, star.TransformDataComponent.localZ));
+                            star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.x, val, star.TransformDataComponent.z));
                         }, false),
-                        new FloatTween(0.5f * tweenDurationInSeconds, pos0.y + 3, pos0.y,  EaseCurves.easeOut,
+                        new FloatTween(0.5f * tweenDurationInSeconds, pos0.y + 3, pos0.y,  EaseCurves.EaseOut,
                         value =>
                         {
                             float val = (float) value;
                             star.transform.localPosition = new Vector3(star.transform.localPosition.x, val, star.transform.localPosition.z);
-                            star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.localX, val, star.TransformDataComponent.localZ));
+                            star.TransformDataComponent.setPosition(new Vector3(star.TransformDataComponent.x, val, star.TransformDataComponent.z));
                         }, false),
                     }, false);
                     // Copy of i so each closure keeps its own star index.
                     int index = i;
-                    starTweenY.setOnComplete(() =>
+                    starTweenY.SetOnComplete(() =>
                     {
-                        GameContext.SceneRouter.play("win_star_" + index, false, 8, false);
+                        GameContext.SceneRouter.playSound("win_star_" + index, false, 8, false);
                         if (myParticles[index] != null)
                         {
                             // The star's trail stops looping once it lands; initializeParticles
@@ -192,21 +192,21 @@ namespace egypt.ui
 					// Scale shrinks from 1.12 to 0.94 over 2 s, then pops to 1.64 and settles at 1
 					// in 0.15 s each.
 					Tween scaleTween = new TweenSequence(new Tween[] {
-						new FloatTween(tweenDurationInSeconds, 1.12f, 0.94f, EaseCurves.linear,
+						new FloatTween(tweenDurationInSeconds, 1.12f, 0.94f, EaseCurves3.Calculate,
 							value =>
 							{
 								float val = (float) value;
 								star.transform.localScale = new Vector3(val, val, 1);
 							    star.TransformDataComponent.setScale(val, val);
 							}, false),
-						new FloatTween(0.075f * tweenDurationInSeconds, 0.94f, 1.64f, EaseCurves.linear,
+						new FloatTween(0.075f * tweenDurationInSeconds, 0.94f, 1.64f, EaseCurves3.Calculate,
 							value =>
 							{
 								float val = (float) value;
 								star.transform.localScale = new Vector3(val, val, 1);
 							    star.TransformDataComponent.setScale(val, val);
 							}, false),
-						new FloatTween(0.075f * tweenDurationInSeconds, 1.64f, 1, EaseCurves.easeOut,
+						new FloatTween(0.075f * tweenDurationInSeconds, 1.64f, 1, EaseCurves.EaseOut,
 							value =>
 							{
 								float val = (float) value;
@@ -221,7 +221,7 @@ namespace egypt.ui
 				    myTweens.Add(rotateTween);
 
 					// Stars start 400 ms apart: 0, 400, 800.
-					myJobs.Add(GameContext.PrimaryTicker.schedule((int) (2f * i * 200f), () =>
+					myJobs.Add(GameContext.PrimaryTicker.Add((int) (2f * i * 200f), () =>
 					{
 						TweenManager.Add(rotateTween);
 						TweenManager.Add(starTweenX);
@@ -240,7 +240,7 @@ namespace egypt.ui
                 myNextButtonBlinkingTween = EffectFactory.GlowEffect(myNextButton.myMeshAnimator, false);
 			}
 
-			myNextButtonBlinkingTween.restart();
+			myNextButtonBlinkingTween.Reset();
 			TweenManager.Add(myNextButtonBlinkingTween);
 
 			initializeParticles(starsCount);
@@ -317,7 +317,7 @@ namespace egypt.ui
 		{
 			for (int i = 0; i < myJobs.Count; i++)
 			{
-                GameContext.PrimaryTicker.cancel(myJobs[i]);
+                GameContext.PrimaryTicker.Cancel(myJobs[i]);
 			}
 			myJobs.Clear();
 
@@ -325,7 +325,7 @@ namespace egypt.ui
             {
                 if (myTweens[i] != null)
                 {
-                    myTweens[i].stop(false);
+                    myTweens[i].Complete(false);
                     myTweens[i].destroy(false);
                 }
             }
@@ -334,7 +334,7 @@ namespace egypt.ui
 			// The field is kept after destroy; initialize restarts the same tween next show.
 			if (myNextButtonBlinkingTween != null)
             {
-                myNextButtonBlinkingTween.stop(false);
+                myNextButtonBlinkingTween.Complete(false);
                 TweenManager.Remove(myNextButtonBlinkingTween);
                 myNextButtonBlinkingTween.destroy(false);
             }

@@ -9,8 +9,6 @@ using ni.ui;
 using ni.camera;
 using UnityEngine;
 using ni.game.logic;
-using ni.debug;
-using ni.game.gameplay;
 using ni.core;
 using ni.utils.math;
 using ScreenEvents;
@@ -67,7 +65,7 @@ namespace egypt.ui
 			// stacking jobs.
 			listenEvents(new EventCallback<IntValueEvent>((IntValueEvent evt)=>
 			{
-				string userNameStr = GameContext.Stats.GetUserName();
+				string userNameStr = GameContext.Stats.getUserProfileName();
 				setUserName(userNameStr);
 				myUserName.setActive(true);
 				setAllButtonsEnabled(true);
@@ -77,10 +75,10 @@ namespace egypt.ui
 				myHelloPlayerTooltip.showPopup(new Vector3(0.17f, 2.11f, 898.16f));
 				// Drops the previous hide job, if any, before a new one is scheduled; the field
 				// may still be null on the first event.
-				GameContext.PrimaryTicker.invokeJobBeforeDelete(myHelloPlayerTooltipHideJob);
+				GameContext.PrimaryTicker.Cancel(myHelloPlayerTooltipHideJob);
 				// HELLO_TOOLTIP_HIDE_TIME is in milliseconds, so the greeting stays up for 5
 				// seconds.
-				myHelloPlayerTooltipHideJob = GameContext.PrimaryTicker.invokeJobLater(HELLO_TOOLTIP_HIDE_TIME, ()=>
+				myHelloPlayerTooltipHideJob = GameContext.PrimaryTicker.Add(HELLO_TOOLTIP_HIDE_TIME, ()=>
 				{
 					myHelloPlayerTooltip.hidePopup(true);
 				}, "HelloPlayerTooltipHideJob");
@@ -116,7 +114,7 @@ namespace egypt.ui
 			
 			// A name is read only after data has loaded; an empty or missing name keeps the label
 			// hidden until the load event shows it.
-			string userNameStr = GameContext.Stats.IsUserDataLoaded() ? GameContext.Stats.GetUserName() : string.Empty;
+			string userNameStr = GameContext.Stats.IsUserDataLoaded() ? GameContext.Stats.getUserProfileName() : string.Empty;
 			if (!string.IsNullOrEmpty(userNameStr))
 			{
                 setUserName(userNameStr);
@@ -138,7 +136,7 @@ namespace egypt.ui
 			if (myGameplayModesTooltip == null)
 			{
 				myGameplayModesTooltip = createObject<LobbyInfoPopup>(null, true);
-				myGameplayModesTooltip.initialize(AppConfig.MapInfoPopupShowTimeout(), AppConfig.MapInfoPopupHideTimeout(), 0.25f);
+				myGameplayModesTooltip.initialize(AppConfig.MapInfoPopupShowTimeout, AppConfig.MapInfoPopupHideTimeout, 0.25f);
 				GameContext.AddRootChild(myGameplayModesTooltip);
 			}
 			// The shared tooltip may still be visible from a previous window, so it is hidden on
@@ -148,7 +146,7 @@ namespace egypt.ui
 			if (myHelloPlayerTooltip == null)
 			{
 				myHelloPlayerTooltip = createObject<LobbyInfoPopup>(null, true);
-				myHelloPlayerTooltip.initialize(AppConfig.MapInfoPopupShowTimeout(), AppConfig.MapInfoPopupHideTimeout(), 0.25f);
+				myHelloPlayerTooltip.initialize(AppConfig.MapInfoPopupShowTimeout, AppConfig.MapInfoPopupHideTimeout, 0.25f);
 				GameContext.AddRootChild(myHelloPlayerTooltip);
 			}
 			myHelloPlayerTooltip.hidePopup(true);
@@ -158,7 +156,7 @@ namespace egypt.ui
 			addDestroyHandler(()=>
 			{
 				myGameplayModesTooltip.hidePopup(true);
-				GameContext.PrimaryTicker.invokeJobBeforeDelete(myHelloPlayerTooltipHideJob);
+				GameContext.PrimaryTicker.Cancel(myHelloPlayerTooltipHideJob);
 				myHelloPlayerTooltip.hidePopup(true);
 			});
 		}

@@ -1,6 +1,5 @@
 using ni.ui;
 using ni.utils.str;
-using ni.game.based.ui.nishapes;
 using ni.game.based.text;
 using ni.ui.alignment;
 using ni.game.based;
@@ -55,7 +54,7 @@ namespace egypt.ui
 			{
 				// Stat keys combine mode and level, e.g. a mode string "expert" and level 7 give
 				// "expert_PLAY_TIMES_LEVEL_7".
-				int playedTimes = GameContext.Stats.GetInt(egyptMode + "_PLAY_TIMES_LEVEL_" + levelNumber);
+				int playedTimes = GameContext.Stats.getInt(egyptMode + "_PLAY_TIMES_LEVEL_" + levelNumber);
 				
 				playedTimesStr = GameContext.Platform.Localize(LEVEL_PLAYED_TIMES);
 				playedTimesValue = StringUtils.formatInt(playedTimes);
@@ -66,7 +65,7 @@ namespace egypt.ui
 				{
 					// The stored best time is in milliseconds and is formatted as a time string
 					// before insertion.
-					bestTimeStr = string.Format(GameContext.Platform.Localize(best_time_with_value), StringUtils.millisecondsToTimeString(GameContext.Stats.GetInt(egyptMode + "_BEST_TIME_LEVEL_" + levelNumber)));
+					bestTimeStr = string.Format(GameContext.Platform.Localize(best_time_with_value), StringUtils.millisecondsToTimeString(GameContext.Stats.getInt(egyptMode + "_BEST_TIME_LEVEL_" + levelNumber)));
 					myBestTime.Text.setText(bestTimeStr, string.Empty);
 				}
 			}

@@ -8,10 +8,8 @@ using ni.game.based;
 using ni.game.based.text;
 using ni.game.based.ui;
 using ni.game.gameresources;
-using ni.game.based.sound;
 using ni.game.gameresources.events;
 using ni.game.logic;
-using ni.game.logic.components;
 using ni.game.logic.features;
 using ni.ui;
 using ni.ui.alignment;
@@ -73,7 +71,7 @@ namespace egypt.ui
         {
             List<CalcVarBase> updatedCosts = new List<CalcVarBase>();
             for (int i = 0; i < costList.Count; ++i)
-                updatedCosts.Add(new CalcVarInt(costList[i].getName(), TypeConvert.asInt(costList[i].getValue()) + AppConfig.ScienceItem3Delta()));
+                updatedCosts.Add(new CalcVarInt(costList[i].getName(), TypeConvert.asInt(costList[i].getValue()) + AppConfig.ScienceItem3Delta));
 
             return updatedCosts;
         };
@@ -85,7 +83,7 @@ namespace egypt.ui
         {
             List<CalcVarBase> updatedCosts = new List<CalcVarBase>();
             for (int i = 0; i < costList.Count; ++i)
-                updatedCosts.Add(new CalcVarInt(costList[i].getName(), TypeConvert.asInt(costList[i].getValue()) + AppConfig.ScienceItem4Delta()));
+                updatedCosts.Add(new CalcVarInt(costList[i].getName(), TypeConvert.asInt(costList[i].getValue()) + AppConfig.ScienceItem4Delta));
 
             return updatedCosts;
         };
@@ -97,7 +95,7 @@ namespace egypt.ui
         {
             List<CalcVarBase> updatedCosts = new List<CalcVarBase>();
             for (int i = 0; i < costList.Count; ++i)
-                updatedCosts.Add(new CalcVarInt(costList[i].getName(), TypeConvert.asInt(costList[i].getValue()) + AppConfig.ScienceItem7Delta()));
+                updatedCosts.Add(new CalcVarInt(costList[i].getName(), TypeConvert.asInt(costList[i].getValue()) + AppConfig.ScienceItem7Delta));
 
             return updatedCosts;
         };
@@ -169,8 +167,8 @@ namespace egypt.ui
 
             // Entity data read by the level info popup. initialize adds features to this
             // descriptor.
-            getEntity().addComponent(GameContext.ParticlePool.getComponent<EntityNameIndex>());
-            FeatureCallbacks controlInfo = getEntity().getComponent<FeatureCallbacks>(GameContext.ParticlePool.getComponent<FeatureCallbacks>());
+            getEntity().AddComponent(GameContext.ParticlePool.CreateComponent<EntityNameIndex>());
+            FeatureCallbacks controlInfo = getEntity().AddComponent<FeatureCallbacks>(GameContext.ParticlePool.CreateComponent<FeatureCallbacks>());
             controlInfo.descriptor = new GameObjectDescriptor();
 
             if (myButtonMesh != null)
@@ -191,18 +189,18 @@ namespace egypt.ui
                     // blocked description. Locked buttons get the tooltip below.
                     if (!myLockButton.isActive() && Str.isNullOrEmpty(myFeature.getButtonBlockedDescription()))
                     {
-                        EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.showPopup(getEntity(), myButtonMesh.transform.position, AppConfig.MenuButtonInfoPopupShowTimeout());
-                        App.Cheats.GameContext.playHoverSound();
+                        EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.showPopup(getEntity(), myButtonMesh.transform.position, AppConfig.MenuButtonInfoPopupShowTimeout);
+                        App.Cheats.HoverContext.playHoverSound();
                     }
 
                     // The tooltip is shown on the lock button's entity, placed 0.28 above it.
                     if (!string.IsNullOrEmpty(myButtonInfoTooltipText))
                     {
-                        EntityNameIndex getLockHolderText = myLockButton.getEntity().getComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
+                        EntityNameIndex getLockHolderText = myLockButton.getEntity().GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
                         getLockHolderText.TargetName = Str.create(myButtonInfoTooltipText);
 
-                        EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.showPopup(myLockButton.getEntity(), new Vector3(myLockButton._sys_transform.position.x, myLockButton._sys_transform.position.y + 0.28f, myLockButton._sys_transform.position.z), AppConfig.MenuButtonInfoPopupShowTimeout());
-                        App.Cheats.GameContext.playHoverSound();
+                        EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.showPopup(myLockButton.getEntity(), new Vector3(myLockButton._sys_transform.position.x, myLockButton._sys_transform.position.y + 0.28f, myLockButton._sys_transform.position.z), AppConfig.MenuButtonInfoPopupShowTimeout);
+                        App.Cheats.HoverContext.playHoverSound();
                     }
 
                     GameContext.Events.fireEvent(new MenuButtonHoverEvent(this, true));
@@ -235,7 +233,7 @@ namespace egypt.ui
 
         private void hideInfoPopups(bool forcedHide = false)
         {
-            EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.hidePopup(forcedHide, AppConfig.MenuButtonInfoPopupHideTimeout());
+            EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.hidePopup(forcedHide, AppConfig.MenuButtonInfoPopupHideTimeout);
         }
 
         /// <summary>
@@ -254,7 +252,7 @@ namespace egypt.ui
             // The background is shifted left of the text by half its width. AltLocalX has to
             // follow the same value.
             myButtonInfoTextBackground.transform.localPosition = new Vector3(myButtonInfoText.transform.localPosition.x - myButtonInfoTextBackground.getWindowWidth() / 2f, pos.y, pos.z);
-            myButtonInfoTextBackground.TransformDataComponent.AltLocalX = myButtonInfoText.TransformDataComponent.AltLocalX - myButtonInfoTextBackground.getWindowWidth() / 2f;
+            myButtonInfoTextBackground.TransformDataComponent.x = myButtonInfoText.TransformDataComponent.x - myButtonInfoTextBackground.getWindowWidth() / 2f;
         }
 
         /// <summary>
@@ -289,12 +287,12 @@ namespace egypt.ui
 
                 // Points the entity's animation, renderer and transform components at the icon
                 // animator.
-                MeshAnimationState meshAnimatorComponent = menuButtonComponent.getEntity().getComponent<MeshAnimationState>(GameContext.ParticlePool.getComponent<MeshAnimationState>());
+                MeshAnimationState meshAnimatorComponent = menuButtonComponent.getEntity().AddComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
                 meshAnimatorComponent.meshAnimator = menuButtonComponent.myButtonIcon.myMeshAnimator;
-                RendererHolder2 rendererHolderComponent = menuButtonComponent.getEntity().getComponent<RendererHolder2>(RendererHolder2.TypeIndex);
+                RendererHolder2 rendererHolderComponent = menuButtonComponent.getEntity().GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
                 rendererHolderComponent.renderer = meshAnimatorComponent.meshAnimator.rendererHolder;
-                TransformComponent positionComponent = menuButtonComponent.getEntity().getComponent<TransformComponent>(TransformComponent.TypeIndex);
-                positionComponent.updatableObject = menuButtonComponent.myButtonIcon.myMeshAnimator;
+                TransformComponent positionComponent = menuButtonComponent.getEntity().GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+                positionComponent.setBaseObject(menuButtonComponent.myButtonIcon.myMeshAnimator);
 
                 menuButtonComponent.setButtonInfoText(feature.getPresentationName());
                 menuButtonComponent.myDisableListeners = !feature.repeatableInMenu;
@@ -395,7 +393,7 @@ namespace egypt.ui
         /// </summary>
         public void free()
         {
-            GameContext.SecondaryTicker.removeJob(myButtonResUpdater);
+            GameContext.SecondaryTicker.Cancel(myButtonResUpdater);
 
             myMenuButtonComponentsHolder.addChild(this);
             myIsNeedButtonResUpdate = true;
@@ -440,13 +438,13 @@ namespace egypt.ui
             
             myFeature = feature;
             App.Cheats.EntityBase entity = getEntity();
-            TransformComponent positionComponent = entity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
-            positionComponent.localPosition = transform.position;
+            TransformComponent positionComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            positionComponent.setPosition(transform.position);
 
-            FeatureCallbacks controlInfo = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks controlInfo = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             GameObjectDescriptor gameObjectDescriptor = controlInfo.descriptor;
             gameObjectDescriptor.addFeature(feature);
-            positionComponent.localPosition = transform.position;
+            positionComponent.setPosition(transform.position);
             gameObjectDescriptor.setName(EntityUtils.getMeshAnimatorName(targetEntity));
             gameObjectDescriptor.setLocalizedName(feature.getPresentationName());
 
@@ -465,7 +463,7 @@ namespace egypt.ui
                 myButtonText.darkenText(true);
                 setLockButtonActive(true);
                 myInfoButton.setEnabled(true);
-                initializeTooltip(GameContext.Platform.getStringResource(str_unavailableUnderWorkKey));
+                initializeTooltip(GameContext.Platform.Localize(str_unavailableUnderWorkKey));
             }
             else if ((feature.getMinLevel() > LevelObject.getLevelObject().getLevelNum()))
             {
@@ -476,7 +474,7 @@ namespace egypt.ui
                 myButtonText.darkenText(true);
                 setLockButtonActive(true);
                 myInfoButton.setEnabled(false);
-                initializeTooltip(string.Format(GameContext.Platform.getStringResource(str_availableFromLevelKey), StringUtils.formatInt(feature.getMinLevel())));
+                initializeTooltip(string.Format(GameContext.Platform.Localize(str_availableFromLevelKey), StringUtils.formatInt(feature.getMinLevel())));
             }
             else if (feature.checkSwitchVar())
             {
@@ -488,7 +486,7 @@ namespace egypt.ui
                     EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.requeueUpdate();
                     if (EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.myType == EgyptLevelInfoPopup2.LevelInfoPopupType.NotEnoughResourcesAndWorkers)
                     {
-                        EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.hidePopup(false, AppConfig.MenuButtonInfoPopupHideTimeout());
+                        EgyptBootManager.myLevelMainUIWindow.myEgyptLevelInfoPopup.hidePopup(false, AppConfig.MenuButtonInfoPopupHideTimeout);
                     }
                     else
                     {
@@ -529,7 +527,7 @@ namespace egypt.ui
                 Str descr = feature.getButtonBlockedDescription();
                 // The blocked description is used as a resource key, falling back to the generic
                 // unavailable text.
-                initializeTooltip(GameContext.Platform.getStringResource(Str.isNullOrEmpty(descr) ? str_buttonUnavailableKey : descr));
+                initializeTooltip(GameContext.Platform.Localize(Str.isNullOrEmpty(descr) ? str_buttonUnavailableKey : descr));
                 setEnabled(false);
                 myIsNeedButtonResUpdate = false;
             }
@@ -541,9 +539,9 @@ namespace egypt.ui
                 updateButtonRes(targetEntity);
 
                 if (myButtonResUpdater != null)
-                    GameContext.SecondaryTicker.removeJob(myButtonResUpdater);
+                    GameContext.SecondaryTicker.Cancel(myButtonResUpdater);
 
-                myButtonResUpdater = GameContext.SecondaryTicker.addJob(500, () =>
+                myButtonResUpdater = GameContext.SecondaryTicker.Add(500, () =>
                 {
                     updateButtonRes(targetEntity);
                 }, "ButtonResUpdaterJob", true, 0);

@@ -103,7 +103,7 @@ namespace egypt.ui
             myProgressCircle.setActive(false);
             // Cancels the progress polling job, so a pooled item does not keep updating a hidden
             // ring.
-            GameContext.SecondaryTicker.A(myProgressJob);
+            GameContext.SecondaryTicker.Cancel(myProgressJob);
         }
 
         /// <summary>
@@ -111,11 +111,11 @@ namespace egypt.ui
         /// </summary>
         private static Stack<ResourceItem> getResourceItemStack(Str iconName)
         {
-            Stack<ResourceItem> itemStack = myResourceItemsPool.B(iconName);
+            Stack<ResourceItem> itemStack = myResourceItemsPool.Get(iconName);
             if (itemStack == null)
             {
                 itemStack = new Stack<ResourceItem>();
-                myResourceItemsPool.A(iconName, itemStack);
+                myResourceItemsPool.Put(iconName, itemStack);
             }
 
             return itemStack;
@@ -163,8 +163,8 @@ namespace egypt.ui
             {
                 // Cancels the earlier job first, so that calling this again never leaves two jobs
                 // polling.
-                GameContext.SecondaryTicker.A(myProgressJob);
-                myProgressJob = GameContext.SecondaryTicker.A(50, new JobCallback(() => setProgressCircleValue(valueGetter())), "ProgressJob", true, 0);
+                GameContext.SecondaryTicker.Cancel(myProgressJob);
+                myProgressJob = GameContext.SecondaryTicker.Add(50, new JobCallback(() => setProgressCircleValue(valueGetter())), "ProgressJob", true, 0);
                 showProgressCircle();
             }
         }
@@ -196,7 +196,7 @@ namespace egypt.ui
                 {
                     myCrosshairShowTween = EffectFactory.ScaleXYDelayEffect(myCrosshair.transform, false, 0.5f);
                 }
-                myCrosshairShowTween.a();
+                myCrosshairShowTween.Reset();
 
                 myCrosshair.transform.localScale = myCrosshairOriginalScale;
                 TweenManager.Add(myCrosshairShowTween);
@@ -235,7 +235,7 @@ namespace egypt.ui
                 {
                     myBlueBalloonShowTweenZoom = EffectFactory.ScaleXYDelayEffect(myBlueBalloon.transform, false, blueBalloonTweenDuration);
                 }
-                myBlueBalloonShowTweenZoom.a();
+                myBlueBalloonShowTweenZoom.Reset();
                 myBlueBalloon.transform.localScale = myBlueBalloonOriginalScale;
                 TweenManager.Add(myBlueBalloonShowTweenZoom);
 
@@ -247,7 +247,7 @@ namespace egypt.ui
                     // once.
                     myBlueBalloonShowTweenRotation = EffectFactory.RotateEulerEffect(myBlueBalloon, startRotation.z + 10, startRotation.z, blueBalloonTweenDuration, null);
                 }
-                myBlueBalloonShowTweenRotation.a();
+                myBlueBalloonShowTweenRotation.Reset();
                 myBlueBalloon.transform.localRotation = myBlueBalloonOriginalRotation;
                 TweenManager.Add(myBlueBalloonShowTweenRotation);
             }
@@ -279,16 +279,16 @@ namespace egypt.ui
 
             // Writes each position both to TransformDataComponent and to the transform, so the
             // stored layout data and the live transform match.
-            myIcon.TransformDataComponent.A(myIconOriginalPosition);
+            myIcon.TransformDataComponent.setPosition(myIconOriginalPosition);
             myIcon.transform.localPosition = myIconOriginalPosition;
 
-            myValue.TransformDataComponent.A(myValueOriginalPosition);
+            myValue.TransformDataComponent.setPosition(myValueOriginalPosition);
             myValue.transform.localPosition = myValueOriginalPosition;
 
             Vector3 originalCrosshairPosition = myCrosshair.transform.localPosition;
             // The crosshair is centred on the new background width.
             Vector3 resizedCrosshairPosition = new Vector3(NIMathUtils.roundXdigits(myBackground.getWindowWidth() / 2, 2), originalCrosshairPosition.y, originalCrosshairPosition.z);
-            myCrosshair.TransformDataComponent.A(resizedCrosshairPosition);
+            myCrosshair.TransformDataComponent.setPosition(resizedCrosshairPosition);
             myCrosshair.transform.localPosition = resizedCrosshairPosition;
         }
 
@@ -296,7 +296,7 @@ namespace egypt.ui
         {
             // Shifts the background left by half its width, so the item stays centred on its
             // origin as the text grows.
-            myBackground.TransformDataComponent.bmx = -myBackground.getWindowWidth() / 2f;
+            myBackground.TransformDataComponent.x = -myBackground.getWindowWidth() / 2f;
             Vector3 pos = myBackground.transform.localPosition;
             myBackground.transform.localPosition = new Vector3(-myBackground.getWindowWidth() / 2f, pos.y, pos.z);
         }

@@ -92,7 +92,7 @@ namespace egypt.ui
                         // The literal 3 must stay equal to ITEMS_ON_PAGE, the same as in setPage.
                         int itemNum = myPageNumber * 3 + btnNum;
                         string aName = GameContext.GetCurrentGameplayMode().String;
-                        int sciencePoints = GameContext.Stats.A(aName + "_SCIENCE_POINTS");
+                        int sciencePoints = GameContext.Stats.getInt(aName + "_SCIENCE_POINTS");
                         if (sciencePoints >= getItemCost(itemNum))
                         {
                             if (mySciencePointsText != null)
@@ -114,7 +114,7 @@ namespace egypt.ui
                                 // Counts the shown points down from the current total to the total
                                 // after payment over 1 second, e.g. 120 to 90 for an item costing
                                 // 30.
-                                myCoinsTween = new FloatTween(1f, sciencePoints, sciencePoints - getItemCost(itemNum), (EaseFunction)EaseCurves3.A, (value) =>
+                                myCoinsTween = new FloatTween(1f, sciencePoints, sciencePoints - getItemCost(itemNum), (EaseFunction)EaseCurves3.Calculate, (value) =>
                                 {
                                     mySciencePointsText.setTextAsIs(StringUtils.formatInt(TypeConvert.asInt(value)));
                                 }, false);
@@ -124,13 +124,13 @@ namespace egypt.ui
 
                             // The stats are saved right away; the tween only animates the text.
                             sciencePoints -= getItemCost(itemNum);
-                            GameContext.Stats.A(aName + "_SCIENCE_POINTS", sciencePoints);
-                            GameContext.Stats.A(aName + "_SCIENCE_EXPLORED_" + itemNum, true);
+                            GameContext.Stats.setInt(aName + "_SCIENCE_POINTS", sciencePoints);
+                            GameContext.Stats.setBool(aName + "_SCIENCE_EXPLORED_" + itemNum, true);
                             // Updates the counter scripts read for this item and plays the
                             // achievement scene.
-                            GameContext.Stats.A(false);
+                            GameContext.Stats.Save(false);
                             GameContext.GameLogic.getVariable(Str.create("global.science" + itemNum + ".explore.counter")).inc(1);
-                            GameContext.SceneRouter.A("achiev_recieved", false, 8, false);
+                            GameContext.SceneRouter.playSound("achiev_recieved", false, 8, false);
 
                             var compass = getChildByName<MeshAnimatorObject>("compass");
                             if (compass != null)
@@ -139,7 +139,7 @@ namespace egypt.ui
                                 {
                                     myCompassTween = EffectFactory.SpinScaleEffect(compass);
                                 }
-                                myCompassTween.a();
+                                myCompassTween.Reset();
                                 TweenManager.Add(myCompassTween);
                             }
                         }
@@ -174,7 +174,7 @@ namespace egypt.ui
                 var maxScreenX = CameraUtils.getMaxX();
                 var scaleX = maxScreenX > maxBgX ? maxScreenX / maxBgX : 1;
                 background.transform.localScale = new Vector3(scaleX, 1, 1);
-                background.TransformDataComponent.B(scaleX);
+                background.TransformDataComponent.setScaleX(scaleX);
             }
         }
 
@@ -198,7 +198,7 @@ namespace egypt.ui
                    }
                    if (tab != null)
                    {
-                       PositionUtils.a(tab.gameObject.transform, -0.21f);
+                       PositionUtils.SetLocalPositionZ(tab.gameObject.transform, -0.21f);
                        tab.setActive(true);
                    }
                }
@@ -216,7 +216,7 @@ namespace egypt.ui
            }
 
            string playerStr = GameContext.GetCurrentGameplayMode().String;
-           int sciencePoints = GameContext.Stats.A(playerStr + "_SCIENCE_POINTS");
+           int sciencePoints = GameContext.Stats.getInt(playerStr + "_SCIENCE_POINTS");
            for (int i = 0; i < ITEMS_ON_PAGE; ++i)
            {
                int itemNum = pageNumber * 3 + i;
@@ -297,15 +297,15 @@ namespace egypt.ui
         {
             switch (itemNum)
             {
-                case 0: return AppConfig.ScienceItemCost0();
-                case 1: return AppConfig.ScienceItemCost1();
-                case 2: return AppConfig.ScienceItemCost2();
-                case 3: return AppConfig.ScienceItemCost3();
-                case 4: return AppConfig.ScienceItemCost4();
-                case 5: return AppConfig.ScienceItemCost5();
-                case 6: return AppConfig.ScienceItemCost6();
-                case 7: return AppConfig.ScienceItemCost7();
-                case 8: return AppConfig.ScienceItemCost8();
+                case 0: return AppConfig.ScienceItemCost0;
+                case 1: return AppConfig.ScienceItemCost1;
+                case 2: return AppConfig.ScienceItemCost2;
+                case 3: return AppConfig.ScienceItemCost3;
+                case 4: return AppConfig.ScienceItemCost4;
+                case 5: return AppConfig.ScienceItemCost5;
+                case 6: return AppConfig.ScienceItemCost6;
+                case 7: return AppConfig.ScienceItemCost7;
+                case 8: return AppConfig.ScienceItemCost8;
             }
             return 0;
         }

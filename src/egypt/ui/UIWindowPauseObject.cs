@@ -50,7 +50,7 @@ namespace egypt.ui
             // Marks the game as out of level and blocks clicks before the fog animation, so no
             // input gets through while it plays.
             LevelManager.InLevel = false;
-            ClickBlocker.c(true);
+            ClickBlocker.setActive(true);
             GameContext.Events.fireEvent(new PauseWindowEvent(true));
             LogicHelper.removeDarkenFromWindow(this);
 
@@ -68,7 +68,7 @@ namespace egypt.ui
             {
                 myContinueButton.setEnabled(true);
             }
-            ClickBlocker.c(false);
+            ClickBlocker.setActive(false);
         }
 
         protected override void onShow()
@@ -96,7 +96,7 @@ namespace egypt.ui
 
             // The unpause event is fired from a job queued on the primary ticker rather than
             // inline, after the window has been hidden.
-            GameContext.PrimaryTicker.A(0, new JobCallback(() =>
+            GameContext.PrimaryTicker.Add(0, new JobCallback(() =>
             {
                 GameContext.Events.fireEvent(new PauseWindowEvent(false));
             }), "FirePauseWindowEventJob", false, 0);

@@ -52,7 +52,7 @@ namespace egypt.ui
             int shownIconsCount = 1;
             // The row is shifted left by half its width to centre it, e.g. 3 icons * 0.24 / 2 =
             // -0.36.
-            if (iconsCount <= AppConfig.MaxWorkerIconsToShow())
+            if (iconsCount <= AppConfig.MaxWorkerIconsToShow)
             {
                 shownIconsCount = iconsCount;
                 myWorkersAmountText.setActive(false);

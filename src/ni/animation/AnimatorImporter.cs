@@ -3,15 +3,7 @@ using App.Cheats;
 using App.Jobs;
 using App.LevelEditor;
 using ni.game.based;
-using ni.graphics.display;
-using ni.graphics.resource;
-using ni.graphics.resources;
-using ni.graphics.resources.atlas;
-using ni.graphics.resources.texture;
-using ni.graphics.ui;
-using ni.mgrs;
 using ni.serialization;
-using ni.tools;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.str;
@@ -290,14 +282,14 @@ namespace ni.animation
 		/// </summary>
 		private static void copyCameraFlipped(SequenceHelper sequenceHelper, ActionList<AnimatorSequenceSerializer> cameras, int sourceCameraID, int destinationCameraID)
 		{
-			if (cameras.get(sourceCameraID) == null)
+			if (cameras.GetAt(sourceCameraID) == null)
 			{
 				return;
 			}
 			JsonSerializer sequence = sequenceHelper.sequences.addItem();
 			sequence.add("name", sequenceHelper.sequenceName + "/" + destinationCameraID);
-			sequence.add("fps", cameras.get(sourceCameraID).FPS);
-			JsonSerializer.Array srcFrames = cameras.get(sourceCameraID).Frames;
+			sequence.add("fps", cameras.GetAt(sourceCameraID).FPS);
+			JsonSerializer.Array srcFrames = cameras.GetAt(sourceCameraID).Frames;
 			JsonSerializer.Array frames = sequence.addArray("frames");
 
 			for (int i = 0; i < srcFrames.size(); i++)
@@ -508,9 +500,9 @@ namespace ni.animation
 					// Nested moving parts are imported against this image, so it is pushed as
 					// their parent. The push and pop must stay paired, because the stack is static
 					// and shared across the whole import.
-					myNodesStack.push(serializer);
+					myNodesStack.Push(serializer);
 					importSplineAnimatorFromXMLsAnimation(serializer, movingPart, tex);
-					myNodesStack.pop();
+					myNodesStack.Pop();
 				}
 			}
 		}
@@ -639,7 +631,7 @@ namespace ni.animation
 				File.Delete(outputFile);
 			}
 			string ddir = dir.Replace(localePath + "/", string.Empty);
-			Texture2D tex = GameContext.ResourceLoader.Get<Texture2D>(Str.create(ddir + "/" + splineName.String)).Asset();
+			Texture2D tex = GameContext.ProfileStore.GetResourceOrFail<Texture2D>(Str.create(ddir + "/" + splineName.String)).Asset();
 		
 			
 			TextFile worker = new TextFile(xmlFile, Encoding.ASCII);
@@ -687,9 +679,9 @@ namespace ni.animation
 								sequence.add("py", -NIMathUtils.ParseToFloat(attributes["pivotY"].Value)/100f);
 							}
 							
-							myNodesStack.push(sequence);
+							myNodesStack.Push(sequence);
 							importSplineAnimatorFromXMLsAnimation(sequence, anNode, tex);
-							myNodesStack.pop();
+							myNodesStack.Pop();
 						}
 					}
 
@@ -832,7 +824,7 @@ namespace ni.animation
 				if (sequences != null) {
 					seqMap = new LookupMap<Str, Str>();
 					for (int k = 0; k < sequences.size(); k++) {
-						seqMap.put(children.getItem(i).getStr("name"), children.getItem(i).getStr("targetName"));
+						seqMap.Put(children.getItem(i).getStr("name"), children.getItem(i).getStr("targetName"));
 					}
 				}
 				// Several mappings may share a source name, and each one is added to that name's
@@ -897,7 +889,7 @@ namespace ni.animation
 					// The texture key is the folder without the Common prefix, so this lookup only
 					// resolves under Common.
 					Str txtPath = Str.create(d.Replace("Assets/Resources/Common/", string.Empty) + "/" + name);
-					ResourceHandle<Texture2D> tex = GameContext.ResourceLoader.Load<Texture2D>(txtPath);
+					ResourceHandle<Texture2D> tex = GameContext.ProfileStore.GetResourceOrFail<Texture2D>(txtPath);
 					if (tex == null) {
 						Debug.LogError("cannot load texture: " + txtPath);
 						continue;

@@ -438,13 +438,13 @@ namespace ni.animation
 				{
 					// When rotated, the axes swap so tiles follow the turned sprite. Abs keeps the
 					// count positive for mirrored sizes.
-					Renderer.material.SetFloat("_TilesY", Mathf.Abs(myTDC.d() / myTilingScaleX));
-					Renderer.material.SetFloat("_TilesX", Mathf.Abs(myTDC.E() / myTilingScaleY));
+					Renderer.material.SetFloat("_TilesY", Mathf.Abs(myTDC.getScaleX() / myTilingScaleX));
+					Renderer.material.SetFloat("_TilesX", Mathf.Abs(myTDC.getScaleY() / myTilingScaleY));
 				}
 				else
 				{
-					Renderer.material.SetFloat("_TilesX", Mathf.Abs(myTDC.d() / myTilingScaleX));
-					Renderer.material.SetFloat("_TilesY", Mathf.Abs(myTDC.E() / myTilingScaleY));
+					Renderer.material.SetFloat("_TilesX", Mathf.Abs(myTDC.getScaleX() / myTilingScaleX));
+					Renderer.material.SetFloat("_TilesY", Mathf.Abs(myTDC.getScaleY() / myTilingScaleY));
 				}
 			}
 			else

@@ -139,9 +139,9 @@ namespace ni.core
 		{
 			if (GameContext.Stats.GetProfileCount() == 0)
 			{
-				GameContext.PrimaryTicker.Schedule(100, delegate ()
+				GameContext.PrimaryTicker.Add(100, delegate ()
 				{
-					GameContext.Windows.openWindowWithFog<CreatePlayerWindow>(AppConfig2.GetCreatePlayerWindowPath0(), WindowType.System, EffectFactory.FadeOutEffect);
+					GameContext.Windows.openWindowWithFog<CreatePlayerWindow>(AppConfig2.GetCreatePlayerWindowPath0(), WindowType.System, w => EffectFactory.FadeOutEffect(w.getEntity(), false));
 				}, "OpenCreatePlayerWindowJob", false, 0);
 			}
 			else
@@ -157,7 +157,7 @@ namespace ni.core
 				}
 				catch (App.Cheats.MissingComponentException)
 				{
-					GameContext.PrimaryTicker.Schedule(0, delegate ()
+					GameContext.PrimaryTicker.Add(0, delegate ()
 					{
 						InfoWindow w = GameContext.Windows.openWindowWithFog<InfoWindow>(AppConfig2.GetInfoWindowPath(), WindowType.System, null);
 						w.setInfoText(String.Format(GameContext.Platform.Localize(PROFILE_ERROR), GameContext.Stats.GetProfileName(playerIndex)));
@@ -235,7 +235,7 @@ namespace ni.core
 				GameContext.SetLogging(DebugConfig.getBool("EnableLogs", false));
 			}
 
-			GameContext.FrameUpdater.NotifyScreenChanged(Screen.fullScreen, false);		// Screen should be listener
+			GameContext.FrameUpdater.SetFullScreen(Screen.fullScreen, false);		// Screen should be listener
 			CameraUtils.setMainCameraSaturation(AppConfig2.GetMainCameraSaturation());
 			GameContext.Platform.SetLocale(AppConfig2.GetLocale());
 
@@ -300,7 +300,7 @@ namespace ni.core
 		protected virtual void onChangePlayerHandler(IntValueEvent evt)
 		{
 			LogicHelper.setTutorialsPermissions();
-			if (GameContext.Stats.GetBoolOption("CUSTOM_CURSOR_CHECKBOX_STATE", true))
+			if (GameContext.Stats.getBool("CUSTOM_CURSOR_CHECKBOX_STATE", true))
 			{
 				GameContext.Cursors.setCursor(0);
 			}
@@ -314,7 +314,7 @@ namespace ni.core
 		{
 			if (isVisible)
 			{
-				myDebugStats = PositionUtils.CreateComponent<DebugStats>(gameObject);
+				myDebugStats = PositionUtils.GetOrAddComponent<DebugStats>(gameObject);
 			}
 			else if (myDebugStats != null)
 			{
@@ -335,7 +335,7 @@ namespace ni.core
             }
             else
             {
-                myBuildVersionStats = PositionUtils.CreateComponent<BuildVersionStats>(gameObject);
+                myBuildVersionStats = PositionUtils.GetOrAddComponent<BuildVersionStats>(gameObject);
             }
         }
 
@@ -400,7 +400,7 @@ namespace ni.core
             if (Resources.Load(fullResourcePath) != null)    
 			{
 			    myBriefingCompletedDelegate = completed;
-				GameContext.PrimaryTicker.Schedule(0, delegate ()
+				GameContext.PrimaryTicker.Add(0, delegate ()
 				{
 				    GameContext.Levels.loadLevelAsync(Str.create(briefingFilepath), 0, true, false);
 				}, "Load briefing : " + briefingFilepath, false, 0);
@@ -595,7 +595,7 @@ namespace ni.core
 			}
 
 			GameContext.UpdateFrame();
-			App.Cheats.GameContext.update();
+			App.Cheats.HoverContext.update();
 			TweenManager.update();
 			ManuscriptEngine.update();
 
@@ -607,7 +607,7 @@ namespace ni.core
 				myRightTopPoint = rp;
 				myLeftBottomPoint = lp;
 
-				GameContext.FrameUpdater.NotifyScreenChanged(Screen.fullScreen, true);
+				GameContext.FrameUpdater.SetFullScreen(Screen.fullScreen, true);
 			}
 		}
 
@@ -630,7 +630,7 @@ namespace ni.core
 
 		void OnApplicationFocus(bool hasFocus)
 		{
-			App.Cheats.ClickBlocker.PauseSound(!hasFocus);
+			App.Cheats.ClickBlocker.PauseSounds(!hasFocus);
 			GameContext.SceneRouter.SetPaused(!hasFocus);
 		}
 

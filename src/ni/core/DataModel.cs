@@ -39,7 +39,7 @@ namespace ni.core
 
 					// Set keys by resource name, so a later entry with the same name replaces the
 					// earlier one.
-					myResourcesMap.Set(res.getName(), res);
+					myResourcesMap.Put(res.getName(), res);
 				}
             }
 
@@ -83,7 +83,7 @@ namespace ni.core
                     GameContext.ObjectDescriptors.registerDescriptor(descriptor);
                     // Each role descriptor maps to the file it came from; the descriptor object
                     // itself is the key.
-                    myGameObjectDescriptorFileMap.Add(descriptor, descriptorsFullPath + file);
+                    myGameObjectDescriptorFileMap.Put(descriptor, descriptorsFullPath + file);
                 }
             }
 

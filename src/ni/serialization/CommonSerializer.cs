@@ -33,7 +33,7 @@ namespace ni.serialization
 		public virtual void unSerialize(JsonSerializer serializer)
 		{
 			myIsDecor = serializer.getBool("isDecor", false);
-			var s = myEntity.el<TextHolder>(TextHolder.TypeIndex);
+			var s = myEntity.GetComponent<TextHolder>(TextHolder.TypeIndex);
 			s.text = serializer.getString("tags", string.Empty);
 		}
 
@@ -47,7 +47,7 @@ namespace ni.serialization
 			{
 				serializer.add("isDecor", myIsDecor);
 			}
-			var s = myEntity.el<TextHolder>(TextHolder.TypeIndex);
+			var s = myEntity.GetComponent<TextHolder>(TextHolder.TypeIndex);
 			if (!string.IsNullOrEmpty(s.text))
 			{
 				serializer.add("tags", s.text);
@@ -56,13 +56,13 @@ namespace ni.serialization
 
 		public Dot getFirstDotByName(Str name)
 		{
-			var cDots = myEntity.el<DotRegistry>(DotRegistry.TypeIndex);
+			var cDots = myEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
 			if (cDots != null)
 			{
 				ComponentList<Dot> dots = cDots.GetDots();
-				for (int i = 0; i < dots.Count(); i++)
+				for (int i = 0; i < dots.GetCount(); i++)
 				{
-					var dot = dots.get(i);
+					var dot = dots.GetAt(i);
 					if (dot.myData == name)
 					{
 						return dot;
@@ -74,16 +74,16 @@ namespace ni.serialization
 
 		public void loadDotsByName(Str name, ActionList<Dot> dotsResult)
 		{
-			var cDots = myEntity.el<DotRegistry>(DotRegistry.TypeIndex);
+			var cDots = myEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
 			if (cDots != null)
 			{
 				ComponentList<Dot> dots = cDots.GetDots();
-				for (int i = 0; i < dots.Count(); i++)
+				for (int i = 0; i < dots.GetCount(); i++)
 				{
-					var dot = dots.get(i);
+					var dot = dots.GetAt(i);
 					if (dot.myData == name)
 					{
-						dotsResult.add(dot);
+						dotsResult.Add(dot);
 					}
 				}
 			}
@@ -91,13 +91,13 @@ namespace ni.serialization
 
 		public void loadDotsByName(Str name, List<Dot> dotsResult)
 		{
-			var cDots = myEntity.el<DotRegistry>(DotRegistry.TypeIndex);
+			var cDots = myEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
 			if (cDots != null)
 			{
 				ComponentList<Dot> dots = cDots.GetDots();
-				for (int i = 0; i < dots.Count(); i++)
+				for (int i = 0; i < dots.GetCount(); i++)
 				{
-					var dot = dots.get(i);
+					var dot = dots.GetAt(i);
 					if (dot.myData == name)
 					{
 						dotsResult.Add(dot);
@@ -113,13 +113,13 @@ namespace ni.serialization
 		public void addGlobalDots()
 		{
 			Str myObjName = getObjectType();
-			var cDots = myEntity.el<DotRegistry>(DotRegistry.TypeIndex);
+			var cDots = myEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
 			var globalDots = DotRegistry.GetDotsByOwner(myObjName);
 			if (globalDots != null)
 			{
-				for (var i = 0; i < globalDots.Count(); i++)
+				for (var i = 0; i < globalDots.GetCount(); i++)
 				{
-					cDots.AddDot(globalDots.get(i).clone());
+					cDots.AddDot(globalDots.GetAt(i).clone());
 				}
 			}
 		}
@@ -130,13 +130,13 @@ namespace ni.serialization
 		/// </summary>
 		public virtual void serializeDots(JsonSerializer serializer)
 		{
-			var cDots = myEntity.el<DotRegistry>(DotRegistry.TypeIndex);
-			if (cDots != null && cDots.GetDots().Count() > 0)
+			var cDots = myEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
+			if (cDots != null && cDots.GetDots().GetCount() > 0)
 			{
 				JsonSerializer.Array dotsSerializer = null;
-				for (int i = 0; i < cDots.GetDots().Count(); i++)
+				for (int i = 0; i < cDots.GetDots().GetCount(); i++)
 				{
-					Dot dot = cDots.GetDots().get(i);
+					Dot dot = cDots.GetDots().GetAt(i);
 					Dot origDot = DotRegistry.GetRegisteredDot(dot.myId);
 					if (origDot != null && origDot.myPosition == dot.myPosition)
 					{
@@ -171,7 +171,7 @@ namespace ni.serialization
 		/// </summary>
 		public virtual void unSerializeDots(JsonSerializer serializer)
 		{
-			var cDots = myEntity.el<DotRegistry>(DotRegistry.TypeIndex);
+			var cDots = myEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
 			if (cDots != null)
 			{
 				Str objName = getObjectType();
@@ -219,24 +219,24 @@ namespace ni.serialization
 		{
 			if (entity == null)
 			{
-				myEntity = (Entity)GameContext.ParticlePool.createEFromPool();
-				myEntity.add(GameContext.ParticlePool.cp<TransformComponent>());
+				myEntity = (Entity)GameContext.ParticlePool.CreateEntity();
+				myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<TransformComponent>());
 			}
 			else
 			{
 				myEntity = entity;
 			}
-			myEntity.add(GameContext.ParticlePool.cp<EntityNameIndex>());
-			myEntity.add(GameContext.ParticlePool.cp<TextHolder>());
-			myEntity.add(GameContext.ParticlePool.cp<EntityTagger>());
-			myEntity.add(GameContext.ParticlePool.cp<LayerComponent>());
-			myEntity.add(GameContext.ParticlePool.cp<WorkDataComponent>());
-			myEntity.add(GameContext.ParticlePool.cp<FlagHolder>());
+			myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<EntityNameIndex>());
+			myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<TextHolder>());
+			myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<EntityTagger>());
+			myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<LayerComponent>());
+			myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<WorkDataComponent>());
+			myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<FlagHolder>());
 
-			var dpComponent = myEntity.el<ToggleableEffect>(GameContext.ParticlePool.cp<ToggleableEffect>());
-            dpComponent.policies.add(_DestroyEntityPolicy);
+			var dpComponent = myEntity.AddComponent<ToggleableEffect>(GameContext.ParticlePool.CreateComponent<ToggleableEffect>());
+            dpComponent.effects.Add(_DestroyEntityPolicy);
 
-			var soComponent = myEntity.el<SerializerHolder>(GameContext.ParticlePool.cp<SerializerHolder>());
+			var soComponent = myEntity.AddComponent<SerializerHolder>(GameContext.ParticlePool.CreateComponent<SerializerHolder>());
 			soComponent.serializer = this;
 
 			return myEntity;
@@ -249,9 +249,9 @@ namespace ni.serialization
 		public virtual EntityBase cloneEntity()
 		{
 			JsonSerializer serializer = new JsonSerializer();
-			myEntity.el<SerializerHolder>(SerializerHolder.TypeIndex).serializer.serialize(serializer);
+			myEntity.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex).serializer.serialize(serializer);
 			EntityBase newEntity = create().createEntity(null);
-			newEntity.el<SerializerHolder>(SerializerHolder.TypeIndex).serializer.unSerialize(serializer);
+			newEntity.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex).serializer.unSerialize(serializer);
 
 			return newEntity;
 		}
@@ -276,7 +276,7 @@ namespace ni.serialization
 
 		public Str getObjectType()
 		{
-            var m = myEntity.el<EntityNameIndex>(EntityNameIndex.TypeIndex);
+            var m = myEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
             return m.DefaultName;
 		}
 
@@ -291,16 +291,16 @@ namespace ni.serialization
     {
 		public override void apply(Entity entity)
 		{
-			var m = entity.el<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+			var m = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
 			if (m != null)
 			{
                 m.descriptor.unbind(entity);
 			}
 
-			var m2 = entity.el<TransformComponent>(TransformComponent.TypeIndex);
-            if (m2.ui().isAlive())
+			var m2 = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            if (m2.getBaseObject().isAlive())
             {
-                m2.ui().destroy();
+                m2.getBaseObject().destroy();
             }
           
 		}

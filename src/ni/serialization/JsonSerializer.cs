@@ -456,7 +456,7 @@ namespace ni.serialization
                 }
                 throw new System.IO.FileNotFoundException("Cannot find file: " + filePath);
             }
-            string data = reader.ReadAll();
+            string data = reader.readAllContent();
 
             JsonSerializer serializer = new JsonSerializer();
             serializer.unSerialize(data);

@@ -91,7 +91,7 @@ namespace ni.serialization
             base.unSerialize(serializer);
 
             // Requires the transform's base object to have been set, which createEntity does.
-            TransformComponent transform = myEntity.get<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent transform = myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             Str meshAnimatorObjectName = serializer.getStr("name");
 
             myMeshAnimator = transform.getBaseObject();
@@ -124,10 +124,10 @@ namespace ni.serialization
 
             // Colour values are stored as integers and converted, with alpha defaulting to 100.
             // Serialize writes alpha only when w is below 1.
-            float hue = HsbaConverter.hue(serializer.getInt("hue"));
-            float saturation = HsbaConverter.saturation(serializer.getInt("saturation"));
-            float lightness = HsbaConverter.lightness(serializer.getInt("lightness"));
-            float alpha = HsbaConverter.alpha(serializer.getInt("alpha", 100));
+            float hue = HsbaConverter.convertHue(serializer.getInt("hue"));
+            float saturation = HsbaConverter.convertSaturation(serializer.getInt("saturation"));
+            float lightness = HsbaConverter.convertLightness(serializer.getInt("lightness"));
+            float alpha = HsbaConverter.convertAlpha(serializer.getInt("alpha", 100));
             myMeshAnimator.rendererHolder.setHSBA(new Vector4(hue, saturation, lightness, alpha));
 
             float redTint = serializer.getFloat("redTint", 1);
@@ -167,13 +167,13 @@ namespace ni.serialization
                 }
             }
 
-            EntityNameIndex componentSerializer = myEntity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+            EntityNameIndex componentSerializer = myEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
             componentSerializer.BindEntity(myEntity, serializer.getStr("nameComponentData"));
             componentSerializer.TargetName = serializer.getStr("name.locale");
 
             setObjectSelectorScale();
 
-            EntityTagger labelComponentSerializer = myEntity.get<EntityTagger>(EntityTagger.TypeIndex);
+            EntityTagger labelComponentSerializer = myEntity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
 
             // Tags are stored as one ';'-joined string. Empty pieces, such as those from a
             // trailing or doubled ';', are skipped. A tag that itself contains ';' would come back
@@ -186,7 +186,7 @@ namespace ni.serialization
                 }
             }
 
-            LayerComponent layerComponent = myEntity.get<LayerComponent>(LayerComponent.TypeIndex);
+            LayerComponent layerComponent = myEntity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
             layerComponent.layerNumber = serializer.getInt("layerNumber");
 
             transform.x = serializer.getFloat("x");
@@ -227,7 +227,7 @@ namespace ni.serialization
 
             if (stopAnimation)
             {
-                StopHandlerComponent updateComponent = myEntity.get<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent updateComponent = myEntity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 updateComponent.StopWithCallback(null);
             }
 
@@ -260,9 +260,9 @@ namespace ni.serialization
 
         private void setObjectSelectorScale()
         {
-            SerializerHolder objectComponent = myEntity.get<SerializerHolder>(SerializerHolder.TypeIndex);
+            SerializerHolder objectComponent = myEntity.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex);
             Str objectTypeName = objectComponent.serializer.getObjectType();
-            EntityTagger objectSelectorComponent = myEntity.get<EntityTagger>(EntityTagger.TypeIndex);
+            EntityTagger objectSelectorComponent = myEntity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
             ObjectSelectorRegistryItem objectSelectorRegistryItem = ObjectSelector.getObjectSelectorRegistryItem(objectTypeName);
 
             objectSelectorComponent.SetXScale(objectSelectorRegistryItem.ScaleX);
@@ -277,9 +277,9 @@ namespace ni.serialization
         {
             base.serialize(serializer);
 
-            LayerComponent layerComponent = myEntity.get<LayerComponent>(LayerComponent.TypeIndex);
-            TransformComponent transformC = myEntity.get<TransformComponent>(TransformComponent.TypeIndex);
-            EntityNameIndex componentSerializer = myEntity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+            LayerComponent layerComponent = myEntity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
+            TransformComponent transformC = myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            EntityNameIndex componentSerializer = myEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
             BaseObject sm = transformC.getBaseObject();
             Str meshAnimatorObjectName = sm.getName();
             MeshAnimator meshAnimator = sm as MeshAnimator;
@@ -305,7 +305,7 @@ namespace ni.serialization
                 serializer.add("name.locale", componentSerializer.TargetName.String);
             }
 
-            EntityTagger labelComponentSerializer = myEntity.get<EntityTagger>(EntityTagger.TypeIndex);
+            EntityTagger labelComponentSerializer = myEntity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
             string label = string.Empty;
             // Joins tags with ';' and no trailing separator, so [a, b] becomes "a;b".
             System.Collections.Generic.List<Str> labels = labelComponentSerializer.tags;
@@ -410,19 +410,19 @@ namespace ni.serialization
             Vector4 hueSettings = sm.rendererHolder.getHSBA();
             if (hueSettings.x != 0)
             {
-                serializer.add("hue", HsbaConverter.hue(hueSettings.x));
+                serializer.add("hue", HsbaConverter.convertHue(hueSettings.x));
             }
             if (hueSettings.y != 0)
             {
-                serializer.add("saturation", HsbaConverter.saturation(hueSettings.y));
+                serializer.add("saturation", HsbaConverter.convertSaturation(hueSettings.y));
             }
             if (hueSettings.z != 0)
             {
-                serializer.add("lightness", HsbaConverter.lightness(hueSettings.z));
+                serializer.add("lightness", HsbaConverter.convertLightness(hueSettings.z));
             }
             if (hueSettings.w < 1)
             {
-                serializer.add("alpha", HsbaConverter.alpha(hueSettings.w));
+                serializer.add("alpha", HsbaConverter.convertAlpha(hueSettings.w));
             }
 
 
@@ -528,26 +528,26 @@ namespace ni.serialization
 
             base.createEntity(myMeshAnimator.getEntity());
 
-            TransformComponent transform = myEntity.get<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent transform = myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             transform.setBaseObject(myMeshAnimator);
             transform.isAnimableObject = true;
 
-            ClickComponent hueChangeComponent = myEntity.get<ClickComponent>(ClickComponent.TypeIndex);
+            ClickComponent hueChangeComponent = myEntity.GetComponent<ClickComponent>(ClickComponent.TypeIndex);
             hueChangeComponent.createDot = true;
 
-            EntityNameIndex componentSerializer = myEntity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+            EntityNameIndex componentSerializer = myEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
             componentSerializer.DefaultName = myMeshAnimatorObjectName;
             componentSerializer.TargetName = myMeshAnimatorObjectNameLocale;
 
-            LayerComponent layerComponent = myEntity.get<LayerComponent>(LayerComponent.TypeIndex);
+            LayerComponent layerComponent = myEntity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
             layerComponent.layerNumber = myLayerNumber;
 
-            DotRegistry dotRegistry = myEntity.get<DotRegistry>(App.Jobs.GameContext.ParticlePool.getTypeIndex<DotRegistry>());
+            DotRegistry dotRegistry = myEntity.AddComponent<DotRegistry>(App.Jobs.GameContext.ParticlePool.CreateComponent<DotRegistry>());
             dotRegistry.Reset();
 
             addGlobalDots();
 
-            FlagHolder ignoreGlobalScale = myEntity.get<FlagHolder>(FlagHolder.TypeIndex);
+            FlagHolder ignoreGlobalScale = myEntity.GetComponent<FlagHolder>(FlagHolder.TypeIndex);
             ignoreGlobalScale.flag = true;
 
             // A small positive z is set on the animator's transform position.
@@ -583,7 +583,7 @@ namespace ni.serialization
             myMeshAnimator.setEnabled(App.Jobs.GameContext.IsGameplayRunning() || myEnableAtRuntime);
             myMeshAnimator.stopAnimation = myStopAnimation;
 
-            StopHandlerComponent updateComponent = myEntity.get<StopHandlerComponent>(StopHandlerComponent.TypeId);
+            StopHandlerComponent updateComponent = myEntity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
             if (myStopAnimation)
             {
                 updateComponent.StopWithCallback(null);
@@ -603,7 +603,7 @@ namespace ni.serialization
             transform.setScaleY(scaleY);
             transform.setZAngle(objInfo.zAngle);
             transform.setXZAngle(objInfo.xZAngle);
-            transform.applyTransformations();
+            transform.applyTransform();
 
             if (myUseTiling)
             {
@@ -612,12 +612,12 @@ namespace ni.serialization
 
             myMeshAnimator.addOnHoverEnterDelegate(() =>
             {
-                App.Cheats.GameContext.onEnterHoveringObject = myEntity;
+                App.Cheats.HoverContext.onEnterHoveringObject = myEntity;
             });
 
             myMeshAnimator.addOnHoverLeaveDelegate(() =>
             {
-                App.Cheats.GameContext.onLeaveHoveringObject = myEntity;
+                App.Cheats.HoverContext.onLeaveHoveringObject = myEntity;
             });
 
             setObjectSelectorScale();
@@ -627,14 +627,14 @@ namespace ni.serialization
 
         public override void setClickDelegate(Callback clickDelegate)
         {
-            TransformComponent transform = myEntity.get<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent transform = myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             transform.getBaseObject().setLBClickListener(clickDelegate);
         }
 
         public override string getInfo()
         {
-            LayerComponent layerComponent = myEntity.get<LayerComponent>(LayerComponent.TypeIndex);
-            TransformComponent transform = myEntity.get<TransformComponent>(TransformComponent.TypeIndex);
+            LayerComponent layerComponent = myEntity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
+            TransformComponent transform = myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             BaseObject baseObject = transform.getBaseObject();
 
             string info = getObjectType().String + "\r\n";
@@ -655,7 +655,7 @@ namespace ni.serialization
                 info += "frame size: " + width + " x " + height + "\r\n";
             }
 
-            EntityNameIndex componentSerializer = myEntity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+            EntityNameIndex componentSerializer = myEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
 
             if (!Str.isNullOrEmpty(componentSerializer.Name))
             {

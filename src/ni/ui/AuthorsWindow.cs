@@ -45,7 +45,7 @@ namespace ni.ui
             uint count = 0;
             while (true)
             {
-                string curText = GameContext.Platform.getText(Str.create("%CREDITS_" + (count + 1) + "%"));
+                string curText = GameContext.Platform.Localize(Str.create("%CREDITS_" + (count + 1) + "%"));
                 if (curText == "%CREDITS_" + (count + 1) + "%")
                     break;
 
@@ -67,12 +67,12 @@ namespace ni.ui
 
             // Setup tween!
             Tween creditsTween = new TweenSequence(new FloatTween(myItemsCount * 1.2f,
-                0.0f, 1.0f, EaseCurves3.linear, delegate (object value)
+                0.0f, 1.0f, EaseCurves3.Calculate, delegate (object value)
             {
                 // The tween can outlive the slider during teardown, so every step checks it first.
                 if (mySlider != null && mySlider.isAlive())
                     mySlider.setContentPosition((float)value);
-            }, false), false).apply(true);
+            }, false), false).SetLooping(true);
 
             TweenManager.Add(creditsTween);
 

@@ -99,7 +99,7 @@ namespace ni.ui
 
 			myDialogTextRight = getChildByName<TextObjectTMP>("DialogTextRight");
 			// Flips the right text back on X, so it reads normally inside a box that is mirrored.
-			myDialogTextRight.transform.localScale = PositionUtils.SetX(myDialogTextRight.transform.localScale, -1.0f);
+			myDialogTextRight.transform.localScale = PositionUtils.WithX(myDialogTextRight.transform.localScale, -1.0f);
 			myDialogTextRight.darkenText(false);
 
 			setTextBoxAlpha(0.0f, false);
@@ -112,7 +112,7 @@ namespace ni.ui
 				{
 					if (currentDialog.getCurrentFrame() == 0)
 					{
-						myStartListenClickJob = GameContext.PrimaryTicker.Schedule(AppConfig2.GetDialogClickDelay(), () =>
+						myStartListenClickJob = GameContext.PrimaryTicker.Add(AppConfig2.GetDialogClickDelay(), () =>
 						{
 							startListenClick();
 						}, "StartListenClickJob", false, 0);
@@ -167,7 +167,7 @@ namespace ni.ui
 						&& isActiveDeeply())
 
 					{
-						GameContext.SceneRouter.Play("ui/button_click", false, 8, false);
+						GameContext.SceneRouter.playSound("ui/button_click", false, 8, false);
 
 						currentDialog.cancelJob();
 						currentDialog.startNextFrame();
@@ -226,11 +226,11 @@ namespace ni.ui
 				// The tweens are created once and reused: remove and rewind first, so a change
 				// during a running swap starts over and is not queued twice.
 				TweenManager.Remove(myLeftCharacterZoomOutTween);
-				myLeftCharacterZoomOutTween.rewind();
+				myLeftCharacterZoomOutTween.Reset();
 
 				// The mesh is swapped only at the end of the zoom out, while the portrait is at
 				// its smallest, then the zoom in starts.
-				myLeftCharacterZoomOutTween.onComplete(() =>
+				myLeftCharacterZoomOutTween.SetOnComplete(() =>
 					{
 						myLeftCharacter.setMesh(resName);
 						myLeftCharacter.myMeshAnimator.rendererHolder.setDarken(false, false);
@@ -247,7 +247,7 @@ namespace ni.ui
 				}
 
 				TweenManager.Remove(myLeftCharacterZoomInTween);
-				myLeftCharacterZoomInTween.rewind();
+				myLeftCharacterZoomInTween.Reset();
 			}
 			else
 			{
@@ -275,9 +275,9 @@ namespace ni.ui
 				}
 
 				TweenManager.Remove(myRightCharacterZoomOutTween);
-				myRightCharacterZoomOutTween.rewind();
+				myRightCharacterZoomOutTween.Reset();
 
-				myRightCharacterZoomOutTween.onComplete(() =>
+				myRightCharacterZoomOutTween.SetOnComplete(() =>
 					{
 						myRightCharacter.setMesh(resName);
 						myRightCharacter.myMeshAnimator.rendererHolder.setDarken(false, false);
@@ -292,7 +292,7 @@ namespace ni.ui
 				}
 
 				TweenManager.Remove(myRightCharacterZoomInTween);
-				myRightCharacterZoomInTween.rewind();
+				myRightCharacterZoomInTween.Reset();
 			}
 			else
 			{
@@ -336,7 +336,7 @@ namespace ni.ui
 			if (currentDialog.getCurrentFrame() > 0)
 			{
 				myTextBoxZoomOutTween = EffectFactory.UniformScaleEffect(myLastTextBoxWasLeft ? myTextBoxLeftContainer.transform : myTextBoxRightContainer.transform, 1, 0.1f, false, halfZoomTimeInSeconds);
-				myTextBoxZoomOutTween.onComplete(()=>
+				myTextBoxZoomOutTween.SetOnComplete(()=>
 					{
 						_setDialogText(text, isLeftText);
 
@@ -375,8 +375,8 @@ namespace ni.ui
 			if (isLeftText)
 			{
 
-				// The localized text is used as a format string, with the user id as argument {0}.
-				myDialogTextLeft.setTextAsIs(string.Format(GameContext.Platform.GetText(text), GameContext.Stats.GetUserId()));
+				// The localized text is used as a format string, with the player's name as argument {0}.
+				myDialogTextLeft.setTextAsIs(string.Format(GameContext.Platform.Localize(text), GameContext.Stats.getUserProfileName()));
 
 				float textHeight = myDialogTextLeft.getTextHeight();
 				// The middle part grows only by the text height above 1.64. For example, a height
@@ -386,22 +386,22 @@ namespace ni.ui
 
 				// Text and box are moved by half the window height in opposite directions, so the
 				// box grows upward from its anchor.
-				myDialogTextLeft.transform.localPosition = PositionUtils.SetY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2.0f);
-				myTextBoxLeft.transform.localPosition = PositionUtils.SetY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2.0f);
+				myDialogTextLeft.transform.localPosition = PositionUtils.WithY(myDialogTextLeft.transform.localPosition, -myTextBoxLeft.getWindowHeight() / 2.0f);
+				myTextBoxLeft.transform.localPosition = PositionUtils.WithY(myTextBoxLeft.transform.localPosition, myTextBoxLeft.getWindowHeight() / 2.0f);
 
 				// Hides the other side's box, so only one box shows at a time.
 				setTextBoxAlpha(0.0f, false);
 			}
 			else
 			{
-				myDialogTextRight.setTextAsIs(string.Format(GameContext.Platform.GetText(text), GameContext.Stats.GetUserId()));
+				myDialogTextRight.setTextAsIs(string.Format(GameContext.Platform.Localize(text), GameContext.Stats.getUserProfileName()));
 
 				float textHeight = myDialogTextRight.getTextHeight();
 				myTextBoxRight.setPartHeight(2, Mathf.Max(textHeight - 1.64f, 0.0f));
 				myTextBoxRight.applyModifications();
 
-				myDialogTextRight.transform.localPosition = PositionUtils.SetY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2.0f);
-				myTextBoxRight.transform.localPosition = PositionUtils.SetY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2.0f);
+				myDialogTextRight.transform.localPosition = PositionUtils.WithY(myDialogTextRight.transform.localPosition, -myTextBoxRight.getWindowHeight() / 2.0f);
+				myTextBoxRight.transform.localPosition = PositionUtils.WithY(myTextBoxRight.transform.localPosition, myTextBoxRight.getWindowHeight() / 2.0f);
 
 				setTextBoxAlpha(0.0f, true);
 			}
@@ -415,7 +415,7 @@ namespace ni.ui
 
 		private Tween createAlphaTween(float duration, float fromValue, float toValue, bool isLeftText)
 		{
-			return new FloatTween(duration, fromValue, toValue, EaseCurves3.EaseIn, value =>
+			return new FloatTween(duration, fromValue, toValue, EaseCurves3.Calculate, value =>
 				{
 					float alpha = (float)value;
 					setTextBoxAlpha(alpha, isLeftText);

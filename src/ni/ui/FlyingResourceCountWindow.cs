@@ -46,7 +46,7 @@ namespace ni.ui
 			myResourceCount = BaseObject.createObject<text.TextObjectTMP>();
 			addChild(myResourceCount);
 			myResourceCount.name = "ResourceCount";
-			PositionUtils.SetX(myResourceCount.getRectTransform(), 1.0f);
+			PositionUtils.SetLocalPositionX(myResourceCount.getRectTransform(), 1.0f);
 			myResourceCount.setAlignment("Right");
 
 			myResourceCount.setFontStyle(str_FlyingResourceCountWindowFontStyle);

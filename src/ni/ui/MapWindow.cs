@@ -94,7 +94,7 @@ namespace ni.ui
 		{
 			// Star count per gameplay mode. For example, 2 stars picks the mesh gmico3, and 0
 			// stars picks gmico1.
-			int stars = GameContext.Stats.GetInt(GameContext.GetCurrentGameplayMode() + "_STARS_LEVEL_" + levelNum);
+			int stars = GameContext.Stats.getInt(GameContext.GetCurrentGameplayMode() + "_STARS_LEVEL_" + levelNum);
 			button.setMesh(Str.create("gmico" + (stars + 1)));
 		}
 

@@ -2,8 +2,6 @@ using ni.events;
 using ni.game.based;
 using ni.game.based.text;
 using ni.serialization;
-using ni.ui.events;
-using ni.ui.screen_events;
 using ni.utils;
 using ni.utils.math;
 using ni.utils.str;

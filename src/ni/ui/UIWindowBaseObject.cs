@@ -60,7 +60,7 @@ namespace ni.ui {
     /// the caller's frame.
     /// </summary>
     public virtual void show() {
-      GameContext.PrimaryTicker.Schedule(0, new JobCallback(() => showNow()), "show window", false, 0);
+      GameContext.PrimaryTicker.Add(0, new JobCallback(() => showNow()), "show window", false, 0);
     }
 
     public virtual void showNow() {
@@ -87,7 +87,7 @@ namespace ni.ui {
     /// caller runs.
     /// </summary>
     public virtual void hide() {
-      GameContext.PrimaryTicker.Schedule(0, new JobCallback(() => hideNow()), "hide window", false, 0);
+      GameContext.PrimaryTicker.Add(0, new JobCallback(() => hideNow()), "hide window", false, 0);
     }
     #endregion
 
@@ -133,7 +133,7 @@ namespace ni.ui {
       myWindowSize = size;
       // A zero size skips the collider and hover registration entirely.
       if (myWindowSize != Vector2.zero) {
-        myBoxCollider = PositionUtils.GetComponent<BoxCollider>(this);
+        myBoxCollider = PositionUtils.GetOrAddComponent<BoxCollider>(this);
         myBoxCollider.size = new Vector3(getWindowSize().x, getWindowSize().y, 0);
         registerHoverCollider(myBoxCollider, null);
       }

@@ -34,15 +34,15 @@ namespace ni.ui {
       blurComponent.Resolution = 2000;
       blurComponent.updateShader();
 
-      PositionUtils.SetZ(cameraTex.transform, 11);
+      PositionUtils.SetLocalPositionZ(cameraTex.transform, 11);
 
       // Brightness rises from 1 to 1.05 over 0.5 seconds, then falls to 0.8 over 0.1 seconds.
       Tween[] brightnessTweenParts = new Tween[] {
-        new FloatTween(0.5f, 1f, 1.05f, EaseCurves.CubicOut, v => {
+        new FloatTween(0.5f, 1f, 1.05f, EaseCurves.EaseOut, v => {
           blurComponent.Brightness = (float)v;
           blurComponent.updateShader();
         }, false),
-        new FloatTween(0.1f, 1.05f, 0.8f, EaseCurves.CubicOut, v => {
+        new FloatTween(0.1f, 1.05f, 0.8f, EaseCurves.EaseOut, v => {
           blurComponent.Brightness = (float)v;
           blurComponent.updateShader();
         }, false)
@@ -72,7 +72,7 @@ namespace ni.ui {
       SpriteObject button = getChildByName<SpriteObject>("ButtonBackground");
       if (button != null) {
         // Puts the button's right edge on the right edge of the 16:9 area.
-        PositionUtils.SetLocalX(button.transform, CameraUtils.getMaxX16x9() - button.getSize().x/2);
+        PositionUtils.SetLocalPositionX(button.transform, CameraUtils.getMaxX16x9() - button.getSize().x/2);
       }
     }
   }

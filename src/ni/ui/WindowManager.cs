@@ -47,7 +47,7 @@ namespace ni.ui {
 			staticEventRouter.registerListener<ApplicationPauseChangedEvent>(evt => {
 				// Keys held when the app paused would otherwise stay marked pressed and never get
 				// a KeyUpEvent after resume.
-				myPressedKeys.clear();
+				myPressedKeys.Clear();
 			});
 
 			// Enum.GetValues can yield the same numeric KeyCode under several names; duplicates
@@ -55,8 +55,8 @@ namespace ni.ui {
 			// the second sees no change and fires no duplicate event.
 			Array keys = Enum.GetValues(typeof(KeyCode));
 			foreach (KeyCode key in keys) {
-				myAllKeyCodes.add(key);
-				myPressedKeys.set((int)key, false);
+				myAllKeyCodes.Add(key);
+				myPressedKeys.Set((int)key, false);
 			}
 		}
 		
@@ -74,21 +74,21 @@ namespace ni.ui {
 		/// Возвращает объект, привязанный к коллайдеру.
 		/// </summary>
 		public BaseObject getRegisteredCollider(Collider collider) {
-			return myColliders.get(collider);
+			return myColliders.Get(collider);
 		}
 
 		/// <summary>
 		/// Регистрирует коллайдер.
 		/// </summary>
 		public void registerCollider(Collider collider, BaseObject baseObject) {
-			myColliders.put(collider, baseObject);
+			myColliders.Put(collider, baseObject);
 		}
 		
 		/// <summary>
 		/// Разрегистрирует коллайдер.
 		/// </summary>
 		public void unRegisterCollider(Collider collider) {
-			myColliders.remove(collider);
+			myColliders.Remove(collider);
 		}
 		
 		/// <summary>
@@ -208,7 +208,7 @@ namespace ni.ui {
 		/// Установить полноэкранный режим.
 		/// </summary>
 		public void setFullscreen(bool isFullscreen) {
-			GameContext.FrameUpdater.setFullscreen(isFullscreen, false);
+			GameContext.FrameUpdater.SetFullScreen(isFullscreen, false);
 		}
 
 		private void stopUpdatingWindows() {
@@ -288,15 +288,15 @@ namespace ni.ui {
 			
 			baseObject.rendererHolder = new RendererHolder(renderer, null, delegate {}, () => true);
 			EntityBase entity = baseObject.getEntity();
-			RendererHolder2 rendererHolder2 = entity.getComponent<RendererHolder2>(RendererHolder2.TypeIndex);
+			RendererHolder2 rendererHolder2 = entity.GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
 			rendererHolder2.renderer = baseObject.rendererHolder;
-			FloatTween tween = new FloatTween(0.5f, 0f, 1f, EaseCurves.TransitionLinear, value => {
+			FloatTween tween = new FloatTween(0.5f, 0f, 1f, EaseCurves3.Calculate, value => {
 				float v = (float)value;
 				renderer.material.SetVector("_HSLAAdjust", new Vector4(0, 0, 0, v));
 			}, false);
 			// Window updates stop only once the fade finishes, so the scene keeps animating until
 			// the blur fully covers it.
-			tween.onComplete(() => {
+			tween.SetOnComplete(() => {
 				stopUpdatingWindows();
 				if (window != null) {
 					window.setActive(true);
@@ -333,7 +333,7 @@ namespace ni.ui {
 			// z + 1 puts the blur plane just behind the pop-up; both transform and
 			// TransformDataComponent are set so the two stay in agreement.
 			blurScreen.transform.position = new Vector3(0, 0, popupWindow.transform.localPosition.z + 1);
-			blurScreen.TransformDataComponent.setLocal(0, 0, popupWindow.transform.localPosition.z + 1);
+			blurScreen.TransformDataComponent.setPosition(0, 0, popupWindow.transform.localPosition.z + 1);
 			popupWindow.setActive(true);
 
 			Tween tween;
@@ -348,7 +348,7 @@ namespace ni.ui {
 				});
 				// The blur is parented to the pop-up only after its opening tween, so it is
 				// destroyed along with the window.
-				tween.onComplete(() => {
+				tween.SetOnComplete(() => {
 					popupWindow.addChild(blurScreen, new Vector3());
 					if (completed != null) {
 						completed();
@@ -388,18 +388,18 @@ namespace ni.ui {
 						}
 					});
 					blurScreen.transform.position = new Vector3(0, 0, window.transform.localPosition.z + 1);
-					blurScreen.TransformDataComponent.setLocal(0, 0, window.transform.localPosition.z + 1);
+					blurScreen.TransformDataComponent.setPosition(0, 0, window.transform.localPosition.z + 1);
 					window.addChild(blurScreen, new Vector3());
 					// The scene is unshaded 1500 ms after the window opens, whichever branch is
 					// taken.
-					GameContext.PrimaryTicker.addDelayedJob(1500, () => {
+					GameContext.PrimaryTicker.Add(1500, () => {
 						GameContext.Levels.createUnshadingTween(0.5f);
 					}, "DelayedUnshadingTweenJob", false, 0);
 				});
 			} else {
 				GameContext.Levels.createShadingTween(() => {
 					openWindow<TWindow>(windowFile, windowType);
-					GameContext.PrimaryTicker.addDelayedJob(1500, () => {
+					GameContext.PrimaryTicker.Add(1500, () => {
 						GameContext.Levels.createUnshadingTween(0.5f);
 					}, "DelayedUnshadingTweenJob", false, 0);
 				});
@@ -651,7 +651,7 @@ namespace ni.ui {
 				for (int i = 0; i < myRaycastHitsCount; ++i) {
 					RaycastHit hit = myRaycastHits[i];
 					if (!myIgnoredColliders.Contains(hit.collider)) {
-						BaseObject baseObject = myColliders.get(hit.collider);
+						BaseObject baseObject = myColliders.Get(hit.collider);
 						// Objects with alpha testing are skipped where the hit lands on a
 						// transparent pixel, letting hits pass through.
 						if (baseObject != null && baseObject.useAlphaWithCollider && !baseObject.testAlphaForHit(hit)) {
@@ -676,26 +676,26 @@ namespace ni.ui {
 			// Click events are deferred by a zero delay job rather than fired mid Tick; a left
 			// click suppresses a right click in the same frame.
 			if (myLBClicked) {
-				GameContext.PrimaryTicker.addDelayedJob(0, () => {
+				GameContext.PrimaryTicker.Add(0, () => {
 					staticEventRouter.fireEvent(new MouseClickEvent(true));
 				}, "FireMouseClickEvent", false, 0);
 			} else if (myRBClicked) {
-				GameContext.PrimaryTicker.addDelayedJob(0, () => {
+				GameContext.PrimaryTicker.Add(0, () => {
 					staticEventRouter.fireEvent(new MouseClickEvent(false));
 				}, "FireMouseClickEvent", false, 0);
 			}
 
 			//keyboard input begin
-			for (int k = 0; k < myAllKeyCodes.size(); ++k) {
-				KeyCode keyCode = myAllKeyCodes.get(k);
+			for (int k = 0; k < myAllKeyCodes.GetCount(); ++k) {
+				KeyCode keyCode = myAllKeyCodes.GetAt(k);
 				int keyIndex = (int)keyCode;
-				bool wasPressed = myPressedKeys.get(keyIndex);
+				bool wasPressed = myPressedKeys.GetAt(keyIndex);
 				bool pressed = Input.GetKey(keyCode);
 				if (wasPressed && !pressed) {
-					myPressedKeys.set(keyIndex, false);
+					myPressedKeys.Set(keyIndex, false);
 					staticEventRouter.fireEvent(new KeyUpEvent(keyCode));
 				} else if (!wasPressed && pressed) {
-					myPressedKeys.set(keyIndex, true);
+					myPressedKeys.Set(keyIndex, true);
 					staticEventRouter.fireEvent(new KeyDownEvent(keyCode));
 				}
 			}
@@ -712,7 +712,7 @@ namespace ni.ui {
 				return false;
 			}
 			
-			if (!myPressedKeys.get((int) keyCode)) {
+			if (!myPressedKeys.GetAt((int) keyCode)) {
 				// Shift keys fall back to a live Input query when the tracked state misses them.
 				if (keyCode == KeyCode.RightShift) {
 					return Input.GetKey(KeyCode.RightShift);

@@ -70,7 +70,7 @@ namespace ni.ui {
         BaseObject window = myWindows[i];
         if (window != null) {
           // Each later window sits 2 units nearer; for zOffset 100 the depths are 100, 98, 96.
-          PositionUtils.SetLocalZ(window.transform, myZOffset - (i << 1));
+          PositionUtils.SetLocalPositionZ(window.transform, myZOffset - (i << 1));
         }
       }
     }

@@ -31,39 +31,39 @@ namespace App.Editor.Checkboxes
 		{
 			base.onCreated();
 			decorCheckbox = getChildByName<ni.game.based.ui.NICheckbox>( "DecorCheckbox" );
-			decorCheckbox.setActive( _active: false );
+			decorCheckbox.setActive( isActive: false );
 			decorLabel = getChildByName<ni.game.based.text.TextObjectTMP>( "DecorLabel" );
-			decorLabel.setActive( _active: false );
+			decorLabel.setActive( isActive: false );
 			descriptorIndicators = BaseObject.createObject<DescriptorIndicatorPanel>();
-			addChild( descriptorIndicators, default( UnityEngine.Vector3 ), _Core: false );
-			descriptorIndicators.setActive( _active: false );
+			addChild( descriptorIndicators, default( UnityEngine.Vector3 ), ignoreResize: false );
+			descriptorIndicators.setActive( isActive: false );
 			layerPanel = BaseObject.createObject<LayerComponentPanel>();
-			addChild( layerPanel, default( UnityEngine.Vector3 ), _Core: false );
-			layerPanel.setActive( _active: false );
+			addChild( layerPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			layerPanel.setActive( isActive: false );
 			meshAnimatorPanel = BaseObject.createObject<MeshAnimatorPanel2>();
-			addChild( meshAnimatorPanel, default( UnityEngine.Vector3 ), _Core: false );
-			meshAnimatorPanel.setActive( _active: false );
+			addChild( meshAnimatorPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			meshAnimatorPanel.setActive( isActive: false );
 			dotsListPanel = BaseObject.createObject<DotsListPanel>();
-			addChild( dotsListPanel, default( UnityEngine.Vector3 ), _Core: false );
-			dotsListPanel.setActive( _active: false );
+			addChild( dotsListPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			dotsListPanel.setActive( isActive: false );
 			globalDotPanel = BaseObject.createObject<GlobalDotPanel>();
-			addChild( globalDotPanel, default( UnityEngine.Vector3 ), _Core: false );
-			globalDotPanel.setActive( _active: false );
+			addChild( globalDotPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			globalDotPanel.setActive( isActive: false );
 			dotPropertiesWindow = BaseObject.createObject<DotPropertiesWindow>();
-			addChild( dotPropertiesWindow, default( UnityEngine.Vector3 ), _Core: false );
-			dotPropertiesWindow.setActive( _active: false );
+			addChild( dotPropertiesWindow, default( UnityEngine.Vector3 ), ignoreResize: false );
+			dotPropertiesWindow.setActive( isActive: false );
 			additionalPanel = BaseObject.createObject<AdditionalPropertiesPanel>();
-			addChild( additionalPanel, default( UnityEngine.Vector3 ), _Core: false );
-			additionalPanel.setActive( _active: false );
+			addChild( additionalPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			additionalPanel.setActive( isActive: false );
 			namePanel = BaseObject.createObject<NameComponentPanel>();
-			addChild( namePanel, default( UnityEngine.Vector3 ), _Core: false );
-			namePanel.setActive( _active: false );
+			addChild( namePanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			namePanel.setActive( isActive: false );
 			transformPanel = BaseObject.createObject<TransformPanel>();
-			addChild( transformPanel, default( UnityEngine.Vector3 ), _Core: false );
-			transformPanel.setActive( _active: false );
+			addChild( transformPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			transformPanel.setActive( isActive: false );
 			flipButtonsPanel = BaseObject.createObject<FlipButtonsPanel>();
-			addChild( flipButtonsPanel, default( UnityEngine.Vector3 ), _Core: false );
-			flipButtonsPanel.setActive( _active: false );
+			addChild( flipButtonsPanel, default( UnityEngine.Vector3 ), ignoreResize: false );
+			flipButtonsPanel.setActive( isActive: false );
 		}
 
 		/// <summary>
@@ -74,13 +74,13 @@ namespace App.Editor.Checkboxes
 		{
 			base.Clear();
 			setTextAsIs( "TitleText", string.Empty );
-			decorCheckbox.setActive( _active: false );
+			decorCheckbox.setActive( isActive: false );
 			decorCheckbox.removeAllListeners();
-			decorLabel.setActive( _active: false );
-			descriptorIndicators.setActive( _active: false );
+			decorLabel.setActive( isActive: false );
+			descriptorIndicators.setActive( isActive: false );
 			foreach ( var item in Components )
 			{
-				item.setActive( _active: false );
+				item.setActive( isActive: false );
 			}
 			Components.Clear();
 		}
@@ -143,7 +143,7 @@ namespace App.Editor.Checkboxes
 		{
 			descriptorIndicators.GetWidth();
 			descriptorIndicators.transform.localPosition = new UnityEngine.Vector3( 0.46f, decorCheckbox.transform.localPosition.y, -0.1f );
-			descriptorIndicators.setActive( _active: true );
+			descriptorIndicators.setActive( isActive: true );
 		}
 
 		/// <summary>
@@ -155,7 +155,7 @@ namespace App.Editor.Checkboxes
 			var item = Control.GetEditorSession().GetSelectedEntity();
 			if ( item != null && item.HasEntityComponent( DotRegistry.TypeIndex ) )
 			{
-				var dotRegistry = item.GetEntityComponent<DotRegistry>( DotRegistry.TypeIndex );
+				var dotRegistry = item.GetComponent<DotRegistry>( DotRegistry.TypeIndex );
 				if ( dotRegistry != null )
 				{
 					dotsListPanel.RefreshDots( dotRegistry.AddDots( new System.Collections.Generic.List<ni.game.spots.Dot>() ) );
@@ -163,7 +163,7 @@ namespace App.Editor.Checkboxes
 					// third panel sits at -0.08, just behind the ones stacked before it.
 					dotsListPanel.transform.localPosition = new UnityEngine.Vector3( 0f, StackOffset, -0.1f + ( Components.Count * 0.01f ) );
 					Components.Add( dotsListPanel );
-					dotsListPanel.setActive( _active: true );
+					dotsListPanel.setActive( isActive: true );
 					StackOffset -= dotsListPanel.GetHeight();
 				}
 			}
@@ -181,12 +181,12 @@ namespace App.Editor.Checkboxes
 				globalDotPanel.ShowDot( dot );
 				globalDotPanel.transform.localPosition = new UnityEngine.Vector3( 0f, StackOffset, -0.1f + ( Components.Count * 0.01f ) );
 				Components.Add( globalDotPanel );
-				globalDotPanel.setActive( _active: true );
+				globalDotPanel.setActive( isActive: true );
 				StackOffset -= globalDotPanel.GetHeight();	
 				dotPropertiesWindow.ShowDot( dot );
 				dotPropertiesWindow.transform.localPosition = new UnityEngine.Vector3( 0f, StackOffset, -0.1f + ( Components.Count * 0.01f ) );
 				Components.Add( dotPropertiesWindow );
-				dotPropertiesWindow.setActive( _active: true );
+				dotPropertiesWindow.setActive( isActive: true );
 				StackOffset -= dotPropertiesWindow.GetHeight();
 			}
 		}
@@ -198,12 +198,12 @@ namespace App.Editor.Checkboxes
 		private void setupDecorCheckbox()
 		{
 			var item = Control.GetEditorSession().GetSelectedEntity();
-			var serializerHolder = item.GetEntityComponent<SerializerHolder>( SerializerHolder.TypeIndex );
+			var serializerHolder = item.GetComponent<SerializerHolder>( SerializerHolder.TypeIndex );
 			if ( serializerHolder != null )
 			{
 				setTextAsIs( "TitleText", serializerHolder.serializer.getObjectType().String );
-				decorCheckbox.setActive( _active: true );
-				decorLabel.setActive( _active: true );
+				decorCheckbox.setActive( isActive: true );
+				decorLabel.setActive( isActive: true );
 				decorCheckbox.setChecked( serializerHolder.serializer.isDecor );
 				decorCheckbox.addListener( delegate( ni.game.based.ui.NIButtonBase button )
 				{
@@ -218,7 +218,7 @@ namespace App.Editor.Checkboxes
 			{
 				flipButtonsPanel.transform.localPosition = new UnityEngine.Vector3( 0f, StackOffset, -0.1f + ( Components.Count * 0.01f ) );
 				Components.Add( flipButtonsPanel );
-				flipButtonsPanel.setActive( _active: true );
+				flipButtonsPanel.setActive( isActive: true );
 				StackOffset -= flipButtonsPanel.GetHeight();
 			}
 		}

@@ -32,11 +32,11 @@ namespace App.Editor.Checkboxes
 			SettingsStorage.SetFloat( positionXKey, tempPositionX, true );
 			SettingsStorage.SetFloat( positionYKey, tempPositionY, true );
 			renderSettingsPanel = BaseObject.createObject<RenderSettingsPanel>();
-			addChild( renderSettingsPanel, default( Vector3 ), _Core: false );
-			renderSettingsPanel.setActive( _active: false );
+			addChild( renderSettingsPanel, default( Vector3 ), ignoreResize: false );
+			renderSettingsPanel.setActive( isActive: false );
 			hueColoringPanel = BaseObject.createObject<HueColoringPanel>();
-			addChild( hueColoringPanel, default( Vector3 ), _Core: false );
-			hueColoringPanel.setActive( _active: false );
+			addChild( hueColoringPanel, default( Vector3 ), ignoreResize: false );
+			hueColoringPanel.setActive( isActive: false );
 		}
 
 		public override void Clear()
@@ -44,7 +44,7 @@ namespace App.Editor.Checkboxes
 			base.Clear();
 			foreach ( var item in Components )
 			{
-				item.setActive( _active: false );
+				item.setActive( isActive: false );
 			}
 			Components.Clear();
 		}

@@ -19,7 +19,7 @@ namespace App.Editor.Events
 
 		public override void Reset()
 		{
-			dots.b();
+			dots.Clear();
 			disabledDotIds.Clear();
 		}
 
@@ -52,11 +52,11 @@ namespace App.Editor.Events
 		/// </summary>
 		public ni.game.spots.Dot FindDotByData(ni.utils.str.Str data)
 		{
-			for (int i = 0; i < dots.A(); i++)
+			for (int i = 0; i < dots.GetCount(); i++)
 			{
-				if (dots.b(i).myData == data)
+				if (dots.GetAt(i).myData == data)
 				{
-					return dots.b(i);
+					return dots.GetAt(i);
 				}
 			}
 			return null;
@@ -64,7 +64,7 @@ namespace App.Editor.Events
 
 		public void AddDot(ni.game.spots.Dot dot)
 		{
-			dots.b(dot);
+			dots.Add(dot);
 		}
 
 		/// <summary>
@@ -95,11 +95,11 @@ namespace App.Editor.Events
 		/// </summary>
 		public ni.game.spots.Dot FindDotById(long id)
 		{
-			for (int i = 0; i < dots.A(); i++)
+			for (int i = 0; i < dots.GetCount(); i++)
 			{
-				if (dots.b(i).myId == id)
+				if (dots.GetAt(i).myId == id)
 				{
-					return dots.b(i);
+					return dots.GetAt(i);
 				}
 			}
 			return null;
@@ -115,9 +115,9 @@ namespace App.Editor.Events
 		/// </summary>
 		public static void ForEachDot(App.Jobs.F visitor)
 		{
-			for (int i = 0; i < globalDots.A(); i++)
+			for (int i = 0; i < globalDots.GetCount(); i++)
 			{
-				ni.game.spots.Dot dot = globalDots.b(i);
+				ni.game.spots.Dot dot = globalDots.GetAt(i);
 				if (!visitor(dot))
 				{
 					break;
@@ -127,7 +127,7 @@ namespace App.Editor.Events
 
 		public static ComponentList<ni.game.spots.Dot> GetDotsByOwner(ni.utils.str.Str owner)
 		{
-			return dotsByOwner.B(owner);
+			return dotsByOwner.Get(owner);
 		}
 
 		/// <summary>
@@ -137,10 +137,10 @@ namespace App.Editor.Events
 		public static void LoadFromConfig()
 		{
 			dotTypes.Clear();
-			globalDots.b();
-			registeredDots.A();
-			dotsByOwner.A();
-			localDots.A();
+			globalDots.Clear();
+			registeredDots.Clear();
+			dotsByOwner.Clear();
+			localDots.Clear();
 			ni.serialization.JsonSerializer jsonSerializer = ni.serialization.JsonSerializer.createFromTextFile(dotsConfigName);
 			if (jsonSerializer != null)
 			{
@@ -193,21 +193,21 @@ namespace App.Editor.Events
 		/// </summary>
 		private static void RegisterGlobalDot(ni.game.spots.Dot dot)
 		{
-			globalDots.b(dot);
-			registeredDots.A(dot.myId, dot);
+			globalDots.Add(dot);
+			registeredDots.Put(dot.myId, dot);
 			ni.utils.str.Str key = dot.myOwner;
-			ActionList<ni.game.spots.Dot> ownerDots = dotsByOwner.B(key);
+			ActionList<ni.game.spots.Dot> ownerDots = dotsByOwner.Get(key);
 			if (ownerDots == null)
 			{
 				ownerDots = new ActionList<ni.game.spots.Dot>(8);
-				dotsByOwner.A(dot.myOwner, ownerDots);
+				dotsByOwner.Put(dot.myOwner, ownerDots);
 			}
-			ownerDots.b(dot);
+			ownerDots.Add(dot);
 		}
 
 		private static void RegisterLocalDot(ni.game.spots.Dot dot)
 		{
-			localDots.A(dot.myId, dot);
+			localDots.Put(dot.myId, dot);
 		}
 
 		/// <summary>
@@ -238,7 +238,7 @@ namespace App.Editor.Events
 			}
 			// dotsFolder ends with a slash, so this gives a path like ".../dots/42.txt" for id 42.
 			TextFile file = new TextFile(dotsFolder + dot.myId + ".txt");
-			file.a(jsonSerializer.serialize());
+			file.writeAllContent(jsonSerializer.serialize());
 			SaveDotsIndex();
 		}
 
@@ -253,7 +253,7 @@ namespace App.Editor.Events
 			}
 			string path = "Assets/Resources/Common/Config/dotsConfig.txt";
 			TextFile file = new TextFile(path);
-			file.a(jsonSerializer.serialize());
+			file.writeAllContent(jsonSerializer.serialize());
 		}
 
 		/// <summary>
@@ -272,12 +272,12 @@ namespace App.Editor.Events
 
 		public static ni.game.spots.Dot GetRegisteredDot(long id)
 		{
-			return registeredDots.B(id);
+			return registeredDots.Get(id);
 		}
 
 		public static ni.game.spots.Dot GetLocalDot(long id)
 		{
-			return localDots.B(id);
+			return localDots.Get(id);
 		}
 
 		/// <summary>
@@ -306,25 +306,25 @@ namespace App.Editor.Events
 		/// </summary>
 		public static void RemoveDotEverywhere(ni.game.spots.Dot dot)
 		{
-			registeredDots.b(dot.myId);
+			registeredDots.Remove(dot.myId);
 			ni.utils.str.Str key = dot.myOwner;
-			ActionList<ni.game.spots.Dot> ownerDots = dotsByOwner.B(key);
+			ActionList<ni.game.spots.Dot> ownerDots = dotsByOwner.Get(key);
 			if (ownerDots != null)
 			{
 				// Matches by reference here, but the global pass below matches by id.
-				for (int i = ownerDots.A() - 1; i >= 0; i--)
+				for (int i = ownerDots.GetCount() - 1; i >= 0; i--)
 				{
-					if (ownerDots.b(i) == dot)
+					if (ownerDots.GetAt(i) == dot)
 					{
-						ownerDots.A(i);
+						ownerDots.RemoveAt(i);
 					}
 				}
 			}
-			for (int j = globalDots.A() - 1; j >= 0; j--)
+			for (int j = globalDots.GetCount() - 1; j >= 0; j--)
 			{
-				if (dot.myId == globalDots.b(j).myId)
+				if (dot.myId == globalDots.GetAt(j).myId)
 				{
-					SaveDot(globalDots.A(j), true);
+					SaveDot(globalDots.RemoveAt(j), true);
 				}
 			}
 		}
@@ -334,7 +334,7 @@ namespace App.Editor.Events
 		/// </summary>
 		public static void RemoveLocalDot(ni.game.spots.Dot dot)
 		{
-			localDots.b(dot.myId);
+			localDots.Remove(dot.myId);
 			if (dot.myIsLocalDot)
 			{
 				SaveDot(dot, true);
@@ -349,23 +349,23 @@ namespace App.Editor.Events
 		{
 			if (!ni.utils.str.Str.isNullOrEmpty(str))
 			{
-				DotRegistry source = from.a<DotRegistry>(TypeIndex);
-				DotRegistry target = to.a<DotRegistry>(TypeIndex);
+				DotRegistry source = from.GetComponent<DotRegistry>(TypeIndex);
+				DotRegistry target = to.GetComponent<DotRegistry>(TypeIndex);
 				ActionList<ni.game.spots.Dot> targetDots = target.dots;
-				for (int i = targetDots.A() - 1; i >= 0; i--)
+				for (int i = targetDots.GetCount() - 1; i >= 0; i--)
 				{
-					if (targetDots.b(i).myData == str)
+					if (targetDots.GetAt(i).myData == str)
 					{
-						targetDots.A(i);
+						targetDots.RemoveAt(i);
 					}
 				}
 				ActionList<ni.game.spots.Dot> sourceDots = source.dots;
-				for (int j = 0; j < sourceDots.A(); j++)
+				for (int j = 0; j < sourceDots.GetCount(); j++)
 				{
-					ni.game.spots.Dot dot = sourceDots.b(j);
+					ni.game.spots.Dot dot = sourceDots.GetAt(j);
 					if (dot.myData == str)
 					{
-						targetDots.b(dot);
+						targetDots.Add(dot);
 					}
 				}
 			}
@@ -378,7 +378,7 @@ namespace App.Editor.Events
 		{
 			if (!ni.utils.str.Str.isNullOrEmpty(name))
 			{
-				SerializerHolder holder = entity.a<SerializerHolder>(SerializerHolder.TypeIndex);
+				SerializerHolder holder = entity.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex);
 				if (holder != null && holder.serializer != null)
 				{
 					return holder.serializer.getFirstDotByName(name);
@@ -391,7 +391,7 @@ namespace App.Editor.Events
 		{
 			if (!ni.utils.str.Str.isNullOrEmpty(name))
 			{
-				SerializerHolder holder = entity.a<SerializerHolder>(SerializerHolder.TypeIndex);
+				SerializerHolder holder = entity.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex);
 				if (holder != null && holder.serializer != null)
 				{
 					holder.serializer.loadDotsByName(name, result);
@@ -403,7 +403,7 @@ namespace App.Editor.Events
 		{
 			if (!ni.utils.str.Str.isNullOrEmpty(name))
 			{
-				SerializerHolder holder = entity.a<SerializerHolder>(SerializerHolder.TypeIndex);
+				SerializerHolder holder = entity.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex);
 				if (holder != null && holder.serializer != null)
 				{
 					holder.serializer.loadDotsByName(name, result);
@@ -428,7 +428,7 @@ namespace App.Editor.Events
 				return UnityEngine.Vector3.zero;
 			}
 			ni.game.spots.Dot dot = FindFirstDotByName(entity, name);
-			TransformComponent transform = entity.a<TransformComponent>(TransformComponent.bmo);
+			TransformComponent transform = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 			if (transform == null)
 			{
 				return UnityEngine.Vector3.zero;
@@ -437,24 +437,24 @@ namespace App.Editor.Events
 			{
 				return ComputeDotPosition(entity, dot, transform);
 			}
-			return transform.G();
+			return transform.getPosition();
 		}
 
 		/// <summary>
-		/// Scales the dot offset by the transform's two scale factors, then rotates it about (bmx,
-		/// bmy) by c() degrees. For example, scale 2 with dot x = 1 gives offset (2, 0), and a 90°
+		/// Scales the dot offset by the transform's two scale factors, then rotates it about (x,
+		/// y) by getZAngle() degrees. For example, scale 2 with dot x = 1 gives offset (2, 0), and a 90°
 		/// rotation turns that into (0, 2). z is moved 0.001 toward negative.
 		/// </summary>
 		public static UnityEngine.Vector3 ComputeDotPosition(EntityBase entity, ni.game.spots.Dot Dot, TransformComponent justACamera = null, bool useAbsoluteScale = false)
 		{
 			if (justACamera == null)
 			{
-				justACamera = entity.a<TransformComponent>(TransformComponent.bmo);
+				justACamera = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 			}
 			if (Dot != null)
 			{
-				float num = justACamera.d();
-				float num2 = justACamera.E();
+				float num = justACamera.getScaleX();
+				float num2 = justACamera.getScaleY();
 				// With useAbsoluteScale set, a negative (mirrored) scale is made positive, so the
 				// offset is not flipped.
 				if (num < 0f && useAbsoluteScale)
@@ -466,17 +466,17 @@ namespace App.Editor.Events
 					num2 = 0f - num2;
 				}
 
-				UnityEngine.Vector3 vector = new UnityEngine.Vector3(justACamera.bmx + num * Dot.myPosition.x, justACamera.bmy + num2 * Dot.myPosition.y, justACamera.bmz + Dot.myPosition.z - 0.001f);
-				float num3 = justACamera.c() * ((float)System.Math.PI / 180f);
+				UnityEngine.Vector3 vector = new UnityEngine.Vector3(justACamera.x + num * Dot.myPosition.x, justACamera.y + num2 * Dot.myPosition.y, justACamera.z + Dot.myPosition.z - 0.001f);
+				float num3 = justACamera.getZAngle() * ((float)System.Math.PI / 180f);
 				float num4 = UnityEngine.Mathf.Cos(num3);
 				float num5 = UnityEngine.Mathf.Sin(num3);
 				// This is the standard 2D rotation: x' = cx + dx·cos − dy·sin, and y' = cy +
 				// dx·sin + dy·cos.
-				float num6 = justACamera.bmx + (vector.x - justACamera.bmx) * num4 + (justACamera.bmy - vector.y) * num5;
-				float num7 = justACamera.bmy + (vector.x - justACamera.bmx) * num5 + (vector.y - justACamera.bmy) * num4;
+				float num6 = justACamera.x + (vector.x - justACamera.x) * num4 + (justACamera.y - vector.y) * num5;
+				float num7 = justACamera.y + (vector.x - justACamera.x) * num5 + (vector.y - justACamera.y) * num4;
 				return new UnityEngine.Vector3(num6, num7, vector.z);
 			}
-			return justACamera.G();
+			return justACamera.getPosition();
 		}
 
 		/// <summary>
@@ -512,7 +512,7 @@ namespace App.Editor.Events
 				}
 			}
 			TextFile file = new TextFile(path);
-			file.a(jsonSerializer.serialize());
+			file.writeAllContent(jsonSerializer.serialize());
 		}
 
 		public static readonly int TypeIndex = TypeRegistry.A(typeof(DotRegistry)).A();

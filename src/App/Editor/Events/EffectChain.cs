@@ -12,15 +12,15 @@ namespace App.Editor.Events
 		/// </summary>
 		public virtual void apply(Entity entity)
 		{
-			for (int i = 0; i < effects.A(); i++)
+			for (int i = 0; i < effects.GetCount(); i++)
 			{
-				effects.b(i).apply(entity);
+				effects.GetAt(i).apply(entity);
 			}
 		}
 
 		public override void Reset()
 		{
-			effects.b();
+			effects.Clear();
 		}
 	} 
 }

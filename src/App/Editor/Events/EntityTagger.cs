@@ -153,7 +153,7 @@ namespace App.Editor.Events
 
 		public static void RemoveFromAllTags(Entity target)
 		{
-			EntityTagger value = target.a<EntityTagger>(TypeIndex);
+			EntityTagger value = target.GetComponent<EntityTagger>(TypeIndex);
 			if (value != null)
 			{
 				List<Str> list = value.tags;
@@ -161,8 +161,8 @@ namespace App.Editor.Events
 				{
 					Str key = list[i];
 					List<Entity> list2 = GetTagEntities(key);
-					// Removes the object returned by E(), not the target itself.
-					list2.Remove((Entity)(object)target.E());
+					// The tag lists hold the target as an Entity (getEntity()).
+					list2.Remove((Entity)(object)target.getEntity());
 				}
 			}
 		}

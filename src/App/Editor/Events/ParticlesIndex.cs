@@ -27,7 +27,7 @@ namespace App.Editor.Events
 		{
 			if (particles != null)
 			{
-				return particles.B(key);
+				return particles.Get(key);
 			}
 			return null;
 		}
@@ -37,12 +37,12 @@ namespace App.Editor.Events
 		/// </summary>
 		public void SetParticles(Str key, ParticlesObject t)
 		{
-			ParticlesObject particlesObject = GetParticlesMap().B(key);
+			ParticlesObject particlesObject = GetParticlesMap().Get(key);
 			if (particlesObject != null)
 			{
 				particlesObject.destroy();
 			}
-			GetParticlesMap().A(key, t);
+			GetParticlesMap().Put(key, t);
 		}
 	} 
 }

@@ -1,18 +1,13 @@
 using ni;
-using ni.ecs;
-using ni.properties;
 using ni.game;
 using ni.game.logic.actions;
 using ni.game.based;
-using ni.game.logic.levelgenerator;
-using ni.game.logic.views;
 using ni.game.logic.features;
 using ni.utils;
 using ni.utils.str;
 using ni.serialization;
 using ni.game.logic;
 using ni.utils.math;
-using ni.game.logic.tasks;
 using ni.game.logic.workqueue;
 using App.Cheats;
 using App.Editor.Events;
@@ -23,18 +18,11 @@ using System;
 using System.Collections.Generic;
 using ni.events;
 using ni.game.spots;
-using ni.game.units.pathfinder;
-using ni.physics;
-using ni.audio;
 using ni.utils.calc;
 using ScreenEvents;
 using UnityEngine;
-using ni.game.rooms;
 using ni.animation.mesh;
-using ni.particles;
-using ni.starling_integration.starling;
 using ni.game.units;
-using ni.rendering;
 using egypt.ui;
 
 namespace egypt.logic.actions
@@ -65,19 +53,19 @@ namespace egypt.logic.actions
 
             ComponentList<EntityBase> entities = GameContext.ParticlePool.a(GameContext.ParticlePool.A(typeof(MeshAnimationState), typeof(EntityNameIndex)).a());
 
-            for (int i = 0, len = entities.A(); i < len; ++i)
+            for (int i = 0, len = entities.GetCount(); i < len; ++i)
             {
-                EntityBase entity = entities.b(i);
+                EntityBase entity = entities.GetAt(i);
 
                 // Buildings under construction or marked are skipped, so their costs never produce
                 // icons.
                 if (EntityUtils.isUnderConstruction(entity))
                     continue;
 
-                if (EntityUtils.isMarked(entity.E()))
+                if (ni.game.logic.workqueue.UnitWorkQueue.isEntityMarked(entity.getEntity()))
                     continue;
 
-                MeshAnimationState renderComponent = entity.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                MeshAnimationState renderComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                 
                 if (renderComponent == null)
                     continue;
@@ -269,7 +257,7 @@ namespace egypt.logic.actions
                         {
                             // Icons are hidden while clicks are blocked and restart when the pause
                             // ends.
-                            if (ClickBlocker.G())
+                            if (ClickBlocker.isActive())
                             {
                                 cancelIconsShow();
                             }
@@ -294,11 +282,11 @@ namespace egypt.logic.actions
                         cancelAllJobs();
                     };
 
-                    BaseObject buildingOwnerObj = buildingOwner.a<TransformComponent>(TransformComponent.TypeIndex).b();
+                    BaseObject buildingOwnerObj = buildingOwner.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject();
                     buildingOwnerObj.addDestroyHandler(onDestroyHandler);
 
                     //Get features menu feature.
-                    FeatureCallbacks buildingComponent = entity.a<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+                    FeatureCallbacks buildingComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
                     FeaturesMenuFeature featuresMenuFeature = (FeaturesMenuFeature)buildingComponent.descriptor.getFeature(SystemStrings.str_featuresMenu);
 
                     if (featuresMenuFeature != null)
@@ -323,7 +311,7 @@ namespace egypt.logic.actions
                             // The background starts hidden and only appears when an icon is due.
                             myIconBackground.setActive(false);
                             myIconBackground.transform.localPosition = myIconBackgroundLocalPosition;
-                            myIconBackground.TransformDataComponent.A(myIconBackgroundLocalPosition);
+                            myIconBackground.TransformDataComponent.setPosition(myIconBackgroundLocalPosition);
 
                             //Create icon.
                             myIcon = BaseObject.createObject<MeshAnimatorObject>();
@@ -336,10 +324,10 @@ namespace egypt.logic.actions
                             myIconBackground.addChild(myIcon);
 
                             myIcon.transform.localPosition = myIconLocalPosition;
-                            myIcon.TransformDataComponent.A(myIconLocalPosition);
+                            myIcon.TransformDataComponent.setPosition(myIconLocalPosition);
 
                             myIcon.transform.localScale = myIconLocalScale;
-                            myIcon.TransformDataComponent.a(myIconLocalScale.x, myIconLocalScale.y);
+                            myIcon.TransformDataComponent.setScale(myIconLocalScale.x, myIconLocalScale.y);
 
                             //Start icons.
                             startIconsShow(buildingOwner);  
@@ -354,9 +342,9 @@ namespace egypt.logic.actions
         void cancelAllJobs()
         {
             //Stop all active jobs.
-            GameContext.SecondaryTicker.A(myShowJob);
-            GameContext.SecondaryTicker.A(myHideIconJob);
-            GameContext.SecondaryTicker.A(myHideBackJob);
+            GameContext.SecondaryTicker.Cancel(myShowJob);
+            GameContext.SecondaryTicker.Cancel(myHideIconJob);
+            GameContext.SecondaryTicker.Cancel(myHideBackJob);
         }
 
         /// <summary>
@@ -365,19 +353,19 @@ namespace egypt.logic.actions
         /// </summary>
         void cancelIconsShow()
         {
-            GameContext.SecondaryTicker.A(myShowJob);
+            GameContext.SecondaryTicker.Cancel(myShowJob);
 
             if (myHideIconJob != null)
             {
                 myHideIconJob.Run();
-                GameContext.SecondaryTicker.A(myHideIconJob);
+                GameContext.SecondaryTicker.Cancel(myHideIconJob);
                 myHideIconJob = null;
             }
 
             if (myHideBackJob != null)
             {
                 myHideBackJob.Run();
-                GameContext.SecondaryTicker.A(myHideBackJob);
+                GameContext.SecondaryTicker.Cancel(myHideBackJob);
                 myHideBackJob = null;
             }
         }
@@ -397,16 +385,16 @@ namespace egypt.logic.actions
                 return;
             }
 
-            GameContext.SecondaryTicker.A(myShowJob);
+            GameContext.SecondaryTicker.Cancel(myShowJob);
 
             // Waits a random 5 to 7 seconds before showing the next icon.
-            myShowJob = GameContext.SecondaryTicker.A(NIMathUtils.randomNormal(5000, 7000), delegate ()
+            myShowJob = GameContext.SecondaryTicker.Add(NIMathUtils.randomNormal(5000, 7000), delegate ()
             {
                 // Retries every 2 seconds while work blocks showing.
                 if (!canBeShown())
                 {
-                    GameContext.SecondaryTicker.A(myShowJob);
-                    myShowJob = GameContext.SecondaryTicker.A(2000, delegate ()
+                    GameContext.SecondaryTicker.Cancel(myShowJob);
+                    myShowJob = GameContext.SecondaryTicker.Add(2000, delegate ()
                     {
                         startIconsShow(buildingOwner);
                     }, "StartIconsShowJob");
@@ -420,8 +408,8 @@ namespace egypt.logic.actions
                 // With nothing missing, the list is checked again after 2 seconds.
                 if (myIconsToShow.Count == 0)
                 {
-                    GameContext.SecondaryTicker.A(myShowJob);
-                    myShowJob = GameContext.SecondaryTicker.A(2000, delegate ()
+                    GameContext.SecondaryTicker.Cancel(myShowJob);
+                    myShowJob = GameContext.SecondaryTicker.Add(2000, delegate ()
                     {
                         startIconsShow(buildingOwner);
                     }, "StartIconsShowJob");
@@ -448,15 +436,15 @@ namespace egypt.logic.actions
                     EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("showIconTween"), myShowIconTween);
                 }
 
-                myShowIconTween.a();
+                myShowIconTween.Reset();
                 TweenManager.Add(myShowIconTween);        
 
                 //Hide icon anim (white to colored icon).
-                myHideIconJob = GameContext.SecondaryTicker.A(3000, delegate ()
+                myHideIconJob = GameContext.SecondaryTicker.Add(3000, delegate ()
                 {
                     if (myHideIconTween == null)
                     {
-                        myHideIconTween = new FloatTween(0.5f, 1f, 0f, EaseCurves2.dce,
+                        myHideIconTween = new FloatTween(0.5f, 1f, 0f, EaseCurves2.EaseInOut,
                             delegate (object value)
                             {
                                 Vector4 color = myIcon.myMeshAnimator.rendererHolder.getHSBA();
@@ -466,12 +454,12 @@ namespace egypt.logic.actions
                         EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("hideIconTween"), myHideIconTween);
                     }
 
-                    myHideIconTween.a();
+                    myHideIconTween.Reset();
                     TweenManager.Add(myHideIconTween);
                 }, "HideIconJob");
 
                 //Hide icon background anim.
-                myHideBackJob = GameContext.SecondaryTicker.A(3000, delegate ()
+                myHideBackJob = GameContext.SecondaryTicker.Add(3000, delegate ()
                 {
                     if (myHideBackTween == null)
                     {
@@ -479,7 +467,7 @@ namespace egypt.logic.actions
                         EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("hideIconBackTween"), myHideBackTween);
                         // When the background has faded, the index moves to the next icon and a
                         // new show cycle is scheduled, which keeps the carousel looping.
-                        myHideBackTween.A(delegate ()
+                        myHideBackTween.SetOnComplete(delegate ()
                          {
                              myIconBackground.setActive(false);
 
@@ -491,7 +479,7 @@ namespace egypt.logic.actions
                          });
                     }
 
-                    myHideBackTween.a();
+                    myHideBackTween.Reset();
                     TweenManager.Add(myHideBackTween);
                 }, "HideBackJob");
             }, "ShowJob");

@@ -1,18 +1,13 @@
 using ni;
-using ni.ecs;
-using ni.properties;
 using ni.game;
 using ni.game.logic.actions;
 using ni.game.based;
-using ni.game.logic.levelgenerator;
-using ni.game.logic.views;
 using ni.game.logic.features;
 using ni.utils;
 using ni.utils.str;
 using ni.serialization;
 using ni.game.logic;
 using ni.utils.math;
-using ni.game.logic.tasks;
 using ni.game.logic.workqueue;
 using App.Cheats;
 using App.Editor.Events;
@@ -23,20 +18,12 @@ using System;
 using System.Collections.Generic;
 using ni.events;
 using ni.game.spots;
-using ni.game.units.pathfinder;
-using ni.physics;
-using ni.audio;
 using ni.utils.calc;
 using ScreenEvents;
 using UnityEngine;
-using ni.game.rooms;
 using ni.animation.mesh;
-using ni.particles;
-using ni.starling_integration.starling;
 using ni.game.units;
-using ni.rendering;
 using egypt.ui;
-using ni.game.units.pathfinder.fast;
 
 namespace egypt.logic.actions
 {
@@ -70,7 +57,7 @@ namespace egypt.logic.actions
             }
 
             //Get logic feature.
-            DotRegistry logicComponent = entity.a<DotRegistry>(DotRegistry.TypeIndex);
+            DotRegistry logicComponent = entity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
 
             if(logicComponent == null)
             {
@@ -109,25 +96,25 @@ namespace egypt.logic.actions
             move(entity);
             
             //Freeze all workers around the area.
-            TransformComponent cloudTDC = entity.a<TransformComponent>(TransformComponent.TypeIndex);
-            Bounds cloudBounds = cloudTDC.b().calculateMaxAABB();
+            TransformComponent cloudTDC = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            Bounds cloudBounds = cloudTDC.getBaseObject().calculateMaxAABB();
 
             // Overlap is checked every 100 ms, freezing workers under the cloud and releasing the
             // ones that have left.
-            myWorkersFreezeJob = GameContext.SecondaryTicker.A(100, delegate {
+            myWorkersFreezeJob = GameContext.SecondaryTicker.Add(100, delegate {
 
                 HashSet<Entity> workersSet = UnitWorkQueue.getWorkersOutOfBaseSet(SystemStrings.str_worker);
                 
                 foreach (Entity workerEntity in workersSet)
                 {
                     //Get worker's bounds.
-                    TransformComponent tdc = workerEntity.a<TransformComponent>(TransformComponent.TypeIndex);
+                    TransformComponent tdc = workerEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
-                    Bounds workerBounds = tdc.b().calculateMaxAABB();
+                    Bounds workerBounds = tdc.getBaseObject().calculateMaxAABB();
 
                     //Apparently they are calculated in local coordinates.
-                    workerBounds.center = tdc.g();
-                    cloudBounds.center = cloudTDC.g();
+                    workerBounds.center = tdc.getPosition();
+                    cloudBounds.center = cloudTDC.getPosition();
 
                     if (workerBounds.Intersects(cloudBounds))
                     {
@@ -142,10 +129,10 @@ namespace egypt.logic.actions
 
             // When the cloud is destroyed, the check stops and every frozen worker gets its
             // movement and animation back.
-            cloudTDC.b().addDestroyHandler( delegate
+            cloudTDC.getBaseObject().addDestroyHandler( delegate
             {
                 //Cancel freezing.
-                GameContext.SecondaryTicker.A(myWorkersFreezeJob);
+                GameContext.SecondaryTicker.Cancel(myWorkersFreezeJob);
 
                 //Unfreeze all workers.
                 HashSet<Entity> workersSet = UnitWorkQueue.getWorkersOutOfBaseSet(SystemStrings.str_worker);
@@ -171,7 +158,7 @@ namespace egypt.logic.actions
             if (movingSolution == null)
             {
                 //Save current delegate.
-                PositionProvider mc = worker.a<PositionProvider>(PositionProvider.TypeIndex);
+                PositionProvider mc = worker.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
 
                 EntityUtils.setBlackboardValue(worker, str_movingCloudActionSavedDelegate, mc.provider);
 
@@ -179,7 +166,7 @@ namespace egypt.logic.actions
                 mc.provider = delegate { return 0f; };
 
                 //Save current sequence.
-                MeshAnimationState meshAnimator = worker.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                MeshAnimationState meshAnimator = worker.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                 EntityUtils.setBlackboardValue(worker, str_movingCloudActionSavedSequence, meshAnimator.meshAnimator.getCurrentSequenceIndex());
 
                 //Set default sequence.
@@ -198,7 +185,7 @@ namespace egypt.logic.actions
 
             if (movingSolution != null)
             {
-                PositionProvider mc = worker.a<PositionProvider>(PositionProvider.TypeIndex);
+                PositionProvider mc = worker.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
                 mc.provider = movingSolution;
 
                 EntityUtils.setBlackboardValue(worker, str_movingCloudActionSavedDelegate, null);
@@ -209,7 +196,7 @@ namespace egypt.logic.actions
 
             if (sequence != null)
             {
-                MeshAnimationState meshAnimator = worker.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                MeshAnimationState meshAnimator = worker.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                 meshAnimator.meshAnimator.setSequence((int)sequence);
 
                 EntityUtils.setBlackboardValue(worker, str_movingCloudActionSavedSequence, null);
@@ -218,9 +205,9 @@ namespace egypt.logic.actions
 
         Dot getPathDot(ComponentList<Dot> dots, int index)
         {
-            for (int i = 0; i < dots.A(); ++i)
+            for (int i = 0; i < dots.GetCount(); ++i)
             {
-                Dot dot = dots.b(i);
+                Dot dot = dots.GetAt(i);
                 // Path dots are matched by their data string "point" followed by the index.
                 if (dot.myData == Str.create("point" + index))
                 {
@@ -246,17 +233,17 @@ namespace egypt.logic.actions
             TweenManager.Remove(myMovingTween);
 
             //Get transformDataComponent
-            TransformComponent tdc = entity.a<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent tdc = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
-            Vector3 from = tdc.H();
+            Vector3 from = tdc.getPosition();
             Vector3 to = myPathList[myCurrentPathPointIndex];
 
             //Calculate tween duration.
             float dur = (to - from).magnitude / cloudRunSpeed;
 
-            myMovingTween = EffectFactory.MoveDataEffect(entity, from, to, true, dur, EaseCurves3.A);
+            myMovingTween = EffectFactory.MoveDataEffect(entity, from, to, true, dur, EaseCurves3.Calculate);
 
-            myMovingTween.A(delegate ()
+            myMovingTween.SetOnComplete(delegate ()
             {
                 ++myCurrentPathPointIndex;
                 move(entity);

@@ -1,19 +1,14 @@
 using System.Collections.Generic;
 using ni;
-using ni.ecs;
-using ni.properties;
 using ni.game;
 using ni.game.logic.actions;
 using ni.game.based;
-using ni.game.logic.levelgenerator;
-using ni.game.logic.views;
 using ni.game.logic.features;
 using ni.utils;
 using ni.utils.str;
 using ni.serialization;
 using ni.game.logic;
 using ni.utils.math;
-using ni.game.logic.tasks;
 using ni.game.logic.workqueue;
 using App.Cheats;
 using App.Editor.Events;
@@ -22,19 +17,11 @@ using Effects;
 using System;
 using ni.events;
 using ni.game.spots;
-using ni.game.units.pathfinder;
-using ni.physics;
-using ni.audio;
 using ni.utils.calc;
 using ScreenEvents;
 using UnityEngine;
-using ni.game.rooms;
 using ni.animation.mesh;
-using ni.particles;
-using ni.starling_integration.starling;
 using ni.game.units;
-using ni.rendering;
-using ni.utils.types;
 using egypt;
 
 namespace egypt.logic.actions
@@ -86,15 +73,15 @@ namespace egypt.logic.actions
             }
             if (destinationObj != null)
             {
-                TransformComponent tdc = entity.a<TransformComponent>(TransformComponent.TypeIndex);
+                TransformComponent tdc = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
                 // The item shrinks to 0.7 scale in 0.2 seconds, then pulses.
                 Tween trainingTween = EffectFactory.EntityScaleEffect(entity, 1f, 0.7f, true, 0.2f);
 
-                trainingTween.A(
+                trainingTween.SetOnComplete(
                     delegate
                     {
-                        Tween pulseTween = EffectFactory.StretchEffect(tdc.b().transform, true, 1f, 1.2f, 1f);
+                        Tween pulseTween = EffectFactory.StretchEffect(tdc.getBaseObject().transform, true, 1f, 1.2f, 1f);
                         EntityUtils.addTweenToTweenComponent(entity, str_pulseTween, pulseTween);
                         TweenManager.Add(pulseTween);
                     }
@@ -107,15 +94,15 @@ namespace egypt.logic.actions
                 // The hop targets the icon's x and y at a fixed depth of -260.
                 Tween arcMotionTween = EffectFactory.HopDataPositionEffect(entity, new Vector3(destiationWorldPos.x, destiationWorldPos.y, -260), true, 1f);
 
-                arcMotionTween.A(
+                arcMotionTween.SetOnComplete(
                     delegate
                     {
-                        Tween alphaTween = EffectFactory.AlphaEffect(tdc.b().rendererHolder, true, 1f, 0f, 0.13f, null);
+                        Tween alphaTween = EffectFactory.AlphaEffect(tdc.getBaseObject().rendererHolder, true, 1f, 0f, 0.13f, null);
                         EntityUtils.addTweenToTweenComponent(entity, str_alphaTween, alphaTween);
 
                         // Completion waits for the fade-out after the hop, so the next action
                         // starts only once the item has vanished.
-                        alphaTween.A(
+                        alphaTween.SetOnComplete(
                             delegate
                             {
                                 complete();

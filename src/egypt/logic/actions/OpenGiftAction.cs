@@ -3,13 +3,10 @@ using UnityEngine;
 using ni.animation.mesh;
 using ni.camera;
 using ni.game.based;
-using ni.game.collisions;
 using ni.game.gameresources;
 using ni.game.logic;
 using ni.game.logic.actions;
 using ni.game.logic.features;
-using ni.game.scene;
-using ni.game.ui;
 using ni.serialization;
 using ni.utils;
 using ni.utils.calc;
@@ -73,17 +70,17 @@ namespace egypt.logic.actions
 				// index must match a packed mesh animation.
 				Str giftResPackName = Str.create ("giftsofpharaoh" + giftIndex);
 				Entity newEntity = (new MeshAnimatorSerializer (giftResPackName)).createEntity ();
-				MeshAnimationState newMAC = newEntity.getComponentValueAs<MeshAnimationState> (MeshAnimationState.TypeIndex);
+				MeshAnimationState newMAC = newEntity.GetComponent<MeshAnimationState> (MeshAnimationState.TypeIndex);
 				MeshAnimator newMeshAnimator = newMAC.meshAnimator;
 				newMeshAnimator.setSequence (SystemStrings.str_idle0);
-				TransformComponent newTransformComponent = newEntity.getComponentValueAs<TransformComponent> (TransformComponent.ID);
-				levelObject.getGridLayer ().addChild (newTransformComponent.getGameObject ());
-				TransformComponent transform2 = entity.getComponentValueAs<TransformComponent> (TransformComponent.ID);
-				newTransformComponent.setLocalPosition (transform2.GetLocalPosition ());
+				TransformComponent newTransformComponent = newEntity.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
+				levelObject.getGridLayer ().addChild (newTransformComponent.getBaseObject ());
+				TransformComponent transform2 = entity.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
+				newTransformComponent.setPosition (transform2.getPosition ());
 				// Starts almost invisible in size; the first scale tween grows it while it rises.
-				newTransformComponent.setLocalScale (0.05f, 0.05f);
+				newTransformComponent.setScale (0.05f, 0.05f);
 
-				Vector3 TMPosition = transform2.GetLocalPosition ();
+				Vector3 TMPosition = transform2.getPosition ();
 				const float TMCardHandScale = 0.65f;
 				// Rises one unit above the entity at a fixed depth of -260 over 0.65 s, the same
 				// duration as the first scale and fade-in.
@@ -100,7 +97,7 @@ namespace egypt.logic.actions
 				EntityUtils.addTweenToTweenComponent (newEntity, str_alphaTween1, tmpAlphaTween1, false);
 				// Everything after the fade-in is chained from its callback, so the flight starts
 				// only once the gift is fully visible.
-				tmpAlphaTween1.callSynced (new TweenCallback (delegate
+				tmpAlphaTween1.SetOnComplete (new TweenCallback (delegate
 					{
 						ParticlesObject particlesObject = ParticlesEffects.tail(EgyptStrings.str_achievementslights, SystemStrings.str_idle0);
 						newMAC.meshAnimator.addChild(particlesObject, new Vector3(0f, 0f, 0.01f), false);
@@ -114,7 +111,7 @@ namespace egypt.logic.actions
 
 						Tween tm2FindingTween = EffectFactory.MoveDataPositionEffect(newEntity, arcMotionFinishPosition,
 							true, 2f);
-						tm2FindingTween.callSynced (new TweenCallback (delegate
+						tm2FindingTween.SetOnComplete (new TweenCallback (delegate
 							{
 								// Lets the looping sparkle trail run out instead of cutting it off
 								// when the gift arrives.
@@ -130,7 +127,7 @@ namespace egypt.logic.actions
 								// destroyed earlier leaves the gift unrecorded. The same
 								// "pharaongift" variable is set twice, once through the helper and
 								// once directly.
-								tmp2Fade.callSynced (new TweenCallback (delegate
+								tmp2Fade.SetOnComplete (new TweenCallback (delegate
 									{
 										EgyptLogicHelper.setGiftVariableValue(giftIndex.String, 1);
 										GameContext.GameLogic.setVariableValue(Str.create("pharaongift" + giftIndex), 1);
@@ -143,7 +140,7 @@ namespace egypt.logic.actions
 
 								//move statue tween
 								Tween tmpMoveTween2 = EffectFactory.MoveDataEffect (newEntity, arcMotionFinishPosition,
-									new Vector3(arcMotionFinishPosition.x, 0, arcMotionFinishPosition.z), true, moveTME, EaseCurves2.linear);
+									new Vector3(arcMotionFinishPosition.x, 0, arcMotionFinishPosition.z), true, moveTME, EaseCurves3.Calculate);
 
 								EntityUtils.addTweenToTweenComponent (newEntity, str_moveEntityTween2, tmpMoveTween2, false);
 								TweenManager.Add (tmpMoveTween2);

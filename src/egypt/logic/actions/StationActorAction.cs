@@ -1,12 +1,12 @@
 using ni.game.logic;
 using ni.game.logic.actions;
+using ni.game.logic.features;
 using ni.serialization;
 using egypt.logic.features;
 using ni.game.gameresources.events;
 using ni.utils;
 using ni.game.logic.workqueue;
 using egypt.ui;
-using egypt.logic.helpers;
 using App.Editor.Events;
 using App.Jobs;
 using Serialization.Values;
@@ -39,19 +39,19 @@ namespace egypt.logic.actions
 			base.process (feature, entity, complete);
 			if (checkAllConditions (entity)) {
 				GameContext.Events.fireEvent<ActionEvent> (new ActionEvent ("stationActorAction:" + EntityUtils.getMeshAnimatorName (entity)));
-				FeatureCallbacks bindingComp = entity.getComponentValueAs<FeatureCallbacks> (FeatureCallbacks.TypeIndex);
-				WorkDataComponent blackboardComponent = entity.getComponentValueAs<WorkDataComponent> (WorkDataComponent.TypeId);
+				FeatureCallbacks bindingComp = entity.GetComponent<FeatureCallbacks> (FeatureCallbacks.TypeIndex);
+				WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent> (WorkDataComponent.TypeId);
 				
 				var stationFeature = (StationedProductionFeature)bindingComp.descriptor.getFeature (EgyptStrings.str_stationedProduction);
 
 				// The presence of the base request on the blackboard is what marks the station as
 				// already staffed at base level.
-				var stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_baseStationWorkRequest);
+				var stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_baseStationWorkRequest);
 				if (stationWorkRequest == null) {
 					// create base station work request and put it into queue
 					stationWorkRequest = new AddEntityToQueueEvent (stationFeature.myBaseActorCostTotalCount, stationFeature.myBaseActorCostRoles,
 						stationFeature.myBaseActorCostCounts, stationFeature.myBaseActorCostData, stationFeature, entity);
-					blackboardComponent.data.setBlackboardValue (EgyptStrings.str_baseStationWorkRequest, stationWorkRequest);
+					blackboardComponent.data.Put(EgyptStrings.str_baseStationWorkRequest, stationWorkRequest);
 					GameContext.Events.fireEvent<AddEntityToQueueEvent> (stationWorkRequest);
 
 					// lock workers which were requested (while in queue)
@@ -64,7 +64,7 @@ namespace egypt.logic.actions
 					}
 
 					// deactivate starting sign
-					var StationWorkersIcons = (WorkerIconsTooltip)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_workerIconsTooltip);
+					var StationWorkersIcons = (WorkerIconsTooltip)blackboardComponent.data.Get(EgyptStrings.str_workerIconsTooltip);
 					// Shows one pending arrow icon for each base worker.
 					StationWorkersIcons.setIconsCount (stationFeature.myBaseActorCostTotalCount);
 					for (int i = 0; i < stationFeature.myBaseActorCostTotalCount; i++)
@@ -72,12 +72,12 @@ namespace egypt.logic.actions
 						StationWorkersIcons.setIconMesh (i, SystemStrings.str_arrowapply);
 					}
 				} else {
-					stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest);
+					stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_upgradeStationWorkRequest);
 					if (stationWorkRequest == null) {
 						// create upgrade station work request and put it into queue
 						stationWorkRequest = new AddEntityToQueueEvent (stationFeature.myUpgradeActorCostTotalCount, stationFeature.myUpgradeActorCostRoles,
 							stationFeature.myUpgradeActorCostCounts, stationFeature.myUpgradeActorCostData, stationFeature, entity);
-						blackboardComponent.data.setBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest, stationWorkRequest);
+						blackboardComponent.data.Put(EgyptStrings.str_upgradeStationWorkRequest, stationWorkRequest);
 						GameContext.Events.fireEvent<AddEntityToQueueEvent> (stationWorkRequest);
 
 						// lock workers which were requested (while in queue)
@@ -88,7 +88,7 @@ namespace egypt.logic.actions
 						}
 
 						// deactivate starting sign
-						var StationWorkersIcons = (WorkerIconsTooltip)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_workerIconsTooltip);
+						var StationWorkersIcons = (WorkerIconsTooltip)blackboardComponent.data.Get(EgyptStrings.str_workerIconsTooltip);
 						// Upgrade icons are appended after the base ones, so the range runs from
 						// the base total to base plus upgrade.
 						StationWorkersIcons.setIconsCount (stationFeature.myBaseActorCostTotalCount + stationFeature.myUpgradeActorCostTotalCount);

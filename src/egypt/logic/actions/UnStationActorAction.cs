@@ -1,5 +1,7 @@
 using ni.game.logic;
 using ni.game.logic.actions;
+using ni.game.logic.features;
+using ni.utils.str;
 using ni.serialization;
 using egypt.logic.features;
 using ni.utils;
@@ -41,24 +43,24 @@ namespace egypt.logic.actions
 		{
 			base.process (feature, entity, complete);
 			if (checkAllConditions (entity)) {
-				WorkDataComponent blackboardComponent = entity.getComponentValueAs<WorkDataComponent> (WorkDataComponent.TypeId);
-				var bindingComp = entity.getComponentValueAs<FeatureCallbacks> (FeatureCallbacks.TypeIndex);
+				WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent> (WorkDataComponent.TypeId);
+				var bindingComp = entity.GetComponent<FeatureCallbacks> (FeatureCallbacks.TypeIndex);
 
 				var stationFeature = (StationedProductionFeature)bindingComp.descriptor.getFeature (EgyptStrings.str_stationedProduction);
-				var arrivedActors = (List<Entity>)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_arrivedActorsList);
-				var stationWorkersIcons = (WorkerIconsTooltip)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_workerIconsTooltip);
+				var arrivedActors = (List<Entity>)blackboardComponent.data.Get(EgyptStrings.str_arrivedActorsList);
+				var stationWorkersIcons = (WorkerIconsTooltip)blackboardComponent.data.Get(EgyptStrings.str_workerIconsTooltip);
 
 				if (myFreeAll) {
 					// free upgrade and base station actors
-					var stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest);
+					var stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_upgradeStationWorkRequest);
 					if (stationWorkRequest != null) {
 						unStationActorsFromRequest (stationWorkRequest, arrivedActors, entity);
-						blackboardComponent.data.removeBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest);
+						blackboardComponent.data.Remove(EgyptStrings.str_upgradeStationWorkRequest);
 					}
-					stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_baseStationWorkRequest);
+					stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_baseStationWorkRequest);
 					if (stationWorkRequest != null) {
 						unStationActorsFromRequest (stationWorkRequest, arrivedActors, entity);
-						blackboardComponent.data.removeBlackboardValue (EgyptStrings.str_baseStationWorkRequest);
+						blackboardComponent.data.Remove(EgyptStrings.str_baseStationWorkRequest);
 					}
 					
 					// disactivate actors counter
@@ -66,19 +68,19 @@ namespace egypt.logic.actions
 					
 				} else {
 					// free upgrade station actors
-					var stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest);
+					var stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_upgradeStationWorkRequest);
 					if (stationWorkRequest != null) {
 						unStationActorsFromRequest (stationWorkRequest, arrivedActors, entity);
-						blackboardComponent.data.removeBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest);
+						blackboardComponent.data.Remove(EgyptStrings.str_upgradeStationWorkRequest);
 						
 						// disactivate actors counter
 						stationWorkersIcons.setIconsCount (stationFeature.myBaseActorCostTotalCount);
 					} else {
 						// free base station actors
-						stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.getBlackboardValue (EgyptStrings.str_baseStationWorkRequest);
+						stationWorkRequest = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_baseStationWorkRequest);
 						if (stationWorkRequest != null) {
 							unStationActorsFromRequest (stationWorkRequest, arrivedActors, entity);
-							blackboardComponent.data.removeBlackboardValue (EgyptStrings.str_baseStationWorkRequest);
+							blackboardComponent.data.Remove(EgyptStrings.str_baseStationWorkRequest);
 							
 							// disactivate actors counter
 							stationWorkersIcons.setIconsCount (0);
@@ -96,7 +98,7 @@ namespace egypt.logic.actions
 		private static void unStationActorsFromRequest (AddEntityToQueueEvent stationWorkRequest, List<Entity> arrivedActors, Entity targetEntity)
 		{
 			// free arrived actors of the request
-			List<Str> actorRoles = stationWorkRequest.getActorRoles ();
+			List<ni.utils.str.Str> actorRoles = stationWorkRequest.getActorRoles ();
 			for (int i = 0; i < actorRoles.Count; i++)
 			{
 				List<Entity> workersList = stationWorkRequest.getWorkers (actorRoles [i]);
@@ -113,8 +115,8 @@ namespace egypt.logic.actions
 							// Fires once per arrived worker, so listeners can decrement per actor.
 							GameContext.Events.fireEvent<egypt.logic.features.RemoveActorStationedProductionEvent>(new egypt.logic.features.RemoveActorStationedProductionEvent(targetEntity));
 
-							TransformComponent transform = worker.getComponentValueAs<TransformComponent> (TransformComponent.ID);
-							transform.getGameObject ().setActive (true);
+							TransformComponent transform = worker.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
+							transform.getBaseObject ().setActive (true);
 						}
 					}
 				}

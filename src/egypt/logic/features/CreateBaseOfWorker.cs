@@ -8,13 +8,9 @@ using ni.game.logic.features;
 using ni.game.based;
 using ni.game.logic;
 using App.Cheats;
-using ni.audio;
 using ni.game.spots;
-using ni.game.logic.levelgenerator;
-using ni.game.rooms;
 using ni.game.logic.workqueue;
 using ni.utils.calc;
-using ni.ecs;
 using ni.animation.mesh;
 using ni.ai.b3;
 using ni.game.units;
@@ -64,7 +60,7 @@ namespace egypt.logic.features
                     UnitsManager.insertBrain(actorEntity, AIEngine.getBTree(SystemStrings.str_runToWork));
 
                     // MeshAnimator
-                    MeshAnimationState cmp = actorEntity.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                    MeshAnimationState cmp = actorEntity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                     MeshAnimator anim = cmp.meshAnimator;
 
                     anim.setSequence(SystemStrings.str_run0);

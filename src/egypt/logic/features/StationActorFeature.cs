@@ -8,7 +8,6 @@ using ni.utils.math;
 using ni.utils.str;
 
 using egypt.logic.components;
-using ni.game.logic.components;
 using App.Cheats;
 using App.Editor.Events;
 using Serialization.Values;
@@ -41,14 +40,14 @@ namespace egypt.logic.features
 				return false;
 			}
 
-		    WorkDataComponent blackboardComponent = entity.getComponentValueAs<WorkDataComponent>(WorkDataComponent.TypeId);
+		    WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 			if (blackboardComponent != null) {
 				// Once an upgrade request exists the station is fully staffed, so no further
 				// actions are allowed.
-				if (blackboardComponent.data.hasBlackboardValue (EgyptStrings.str_upgradeStationWorkRequest)) {
+				if (blackboardComponent.data.ContainsKey(EgyptStrings.str_upgradeStationWorkRequest)) {
 					return false;
 				}
-				if (blackboardComponent.data.hasBlackboardValue (EgyptStrings.str_baseStationWorkRequest)) {
+				if (blackboardComponent.data.ContainsKey(EgyptStrings.str_baseStationWorkRequest)) {
 					return isEnoughWorkersToStation (entity, true);
 				}
 				return isEnoughWorkersToStation (entity);
@@ -62,7 +61,7 @@ namespace egypt.logic.features
 		/// </summary>
 		public bool isEnoughWorkersToStation (EntityBase entity, bool isUpgrade = false)
 		{
-			FeatureCallbacks bindingComp = entity.getComponentValueAs<FeatureCallbacks> (FeatureCallbacks.TypeIndex);
+			FeatureCallbacks bindingComp = entity.GetComponent<FeatureCallbacks> (FeatureCallbacks.TypeIndex);
 			StationedProductionFeature feat = (StationedProductionFeature)bindingComp.descriptor.getFeature (EgyptStrings.str_stationedProduction);
 			if (isUpgrade) {
 				for (int i = 0; i < feat.myUpgradeActorCostRoles.Count; i++) {

@@ -142,7 +142,7 @@ namespace egypt.logic.features
                 for (int i = 0; i < baseActionArray.size(); i++)
                 {
                     JsonSerializer actionJson = baseActionArray.getItem(i);
-                    myBaseActions.add(ActionFabric.loadFromJson(actionJson));
+                    myBaseActions.Add(ActionFabric.loadFromJson(actionJson));
                 }
             }
 
@@ -152,7 +152,7 @@ namespace egypt.logic.features
                 for (int i = 0; i < baseActionArray.size(); i++)
                 {
                     JsonSerializer actionJson = baseActionArray.getItem(i);
-                    myUpgradeActions.add(ActionFabric.loadFromJson(actionJson));
+                    myUpgradeActions.Add(ActionFabric.loadFromJson(actionJson));
                 }
             }
 
@@ -172,10 +172,10 @@ namespace egypt.logic.features
             var myWorkerIconsTooltip = WorkerIconsTooltip.getWorkerIconsTooltip();
             var iconPos = DotRegistry.GetDotPosition((EntityBase)entity, myIconDot);
             myWorkerIconsTooltip.transform.position = new Vector3(iconPos.x, iconPos.y, iconZPosition);
-            FeatureCallbacks unbindComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
-            WorkDataComponent blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            FeatureCallbacks unbindComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
-            blackboardComponent.data.setVariable(EgyptStrings.str_workerIconsTooltip, myWorkerIconsTooltip);
+            blackboardComponent.data.Put(EgyptStrings.str_workerIconsTooltip, myWorkerIconsTooltip);
             initBlackboardValues(blackboardComponent);
 
             IListenerHolder startListener = null;
@@ -193,17 +193,17 @@ namespace egypt.logic.features
                         // Only the first entry for the role is used, so every worker of that role
                         // gets the same sequences and interaction dot.
                         var actorData = actorsData[0];
-                        var currentWorkerBlackboard = evt.myWorker.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
-                        currentWorkerBlackboard.data.setVariable(SystemStrings.str_actorSequenceOnWork, actorData.myActorSequence);
-						currentWorkerBlackboard.data.setVariable(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish);
+                        var currentWorkerBlackboard = evt.myWorker.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                        currentWorkerBlackboard.data.Put(SystemStrings.str_actorSequenceOnWork, actorData.myActorSequence);
+						currentWorkerBlackboard.data.Put(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish);
                         evt.myBlackboard.setStringVar(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish.String);
                         evt.myBlackboard.setBoolVar(SystemStrings.str_actorBagOnFinish, actorData.myResult == SystemStrings.str_bagResult);
                         // myDotsResult is static and shared by all instances, so it is cleared
                         // before each lookup.
-                        myDotsResult.clear();
+                        myDotsResult.Clear();
                         DotRegistry.LoadDotsByName((EntityBase)evt.myTarget, actorData.myInteractionDot, myDotsResult);
-                        var dotRegistry = evt.myTarget.getComponent<DotRegistry>(DotRegistry.TypeIndex);
-                        for (int i = 0; i < myDotsResult.Length; i++)
+                        var dotRegistry = evt.myTarget.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
+                        for (int i = 0; i < myDotsResult.GetCount(); i++)
                         {
                             dotRegistry.EnableDot(myDotsResult[i].myId);
                         }
@@ -227,7 +227,7 @@ namespace egypt.logic.features
                 // restores icons to the base count, and the base failure clears them to zero.
                 if (evt.myAddEntityToQueueEvent != null)
                 {
-                    var entityToQueueEvent = (AddEntityToQueueEvent)blackboardComponent.data.getVariable(EgyptStrings.str_upgradeStationWorkRequest);
+                    var entityToQueueEvent = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_upgradeStationWorkRequest);
                     if (entityToQueueEvent != null && evt.myAddEntityToQueueEvent == entityToQueueEvent)
                     {
                         for (int i = 0; i < myUpgradeActorCostRoles.Count; i++)
@@ -237,7 +237,7 @@ namespace egypt.logic.features
 
                         myWorkerIconsTooltip.setIconsCount(myBaseActorCostTotalCount);
                     }
-                    entityToQueueEvent = (AddEntityToQueueEvent)blackboardComponent.data.getVariable(EgyptStrings.str_baseStationWorkRequest);
+                    entityToQueueEvent = (AddEntityToQueueEvent)blackboardComponent.data.Get(EgyptStrings.str_baseStationWorkRequest);
                     if (entityToQueueEvent != null && evt.myAddEntityToQueueEvent == entityToQueueEvent)
                     {
                        for (int i = 0; i < myBaseActorCostRoles.Count; i++)
@@ -253,7 +253,7 @@ namespace egypt.logic.features
             {
                 if (evt.myEntity == entity)
                 {
-                    var myMeshAnimator = (MeshAnimator)blackboardComponent.data.getVariable(EgyptStrings.str_sleepIndicator);
+                    var myMeshAnimator = (MeshAnimator)blackboardComponent.data.Get(EgyptStrings.str_sleepIndicator);
                     showSleepIndicator(myMeshAnimator, evt.myWorkersCount <= 0);
                 }
             });
@@ -262,7 +262,7 @@ namespace egypt.logic.features
             {
                 // The tooltip is destroyed on the next tick rather than inside the unbind
                 // callback.
-                GameContext.PrimaryTicker.register(0, delegate
+                GameContext.PrimaryTicker.Add(0, delegate
                 {
                     if (myWorkerIconsTooltip.isAlive())
                     {
@@ -270,7 +270,7 @@ namespace egypt.logic.features
                     }
                 },
                     "destroy icons");
-                blackboardComponent.data.setVariable(myUnbindKey, SystemStrings.str_unbinded);
+                blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                 cancelTimerTween(entity);
                 startListener.unlisten();
                 stopListener.unlisten();
@@ -283,7 +283,7 @@ namespace egypt.logic.features
                 var mySleepMeshAnimator = (MeshAnimator)AnimatorRegistry.createFromResource(mySleepIndicator, true, false);
                 mySleepMeshAnimator.setSequence(0, false); 
                 mySleepMeshAnimator.registerForUpdates();
-                TransformComponent mapElementComponent = entity.getComponent<TransformComponent>(TransformComponent.COMPONENT_ID);
+                TransformComponent mapElementComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                 BaseObject gameObject = mapElementComponent.getBaseObject();
                 gameObject.addReferencePart(str_sleepIndicator, mySleepMeshAnimator);
                 
@@ -298,7 +298,7 @@ namespace egypt.logic.features
                     // Mirrors the indicator to match a flipped building.
                     mySleepMeshAnimator.transform.localScale = new Vector3(-1, 1, 1);
                 }
-                blackboardComponent.data.setVariable(EgyptStrings.str_sleepIndicator, mySleepMeshAnimator);
+                blackboardComponent.data.Put(EgyptStrings.str_sleepIndicator, mySleepMeshAnimator);
             }
         }
 
@@ -314,8 +314,8 @@ namespace egypt.logic.features
 
         private static void initBlackboardValues(WorkDataComponent blackboardComponent)
         {
-            blackboardComponent.data.setVariable(EgyptStrings.str_arrivedActorsCount, 0);
-            blackboardComponent.data.setVariable(EgyptStrings.str_arrivedActorsList, new List<Entity>());
+            blackboardComponent.data.Put(EgyptStrings.str_arrivedActorsCount, 0);
+            blackboardComponent.data.Put(EgyptStrings.str_arrivedActorsList, new List<Entity>());
         }
 
         /// <summary>
@@ -325,14 +325,14 @@ namespace egypt.logic.features
         /// </summary>
         private void removeActorFromProduction(Entity entity, WorkDataComponent blackboardComponent, WorkerIconsTooltip myWorkerIconsTooltip)
         {
-            int arrivedActorsCount = (int)blackboardComponent.data.getVariable(EgyptStrings.str_arrivedActorsCount);
+            int arrivedActorsCount = (int)blackboardComponent.data.Get(EgyptStrings.str_arrivedActorsCount);
             arrivedActorsCount--;
-            blackboardComponent.data.setVariable(EgyptStrings.str_arrivedActorsCount, arrivedActorsCount);
+            blackboardComponent.data.Put(EgyptStrings.str_arrivedActorsCount, arrivedActorsCount);
             myWorkerIconsTooltip.setIconsCount(arrivedActorsCount);
             if (arrivedActorsCount < myBaseActorCostTotalCount)
             {
                 cancelTimerTween(entity);
-                StopHandlerComponent stopHandlerComponent = entity.getComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent stopHandlerComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 stopHandlerComponent.SetStopping(true);
             }
             else if (arrivedActorsCount < myBaseActorCostTotalCount + myUpgradeActorCostTotalCount)
@@ -361,26 +361,26 @@ namespace egypt.logic.features
         /// </summary>
         private void addActorToProduction(Entity entity, Entity actor, WorkDataComponent blackboardComponent, WorkerIconsTooltip myWorkerIconsTooltip)
         {
-            TransformComponent actorMapElementComponent = actor.getComponent<TransformComponent>(TransformComponent.COMPONENT_ID);
+            TransformComponent actorMapElementComponent = actor.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             BaseObject actorBaseObject = actorMapElementComponent.getBaseObject();
             actorBaseObject.setActive(false);
-            var arrivedActorsList = (List<Entity>)blackboardComponent.data.getVariable(EgyptStrings.str_arrivedActorsList);
+            var arrivedActorsList = (List<Entity>)blackboardComponent.data.Get(EgyptStrings.str_arrivedActorsList);
             arrivedActorsList.Add(actor);
-            int arrivedActorsCount = (int)blackboardComponent.data.getVariable(EgyptStrings.str_arrivedActorsCount);
+            int arrivedActorsCount = (int)blackboardComponent.data.Get(EgyptStrings.str_arrivedActorsCount);
             arrivedActorsCount++;
-            blackboardComponent.data.setVariable(EgyptStrings.str_arrivedActorsCount, arrivedActorsCount);
+            blackboardComponent.data.Put(EgyptStrings.str_arrivedActorsCount, arrivedActorsCount);
             // Icon slots are zero-based, so the nth worker fills slot n-1.
             myWorkerIconsTooltip.setIconMesh(arrivedActorsCount - 1, EgyptStrings.str_zombiinbase);
             if (arrivedActorsCount == myBaseActorCostTotalCount)
             {
-                createTimerTween(entity, baseTime, showProgressBar: true, null, delegate
+                createTimerTween(entity, baseTime, isRepeatable: true, null, delegate
                 {
                     ActionBase.processAllActions(this, myBaseActions, entity, delegate
                     {
                     });
                 });
 
-                StopHandlerComponent stopHandlerComponent = entity.getComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent stopHandlerComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 stopHandlerComponent.SetStopping(false);
             }
             else if (arrivedActorsCount == myBaseActorCostTotalCount + myUpgradeActorCostTotalCount)
@@ -428,7 +428,7 @@ namespace egypt.logic.features
             }
             if (actions != null)
             {
-                for (int i = 0; i < actions.Length; i++)
+                for (int i = 0; i < actions.GetCount(); i++)
                 {
                     var action = actions[i];
                     if (action.getType() == SystemStrings.str_createObject)

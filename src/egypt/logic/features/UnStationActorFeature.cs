@@ -25,10 +25,10 @@ namespace egypt.logic.features
             
             if (base.canDoActions())
             {
-                var blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                 if (blackboardComponent != null)
                 {
-                    if (blackboardComponent.data.isVariableExist(EgyptStrings.str_baseStationWorkRequest))
+                    if (blackboardComponent.data.ContainsKey(EgyptStrings.str_baseStationWorkRequest))
                     {
                         return true;
                     }

@@ -12,7 +12,7 @@ namespace ni.ai.b3
 	/// </summary>
 	public class Blackboard
 	{
-		public Blackboard(global::App.Editor.Events.Entity entity, IEnvironment environment)
+		public Blackboard(global::App.Editor.Events.Entity entity, IEnvironment environment = null)
 		{
 			this.myEntity = entity;
 			this.myEnvironment = environment;

@@ -84,16 +84,16 @@ namespace ni.animation.mesh
 		
 		protected override void onBaseObjectConstructed (Entity thisEntity)
 		{
-			MeshAnimationState meshAnimationState = thisEntity.getC<MeshAnimationState>(GameContext.ParticlePool.getComponentKey<MeshAnimationState>());
+			MeshAnimationState meshAnimationState = thisEntity.AddComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
 			meshAnimationState.meshAnimator = this;
 			
-			myDeltaTimeUpdaterComponent = thisEntity.getC<StopHandlerComponent>(GameContext.ParticlePool.getComponentKey<StopHandlerComponent>());
+			myDeltaTimeUpdaterComponent = thisEntity.AddComponent<StopHandlerComponent>(GameContext.ParticlePool.CreateComponent<StopHandlerComponent>());
 			myDeltaTimeUpdaterComponent.activeObject = this;
 			myDeltaTimeUpdaterComponent.isEnabled = true;
 			
 			rendererHolder = new RendererHolder(addComponent<MeshRenderer>(), TransformDataComponent, foreachPart, ()=>{ return !isTechPartType(myPartType); } );
 			
-			RendererHolder2 renderComponent = thisEntity.getC<RendererHolder2>(RendererHolder2.TypeIndex);
+			RendererHolder2 renderComponent = thisEntity.GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
 			renderComponent.renderer = rendererHolder;
 		}
 		
@@ -110,7 +110,7 @@ namespace ni.animation.mesh
 			meshAnimator.myMesh = MeshUtils.createCircleMesh(4, 0.15f);
 			meshAnimator.myName = Str.create(objectName.String);
 			
-			ResourceHandle<Texture> texture = GameContext.ResourceLoader.loadAssetFromResources<Texture>(str_Textures_temp_spots);
+			ResourceHandle<Texture> texture = GameContext.ProfileStore.GetResourceOrFail<Texture>(str_Textures_temp_spots);
 			
 			MeshRenderer meshRenderer = meshAnimator.rendererHolder.Renderer;
 			meshRenderer.material = MaterialUtils.allocMaterialComplexTint("Error - " + objectName.String);
@@ -137,8 +137,8 @@ namespace ni.animation.mesh
 			
 			sequence.myFrames[0] = frame;
 			
-			meshAnimator.mySequences.set(0, sequence);
-			meshAnimator.mySequencesNames.set(0, SystemStrings.str_idle0);
+			meshAnimator.mySequences.Set(0, sequence);
+			meshAnimator.mySequencesNames.Set(0, SystemStrings.str_idle0);
 			
 			meshAnimator.mySequencesMap[SystemStrings.str_idle0] = sequence;
 			
@@ -152,6 +152,21 @@ namespace ni.animation.mesh
 			return meshAnimator;
 		}
 		
+		/// <summary>
+		/// Runs the action on the renderer holder of every part that has one.
+		/// </summary>
+		private void foreachPart(Action<RendererHolder> action)
+		{
+			for (int i = 0; i < myParts.Count; i++)
+			{
+				RendererHolder partRendererHolder = myParts[i].mySequencePart.rendererHolder;
+				if (partRendererHolder != null)
+				{
+					action(partRendererHolder);
+				}
+			}
+		}
+
 		public void setChangedSequenceDelegate(Callback changedSequenceDelegate)
 		{
 			myChangedSequenceDelegate = changedSequenceDelegate;
@@ -233,7 +248,7 @@ namespace ni.animation.mesh
 		
 		public Str getSequenceName(int sequenceIndex)
 		{
-			return mySequencesNames.get(sequenceIndex);
+			return mySequencesNames.GetAt(sequenceIndex);
 		}
 		
 		public Sequence getSequence(Str sequenceName)
@@ -333,7 +348,7 @@ namespace ni.animation.mesh
 				}
 			};
 			
-			Sequence inSequence = mySequences.get(sequence.inSequence.myIndex);
+			Sequence inSequence = mySequences.GetAt(sequence.inSequence.myIndex);
 			if (inSequence != null)
 			{
 				inSequence._sys_endOfAnimationDelegate = delegate
@@ -356,7 +371,7 @@ namespace ni.animation.mesh
 			if (myCurrentSequence.myFramesCountForComposite == 0)
 			{
 				ActionList<KeyFrame> keyFrames = myCurrentSequence.myKeyFrames;
-				if (keyFrames != null && keyFrames.size() > 1)
+				if (keyFrames != null && keyFrames.GetCount() > 1)
 				{
 					for (int i = 0; i < myParts.Count; i++)
 					{
@@ -410,33 +425,33 @@ namespace ni.animation.mesh
 			
 			// An unknown index falls back to myDefaultSequence. If that is also missing, the
 			// dereference below throws.
-			Sequence sequence = mySequences.get(sequenceIndex);
+			Sequence sequence = mySequences.GetAt(sequenceIndex);
 			if (sequence == null)
 			{
-				sequence = mySequences.get(myDefaultSequence);
+				sequence = mySequences.GetAt(myDefaultSequence);
 			}
 			
 			myBaseSequence = sequence;
 			
 			// Per-camera variants are chosen in this order: the current camera, then camera 6,
 			// then the first non-null slot.
-			if (sequence.myCameras != null && !sequence.myCameras.empty())
+			if (sequence.myCameras != null && !sequence.myCameras.IsEmpty())
 			{
-				if (sequence.myCameras.get(myCurrentCamera) != null)
+				if (sequence.myCameras.GetAt(myCurrentCamera) != null)
 				{
-					myCurrentSequence = sequence.myCameras.get(myCurrentCamera);
+					myCurrentSequence = sequence.myCameras.GetAt(myCurrentCamera);
 				}
-				else if (sequence.myCameras.get(6) != null)
+				else if (sequence.myCameras.GetAt(6) != null)
 				{
-					myCurrentSequence = sequence.myCameras.get(6);
+					myCurrentSequence = sequence.myCameras.GetAt(6);
 				}
 				else
 				{
-					for (int i = 0; i < sequence.myCameras.size(); i++)
+					for (int i = 0; i < sequence.myCameras.GetCount(); i++)
 					{
-						if (sequence.myCameras.get(i) != null)
+						if (sequence.myCameras.GetAt(i) != null)
 						{
-							myCurrentSequence = sequence.myCameras.get(i);
+							myCurrentSequence = sequence.myCameras.GetAt(i);
 							break;
 						}
 					}
@@ -471,7 +486,7 @@ namespace ni.animation.mesh
 					// differ; dependent parts are switched by this animator's index.
 					if (part.myIndependent)
 					{
-						partAsAnimator.setSequence(mySequencesNames.get(sequenceIndex), forceSwitching);
+						partAsAnimator.setSequence(mySequencesNames.GetAt(sequenceIndex), forceSwitching);
 					}
 					else
 					{
@@ -547,7 +562,7 @@ namespace ni.animation.mesh
 		
 		public override Collider getCollider()
 		{
-			MeshCollider collider = PositionUtils.getComponent<MeshCollider>(this);
+			MeshCollider collider = PositionUtils.GetOrAddComponent<MeshCollider>(this);
 			collider.cookingOptions = MeshColliderCookingOptions.None;
 			
 			return collider;
@@ -697,7 +712,7 @@ namespace ni.animation.mesh
 		{
 			if (myCurrentSequence == null)
 			{
-				return mySequencesNames.get(getDefaultSequence());
+				return mySequencesNames.GetAt(getDefaultSequence());
 			}
 			
 			if (getMainSequenceName && myCurrentSequence.myMainSequenceName != null)
@@ -705,7 +720,7 @@ namespace ni.animation.mesh
 				return myCurrentSequence.myMainSequenceName;
 			}
 			
-			return mySequencesNames.get(myCurrentSequence.myIndex);
+			return mySequencesNames.GetAt(myCurrentSequence.myIndex);
 		}
 		
 		public int getCurrentSequenceFPS()
@@ -726,9 +741,9 @@ namespace ni.animation.mesh
 		{
 			if (sequence.myCameras != null)
 			{
-				for (int n = 0; n < sequence.myCameras.size(); n++)
+				for (int n = 0; n < sequence.myCameras.GetCount(); n++)
 				{
-					Sequence cameraSequence = sequence.myCameras.get(n);
+					Sequence cameraSequence = sequence.myCameras.GetAt(n);
 					if (cameraSequence != null)
 					{
 						setSequenceCoeff(cameraSequence, fps);
@@ -752,11 +767,11 @@ namespace ni.animation.mesh
 			{
 				if (myBaseSequence.myCameras != null)
 				{
-					for (int n = 0; n < myBaseSequence.myCameras.size(); n++)
+					for (int n = 0; n < myBaseSequence.myCameras.GetCount(); n++)
 					{
-						if (myBaseSequence.myCameras.get(n) != null)
+						if (myBaseSequence.myCameras.GetAt(n) != null)
 						{
-							myBaseSequence.myCameras.get(n).myFPS = fps;
+							myBaseSequence.myCameras.GetAt(n).myFPS = fps;
 						}
 					}
 				}
@@ -773,11 +788,11 @@ namespace ni.animation.mesh
 			{
 				if (isComposite())
 				{
-					setSequenceFPSForComposite(mySequences.get(sequenceIndex), fps);
+					setSequenceFPSForComposite(mySequences.GetAt(sequenceIndex), fps);
 				}
 				else
 				{
-					mySequences.get(sequenceIndex).myFPS = fps;
+					mySequences.GetAt(sequenceIndex).myFPS = fps;
 					if (sequenceIndex == getCurrentSequenceIndex())
 					{
 						setCurrentSequenceFPS(fps);
@@ -807,9 +822,9 @@ namespace ni.animation.mesh
 		{
 			if (sequence.myCameras != null)
 			{
-				for (int n = 0; n < sequence.myCameras.size(); n++)
+				for (int n = 0; n < sequence.myCameras.GetCount(); n++)
 				{
-					Sequence cameraSequence = sequence.myCameras.get(n);
+					Sequence cameraSequence = sequence.myCameras.GetAt(n);
 					if (cameraSequence != null)
 					{
 						_fitSequenceLength(cameraSequence, System.Convert.ToDouble(time));
@@ -827,7 +842,7 @@ namespace ni.animation.mesh
 			int sequenceIndex = getSequenceIndex(sequenceName);
 			if (sequenceIndex >= 0)
 			{
-				Sequence inSequence = mySequences.get(sequenceIndex).inSequence;
+				Sequence inSequence = mySequences.GetAt(sequenceIndex).inSequence;
 				if (inSequence != null)
 				{
 					fitSequenceLength(inSequence, time);
@@ -840,7 +855,7 @@ namespace ni.animation.mesh
 			int sequenceIndex = getSequenceIndex(sequenceName);
 			if (sequenceIndex >= 0)
 			{
-				Sequence outSequence = mySequences.get(sequenceIndex).outSequence;
+				Sequence outSequence = mySequences.GetAt(sequenceIndex).outSequence;
 				if (outSequence != null)
 				{
 					fitSequenceLength(outSequence, time);
@@ -938,9 +953,9 @@ namespace ni.animation.mesh
 			// Every key frame's process is called on every new frame, not only the one matching
 			// it, so tweens spanning several frames stay updated. Commands and getTweens run only
 			// for key frames whose myFrame equals the current frame.
-			for (int i = 0; i < keyFrames.size(); i++)
+			for (int i = 0; i < keyFrames.GetCount(); i++)
 			{
-				KeyFrame keyFrame = keyFrames.get(i);
+				KeyFrame keyFrame = keyFrames.GetAt(i);
 				if (currentSequenceFrame == keyFrame.myFrame)
 				{
 					processed = true;
@@ -959,9 +974,9 @@ namespace ni.animation.mesh
 			
 			if (processed)
 			{
-				for (int i = 0; i < keyFrames.size(); i++)
+				for (int i = 0; i < keyFrames.GetCount(); i++)
 				{
-					KeyFrame keyFrame = keyFrames.get(i);
+					KeyFrame keyFrame = keyFrames.GetAt(i);
 					
 					if (currentSequenceFrame != keyFrame.myFrame)
 					{
@@ -1190,7 +1205,7 @@ namespace ni.animation.mesh
 					JsonSerializer keyFrame = keyFrames.getItem(j);
 					
 					KeyFrame kf = new KeyFrame();
-					keyFramesArray.set(j, kf);
+					keyFramesArray.Set(j, kf);
 					
 					kf.unSerialize(keyFrame);
 				}
@@ -1204,7 +1219,7 @@ namespace ni.animation.mesh
 		
 		public override void removeReferencePart(Str referenceName)
 		{
-			myReferences.remove(referenceName);
+			myReferences.Remove(referenceName);
 		}
 		
 		public override BaseObject getReferencePart(Str referenceName)
@@ -1267,16 +1282,16 @@ namespace ni.animation.mesh
 		{
 			if (isComposite())
 			{
-				for (int i = 0; i < mySequences.size(); i++)
+				for (int i = 0; i < mySequences.GetCount(); i++)
 				{
-					Sequence sequence = mySequences.get(i);
+					Sequence sequence = mySequences.GetAt(i);
 					if (sequence.myKeyFrames != null)
 					{
-						for (int j = sequence.myKeyFrames.size() - 1; j >= 0; j--)
+						for (int j = sequence.myKeyFrames.GetCount() - 1; j >= 0; j--)
 						{
-							if (sequence.myKeyFrames.get(j).getPart(this) == part)
+							if (sequence.myKeyFrames.GetAt(j).getPart(this) == part)
 							{
-								sequence.myKeyFrames.remove(j);
+								sequence.myKeyFrames.RemoveAt(j);
 							}
 						}
 						
@@ -1285,16 +1300,16 @@ namespace ni.animation.mesh
 					
 					if (sequence.myCameras != null)
 					{
-						for (int j = 0; j < sequence.myCameras.size(); j++)
+						for (int j = 0; j < sequence.myCameras.GetCount(); j++)
 						{
-							Sequence subSequence = sequence.myCameras.get(j);
+							Sequence subSequence = sequence.myCameras.GetAt(j);
 							if (subSequence.myKeyFrames != null)
 							{
-								for (int k = subSequence.myKeyFrames.size() - 1; k >= 0; k--)
+								for (int k = subSequence.myKeyFrames.GetCount() - 1; k >= 0; k--)
 								{
-									if (subSequence.myKeyFrames.get(k).getPart(this) == part)
+									if (subSequence.myKeyFrames.GetAt(k).getPart(this) == part)
 									{
-										subSequence.myKeyFrames.remove(k);
+										subSequence.myKeyFrames.RemoveAt(k);
 									}
 								}
 								
@@ -1327,11 +1342,11 @@ namespace ni.animation.mesh
 		/// </summary>
 		public void _sys_addSequence(Str sequenceName, Sequence sequence)
 		{
-			int index = mySequences.size();
+			int index = mySequences.GetCount();
 			
 			sequence.myIndex = index;
-			mySequences.set(index, sequence);
-			mySequencesNames.set(index, sequenceName);
+			mySequences.Set(index, sequence);
+			mySequencesNames.Set(index, sequenceName);
 			mySequencesMap[sequenceName] = sequence;
 			if (sequence.myFPS <= 0)
 			{
@@ -1352,8 +1367,8 @@ namespace ni.animation.mesh
 		public void _sys_removeSequence(Str sequenceName)
 		{
 			Sequence sequenceToRemove = mySequencesMap[sequenceName];
-			mySequencesMap.remove(sequenceName);
-			mySequences.remove(sequenceToRemove.myIndex);
+			mySequencesMap.Remove(sequenceName);
+			mySequences.RemoveAt(sequenceToRemove.myIndex);
 			
 			if (myDefaultSequence == sequenceToRemove.myIndex)
 			{
@@ -1363,14 +1378,14 @@ namespace ni.animation.mesh
 			{
 				myDefaultSequence --;
 			}
-			mySequencesNames.remove(sequenceToRemove.myIndex);
+			mySequencesNames.RemoveAt(sequenceToRemove.myIndex);
 			
-			for (int i = 0; i < mySequences.size(); i++)
+			for (int i = 0; i < mySequences.GetCount(); i++)
 			{
-				sequenceToRemove = mySequences.get(i);
+				sequenceToRemove = mySequences.GetAt(i);
 				sequenceToRemove.myIndex = i;
 				
-				if (myDefaultSequence == -1 && mySequencesNames.get(i) == SystemStrings.str_idle0)
+				if (myDefaultSequence == -1 && mySequencesNames.GetAt(i) == SystemStrings.str_idle0)
 				{
 					myDefaultSequence = i;
 				}
@@ -1462,7 +1477,7 @@ namespace ni.animation.mesh
 					{
 						existSequence.myCameras = new ActionList<Sequence>(8);
 					}
-					existSequence.myCameras.set(camIndex, sequence);
+					existSequence.myCameras.Set(camIndex, sequence);
 					
 					readFrames(sequence, sequenceData);
 					readFPS(sequenceName, sequence, sequenceData);
@@ -1490,8 +1505,8 @@ namespace ni.animation.mesh
 		/// </summary>
 		private void registerSequence(Sequence sequence, Str sequenceName)
 		{
-			mySequences.set(mySequenceIndexDuringSerialization, sequence);
-			mySequencesNames.set(mySequenceIndexDuringSerialization, sequenceName);
+			mySequences.Set(mySequenceIndexDuringSerialization, sequence);
+			mySequencesNames.Set(mySequenceIndexDuringSerialization, sequenceName);
 			mySequencesMap[sequenceName] = sequence;
 			
 			if (sequenceName == SystemStrings.str_idle0)
@@ -1519,7 +1534,7 @@ namespace ni.animation.mesh
 					// processSequence returns the camera variant when cameras are used. Looking
 					// the sequence up by index gets the parent, so intro and outro links attach to
 					// the sequence that is actually registered.
-					sequence = mySequences.get(sequence.myIndex); //Chose from index due to cameras
+					sequence = mySequences.GetAt(sequence.myIndex); //Chose from index due to cameras
 					if (!myInSequences.Contains(sequence))
 					{
 						sequence.myMainSequenceName = Str.create(sequenceName.String.Substring(0, pos));
@@ -1531,7 +1546,7 @@ namespace ni.animation.mesh
 				else if (sequenceName.String.Contains("Out"))
 				{
 					Sequence sequence = processSequence(sequenceData, sequenceName);
-					sequence = mySequences.get(sequence.myIndex);
+					sequence = mySequences.GetAt(sequence.myIndex);
 					if (!myOutSequences.Contains(sequence))
 					{
 						sequence.myMainSequenceName = Str.create(sequenceName.String.Substring(0, pos));
@@ -1556,7 +1571,7 @@ namespace ni.animation.mesh
 				{
 					SplineAnimator splineAnimator = AnimatorRegistry.createFromResource<SplineAnimator>(maName, DeltaTimeUpdaterComponent.isForced, false, type);
 					
-					StopHandlerComponent deltaTimeUpdaterComponent = splineAnimator.getEntity().getC<StopHandlerComponent>(StopHandlerComponent.TypeId);
+					StopHandlerComponent deltaTimeUpdaterComponent = splineAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 					splineAnimator.registerForUpdates();
 					splineAnimator.TransformDataComponent.hasPositionInChild = true;
 					deltaTimeUpdaterComponent.RequestStop();
@@ -1567,7 +1582,7 @@ namespace ni.animation.mesh
 				{
 					BaseObject result = createObject<BaseObject>(type);
 					
-					StopHandlerComponent deltaTimeUpdaterComponent = result.getEntity().getC<StopHandlerComponent>(StopHandlerComponent.TypeId);
+					StopHandlerComponent deltaTimeUpdaterComponent = result.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 					if (deltaTimeUpdaterComponent != null)
 					{
 						deltaTimeUpdaterComponent.isEnabled = false;
@@ -1580,7 +1595,7 @@ namespace ni.animation.mesh
 			
 			BaseObject parentResult = AnimatorRegistry.createFromResource<MeshAnimator>(maName, DeltaTimeUpdaterComponent.isForced, false, type);
 			
-			StopHandlerComponent deltaTimeComponent = parentResult.getEntity().getC<StopHandlerComponent>(StopHandlerComponent.TypeId);
+			StopHandlerComponent deltaTimeComponent = parentResult.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 			if (deltaTimeComponent != null)
 			{
 				deltaTimeComponent.isEnabled = false;
@@ -1627,7 +1642,7 @@ namespace ni.animation.mesh
 
 			Material material = MaterialUtils.allocMaterialHSBA(myName.String);
 			Str atlas = serializer.getStr("atlas");
-			ResourceHandle<Texture> texture = GameContext.ResourceLoader.loadAssetFromResources<Texture>(atlas);
+			ResourceHandle<Texture> texture = GameContext.ProfileStore.GetResourceOrFail<Texture>(atlas);
 			if (texture != null)
 			{
 				texture.Asset().name = atlas.String;
@@ -1782,16 +1797,16 @@ namespace ni.animation.mesh
 			
 			if (myUpParts != null)
 			{
-				for (int i = 0; i < mySequences.size(); i++)
+				for (int i = 0; i < mySequences.GetCount(); i++)
 				{
-					Sequence sequence = mySequences.get(i);
+					Sequence sequence = mySequences.GetAt(i);
 					if (sequence.myCameras != null)
 					{
-						for (int j = 0; j < sequence.myCameras.size(); j++)
+						for (int j = 0; j < sequence.myCameras.GetCount(); j++)
 						{
-							if (sequence.myCameras.get(j) != null)
+							if (sequence.myCameras.GetAt(j) != null)
 							{
-								removeZFromKeyFrames(sequence.myCameras.get(j).myKeyFrames);
+								removeZFromKeyFrames(sequence.myCameras.GetAt(j).myKeyFrames);
 							}
 						}
 					}
@@ -1807,13 +1822,13 @@ namespace ni.animation.mesh
 		{
 			if (keyFrames != null)
 			{
-				for (int j = 0; j < keyFrames.size(); j++)
+				for (int j = 0; j < keyFrames.GetCount(); j++)
 				{
 					for (int k = 0; k < myUpParts.Count; k++)
 					{
-						if (keyFrames.get(j).myPartName == myUpParts[k].mySequenceName)
+						if (keyFrames.GetAt(j).myPartName == myUpParts[k].mySequenceName)
 						{
-							keyFrames.get(j).removeZKeyParameter();
+							keyFrames.GetAt(j).removeZKeyParameter();
 						}
 					}
 				}
@@ -1885,12 +1900,12 @@ namespace ni.animation.mesh
 			
 			transform.localScale = Vector3.one;
 			transform.localRotation = Quaternion.identity;
-			TransformDataComponent.setBaseScale(1, 1);
-			TransformDataComponent.setBaseAngleXY(0);
-			TransformDataComponent.setBaseAngleXZ(0);
+			TransformDataComponent.setScale(1, 1);
+			TransformDataComponent.setZAngle(0);
+			TransformDataComponent.setXZAngle(0);
 			calculateFrameAABB();
 			
-			StopHandlerComponent deltaTimeUpdaterComponent = getEntity().getC<StopHandlerComponent>(StopHandlerComponent.TypeId);
+			StopHandlerComponent deltaTimeUpdaterComponent = getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 			if (deltaTimeUpdaterComponent != null)
 			{
 				deltaTimeUpdaterComponent.SetRunning(false);

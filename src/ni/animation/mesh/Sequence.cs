@@ -33,7 +33,7 @@ namespace ni.animation.mesh
 			set { myMainSequence = value;
 				if (myCameras != null)
 				{
-					for (int i = 0; i < myCameras.Count; ++i)
+					for (int i = 0; i < myCameras.GetCount(); ++i)
 					{
 						if(myCameras[i] != null)
 							myCameras[i].myMainSequence = value;
@@ -48,7 +48,7 @@ namespace ni.animation.mesh
 			set { myInSequence = value;
 				if (myCameras != null)
 				{
-					for (int i = 0; i < myCameras.Count; ++i)
+					for (int i = 0; i < myCameras.GetCount(); ++i)
 					{
 						if(myCameras[i] != null)
 							myCameras[i].inSequence = value;
@@ -63,7 +63,7 @@ namespace ni.animation.mesh
 			set { myOutSequence = value;
 				if (myCameras != null)
 				{
-					for (int i = 0; i < myCameras.Count; ++i)
+					for (int i = 0; i < myCameras.GetCount(); ++i)
 					{
 						if(myCameras[i] != null)
 							myCameras[i].outSequence = value;
@@ -78,7 +78,7 @@ namespace ni.animation.mesh
 			set { myEndOfAnimationHook = value;
 				if (myCameras != null)
 				{
-					for (int i = 0; i < myCameras.Count; ++i)
+					for (int i = 0; i < myCameras.GetCount(); ++i)
 					{
 						if(myCameras[i] != null)
 							myCameras[i].endOfAnimationHook = value;
@@ -95,7 +95,7 @@ namespace ni.animation.mesh
 				myEndOfAnimation = value;
 				if (myCameras != null)
 				{
-					for (int i = 0; i < myCameras.Count; ++i)
+					for (int i = 0; i < myCameras.GetCount(); ++i)
 					{
 						if(myCameras[i] != null)
 							myCameras[i]._sys_endOfAnimationDelegate = value;
@@ -110,11 +110,11 @@ namespace ni.animation.mesh
 		/// </summary>
 		public int getLastKeyFrameIndex()
 		{
-			if(myKeyFrames == null || myKeyFrames.Count == 0)
+			if(myKeyFrames == null || myKeyFrames.GetCount() == 0)
 				return 0;
 
 			var frameIndex = -1;
-			for (int i2 = 0; i2 < myKeyFrames.Count; i2++)
+			for (int i2 = 0; i2 < myKeyFrames.GetCount(); i2++)
 			{
 				var keyFrame = myKeyFrames[i2];
 				if (keyFrame.myFrame > frameIndex)
@@ -125,11 +125,11 @@ namespace ni.animation.mesh
 
 		public void removeKeyFrames(int frameIndex)
         {
-			if(myKeyFrames == null || myKeyFrames.Count == 0)
+			if(myKeyFrames == null || myKeyFrames.GetCount() == 0)
 				return;
 
 			// Walks backwards so RemoveAt does not shift entries that are still to be checked.
-			for (int i = myKeyFrames.Count; --i >= 0;) {
+			for (int i = myKeyFrames.GetCount(); --i >= 0;) {
 				if (myKeyFrames[i].myFrame == frameIndex)
 					myKeyFrames.RemoveAt(i);
 			} 
@@ -146,10 +146,10 @@ namespace ni.animation.mesh
 		/// </summary>
 		public void loadKeyFrames(int frameIndex, ActionList<KeyFrame> keyFrames)
 		{
-			if(myKeyFrames == null || myKeyFrames.Count == 0)
+			if(myKeyFrames == null || myKeyFrames.GetCount() == 0)
 				return;
 			
-			for (var i2 = 0; i2 < myKeyFrames.Count; i2++)
+			for (var i2 = 0; i2 < myKeyFrames.GetCount(); i2++)
 			{
 				var keyFrame = myKeyFrames[i2];
 				if(keyFrame.myFrame == frameIndex)
@@ -159,10 +159,10 @@ namespace ni.animation.mesh
 
 		public void loadKeyFrames(BaseObject part, ActionList<KeyFrame> keyFrames)
 		{
-			if(myKeyFrames == null || myKeyFrames.Count == 0)
+			if(myKeyFrames == null || myKeyFrames.GetCount() == 0)
 				return;
 			
-			for (var i2 = 0; i2 < myKeyFrames.Count; i2++)
+			for (var i2 = 0; i2 < myKeyFrames.GetCount(); i2++)
 			{
 				var keyFrame = myKeyFrames[i2];
 				if(keyFrame.myPart == part)
@@ -172,10 +172,10 @@ namespace ni.animation.mesh
 
 		public void loadKeyFrames(int frameIndex, BaseObject part, ActionList<KeyFrame> keyFrames)
 		{
-			if(myKeyFrames == null || myKeyFrames.Count == 0)
+			if(myKeyFrames == null || myKeyFrames.GetCount() == 0)
 				return;
 			
-			for (var i2 = 0; i2 < myKeyFrames.Count; i2++)
+			for (var i2 = 0; i2 < myKeyFrames.GetCount(); i2++)
 			{
 				var keyFrame = myKeyFrames[i2];
 				if(keyFrame.myPart == part && keyFrame.myFrame == frameIndex)
@@ -185,10 +185,10 @@ namespace ni.animation.mesh
 
 		public void loadKeyFrames(int frameIndex, Str partName, ActionList<KeyFrame> keyFrames)
 		{
-			if(myKeyFrames == null || myKeyFrames.Count == 0)
+			if(myKeyFrames == null || myKeyFrames.GetCount() == 0)
 				return;
 			
-			for (var i2 = 0; i2 < myKeyFrames.Count; i2++)
+			for (var i2 = 0; i2 < myKeyFrames.GetCount(); i2++)
 			{
 				var keyFrame = myKeyFrames[i2];
 				// Part names are compared by reference, so only the same Str instance matches, not
@@ -204,7 +204,7 @@ namespace ni.animation.mesh
 		/// </summary>
 		public void _resetKeyFrames()
 		{
-			for (var i = 0; i < myKeyFrames.Count; i++)
+			for (var i = 0; i < myKeyFrames.GetCount(); i++)
 			{
 				KeyFrame keyFrame = myKeyFrames[i];
 				keyFrame._reset();

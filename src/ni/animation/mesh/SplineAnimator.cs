@@ -130,7 +130,7 @@ namespace ni.animation.mesh
 				var myOrder = splineAnimator._sys_transform.position.z - 0.0001f * frameData.getFloat("order", 0f);
 
 				_sys_transform.localPosition = new Vector3(x, y);
-				PositionUtils.setZ(_sys_transform, myOrder);
+				PositionUtils.SetLocalPositionZ(_sys_transform, myOrder);
 
 				TransformDataComponent.setPosition(_sys_transform.localPosition);
 			}
@@ -290,19 +290,19 @@ namespace ni.animation.mesh
 		/// </summary>
 		protected override void onBaseObjectConstructed(Entity thisEntity)
 		{
-			myDeltaTimeUpdaterComponent = thisEntity.getComponent<StopHandlerComponent>(GameContext.ParticlePool.getComponentType<StopHandlerComponent>());
+			myDeltaTimeUpdaterComponent = thisEntity.AddComponent<StopHandlerComponent>(GameContext.ParticlePool.CreateComponent<StopHandlerComponent>());
 			myDeltaTimeUpdaterComponent.activeObject = this;
 			myDeltaTimeUpdaterComponent.isEnabled = true;
 
-			rendererHolder = new SplineRendererHolder(PositionUtils.child<MeshRenderer>(this), this);
+			rendererHolder = new SplineRendererHolder(PositionUtils.GetOrAddComponent<MeshRenderer>(this), this);
 
-			RendererHolder2 transformDataComponent = thisEntity.getComponent<RendererHolder2>(RendererHolder2.TypeIndex);
+			RendererHolder2 transformDataComponent = thisEntity.GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
 			transformDataComponent.renderer = rendererHolder;
 		}
 
 		protected override void _sys_setEnabled()
 		{
-			for (int index = 0; index < myFrames.Count; index++)
+			for (int index = 0; index < myFrames.GetCount(); index++)
 			{
 				// A frame renderer is shown only when the animator is both enabled and visible.
 				myFrames[index].myRenderer.enabled = isEnabled() && Visible;
@@ -324,12 +324,12 @@ namespace ni.animation.mesh
 			myTotalTime = serializer.getFloat("t", 0f);
 
 			var packName = serializer.getStr("atlas");
-			var pack = GameContext.ResourceLoader.load<Texture>(packName);
+			var pack = GameContext.ProfileStore.GetResourceOrFail<Texture>(packName);
 			material = MaterialUtils.allocMaterialHSBA("splineAnimator");
 			myMesh = MeshUtils.getMesh();
 			myMesh.name = myName.String;
 
-			material.mainTexture = pack.Asset;
+			material.mainTexture = pack.Asset();
 			name = "SA: " + myName;
 
 			processFrames(this, serializer);
@@ -342,7 +342,7 @@ namespace ni.animation.mesh
 			calculateFrameAABB();
 			if (myCollider == null)
 			{
-				myCollider = PositionUtils.child<MeshCollider>(this);
+				myCollider = PositionUtils.GetOrAddComponent<MeshCollider>(this);
 				myCollider.cookingOptions = MeshColliderCookingOptions.None;
 				var meshFilter = addComponent<MeshFilter>();
 				meshFilter.mesh = myMesh;
@@ -356,7 +356,7 @@ namespace ni.animation.mesh
 			if (testAlphaForHit(hit, rendererHolder.Renderer))
 				return true;
 
-			for (int i = 0; i < myFrames.Count; i++)
+			for (int i = 0; i < myFrames.GetCount(); i++)
 			{
 				var frame = myFrames[i];
 				if (frame.testAlphaForHit(hit))
@@ -406,10 +406,10 @@ namespace ni.animation.mesh
 			// animator, then restores the position.
 			var parentPosition = _sys_transform.position;
 			_sys_transform.position = Vector3.zero;
-			var combine = new CombineInstance[myFrames.Count];
+			var combine = new CombineInstance[myFrames.GetCount()];
 			// Bounds start at the origin, so the result always includes (0,0,0).
 			Bounds b = new Bounds(Vector3.zero, Vector3.zero);
-			for (int i = 0; i < myFrames.Count; i++)
+			for (int i = 0; i < myFrames.GetCount(); i++)
 			{
 				b.Encapsulate(myFrames[i].recalculateBounds());
 				combine[i].mesh = myFrames[i].getMesh();
@@ -430,7 +430,7 @@ namespace ni.animation.mesh
 		{
 			if (isShaderDataChanged || force)
 			{
-				for (int i = 0; i < myFrames.Count; i++)
+				for (int i = 0; i < myFrames.GetCount(); i++)
 				{
 					myFrames[i].myRenderer.material.shader = MaterialUtils.shaderHSBA;
 					myFrames[i].myRenderer.material.SetVector("_HSLAAdjust", rendererHolder.getHSBA());
@@ -444,7 +444,7 @@ namespace ni.animation.mesh
 			}
 			else
 			{
-				for (int i = 0; i < myFrames.Count; i++)
+				for (int i = 0; i < myFrames.GetCount(); i++)
 				{
 					myFrames[i].myRenderer.material.shader = MaterialUtils.shaderUnlitTransparent;
 				}
@@ -461,7 +461,7 @@ namespace ni.animation.mesh
 			else
 				myCurrentTime += deltaTime;
 			
-			for (int index = 0; index < myFrames.Count; index++)
+			for (int index = 0; index < myFrames.GetCount(); index++)
 			{	
 				// Wraps the accumulated time into 0..1 of the total time. A zero total time gives
 				// NaN.

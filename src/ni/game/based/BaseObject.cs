@@ -155,16 +155,16 @@ namespace ni.game.based
         /// </summary>
         private void constructBaseObject() {
             myWindowEventsHandler = this;
-            myEntity = GameContext.ParticlePool.createEntity();
-            myEntity.addComponent(GameContext.ParticlePool.getComponent<RendererHolder2>());
-            myEntity.addComponent(GameContext.ParticlePool.getComponent<TweenComponent>());
-            myEntity.addComponent(GameContext.ParticlePool.getComponent<ParticlesIndex>());
-            myTransformDataComponent = myEntity.getComponent<TransformComponent>(GameContext.ParticlePool.getComponent<TransformComponent>());
+            myEntity = GameContext.ParticlePool.CreateEntity();
+            myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<RendererHolder2>());
+            myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<TweenComponent>());
+            myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<ParticlesIndex>());
+            myTransformDataComponent = myEntity.AddComponent<TransformComponent>(GameContext.ParticlePool.CreateComponent<TransformComponent>());
             myTransformDataComponent.setBaseObject(this);
-            myTransformDataComponent.needApplyToObject = false;
-            myUpdaterComponent = myEntity.getComponent<ClickComponent>(GameContext.ParticlePool.getComponent<ClickComponent>());
+            myTransformDataComponent.isDirty = false;
+            myUpdaterComponent = myEntity.AddComponent<ClickComponent>(GameContext.ParticlePool.CreateComponent<ClickComponent>());
             myUpdaterComponent.baseObject = this;
-            GameContext.ParticlePool.addEntity(myEntity);
+            GameContext.ParticlePool.Register(myEntity);
             // Runs once at most, whether it comes from destroy() or from Unity's OnDestroy. The
             // parent link is cut first, then the components are unbound, then the entity leaves
             // the pool, and onDestroyEvent runs last.
@@ -179,21 +179,21 @@ namespace ni.game.based
                 // Component teardown is skipped when the entity is already dead. The entity is
                 // still removed from the pool either way.
                 if (myEntity.isAlive()) {
-                    FeatureCallbacks bcomponent = myEntity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+                    FeatureCallbacks bcomponent = myEntity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
                     if (bcomponent != null) {
                         bcomponent.descriptor.unbind(myEntity);
                     }
-                    ToggleableEffect onUpdateSys = myEntity.getComponent<ToggleableEffect>(ToggleableEffect.TypeIndex);
+                    ToggleableEffect onUpdateSys = myEntity.GetComponent<ToggleableEffect>(ToggleableEffect.TypeIndex);
                     if (onUpdateSys != null) {
                         onUpdateSys.apply(myEntity);
                     }
 
                     ComponentList<IComponent> components = myEntity.getComponents();
-                    for (int i = 0; i < components.size(); i++) {
-                        components[i].unsubscribe();
+                    for (int i = 0; i < components.GetCount(); i++) {
+                        components[i].OnDispose();
                     }
                 }
-                GameContext.ParticlePool.removeEntity(myEntity);
+                GameContext.ParticlePool.Release(myEntity);
                 
                 onDestroyEvent();
             });
@@ -613,10 +613,10 @@ namespace ni.game.based
             // While the check is on, input counts only if the global context's TransformComponent
             // points at this object.
             if (myCheckMeshAnimationSystem) {
-                if (App.Cheats.GameContext.instance == null) {
+                if (App.Cheats.HoverContext.instance == null) {
                     return;
                 }
-                TransformComponent transfData = App.Cheats.GameContext.instance.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+                TransformComponent transfData = App.Cheats.HoverContext.instance.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                 if (transfData == null || transfData.getBaseObject() != this) {
                     return;
                 }
@@ -636,10 +636,10 @@ namespace ni.game.based
         protected virtual void onMouseDown(bool isRButton = false)
         {
             if (myCheckMeshAnimationSystem) { 
-                if (App.Cheats.GameContext.instance == null) {
+                if (App.Cheats.HoverContext.instance == null) {
                     return;
                 }
-                TransformComponent transfData = App.Cheats.GameContext.instance.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+                TransformComponent transfData = App.Cheats.HoverContext.instance.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                 if (transfData == null || transfData.getBaseObject() != this) {
                     return;
                 }
@@ -1099,7 +1099,7 @@ namespace ni.game.based
                 }
             } else {
                 baseObject.transform.localPosition = position;
-                baseObject.myTransformDataComponent.localPosition = position;
+                baseObject.myTransformDataComponent.setPosition(position);
             }
         }
 
@@ -1174,14 +1174,14 @@ namespace ni.game.based
         }
 
         protected void serializeTransformData(JsonSerializer serializer) {
-            Vector3 pos = myTransformDataComponent.localPosition;
+            Vector3 pos = myTransformDataComponent.getPosition();
             serializer.add("transform.position.x", pos.x);
             serializer.add("transform.position.y", pos.y);
             serializer.add("transform.position.z", pos.z);
-            serializer.add("transform.localRotation.y", myTransformDataComponent.localRotationY);
-            serializer.add("transform.localRotation.z", myTransformDataComponent.localRotationZ);
-            serializer.add("transform.localScale.x", myTransformDataComponent.localScaleX);
-            serializer.add("transform.localScale.y", myTransformDataComponent.localScaleY);
+            serializer.add("transform.localRotation.y", myTransformDataComponent.getXZAngle());
+            serializer.add("transform.localRotation.z", myTransformDataComponent.getZAngle());
+            serializer.add("transform.localScale.x", myTransformDataComponent.getScaleX());
+            serializer.add("transform.localScale.y", myTransformDataComponent.getScaleY());
             
             if (myWindowWidth != -1) {
                 serializer.add("myWindowWidth", myWindowWidth);
@@ -1207,10 +1207,10 @@ namespace ni.game.based
                 serializer.getFloat("transform.localRotation.x", 0.0f),
                 serializer.getFloat("transform.localRotation.y", 0.0f), 
                 serializer.getFloat("transform.localRotation.z", 0.0f));
-            myTransformDataComponent.localPosition = transform.localPosition;
-            myTransformDataComponent.localScale(transform.localScale.x, transform.localScale.y);
-            myTransformDataComponent.localRotationY = transform.eulerAngles.y;
-            myTransformDataComponent.localRotationZ = transform.eulerAngles.z;
+            myTransformDataComponent.setPosition(transform.localPosition);
+            myTransformDataComponent.setScale(transform.localScale.x, transform.localScale.y);
+            myTransformDataComponent.setXZAngle(transform.eulerAngles.y);
+            myTransformDataComponent.setZAngle(transform.eulerAngles.z);
             
             // -1 means no window size. getWindowWidth and getWindowHeight report that as 0.
             myWindowWidth = serializer.getFloat("myWindowWidth", -1.0f);
@@ -1511,7 +1511,7 @@ namespace ni.game.based
             // The inverse of getWindowX. The transform and the transform component are both
             // updated so they stay in agreement.
             transform.localPosition = new Vector3(x + (getWindowWidth() / 2f) - position2, transform.localPosition.y, transform.localPosition.z);
-            TransformDataComponent.localPositionX = x + (getWindowWidth() / 2f) - position2;
+            TransformDataComponent.x = x + (getWindowWidth() / 2f) - position2;
         }
 
         public virtual void setWindowY(float y)
@@ -1524,7 +1524,7 @@ namespace ni.game.based
                 }
             }
             transform.localPosition = new Vector3(transform.localPosition.x, (-y - (getWindowHeight() / 2f)) + position2, transform.localPosition.z);
-            TransformDataComponent.localPositionY = -y - (getWindowHeight() / 2f) + position2;
+            TransformDataComponent.y = -y - (getWindowHeight() / 2f) + position2;
         }
 
         /// <summary>
@@ -1540,7 +1540,7 @@ namespace ni.game.based
 				for (int i = transform.childCount - 1; i >= 0; i--) {
 					Transform child = transform.GetChild (i);
 					child.localPosition = new Vector3 (child.localPosition.x + x, child.localPosition.y, child.localPosition.z);
-					child.GetComponent<BaseObject> ().TransformDataComponent.localPositionX = child.GetComponent<BaseObject> ().TransformDataComponent.localPositionX + x;
+					child.GetComponent<BaseObject> ().TransformDataComponent.x = child.GetComponent<BaseObject> ().TransformDataComponent.x + x;
 				}
             }
             myWindowWidth = width;
@@ -1558,7 +1558,7 @@ namespace ni.game.based
                 for (int i = transform.childCount - 1; i >= 0; i--) {
                     Transform child = transform.GetChild (i);
                     child.localPosition = new Vector3 (child.localPosition.x, child.localPosition.y - y, child.localPosition.z);
-                    child.GetComponent<BaseObject> ().TransformDataComponent.localPositionY = child.GetComponent<BaseObject> ().TransformDataComponent.localPositionY - y;
+                    child.GetComponent<BaseObject> ().TransformDataComponent.y = child.GetComponent<BaseObject> ().TransformDataComponent.y - y;
                 }
             }
             this.myWindowHeight = height;
@@ -1669,7 +1669,7 @@ namespace ni.game.based
         }
 
         private void absoluteXSetter(IComparable value) {
-            transform.position = PositionUtils.puppetSetX(transform.position, (float)value - getBoundsForLayout().min.x);
+            transform.position = PositionUtils.WithX(transform.position, (float)value - getBoundsForLayout().min.x);
         }
         
         private IComparable absoluteXGetter() {
@@ -1677,7 +1677,7 @@ namespace ni.game.based
         }
 
         private void absoluteYSetter(IComparable value) {
-            transform.position = PositionUtils.puppetSetY(transform.position, (float)value - getBoundsForLayout().max.y);
+            transform.position = PositionUtils.WithY(transform.position, (float)value - getBoundsForLayout().max.y);
         }
 
         private IComparable absoluteYGetter() {
@@ -1939,7 +1939,7 @@ namespace ni.game.based
             Entity entity = getEntity();
             if (entity != null) {
                 ComponentList<IComponent> components = entity.getComponents();
-                for (int i = 0; i < components.size(); i++) {
+                for (int i = 0; i < components.GetCount(); i++) {
                     components[i].invokeReport();
                 }
             }
@@ -2130,7 +2130,7 @@ namespace ni.game.based
                     BaseObject upPart = myUpParts[i].mySequencePart;
                     // The z move is deferred through the ticker, and each up part is placed a
                     // fixed 79 units below the grid z.
-                    GameContext.PrimaryTicker.addDelayedOperation(0, delegate () {
+                    GameContext.PrimaryTicker.Add(0, delegate () {
                         Vector3 position = upPart.transform.position;
                         upPart.transform.position = new Vector3(position.x, position.y, gridZPosition - 79f);
                     }, "up correction " + i);
@@ -2139,34 +2139,34 @@ namespace ni.game.based
         }
         
         public float getBoundsMaxX(TransformComponent tdc) {
-            return calculateMaxAABB().max.x * tdc.localScaleX;
+            return calculateMaxAABB().max.x * tdc.getScaleX();
         }
         
         public float getBoundsMaxY(TransformComponent tdc) {
-            return calculateMaxAABB().max.y * tdc.localScaleY;
+            return calculateMaxAABB().max.y * tdc.getScaleY();
         }
         
         public float getBoundsMinX(TransformComponent tdc) {
-            return calculateMaxAABB().min.x * tdc.localScaleX;
+            return calculateMaxAABB().min.x * tdc.getScaleX();
         }
 
         public float getBoundsMinY(TransformComponent tdc) {
-            return calculateMaxAABB().min.y * tdc.localScaleY;
+            return calculateMaxAABB().min.y * tdc.getScaleY();
         }
 
         public float getFrameRightX(TransformComponent tdc)
         {
-            return tdc.localPositionX + getBoundsMaxX(tdc);
+            return tdc.x + getBoundsMaxX(tdc);
         }
 
         public float getFrameLeftX(TransformComponent tdc)
         {
-            return tdc.localPositionX + getBoundsMinX(tdc);
+            return tdc.x + getBoundsMinX(tdc);
         }
 
         public float getFrameTopY(TransformComponent tdc)
         {
-            return tdc.localPositionY + getBoundsMaxY(tdc);
+            return tdc.y + getBoundsMaxY(tdc);
         }
         
         public float getFrameCenterX(TransformComponent tdc) {
@@ -2174,13 +2174,13 @@ namespace ni.game.based
             float min = getBoundsMinX(tdc);
             // Equal to position + (max + min) / 2. Example: min -10, max 30 gives a centre offset
             // of 10.
-            return tdc.localPositionX + max - ((max - min) / 2);
+            return tdc.x + max - ((max - min) / 2);
         }
         
         public float getFrameCenterY(TransformComponent tdc) {
             float max = getBoundsMaxY(tdc);
             float min = getBoundsMinY(tdc);
-            return tdc.localPositionY + max - ((max - min) / 2);
+            return tdc.y + max - ((max - min) / 2);
         }
         
         public float getFrameWidth(TransformComponent tdc) {

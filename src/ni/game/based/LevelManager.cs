@@ -4,7 +4,7 @@ namespace ni.game.based
 	using System;
 	using System.Collections.Generic;
 	using System.Text.RegularExpressions;
-	using ui;
+	using ni.ui;
 	using utils.str;
 	using utils.calc;
 	using UnityEngine;
@@ -68,7 +68,7 @@ namespace ni.game.based
 		private void onLevelLoadedHandler(LevelLoadedEvent anEvent)
 		{
 			// InLevel turns true only 500 ms after the load event, not at once.
-			GameContext.PrimaryTicker.doNextFrame(500, () => { InLevel = true; }, "test", false, 0);
+			GameContext.PrimaryTicker.Add(500, () => { InLevel = true; }, "test", false, 0);
 		}
 
 		private void onLevelUnLoadedHandler(LevelUnLoadedEvent anEvent)
@@ -136,7 +136,7 @@ namespace ni.game.based
 		public void unloadAllScenes()
 		{
 			GameContext.Windows.removeAllWindows();
-			GameContext.SceneRouter.stop();
+			GameContext.SceneRouter.stopAllSounds();
 			GameContext.SceneRouter.Clear();
 			
 			GameObject levelObjects = GameObject.Find("LevelObjects");
@@ -155,7 +155,7 @@ namespace ni.game.based
 
 			// The profile store is cleared on every unload, so anything kept across levels must
 			// live outside it.
-			GameContext.ProfileStore.Clear();
+			GameContext.ProfileStore.UnloadUnused();
 		}
 
 		public string sceneName()
@@ -182,7 +182,7 @@ namespace ni.game.based
 
 		public void loadSceneAsync(string sceneName, int timeoutInMilliSeconds)
 		{
-			GameContext.PrimaryTicker.doNextFrame(timeoutInMilliSeconds, delegate
+			GameContext.PrimaryTicker.Add(timeoutInMilliSeconds, delegate
 			{
 				GameContext.Levels.unloadAllScenes();
 				loadScene(sceneName);
@@ -236,7 +236,7 @@ namespace ni.game.based
 							0.5f,
 							0,
 							1,
-							EaseCurves3.Linear,
+							EaseCurves3.Calculate,
 							delegate(object value)
 							{
 								// Stops this fade-out from overwriting alpha once a fade-in has
@@ -249,7 +249,7 @@ namespace ni.game.based
 								myTint.updateShader();
 							},
 							false);
-			myShadingTween.onComplete(delegate
+			myShadingTween.SetOnComplete(delegate
 			{
 				if (tweenCompleted != null)
 				{
@@ -290,14 +290,14 @@ namespace ni.game.based
 									shadingTime,
 									1,
 									0,
-									EaseCurves.QuadOut,
+									EaseCurves.EaseOut,
 									delegate(object value)
 									{
 										myTint.Alpha = (float) value;
 										myTint.updateShader();
 									},
 									false);
-			myShadingTween.onComplete(delegate
+			myShadingTween.SetOnComplete(delegate
 			{
 				destroyTween();
 				getShadeWindow().setActive(false);
@@ -315,7 +315,7 @@ namespace ni.game.based
 			// torn down.
 			GameContext.Events.fireEvent(new LevelUnLoadedEvent());
 			GameContext.Events.fireEvent(startLoadingSceneEvent);
-			GameContext.PrimaryTicker.doNextFrame(timeoutInMilliSeconds, delegate
+			GameContext.PrimaryTicker.Add(timeoutInMilliSeconds, delegate
 			{
 				// Hide the shade before unloading; it sits under the root object, outside the
 				// scenes being unloaded.
@@ -332,7 +332,7 @@ namespace ni.game.based
 			// Gameplay tweens and delayed actions are cleared first so none of them fire into the
 			// scene being torn down.
 			TweenManager.destroyGameplayTweens();
-			GameContext.SecondaryTicker.removeDelayedActions();
+			GameContext.SecondaryTicker.Clear();
 
 			if (withShading)
 			{
@@ -349,13 +349,13 @@ namespace ni.game.based
 		public void loadWindowAsync<T>(Str windowPath, int timeoutInMilliSeconds, bool loadFromFile = true) where T : UIWindowBaseObject
 		{
 			TweenManager.destroyGameplayTweens();
-			GameContext.SecondaryTicker.removeDelayedActions();
+			GameContext.SecondaryTicker.Clear();
 
 			createShadingTween(delegate
 			{
 				GameContext.Events.fireEvent(new LevelUnLoadedEvent());
 				GameContext.Events.fireEvent(startLoadingSceneEvent);
-				GameContext.PrimaryTicker.doNextFrame(
+				GameContext.PrimaryTicker.Add(
 					timeoutInMilliSeconds,
 					delegate
 					{
@@ -384,7 +384,7 @@ namespace ni.game.based
 
 			// z order 900 for the whole tree places the window in the same depth band as levels.
 			PositionUtils.setZOrderRecursively(window.transform, 900f);
-			window.TransformDataComponent.zOrder = 900;
+			window.TransformDataComponent.z = 900;
 
 			GameContext.Windows.addWindow(window, WindowType.Main);
 
@@ -456,7 +456,7 @@ namespace ni.game.based
 			}
 
 			PositionUtils.setZOrderRecursively(levelObject.transform, 900f);
-			levelObject.TransformDataComponent.zOrder = 900;
+			levelObject.TransformDataComponent.z = 900;
 			// Layer spacing is set here to 150, overriding the 0.2 default used while loading.
 			levelObject.setScaleForZ(150);
 

@@ -58,9 +58,9 @@ namespace ni.game.based
 		public void setScaleForZ(float scaleForZ)
 		{
 		    myScaleForZ = scaleForZ;
-		    BackgroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, 0 * myScaleForZ));
-		    GridgroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, -1 * myScaleForZ));
-		    ForegroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, -2 * myScaleForZ));
+		    BackgroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, 0 * myScaleForZ));
+		    GridgroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, -1 * myScaleForZ));
+		    ForegroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, -2 * myScaleForZ));
 		}
 
 		public void setCompleted(bool isCompleted)
@@ -215,7 +215,7 @@ namespace ni.game.based
 					string name = levelStrings.getNodeKey(i);
 					if (name == null)
 						break;
-					myLevelStrings.Add(Str.create(name), levelStrings.getStr(name));
+					myLevelStrings.Put(Str.create(name), levelStrings.getStr(name));
 				}
 			}
 
@@ -268,9 +268,9 @@ namespace ni.game.based
 
 			myLevel3StarsTime *= AppConfig2.GetThreeStarsLevelTimeMul();
 
-			BackgroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, 0 * myScaleForZ));
-			GridgroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, -1 * myScaleForZ));
-			ForegroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, -2 * myScaleForZ));
+			BackgroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, 0 * myScaleForZ));
+			GridgroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, -1 * myScaleForZ));
+			ForegroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, -2 * myScaleForZ));
 			
 			if (callOnCreate)
 			{
@@ -287,17 +287,17 @@ namespace ni.game.based
 			BackgroundLayer = createObject<DisplayObject>(null, true);
 			BackgroundLayer.name = "background";
 			addChild(BackgroundLayer, Vector3.zero, false);
-			BackgroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, 0 * myScaleForZ));
+			BackgroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, 0 * myScaleForZ));
 
 		    GridgroundLayer = createObject<DisplayObject>(null, true);
 		    GridgroundLayer.name = "gridground";
 		    addChild(GridgroundLayer, Vector3.zero, false);
-		    GridgroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, -1 * myScaleForZ));
+		    GridgroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, -1 * myScaleForZ));
 
             ForegroundLayer = createObject<DisplayObject>(null, true);
 			ForegroundLayer.name = "foreground";
 			addChild(ForegroundLayer, Vector3.zero, false);
-			ForegroundLayer.TransformDataComponent.setLocalPosition(new Vector3(0, 0, -2 * myScaleForZ));
+			ForegroundLayer.TransformDataComponent.setPosition(new Vector3(0, 0, -2 * myScaleForZ));
 		}
 
 		public virtual void onLoaded()

@@ -107,10 +107,10 @@ namespace ni.game.based
 			base.onCreated();
 
 			var entity = getEntity();
-			entity.addComponent(GameContext.ParticlePool.obtain<MeshAnimationState>());
-			entity.addComponent(GameContext.ParticlePool.obtain<WorkDataComponent>());
-			entity.addComponent(GameContext.ParticlePool.obtain<EntityTagger>());
-			EntityNameIndex visitedComponent = entity.getComponent<EntityNameIndex>(GameContext.ParticlePool.obtain<EntityNameIndex>());
+			entity.AddComponent(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
+			entity.AddComponent(GameContext.ParticlePool.CreateComponent<WorkDataComponent>());
+			entity.AddComponent(GameContext.ParticlePool.CreateComponent<EntityTagger>());
+			EntityNameIndex visitedComponent = entity.AddComponent<EntityNameIndex>(GameContext.ParticlePool.CreateComponent<EntityNameIndex>());
 			visitedComponent.BindEntity(entity, Str.create(name));
 
 			// An empty resource name leaves myMeshAnimator null, so applyConfig and getCollider
@@ -129,7 +129,7 @@ namespace ni.game.based
 			{
 				if (myMeshAnimator != null && myResName != Str.Empty)
 				{
-					EntityUtils.removeDarken(getEntity());
+					ni.game.tutorial.TutorialManager.setDarkenHSBA(getEntity(), false);
 					myMeshAnimator.rendererHolder.setHSBA(RendererHolder.DefaultHSBA);
 					myMeshAnimator.rendererHolder.setRGBT(RendererHolder.DefaultRGBT);
 					myMeshAnimator.rendererHolder.setEffectHSBA(RendererHolder.DefaultHSBA);
@@ -232,7 +232,7 @@ namespace ni.game.based
 					return;
 				}
 
-				EntityUtils.removeDarken(entity);
+				ni.game.tutorial.TutorialManager.setDarkenHSBA(entity, false);
 				myMeshAnimator.rendererHolder.setHSBA(RendererHolder.DefaultHSBA);
 				myMeshAnimator.rendererHolder.setRGBT(RendererHolder.DefaultRGBT);
 				myMeshAnimator.rendererHolder.setEffectHSBA(RendererHolder.DefaultHSBA);
@@ -248,10 +248,10 @@ namespace ni.game.based
 
 			// Both entity components must point at the new animator, otherwise animation state and
 			// rendering still refer to the pooled instance.
-			MeshAnimationState meshAnimationState = entity.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+			MeshAnimationState meshAnimationState = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 			meshAnimationState.meshAnimator = myMeshAnimator;
 
-			RendererHolder2 renderData = entity.getComponent<RendererHolder2>(RendererHolder2.TypeIndex);
+			RendererHolder2 renderData = entity.GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
 			renderData.renderer = myMeshAnimator.rendererHolder;
 			
 			myMeshAnimator.reset();
@@ -298,7 +298,7 @@ namespace ni.game.based
 
 			myMeshAnimator.setFrame(myFrameIndex);
 
-			StopHandlerComponent animationDataComponent = myMeshAnimator.getEntity().getComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
+			StopHandlerComponent animationDataComponent = myMeshAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 			
 			if (myPlayAnimation)
 			{

@@ -74,7 +74,7 @@ namespace ni.game.based
 			{
 				meshAnimatorPool = new Stack<MeshAnimator>();
 
-				myMeshAnimatorPool.Set(resName, meshAnimatorPool);
+				myMeshAnimatorPool.Put(resName, meshAnimatorPool);
 			}
 			return meshAnimatorPool;
 		}

@@ -47,7 +47,7 @@ namespace ni.game.based
 		{
       JsonSerializer      atlasSerizer  = AnimatorRegistry.getJson(maName);
       Str                 atlasName     = atlasSerizer.getStr("atlas");
-      ResourceHandle<Texture> tex       = GameContext.ResourceLoader.load<Texture>(atlasName);
+      ResourceHandle<Texture> tex       = GameContext.ProfileStore.GetResourceOrFail<Texture>(atlasName);
       
 		  myMaterial.mainTexture          = tex.Asset();
 

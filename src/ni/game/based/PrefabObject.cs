@@ -106,7 +106,7 @@ namespace ni.game.based
       }
       
       myResPath                       = resPath;
-      ResourceHandle<GameObject>  prefab = GameContext.ResourceLoader.load<GameObject>(resPath);
+      ResourceHandle<GameObject>  prefab = GameContext.ProfileStore.GetResourceOrFail<GameObject>(resPath);
       // Resource lookup failure is a hard error, not a silent empty object.
       if(prefab == null) throw new App.Cheats.MissingComponentException("Cannot find resource: " + resPath);
       GameObject     prefabOrigin     = prefab.Asset();

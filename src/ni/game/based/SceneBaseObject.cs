@@ -108,7 +108,7 @@ namespace ni.game.based
 		  serialize(serializer);
 
 		  TextFile file  = new TextFile(path);
-		  file.write(serializer.serialize());
+		  file.writeAllContent(serializer.serialize());
 		}
 
 		public virtual		void		load(string path) {

@@ -46,7 +46,7 @@ namespace ni.game.based
 				  uvPoints[i]               = new Vector2(U + 0.02f, 0.5f);
 				}
 
-				ResourceHandle<Texture>  texSpot = GameContext.ResourceLoader.load<Texture>(str_Textures_temp_spots);
+				ResourceHandle<Texture>  texSpot = GameContext.ProfileStore.GetResourceOrFail<Texture>(str_Textures_temp_spots);
 				myRenderer                  = addComponent<MeshRenderer>();
 				myMaterial                  = MaterialUtils.allocMaterialComplexTint("spot");
 				myMaterial.mainTexture      = texSpot.Asset();
@@ -95,7 +95,7 @@ namespace ni.game.based
 					// The switch to a white pixel happens only once; frame 0 is set first so UVs
 					// point at a real texel.
 					setFrame(0);
-					ResourceHandle<Texture> texSpot = GameContext.ResourceLoader.load<Texture>(str_Textures_temp_white);
+					ResourceHandle<Texture> texSpot = GameContext.ProfileStore.GetResourceOrFail<Texture>(str_Textures_temp_white);
 					myMaterial.mainTexture = texSpot.Asset();
 					myRenderer.material = myMaterial;
 					isCustomColor = true;
@@ -140,7 +140,7 @@ namespace ni.game.based
 			protected override void onMouseDown(bool isRButton = false) {
 				if(isRButton)            return;
 
-				RaycastHit rh = GameContext.PointerCollisions.getTopCollision();
+				RaycastHit rh = GameContext.Windows.getTopCollision();
 				// The press counts only if this spot is topmost under the pointer.
 				if(rh.collider != getHoverCollider())
 				  return;
@@ -156,7 +156,7 @@ namespace ni.game.based
 				// press.
 				bool  clickComplete   = myWasDown;
 				myWasDown             = false;
-				RaycastHit rh         = GameContext.PointerCollisions.getTopCollision();
+				RaycastHit rh         = GameContext.Windows.getTopCollision();
 				if(rh.collider != getHoverCollider())
 				  return;
 				  

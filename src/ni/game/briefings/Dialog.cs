@@ -157,7 +157,7 @@ namespace ni.game.briefings
                     frameTime = 200;
                 }
 
-                myDialogJob = GameContext.PrimaryTicker.jobWait(frameTime, delegate
+                myDialogJob = GameContext.PrimaryTicker.Add(frameTime, delegate
                 {
                     startNextFrame();
                 }, "DialogJob");
@@ -207,13 +207,13 @@ namespace ni.game.briefings
         public void pause()
         {
             myIsPaused = true;
-            GameContext.PrimaryTicker.cancelJob(myDialogJob);
+            GameContext.PrimaryTicker.Cancel(myDialogJob);
         }
 
         public void resume()
         {
             myIsPaused = false;
-            GameContext.PrimaryTicker.unpauseJob(myDialogJob);
+            GameContext.PrimaryTicker.Resume(myDialogJob);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace ni.game.briefings
         {
             if (myDialogJob != null)
             {
-                GameContext.PrimaryTicker.cancelJob(myDialogJob);
+                GameContext.PrimaryTicker.Cancel(myDialogJob);
                 myDialogJob = null;
             }
         }

@@ -79,7 +79,7 @@ namespace ni.game.briefings
             base.onUpdateEvent();
 
             // Box is lift up above all objects using updateZ method.
-            PositionUtils.updateZ(transform, -1);
+            PositionUtils.SetLocalPositionZ(transform, -1);
         }
 
         protected override void onSetup(BaseObject tooltipOwner)
@@ -172,7 +172,7 @@ namespace ni.game.briefings
             x = Mathf.Clamp(x, CameraUtils.getMinX() + getWindowWidth() / 2, CameraUtils.getMaxX() - getWindowWidth() / 2);
             y = Mathf.Clamp(y, CameraUtils.getMinY() + getWindowHeight() / 2, CameraUtils.getMaxY() - getWindowHeight() / 2);
 
-            transform.position = PositionUtils.withY(PositionUtils.withX(transform.position, x - getWindowWidth() / 2),
+            transform.position = PositionUtils.WithY(PositionUtils.WithX(transform.position, x - getWindowWidth() / 2),
                                              y + getWindowHeight() / 2);
         }
     }

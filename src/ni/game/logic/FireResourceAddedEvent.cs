@@ -74,7 +74,7 @@ public class FireResourceAddedEvent : ActionBase
 			createMyVariables();
 			if (myVariables.Count > 0)
 			{
-				GameContext.Events.fireEvent(new ResourcesAddedEvent(myVariables, entity.a<TransformComponent>(TransformComponent.bmo).b().transform.position));
+				GameContext.Events.fireEvent(new ResourcesAddedEvent(myVariables, entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject().transform.position));
 			}
 		}
 		complete();

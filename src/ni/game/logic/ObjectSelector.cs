@@ -56,7 +56,7 @@ namespace ni.game.logic
 			if (selects == null)
 			{
 				selects = new LookupMap<Entity, Entity>();
-				selectsMap.Set(selectorName, selects);
+				selectsMap.Put(selectorName, selects);
 			}
 			return selects;
 		}
@@ -66,7 +66,7 @@ namespace ni.game.logic
 			if (selectCheckers == null)
 			{
 				selectCheckers = new LookupMap<Entity, Job>();
-				selectCheckerMap.Set(selectorName, selectCheckers);
+				selectCheckerMap.Put(selectorName, selectCheckers);
 			}
 			return selectCheckers;
 		}
@@ -81,8 +81,8 @@ namespace ni.game.logic
 			if (!entity.isAlive() || !obj.isAlive()) return false;
 
 			Bounds selfAABB = obj.calculateMaxAABB();
-			LayerComponent layer = entity.get<LayerComponent>(LayerComponent.TypeIndex);
-			for (int i = layer.layerIndex; i >= 0; --i)
+			LayerComponent layer = entity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
+			for (int i = layer.layerNumber; i >= 0; --i)
 			{
 				List<Entity> gridObjects = lo.getEntities(i);
 				for (int j = gridObjects.Count-1; j >= 0; --j)
@@ -90,14 +90,14 @@ namespace ni.game.logic
 					Entity gridObject = gridObjects[j];
 					if (!gridObject.isAlive()) continue;
 					
-					FeatureCallbacks callbacks = gridObject.get<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+					FeatureCallbacks callbacks = gridObject.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
 					// Objects with feature callbacks are skipped, so the marker is only placed
 					// against plain scenery.
 					if (callbacks != null) continue;
-					TransformComponent transform = gridObject.get<TransformComponent>(TransformComponent.TypeIndex);
+					TransformComponent transform = gridObject.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 					if (transform == null) continue;
 					
-					BaseObject obj2 = transform.getMainBaseObject();
+					BaseObject obj2 = transform.getBaseObject();
 					if (obj2 == null || !obj2.isAlive()) continue;
 					if (obj.transform.position.z >= obj2.transform.position.z) continue;
 					if (!obj2.calculateMaxAABB().Intersects(selfAABB)) continue;
@@ -131,7 +131,7 @@ namespace ni.game.logic
 		{
 			LookupMap<Entity, Entity> selects = getSelects(selectorName);
 			if (selects.Get((Entity)entity.getEntity()) != null) return;
-			MeshAnimationState ec = entity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+			MeshAnimationState ec = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 			if (ec == null) return;
 			MeshAnimator objMA = ec.meshAnimator;
 			MeshAnimator myMA = objMA;
@@ -145,7 +145,7 @@ namespace ni.game.logic
 			{
 				selectorEntity = new MeshAnimatorSerializer(customSelectorResourceName).createEntity();
 			}
-			EntityTagger tagger = entity.get<EntityTagger>(EntityTagger.TypeIndex);
+			EntityTagger tagger = entity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
 			float dx = tagger.GetXScale();
 			float dy = tagger.GetYScale();
 			// A smallSelector dot takes precedence over a bigSelector dot. Small markers get the
@@ -185,54 +185,54 @@ namespace ni.game.logic
 				}
 			}
 			
-			selects.Set(entity, (Entity)selectorEntity.getEntity());
-			ec = selectorEntity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+			selects.Put(entity, (Entity)selectorEntity.getEntity());
+			ec = selectorEntity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 			MeshAnimator selectorMA = ec.meshAnimator;
 			EELevelObject lo = (EELevelObject)LevelObject.getLevelObject();
 			lo.getGridLayer().addChild(selectorMA);
-			TransformComponent sob = selectorEntity.get<TransformComponent>(TransformComponent.TypeIndex);
-			TransformComponent ob2 = entity.get<TransformComponent>(TransformComponent.TypeIndex);
+			TransformComponent sob = selectorEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+			TransformComponent ob2 = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 			
 			if (selectorDot != null)
 			{
 				Vector2 p = DotRegistry.ComputeDotPosition(entity, selectorDot, null, false);
-				sob.positionX = p.x;
-				sob.positionY = p.y;
+				sob.x = p.x;
+				sob.y = p.y;
 			}
 			else
 			{
 				Bounds ab1 = myMA.calculateFrameAABB();
-				sob.positionX = ob2.positionX;
+				sob.x = ob2.x;
 				Bounds ab2 = selectorMA.calculateFrameAABB();
 				// If the object is taller than the marker, the marker sits near the object's
 				// bottom edge, at 40% of the marker's height. Otherwise it is centred on the
 				// object's bounds.
 				if ((ab1.max.y-ab1.min.y)*ob2.getScaleY() > ab2.max.y - ab2.min.y)
 				{
-					sob.positionY = ob2.positionY + ab1.min.y + (ab2.max.y - ab2.min.y) * 0.4f;
+					sob.y = ob2.y + ab1.min.y + (ab2.max.y - ab2.min.y) * 0.4f;
 				}
 				else
 				{
-					sob.positionY = ob2.positionY + ab1.max.y - (ab1.max.y - ab1.min.y)/2;
+					sob.y = ob2.y + ab1.max.y - (ab1.max.y - ab1.min.y)/2;
 				}
 			}
 			float z;
 			if (getSelectorZ(lo, entity, myMA, out z))
 			{
-				sob.positionZ = z;
+				sob.z = z;
 				sob.isFirst = false;
 			}
 			else
 			{
 				// With nothing in front, the marker goes 9 units of z past the object and is
 				// flagged as first.
-				sob.positionZ = ob2.positionZ + 9;
+				sob.z = ob2.z + 9;
 				sob.isFirst = true;
 			}
 			// The absolute value is used so that mirrored objects, which have a negative scale,
 			// still give a positive marker size.
 			sob.setScale(dx * Mathf.Abs(ob2.getScaleX()), dy * Mathf.Abs(ob2.getScaleY()));
-			sob.update();
+			sob.applyTransform();
 			
 			Tween tween = EffectFactory.DoubleScaleEffect(selectorEntity, false);
 			Tween tween2 = EffectFactory.GlowEffect(objMA, false);
@@ -245,13 +245,13 @@ namespace ni.game.logic
 				         tween.destroy();
 				         if (objMA.isAlive())
 				         {
-					         tween2.setFromFirst(false);
+					         tween2.Complete(false);
 					         tween2.destroy();
 				         }
 			         });
 			objMA.addDestroyHandler(() =>
 			{
-				tween2.setFromFirst(false);
+				tween2.Complete(false);
 				tween2.destroy();
 			});
 
@@ -259,17 +259,17 @@ namespace ni.game.logic
 			// Re-checks every 100 ticks. The job removes itself when the entity or marker dies,
 			// and removes the marker when no sequence applies. A sequence change keeps the current
 			// frame so the animation does not restart.
-			job = GameContext.SecondaryTicker.createDelayedHandler(100, () =>
+			job = GameContext.SecondaryTicker.Add(100, () =>
 			{
 				if (!entity.isAlive() || selectorMA == null || !selectorMA.isAlive())
 				{
-					GameContext.SecondaryTicker.destroy(job);
+					GameContext.SecondaryTicker.Cancel(job);
 					return;
 				}
 				Str seqName = checkPathAndAction(entity, out isSmall);
 				if (seqName == null)
 				{
-					GameContext.SecondaryTicker.destroy(job);
+					GameContext.SecondaryTicker.Cancel(job);
 					removeObjectSelector(selectorName, entity);
 					return;
 				}
@@ -280,7 +280,7 @@ namespace ni.game.logic
 					selectorMA.setFrame(current);
 				}
 			}, "selectChecker", true, 0);
-			getSelectChecker(selectorName).Set(entity, job);
+			getSelectChecker(selectorName).Put(entity, job);
 		}
 		
 		/// <summary>
@@ -293,23 +293,23 @@ namespace ni.game.logic
 			Job job = checkers.Get(entity);
 			if (job != null)
 			{
-				GameContext.SecondaryTicker.destroy(job);
-				checkers.Set(entity, null);
+				GameContext.SecondaryTicker.Cancel(job);
+				checkers.Put(entity, null);
 			}
 			
 			LookupMap<Entity, Entity> selects = getSelects(selectorName);
 			Entity selectEntity = selects.Get((Entity)entity.getEntity());
 			if (selectEntity != null)
 			{
-				selects.Set((Entity)entity.getEntity(), null);
+				selects.Put((Entity)entity.getEntity(), null);
 				// An optional toggle effect on the marker is applied before the marker is
 				// released.
-				ToggleableEffect effect = selectEntity.get<ToggleableEffect>(ToggleableEffect.TypeIndex);
+				ToggleableEffect effect = selectEntity.GetComponent<ToggleableEffect>(ToggleableEffect.TypeIndex);
 				if (effect != null)
 				{
 					effect.apply(selectEntity);
 				}
-				GameContext.ParticlePool.release(selectEntity);
+				GameContext.ParticlePool.Release(selectEntity);
 			}
 		}
 		
@@ -323,7 +323,7 @@ namespace ni.game.logic
 			isSmall = false;
 			if (!entity.isAlive()) return null;
 			
-			FeatureCallbacks callbacks = entity.get<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+			FeatureCallbacks callbacks = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
 			if (callbacks == null) return null;
 
 			if (callbacks.descriptor == null) return null;
@@ -346,14 +346,14 @@ namespace ni.game.logic
 				if (fmf == null) return null;
 
 				ActionList<FeatureBase> features = fmf.getFeaturesInMenu();
-				if (features.isEmpty()) return null;
+				if (features.IsEmpty()) return null;
 				// For menu objects the result starts red. Only work features that are unlocked at
 				// this level and switched on are checked. The loop stops at the first one that
 				// gives green.
 				Str resultName = SystemStrings.str_idle2;
-				for (int i = 0;  i < features.size(); ++i)
+				for (int i = 0;  i < features.GetCount(); ++i)
 				{
-					FeatureBase fb = features.get(i);
+					FeatureBase fb = features.GetAt(i);
 					if (fb.GetType() != typeof(ActorWorkFeature) || fb.getMinLevel() > LevelObject.getLevelObject().getLevelNum() || !fb.checkSwitchVar())
 					{
 						continue;
@@ -391,8 +391,8 @@ namespace ni.game.logic
 				sequenceName = SystemStrings.str_idle2;
 				if (!isSmall)
 				{
-					EntityTagger tagger = targetEntity.get<EntityTagger>(EntityTagger.TypeIndex);
-					MeshAnimationState ec = targetEntity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+					EntityTagger tagger = targetEntity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
+					MeshAnimationState ec = targetEntity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 					if (tagger == null || tagger.tags.IndexOf(SystemStrings.str_levelUpBoost) == -1)
 					{
 						if (ec != null && ec.meshAnimator != null && ec.meshAnimator.getCurrentSequenceName() != SystemStrings.str_idle0)
@@ -459,7 +459,7 @@ namespace ni.game.logic
 			
 			string fileName = "Assets/Resources/Common/Config/objectSelectorRegistry.txt";
 			TextFile f = new TextFile(fileName);
-			f.save(json.serialize());
+			f.writeAllContent(json.serialize());
 		}
 		
 		/// <summary>

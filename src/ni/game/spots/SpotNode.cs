@@ -39,9 +39,9 @@ namespace ni.game.spots {
             myPathTerminator = isPathTerminator;
             myEntity         = entity;
             if ( myEntity != null ) {
-                myTransformData = myEntity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+                myTransformData = myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                 myPosition      = myTransformData.getPosition();
-                myType          = myEntity.getComponent<SpotHolder>(SpotHolder.TypeIndex).spot.myType;
+                myType          = myEntity.GetComponent<SpotHolder>(SpotHolder.TypeIndex).spot.myType;
             }
         }
 

@@ -66,11 +66,11 @@ namespace ni.game.tutorial
 			{
 				// The stored stat means "show hints", so the "hide" checkbox shows its negation;
 				// the default comes from the app config.
-				myHideTutorialsCheckbox.setChecked (!App.Jobs.GameContext.Stats.get ("CURRENT_HINT_CHECKBOX_STATE", Alignments.AppConfig2.IsShowHints ()));
+				myHideTutorialsCheckbox.setChecked (!App.Jobs.GameContext.Stats.getBool ("CURRENT_HINT_CHECKBOX_STATE", Alignments.AppConfig2.IsShowHints ()));
 				myHideTutorialsCheckbox.addListener (delegate(ni.game.based.ui.NIButtonBaseMesh btn)
 				{
-					App.Jobs.GameContext.Stats.set ("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked ());
-					App.Jobs.GameContext.Stats.save (false);
+					App.Jobs.GameContext.Stats.setBool ("CURRENT_HINT_CHECKBOX_STATE", !myHideTutorialsCheckbox.isChecked ());
+					App.Jobs.GameContext.Stats.Save (false);
 				});
 				// While the pointer is over the checkbox, click-waiting is suspended so toggling
 				// it does not also advance the tutorial.

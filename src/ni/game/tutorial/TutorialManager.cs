@@ -88,7 +88,7 @@ namespace ni.game.tutorial
 
 		static public void setDarkenHSBA (App.Editor.Events.Entity entity, bool isDarken = true)
 		{
-			var ratc = entity.getComponent<App.Editor.Events.RendererHolder2> (App.Editor.Events.RendererHolder2.TypeIndex);
+			var ratc = entity.GetComponent<App.Editor.Events.RendererHolder2> (App.Editor.Events.RendererHolder2.TypeIndex);
 			var renderer = ratc.renderer;
 			if (renderer != null)
 			{
@@ -103,36 +103,36 @@ namespace ni.game.tutorial
 		/// </summary>
 		static public void addObject (App.Editor.Events.Entity entity, bool allowTween = true)
 		{
-			var pc = entity.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
-			if (pc == null || pc.getObject () == null)
+			var pc = entity.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+			if (pc == null || pc.getBaseObject () == null)
 			{
 				return;
 			}
-			for (int i = 0; i < pc.getObject ().transform.childCount; i++)
+			for (int i = 0; i < pc.getBaseObject ().transform.childCount; i++)
 			{
-				var bo = pc.getObject ().transform.GetChild (i).gameObject.GetComponent<ni.game.based.BaseObject> ();
+				var bo = pc.getBaseObject ().transform.GetChild (i).gameObject.GetComponent<ni.game.based.BaseObject> ();
 				if (bo != null)
 				{
 					addObject (bo.getEntity ());
 				}
 			}
 			// Adding the same entity twice leaves duplicates in both lists.
-			myObjects.Add (pc.getObject ());
+			myObjects.Add (pc.getBaseObject ());
 			myEntities.Add (entity);
-			myTutorialWindow.addToDispatcherPump (pc.getObject ());
+			myTutorialWindow.addToDispatcherPump (pc.getBaseObject ());
 			if (!allowTween)
 			{
 				return;
 			}
-			var text = pc.getObject () as ni.game.based.text.TextObjectTMP;
+			var text = pc.getBaseObject () as ni.game.based.text.TextObjectTMP;
 			if (text != null)
 			{
 				text.darkenText (false);
 			}
-			var renderer = pc.getObject ().rendererHolder;
+			var renderer = pc.getBaseObject ().rendererHolder;
 			if (renderer == null)
 			{
-				var rtc = entity.getComponent<App.Editor.Events.RendererHolder2> (App.Editor.Events.RendererHolder2.TypeIndex);
+				var rtc = entity.GetComponent<App.Editor.Events.RendererHolder2> (App.Editor.Events.RendererHolder2.TypeIndex);
 				if (rtc == null)
 				{
 					return;
@@ -144,7 +144,7 @@ namespace ni.game.tutorial
 				}
 			}
 			renderer.setDarken (false);
-			var tec = entity.getComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
+			var tec = entity.GetComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
 			if (tec != null)
 			{
 				// The glow tween is reused per entity under one key: restarting it avoids building
@@ -159,7 +159,7 @@ namespace ni.game.tutorial
 				{
 					// Removing before re-adding keeps the tween manager from holding it twice.
 					Effects.TweenManager.Remove (t);
-					t.play ();
+					t.Reset ();
 				}
 				Effects.TweenManager.Add (t);
 			}
@@ -169,10 +169,10 @@ namespace ni.game.tutorial
 		{
 			if (entity != null)
 			{
-				var pc = entity.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+				var pc = entity.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
 				if (pc != null)
 				{
-					var text = pc.getObject () as ni.game.based.text.TextObjectTMP;
+					var text = pc.getBaseObject () as ni.game.based.text.TextObjectTMP;
 					if (text != null)
 					{
 						text.darkenText ();
@@ -181,9 +181,9 @@ namespace ni.game.tutorial
 					{
 						setDarkenHSBA (entity, true);
 					}
-					myObjects.Remove (pc.getObject ());
-					myTutorialWindow.removeFromDispatcherPump (pc.getObject ());
-					var tec = entity.getComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
+					myObjects.Remove (pc.getBaseObject ());
+					myTutorialWindow.removeFromDispatcherPump (pc.getBaseObject ());
+					var tec = entity.GetComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
 					// Assumes every highlighted entity has a TweenComponent.
 					tec.destroyTween (str_tutorial_brightness_effect);
 				}
@@ -206,12 +206,12 @@ namespace ni.game.tutorial
 			for (int i = 0; i < myEntities.Count; i++)
 			{
 				var entity = myEntities [i];
-				var pc = entity.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+				var pc = entity.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
 				if (pc != null)
 				{
 					if (!closing)
 					{
-						var text = pc.getObject () as ni.game.based.text.TextObjectTMP;
+						var text = pc.getBaseObject () as ni.game.based.text.TextObjectTMP;
 						if (text != null)
 						{
 							text.darkenText ();
@@ -221,8 +221,8 @@ namespace ni.game.tutorial
 							setDarkenHSBA (entity, true);
 						}
 					}
-					myTutorialWindow.removeFromDispatcherPump (pc.getObject ());
-					var tec = entity.getComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
+					myTutorialWindow.removeFromDispatcherPump (pc.getBaseObject ());
+					var tec = entity.GetComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
 					tec.destroyTween (str_tutorial_brightness_effect);
 				}
 			}

@@ -44,7 +44,7 @@ namespace ni.game.units
 		{
 			if (myJob != null)
 			{
-				App.Jobs.GameContext.SecondaryTicker.removeCallback (myJob);
+				App.Jobs.GameContext.SecondaryTicker.Cancel (myJob);
 				myJob = null;
 			}
 			for (int i = 0; i < myBirds.Count; i++)
@@ -52,8 +52,8 @@ namespace ni.game.units
 				var bird = myBirds [i];
 				if (bird.isAlive ())
 				{
-					var pc = bird.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
-					pc.getObject ().setActive (false);
+					var pc = bird.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+					pc.getBaseObject ().setActive (false);
 				}
 			}
 			myBirds.Clear ();
@@ -64,15 +64,15 @@ namespace ni.game.units
 			// Only one pending spawn job may exist; the old one is cancelled before rescheduling.
 			if (myJob != null)
 			{
-				App.Jobs.GameContext.SecondaryTicker.removeCallback (myJob);
+				App.Jobs.GameContext.SecondaryTicker.Cancel (myJob);
 				myJob = null;
 			}
 
 			// The delay is randomised between the min and max appearance times. Each callback
 			// schedules the next one, so birds keep coming until deactivate.
-			myJob = App.Jobs.GameContext.SecondaryTicker.addCallback (ni.utils.math.NIMathUtils.randomNormal (myMinTimeAppearance, myMaxTimeAppearance), delegate {
+			myJob = App.Jobs.GameContext.SecondaryTicker.Add (ni.utils.math.NIMathUtils.randomNormal (myMinTimeAppearance, myMaxTimeAppearance), delegate {
 				var bird = getBird ();
-				var pec = bird.getComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
+				var pec = bird.GetComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
 				pec.Reset ();
 				pec.isCompleted = true;
 				// Edges: 0 left, 1 top, 2 right, 3 bottom. Adding 2 mod 4 picks the opposite edge,
@@ -86,13 +86,13 @@ namespace ni.game.units
 				{
 					toPoint -= 4;
 				}
-				var sc = bird.getComponent<App.Editor.Events.MeshAnimationState> (App.Editor.Events.MeshAnimationState.TypeIndex);
+				var sc = bird.GetComponent<App.Editor.Events.MeshAnimationState> (App.Editor.Events.MeshAnimationState.TypeIndex);
 				var ma = sc.meshAnimator;
 				ma.setActive (true);
 				ma.setSequence (myBirdSequence, false);
-				var pc = bird.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+				var pc = bird.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
 				pc.setPosition (getRandomPoint (toPoint));
-				pc.applyPosition ();
+				pc.applyTransform ();
 				activate ();
 			}, "bird fly", false, 0);
 		}
@@ -100,9 +100,9 @@ namespace ni.game.units
 		App.Jobs.Callback birdAtPlace (App.Editor.Events.Entity character)
 		{
 			return () => {
-				var pc = character.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
-				pc.getObject ().setActive (false);
-				var pec = character.getComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
+				var pc = character.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+				pc.getBaseObject ().setActive (false);
+				var pec = character.GetComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
 				pec.Reset ();
 			};
 		}
@@ -133,8 +133,8 @@ namespace ni.game.units
 			for (int i = 0; i < myBirds.Count; i++)
 			{
 				var b = myBirds [i];
-				var pc = b.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
-				var bo = pc.getObject ();
+				var pc = b.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+				var bo = pc.getBaseObject ();
 				if (!bo.isActive ())
 				{
 					bird = b;
@@ -145,7 +145,7 @@ namespace ni.game.units
 			{
 				bird = new ni.serialization.MeshAnimatorSerializer (myBirdAnimator, myBirdSequence).createEntity (null);
 				myBirds.Add (bird);
-				var sc = bird.getComponent<App.Editor.Events.MeshAnimationState> (App.Editor.Events.MeshAnimationState.TypeIndex);
+				var sc = bird.GetComponent<App.Editor.Events.MeshAnimationState> (App.Editor.Events.MeshAnimationState.TypeIndex);
 				var ma = sc.meshAnimator;
 				float s = (myMaxScale - myMinScale) * ni.utils.math.NIMathUtils.rndFloat () + myMinScale;
 				ma.TransformDataComponent.setScale (s, s);
@@ -158,10 +158,10 @@ namespace ni.game.units
 
 				myPark.addChild (ma, UnityEngine.Vector3.zero, false);
 
-				var mpc = bird.getComponent<App.Editor.Events.PositionProvider> (App.Editor.Events.PositionProvider.TypeIndex);
+				var mpc = bird.GetComponent<App.Editor.Events.PositionProvider> (App.Editor.Events.PositionProvider.TypeIndex);
 				if (mpc == null)
 				{
-					mpc = bird.getComponent<App.Editor.Events.PositionProvider> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.create<App.Editor.Events.PositionProvider> ());
+					mpc = bird.AddComponent<App.Editor.Events.PositionProvider> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.PositionProvider> ());
 				}
 				UnitsManager.insertBrain (bird, ni.ai.b3.AIEngine.getBTree (ni.game.logic.SystemStrings.str_pathFollowing));
 				mpc.provider = () => {
@@ -172,10 +172,10 @@ namespace ni.game.units
 			{
 				UnitsManager.setTaskToBrain (bird, ni.ai.b3.AIEngine.getBTree (ni.game.logic.SystemStrings.str_pathFollowing));
 			}
-			var brainc = bird.getComponent<Serialization.Values.WorkDataComponent> (Serialization.Values.WorkDataComponent.TypeId);
+			var brainc = bird.GetComponent<Serialization.Values.WorkDataComponent> (Serialization.Values.WorkDataComponent.TypeId);
 			// Set on every call so the at-place callback captures this bird: it hides it and
 			// clears its path, freeing it for reuse.
-			brainc.data.setObject (ni.utils.str.Str.create ("actionsAtPlace"), birdAtPlace (bird));
+			brainc.data.Put(ni.utils.str.Str.create ("actionsAtPlace"), birdAtPlace (bird));
 
 			return bird;
 		}

@@ -8,34 +8,34 @@ namespace ni.game.units
 		/// </summary>
 		static public void insertBrain (App.Editor.Events.Entity entity, ni.ai.b3.Node startBrainTask)
 		{
-			entity.getComponent<App.Editor.Events.CompassDirection> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.create<App.Editor.Events.CompassDirection> ());
-			entity.getComponent<App.Editor.Events.SpotPathState> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.create<App.Editor.Events.SpotPathState> ());
-			var m = entity.getComponent<Serialization.Values.BlackboardComponent> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.create<Serialization.Values.BlackboardComponent> ());
+			entity.AddComponent<App.Editor.Events.CompassDirection> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.CompassDirection> ());
+			entity.AddComponent<App.Editor.Events.SpotPathState> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.SpotPathState> ());
+			var m = entity.AddComponent<Serialization.Values.BlackboardComponent> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<Serialization.Values.BlackboardComponent> ());
 			m.blackboard = new ni.ai.b3.Blackboard (entity);
 			m.blackboard.setRootTask (startBrainTask);
 		}
 
 		static public void setTaskToBrain (App.Editor.Events.Entity entity, ni.ai.b3.Node startBrainTask)
 		{
-			var m = entity.getComponent<Serialization.Values.BlackboardComponent> (Serialization.Values.BlackboardComponent.TypeId);
+			var m = entity.GetComponent<Serialization.Values.BlackboardComponent> (Serialization.Values.BlackboardComponent.TypeId);
 			m.blackboard.setRootTask (startBrainTask);
 		}
 
 		static public void placeEntityAtDot (App.Cheats.EntityBase entity, ni.utils.str.Str dotName, App.Cheats.EntityBase baseEntity, bool superposePivots = false, float offsetX = 0, float offsetY = 0, float offsetZ = 0)
 		{
-			var pc = entity.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+			var pc = entity.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
 			var vector = App.Editor.Events.DotRegistry.GetDotPosition (baseEntity, dotName);
-			pc.myX = vector.x + offsetX;
-			pc.myY = vector.y + offsetY;
+			pc.x = vector.x + offsetX;
+			pc.y = vector.y + offsetY;
 			if (superposePivots)
 			{
-				pc.myZ = vector.z + offsetZ;
+				pc.z = vector.z + offsetZ;
 			}
 			else
 			{
 				// Unless pivots coincide, the entity is moved 0.005 along z from the dot so it
 				// does not share that z with it.
-				pc.myZ = vector.z - 0.005f + offsetZ;
+				pc.z = vector.z - 0.005f + offsetZ;
 			}
 		}
 
@@ -51,8 +51,8 @@ namespace ni.game.units
 			var targetBasePosition = App.Editor.Events.DotRegistry.GetDotPosition (target, targetDot);
 			var targetNearestSpot = locB.findNearestSpot (targetBasePosition);
 
-			var pc = character.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
-			var pec = character.getComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
+			var pc = character.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+			var pec = character.GetComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
 			var nearestSpot = pec.currentNode;
 
 			var graph = locB.getSpotGraph ();
@@ -69,7 +69,7 @@ namespace ni.game.units
 			{
 				var node = nodeLine [i];
 				var nodePosition = (UnityEngine.Vector2)node.getValue ().myPosition;
-				var temp = pc.getPosition2D ();
+				var temp = (UnityEngine.Vector2)pc.getPosition ();
 				var currentDistanceToNodePosition = (nodePosition - temp).sqrMagnitude;
 				if (currentDistanceToNodePosition < minSqrDistance)
 				{
@@ -109,7 +109,7 @@ namespace ni.game.units
 			}
 			var targetNearestSpot = locB.findNearestSpot (pointToFollow);
 
-			var tc = character.getComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
+			var tc = character.GetComponent<App.Editor.Events.TransformComponent> (App.Editor.Events.TransformComponent.TypeIndex);
 			// Unlike sendCharacterToBase, the start is the spot nearest the character's current
 			// position, not its stored node.
 			var nearestSpot = locB.findNearestSpot (tc.getPosition ());
@@ -118,7 +118,7 @@ namespace ni.game.units
 			graph.clearNodeStates ();
 			var nodeLine = ni.algo.graph.WaveSearch<ni.game.spots.SpotNode>.findPath (graph.getNode (nearestSpot.mySpotData), graph.getNode (targetNearestSpot.mySpotData), costPathDelegate1);
 
-			var pec = character.getComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
+			var pec = character.GetComponent<App.Editor.Events.SpotPathState> (App.Editor.Events.SpotPathState.TypeIndex);
 			pec.Reset ();
 			pec.isCompleted = true;
 			for (int i = 0; i < nodeLine.Count; i++)

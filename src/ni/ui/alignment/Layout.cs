@@ -145,7 +145,7 @@ namespace ni.ui.alignment
     public class LeftTopLayout : Layout
     {
         public LeftTopLayout(BaseObject what, BaseObject relative,
-            Anchor basis, float offsetX = 0.0f, float offsetY = 0.0f) :
+            Anchor basis = null, float offsetX = 0.0f, float offsetY = 0.0f) :
             base(what, relative, basis, offsetX, offsetY)
         { }
 
@@ -239,7 +239,7 @@ namespace ni.ui.alignment
     public class RightBottomLayout : Layout
     {
         public RightBottomLayout(BaseObject what, BaseObject relative,
-            Anchor basis, float offsetX = 0.0f, float offsetY = 0.0f) :
+            Anchor basis = null, float offsetX = 0.0f, float offsetY = 0.0f) :
             base(what, relative, basis, offsetX, offsetY)
         { }
 
@@ -349,7 +349,7 @@ namespace ni.ui.alignment
     public class SameSizeAs : Layout
     {
         public SameSizeAs(BaseObject what, BaseObject relative,
-            Anchor basis, float offsetX = 0.0f, float offsetY = 0.0f) :
+            Anchor basis = null, float offsetX = 0.0f, float offsetY = 0.0f) :
             base(what, relative, basis, offsetX, offsetY)
         { }
 

@@ -121,14 +121,14 @@ namespace ni.ui.borders
             myResName = name;
 
             // A dead cached border is replaced, and the map entry is overwritten with the new one.
-            _myRealBorder = myBordersMap.get(name);
+            _myRealBorder = myBordersMap.Get(name);
             if (_myRealBorder == null || _myRealBorder.isAlive() == false)
             {
                 _myRealBorder = createObject<BorderTiled>(null, false);
                 _myRealBorder.name = name.String;
                 _myRealBorder.isRealBorder = true;
 
-                myBordersMap.set(name, _myRealBorder);
+                myBordersMap.Put(name, _myRealBorder);
 
                 // A resource with part0 uses only the left/right mirrored pair and skips the
                 // nine-piece grid entirely.
@@ -251,14 +251,14 @@ namespace ni.ui.borders
                 _myRealBorder.myPartOriginalHeights[partIndex] = Mathf.Abs((partBounds.max - partBounds.min).y);
 
                 _myRealBorder.addChild(meshAnimator, Vector3.zero);
-                meshAnimator.TransformDataComponent.setFlippedHorizontally(scaleX);
-                meshAnimator.TransformDataComponent.setFlippedVertically(scaleY);
-                meshAnimator.TransformDataComponent.forceDirty();
+                meshAnimator.TransformDataComponent.setScaleX(scaleX);
+                meshAnimator.TransformDataComponent.setScaleY(scaleY);
+                meshAnimator.TransformDataComponent.isDirty = true;
 
                 _myRealBorder.myPartScaleSignsX[partIndex] = scaleX;
                 _myRealBorder.myPartScaleSignsY[partIndex] = scaleY;
 
-                RendererHolder2 bordersTagComponent = meshAnimator.getEntity().getComponent<RendererHolder2>(RendererHolder2.TypeIndex);
+                RendererHolder2 bordersTagComponent = meshAnimator.getEntity().GetComponent<RendererHolder2>(RendererHolder2.TypeIndex);
                 bordersTagComponent.renderer = meshAnimator.rendererHolder;
             }
         }
@@ -283,7 +283,7 @@ namespace ni.ui.borders
             if (isRealBorder)
             {
                 getHolder().addChild(this, Vector3.zero);
-                EntityUtils.removeDarken(getEntity());
+                ni.game.tutorial.TutorialManager.setDarkenHSBA(getEntity(), false);
                 setActive(false);
                 listenScreenSizeEvent(false);
             }
@@ -461,7 +461,7 @@ namespace ni.ui.borders
             Vector3 currentScale = meshAnimator.transform.localScale;
             meshAnimator.transform.localScale = new Vector3(scaleX, currentScale.y, currentScale.z);
 
-            meshAnimator.TransformDataComponent.setFlippedHorizontally(scaleX);
+            meshAnimator.TransformDataComponent.setScaleX(scaleX);
             meshAnimator.TransformDataComponent.isDirty = false;
             // Repeats the texture once per whole tile and stretches the remainder; scale 2.5 gives
             // 2.5 / 2 = 1.25. A scale below 1 floors to zero and yields infinity.
@@ -478,7 +478,7 @@ namespace ni.ui.borders
             Vector3 currentScale = meshAnimator.transform.localScale;
             meshAnimator.transform.localScale = new Vector3(currentScale.x, scaleY, currentScale.z);
 
-            meshAnimator.TransformDataComponent.setFlippedVertically(scaleY);
+            meshAnimator.TransformDataComponent.setScaleY(scaleY);
             meshAnimator.TransformDataComponent.isDirty = false;
             float textureRepeatValueY = scaleY / Mathf.Floor(scaleY);
             meshAnimator.rendererHolder.tiling(1.0f, textureRepeatValueY);

@@ -164,7 +164,7 @@ namespace ni.game.based.ui
 			{
 				if (myButtonPressedJob != null)
 				{
-					GameContext.PrimaryTicker.removeJob(myButtonPressedJob);
+					GameContext.PrimaryTicker.Cancel(myButtonPressedJob);
 				}
 			}));
 		}
@@ -305,11 +305,11 @@ namespace ni.game.based.ui
 			
 			if (myButtonPressedJob != null)
 			{
-				GameContext.PrimaryTicker.removeJob(myButtonPressedJob);
+				GameContext.PrimaryTicker.Cancel(myButtonPressedJob);
 			}
 			
 			myButtonPressedJob =
-				GameContext.PrimaryTicker.schedule(myTimeBetweenClicksInMilliseconds, () =>
+				GameContext.PrimaryTicker.Add(myTimeBetweenClicksInMilliseconds, () =>
 				{
 					WindowEvent.btnClick(this, (() =>
 					{

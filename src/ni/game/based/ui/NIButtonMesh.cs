@@ -50,8 +50,8 @@ namespace ni.game.based.ui
 			        var childPos = child.transform.localPosition;
 			        // Both the transform and TransformDataComponent are moved, keeping them in
 			        // step; the up shift must use the same 0.01.
-			        child.transform.localPosition = childPos.withY(childPos.y - 0.01f);
-			        child.TransformDataComponent.positionY = childPos.y - 0.01f;
+			        child.transform.localPosition = PositionUtils.WithY(childPos, childPos.y - 0.01f);
+			        child.TransformDataComponent.y = childPos.y - 0.01f;
 			        return true;
 		        }, true);
 	        }
@@ -62,8 +62,8 @@ namespace ni.game.based.ui
 		        {
 			        // Shift up the text
 			        var childPos = child.transform.localPosition;
-			        child.transform.localPosition = childPos.withY(childPos.y + 0.01f);
-			        child.TransformDataComponent.positionY = childPos.y + 0.01f;
+			        child.transform.localPosition = PositionUtils.WithY(childPos, childPos.y + 0.01f);
+			        child.TransformDataComponent.y = childPos.y + 0.01f;
 			        return true;
 		        }, true);
 	        }

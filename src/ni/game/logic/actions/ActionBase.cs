@@ -160,11 +160,11 @@ namespace ni.game.logic.actions
                 WorkDataComponent component = null;
                 if (forCreatedObject)
                 {
-                    component = newEntity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                    component = newEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                 }
                 else
                 {
-                    component = caller.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                    component = caller.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                 }
 
                 if (component != null)
@@ -177,9 +177,9 @@ namespace ni.game.logic.actions
                     {
                         // value equals $blackboard.[key_name]
                         string keyStr = blackboardPart[1].Substring("$blackboard.".Length);
-                        WorkDataComponent callerBlackboard = caller.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                        WorkDataComponent callerBlackboard = caller.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
-                        value = callerBlackboard.data.get(Str.create(keyStr));
+                        value = callerBlackboard.data.Get(Str.create(keyStr));
                     }
                     else if (blackboardPart[1] == "this")
                     {
@@ -194,7 +194,7 @@ namespace ni.game.logic.actions
                         value = blackboardPart[1];
                     }
 
-                    component.data.addObject(Str.create(blackboardPart[0]), value);
+                    component.data.Put(Str.create(blackboardPart[0]), value);
                 }
             }
         }
@@ -225,13 +225,13 @@ namespace ni.game.logic.actions
         {
             try
             {
-                actions.get(index).process(feature, entity, delegate
+                actions.GetAt(index).process(feature, entity, delegate
                 {
                     int actionToExecute = index + 1;
 
-                    if (actionToExecute < actions.Count())
+                    if (actionToExecute < actions.GetCount())
                     {
-                        GameContext.SecondaryTicker.jobWait(0, delegate
+                        GameContext.SecondaryTicker.Add(0, delegate
                         {
                             iterateActions(feature, actions, actionToExecute, entity, complete);
                         }, "iterateActions");
@@ -253,9 +253,9 @@ namespace ni.game.logic.actions
         public static void processAllActions(FeatureBase feature, ActionList<ActionBase> actions, Entity entity, Callback complete)
         {
             // An empty list completes synchronously; a non-empty list starts on a later tick.
-            if (actions.Count() > 0)
+            if (actions.GetCount() > 0)
             {
-                GameContext.SecondaryTicker.jobWait(0, delegate
+                GameContext.SecondaryTicker.Add(0, delegate
                 {
                     iterateActions(feature, actions, 0, entity, complete);
                 }, "iterateActions");

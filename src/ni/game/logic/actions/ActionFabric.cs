@@ -16,55 +16,55 @@ namespace ni.game.logic.actions
 
         static ActionFabric()
         {
-            myActionsMap.put(Str.create("trace"), new TraceAction(string.Empty));
-            myActionsMap.put(SystemStrings.str_changeVariables, new ChangeVariablesAction());
-            myActionsMap.put(SystemStrings.str_createParticleEffect, new CreateParticleEffectAction());
-            myActionsMap.put(SystemStrings.str_changeMeshAnimator, new ChangeMeshAnimator());
-            myActionsMap.put(SystemStrings.str_stopMeshAnimator, new StopMeshAnimator());
+            myActionsMap.Put(Str.create("trace"), new TraceAction(string.Empty));
+            myActionsMap.Put(SystemStrings.str_changeVariables, new ChangeVariablesAction());
+            myActionsMap.Put(SystemStrings.str_createParticleEffect, new CreateParticleEffectAction());
+            myActionsMap.Put(SystemStrings.str_changeMeshAnimator, new ChangeMeshAnimator());
+            myActionsMap.Put(SystemStrings.str_stopMeshAnimator, new StopMeshAnimator());
             // startMeshAnimator maps to the same class as stop. The JSON is parsed into that same
             // class, which has to tell the two apart.
-            myActionsMap.put(SystemStrings.str_startMeshAnimator, new StopMeshAnimator());
-            myActionsMap.put(SystemStrings.str_pauseMeshAnimator, new PauseMeshAnimatorAction());
-            myActionsMap.put(SystemStrings.str_unpauseMeshAnimator, new PauseMeshAnimatorAction());
-            myActionsMap.put(SystemStrings.str_changeObjName, new ChangeObjName());
-            myActionsMap.put(Str.create("changeDescription"), new ChangeDescriptionAction());
-            myActionsMap.put(Str.create("bind"), new BindAction());
+            myActionsMap.Put(SystemStrings.str_startMeshAnimator, new StopMeshAnimator());
+            myActionsMap.Put(SystemStrings.str_pauseMeshAnimator, new PauseMeshAnimatorAction());
+            myActionsMap.Put(SystemStrings.str_unpauseMeshAnimator, new PauseMeshAnimatorAction());
+            myActionsMap.Put(SystemStrings.str_changeObjName, new ChangeObjName());
+            myActionsMap.Put(Str.create("changeDescription"), new ChangeDescriptionAction());
+            myActionsMap.Put(Str.create("bind"), new BindAction());
             // Bind and unbind share a class that reads the "action" field to pick its mode; the
             // same holds for bindFeature/unbindFeature.
-            myActionsMap.put(Str.create("unbind"), new BindAction());
-            myActionsMap.put(SystemStrings.str_createObject, new CreateObjectAction());
-            myActionsMap.put(Str.create("changeDisplayParameters"), new ChangeParametersAction());
-            myActionsMap.put(SystemStrings.str_destroy, new DestroyAction());
-            myActionsMap.put(SystemStrings.str_show, new ShowHideAction(true));
-            myActionsMap.put(SystemStrings.str_hide, new ShowHideAction(false));
-            myActionsMap.put(Str.create("unblockSpot"), new UnblockSpotAction());
-            myActionsMap.put(SystemStrings.str_queueForWork, new QueueForWorkAction());
-            myActionsMap.put(Str.create("sendAllCharacters"), new SendAllCharacters());
-            myActionsMap.put(Str.create("sendCharacter"), new SendCharacter());
-            myActionsMap.put(Str.create("forceMoveToDot"), new ForceMoveToDot());
+            myActionsMap.Put(Str.create("unbind"), new BindAction());
+            myActionsMap.Put(SystemStrings.str_createObject, new CreateObjectAction());
+            myActionsMap.Put(Str.create("changeDisplayParameters"), new ChangeParametersAction());
+            myActionsMap.Put(SystemStrings.str_destroy, new DestroyAction());
+            myActionsMap.Put(SystemStrings.str_show, new ShowHideAction(true));
+            myActionsMap.Put(SystemStrings.str_hide, new ShowHideAction(false));
+            myActionsMap.Put(Str.create("unblockSpot"), new UnblockSpotAction());
+            myActionsMap.Put(SystemStrings.str_queueForWork, new QueueForWorkAction());
+            myActionsMap.Put(Str.create("sendAllCharacters"), new SendAllCharacters());
+            myActionsMap.Put(Str.create("sendCharacter"), new SendCharacter());
+            myActionsMap.Put(Str.create("forceMoveToDot"), new ForceMoveToDot());
 
-            myActionsMap.put(Str.create("bindFeature"), new BindFeatureAction());
-            myActionsMap.put(Str.create("unbindFeature"), new BindFeatureAction());
-            myActionsMap.put(Str.create("writeBlackboard"), new WriteBlackboardAction());
-            myActionsMap.put(Str.create("checkBlackboard"), new CheckBlackboardAction());
+            myActionsMap.Put(Str.create("bindFeature"), new BindFeatureAction());
+            myActionsMap.Put(Str.create("unbindFeature"), new BindFeatureAction());
+            myActionsMap.Put(Str.create("writeBlackboard"), new WriteBlackboardAction());
+            myActionsMap.Put(Str.create("checkBlackboard"), new CheckBlackboardAction());
 
-            myActionsMap.put(Str.create("checkLabel"), new CheckLabelAction());
+            myActionsMap.Put(Str.create("checkLabel"), new CheckLabelAction());
 
-            myActionsMap.put(Str.create("rotateBlackboardObjectToTargetDot"), new RotateBlackboardObjectToTargetDotAction());
-            myActionsMap.put(Str.create("fireTriggerEvent"), new FireTriggerEventAction());
-            myActionsMap.put(Str.create("fireEvent"), new FireEventAction());
-            myActionsMap.put(Str.create("addLabel"), new AddLabelAction());
-            myActionsMap.put(Str.create("removeLabel"), new RemoveLabelAction());
+            myActionsMap.Put(Str.create("rotateBlackboardObjectToTargetDot"), new RotateBlackboardObjectToTargetDotAction());
+            myActionsMap.Put(Str.create("fireTriggerEvent"), new FireTriggerEventAction());
+            myActionsMap.Put(Str.create("fireEvent"), new FireEventAction());
+            myActionsMap.Put(Str.create("addLabel"), new AddLabelAction());
+            myActionsMap.Put(Str.create("removeLabel"), new RemoveLabelAction());
 
-            myActionsMap.put(Str.create("playSound"), new PlaySoundAction());
+            myActionsMap.Put(Str.create("playSound"), new PlaySoundAction());
 
-            myActionsMap.put(Str.create("playIdleAnimation"), new PlayIdleAnimationAction());
+            myActionsMap.Put(Str.create("playIdleAnimation"), new PlayIdleAnimationAction());
 
-            myActionsMap.put(Str.create("delay"), new DelayAction(0));
+            myActionsMap.Put(Str.create("delay"), new DelayAction(0));
 
-            myActionsMap.put(Str.create("random"), new RandomAction());
+            myActionsMap.Put(Str.create("random"), new RandomAction());
 
-            myActionsMap.put(Str.create("addTweenEffect"), new AddTweenEffectAction());
+            myActionsMap.Put(Str.create("addTweenEffect"), new AddTweenEffectAction());
         }
 
         /// <summary>
@@ -72,14 +72,14 @@ namespace ni.game.logic.actions
         /// </summary>
         public static void registerAction(Str name, ActionBase actionFabric)
         {
-            myActionsMap.put(name, actionFabric);
+            myActionsMap.Put(name, actionFabric);
         }
 
         public static ActionBase loadFromJson(JsonSerializer json)
         {
             Str actionTypeStr = json.getStr("action");
             
-            ActionBase action = myActionsMap.get(actionTypeStr);
+            ActionBase action = myActionsMap.Get(actionTypeStr);
 
             if (action != null)
             {

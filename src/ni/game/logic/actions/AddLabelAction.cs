@@ -48,7 +48,7 @@ namespace ni.game.logic.actions
 
             if (checkAllConditions(obj))
             {
-                EntityTagger labels = obj.getComponent<EntityTagger>(EntityTagger.TypeIndex);
+                EntityTagger labels = obj.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
                 if (labels != null)
                 {
                     labels.AddTag(obj, myLabel);

@@ -56,28 +56,28 @@ namespace ni.game.logic.actions
                 {
                     case "pulseBrightness":
                         {
-                            TransformComponent viewComponent = entity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+                            TransformComponent viewComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                             if (viewComponent != null)
                             {
-                                Tween pulseBrightnessTween = EffectFactory.GlowEffect(viewComponent.getView(), false);
+                                Tween pulseBrightnessTween = EffectFactory.GlowEffect(viewComponent.getBaseObject(), false);
                                 EntityUtils.addTweenToTweenComponent(entity, str_pulseBrightness, pulseBrightnessTween);
                                 TweenManager.Add(pulseBrightnessTween);
-                                Job job = GameContext.SecondaryTicker.jobWait(myDuration, delegate
+                                Job job = GameContext.SecondaryTicker.Add(myDuration, delegate
                                 {
                                     if (pulseBrightnessTween != null)
                                     {
-                                        pulseBrightnessTween.pauseTween(false);
+                                        pulseBrightnessTween.Complete(false);
                                         pulseBrightnessTween.destroy();
                                     }
                                 }, "stopPulseBrightnessJob");
                                 // If the view is destroyed first, the stop job is cancelled and
                                 // the tween is torn down here instead.
-                                viewComponent.getView().addDestroyHandler(delegate
+                                viewComponent.getBaseObject().addDestroyHandler(delegate
                                 {
-                                    GameContext.SecondaryTicker.cancelJob(job);
+                                    GameContext.SecondaryTicker.Cancel(job);
                                     if (pulseBrightnessTween != null)
                                     {
-                                        pulseBrightnessTween.pauseTween(false);
+                                        pulseBrightnessTween.Complete(false);
                                         pulseBrightnessTween.destroy();
                                     }
                                 });
@@ -93,11 +93,11 @@ namespace ni.game.logic.actions
                             Tween pulseScaleTween = EffectFactory.DoubleScaleDataEffect(entity, true, 1f, 0.8f, 1f);
                             EntityUtils.addTweenToTweenComponent(entity, str_pulseScale, pulseScaleTween);
                             TweenManager.Add(pulseScaleTween);
-                            GameContext.SecondaryTicker.jobWait(myDuration, delegate
+                            GameContext.SecondaryTicker.Add(myDuration, delegate
                             {
                                 if (pulseScaleTween != null)
                                 {
-                                    pulseScaleTween.pauseTween(false);
+                                    pulseScaleTween.Complete(false);
                                     TweenManager.Remove(pulseScaleTween);
                                     pulseScaleTween.destroy();
                                 }

@@ -58,7 +58,7 @@ namespace ni.game.logic.actions
                 {
                     // Unbind needs the feature callbacks component; without it nothing happens and
                     // no event fires.
-                    FeatureCallbacks bindComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+                    FeatureCallbacks bindComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
                     if (bindComponent != null)
                     {
                         bindComponent.descriptor.unbind(entity);

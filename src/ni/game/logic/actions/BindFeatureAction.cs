@@ -51,7 +51,7 @@ namespace ni.game.logic.actions
 
             if (checkAllConditions(entity))
             {
-                FeatureCallbacks bindComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+                FeatureCallbacks bindComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
                 if (bindComponent != null)
                 {
                     FeatureBase featureBase = bindComponent.descriptor.getFeature(myFeatureName);

@@ -41,9 +41,9 @@ namespace ni.game.logic.actions
             if (checkAllConditions(entity))
             {
                 // Assumes a WorkDataComponent is present; no null check is made before it is used.
-                WorkDataComponent workData = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                WorkDataComponent workData = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
-                workData.data.put(SystemStrings.str_descriptionText, myDescription);
+                workData.data.Put(SystemStrings.str_descriptionText, myDescription);
             }
 
             complete();

@@ -72,7 +72,7 @@ namespace ni.game.logic.actions
 			
 			if (this.checkAllConditions(entity))
 			{
-				MeshAnimationState meshAnimatorComponent = entity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+				MeshAnimationState meshAnimatorComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 				if (meshAnimatorComponent != null)
 				{
 					// A forced switch passes true to setSequence and skips both the in-length
@@ -106,7 +106,7 @@ namespace ni.game.logic.actions
 						// stop itself. This lets the current animation finish playing out first.
 						if (this.myPlayOutAnimation)
 						{
-							StopHandlerComponent deltaTimeUpdaterComponent = entity.get<StopHandlerComponent>(StopHandlerComponent.TypeId);
+							StopHandlerComponent deltaTimeUpdaterComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 							deltaTimeUpdaterComponent.StopWithCallback(delegate()
 							                                                 {
 								meshAnimatorComponent.meshAnimator.setSequence(this.mySequence, false);

@@ -40,7 +40,7 @@ namespace ni.game.logic.actions
 			
 			if((this.myObjName != null) && this.checkAllConditions(entity)) 
 			{
-				EntityNameIndex comp = entity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+				EntityNameIndex comp = entity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
 				// The name index is rebound first so that the descriptor rebind and event
 				// listeners see the new name.
 				comp.BindEntity(entity, this.myObjName);

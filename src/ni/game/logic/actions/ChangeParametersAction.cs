@@ -91,19 +91,19 @@ namespace ni.game.logic.actions
 			this.isHueChanged = json.getInt("hue", out hue, 0);
 			// The level data stores colour as ints; HsbaConverter maps them to the float range the
 			// renderer's HSBA vector uses.
-			this.myHue = HsbaConverter.asHueFloat(hue);
+			this.myHue = HsbaConverter.convertHue(hue);
 			
 			int saturation = 0;
 			this.isSaturationChanged = json.getInt("saturation", out saturation, 0);
-			this.mySaturation = HsbaConverter.asSaturationFloat(saturation);
+			this.mySaturation = HsbaConverter.convertSaturation(saturation);
 			
 			int lightness = 0;
 			this.isLightnessChanged = json.getInt("lightness", out lightness, 0);
-			this.myLightness = HsbaConverter.asLightnessFloat(lightness);
+			this.myLightness = HsbaConverter.convertLightness(lightness);
 			
 			int alpha = 0;
 			this.isAlphaChanged = json.getInt("alpha", out alpha, 100);
-			this.myAlpha = HsbaConverter.asAlphaFloat(alpha);
+			this.myAlpha = HsbaConverter.convertAlpha(alpha);
 			
 			// Tint counts as changed if any one channel key is present. Missing channels then fall
 			// back to 1, or 0 for alphaTint, rather than to the current tint.
@@ -131,8 +131,8 @@ namespace ni.game.logic.actions
 			
 			if (this.checkAllConditions(entity))
 			{
-				TransformComponent tdc = entity.get<TransformComponent>(TransformComponent.TypeIndex);
-				MeshAnimationState meshAnimatorC = entity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+				TransformComponent tdc = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+				MeshAnimationState meshAnimatorC = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 				// Both a TransformComponent and a MeshAnimationState are dereferenced without null
 				// checks, so entities running this action must have both.
 				MeshAnimator meshAnimator = meshAnimatorC.meshAnimator;
@@ -150,7 +150,7 @@ namespace ni.game.logic.actions
 					float oldScaleY = tdc.getScaleY();
 					float deltaScaleX = (this.getResultScaleX(tdc) - oldScaleX);
 					float deltaScaleY = (this.getResultScaleY(tdc) - oldScaleY);
-					float deltaAngle = (this.myAngle - tdc.getAngle());
+					float deltaAngle = (this.myAngle - tdc.getZAngle());
 					float deltaXZAngle = (this.myXZAngle - tdc.getXZAngle());
 					int deltaFPS = (this.myFPS - meshAnimator.getCurrentSequenceFPS());
 
@@ -204,7 +204,7 @@ namespace ni.game.logic.actions
 						{
 							float deltaValue = deltaAngle * v;
 							var newValue = this.myAngle - deltaValue;
-							tdc.setAngle(newValue);
+							tdc.setZAngle(newValue);
 						}
 						
 						if (this.isXZAngleChanged)
@@ -259,7 +259,7 @@ namespace ni.game.logic.actions
 						}
 					}, true);
 					
-					tween.setCompleteCallback(delegate()
+					tween.SetOnComplete(delegate()
 					                          {
 						complete();
 					});
@@ -269,14 +269,14 @@ namespace ni.game.logic.actions
 					meshAnimator.addDestroyHandler(
 						new HookHandler(delegate()
 						                {
-						if (!tween.isCompleted())
+						if (!tween.IsComplete())
 						{
-							tween.stop(false);
+							tween.Complete(false);
 							tween.destroy(false);
 						}
 					}), null);
 					
-					tween.play();
+					tween.Reset();
 					TweenManager.Add(tween);
 				}
 				else
@@ -293,7 +293,7 @@ namespace ni.game.logic.actions
 					
 					if (this.isAngleChanged)
 					{
-						tdc.setAngle(this.myAngle);
+						tdc.setZAngle(this.myAngle);
 					}
 					
 					if (this.isXZAngleChanged)
@@ -346,25 +346,25 @@ namespace ni.game.logic.actions
 			switch (tweenString)
 			{
 			case "EaseExponential.easeIn":
-				return EaseCurves.easeIn;
+				return EaseCurves.EaseIn;
 			case "EaseExponential.easeOut":
-				return EaseCurves.easeOut;
+				return EaseCurves.EaseOut;
 			case "EaseExponential.easeInOut":
-				return EaseCurves.easeInOut;
+				return EaseCurves.EaseInOut;
 			case "EaseExponential.easeOutIn":
-				return EaseCurves.easeOutIn;
+				return EaseCurves.EaseOutIn;
 			case "EaseQuadratic.easeIn":
-				return EaseCurves2.easeIn;
+				return EaseCurves2.EaseIn;
 			case "EaseQuadratic.easeOut":
-				return EaseCurves2.easeOut;
+				return EaseCurves2.EaseOut;
 			case "EaseQuadratic.easeInOut":
-				return EaseCurves2.easeInOut;
+				return EaseCurves2.EaseInOut;
 			case "EaseQuadratic.easeOutIn":
-				return EaseCurves2.easeOutIn;
+				return EaseCurves2.EaseOutIn;
 			case "EaseLinear.easeNone":
-				return EaseCurves3.easeNone;
+				return EaseCurves3.Calculate;
 			}
-			return EaseCurves3.easeNone;
+			return EaseCurves3.Calculate;
 		}
 
 		/// <summary>

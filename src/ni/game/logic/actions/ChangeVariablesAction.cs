@@ -91,7 +91,7 @@ namespace ni.game.logic.actions
 			
 			// The target variable is looked up at load time, so it must already exist in the game
 			// logic when the level is parsed.
-			this.myExpressions.add(new CalcVarOperation.Set(_logicManager.getVariable(Str.create(expressionSplited[0])), expressionObject));
+			this.myExpressions.Add(new CalcVarOperation.Set(_logicManager.getVariable(Str.create(expressionSplited[0])), expressionObject));
 			this.myVariables.Add(varyRule);
 		}
 		
@@ -164,9 +164,9 @@ namespace ni.game.logic.actions
 			// on global variables.
 			if(this.checkAllConditions(entity))
 			{
-				for(int i = 0; i < this.myExpressions.count(); i++)
+				for(int i = 0; i < this.myExpressions.GetCount(); i++)
 				{
-					this.myExpressions.get(i).commit();
+					this.myExpressions.GetAt(i).commit();
 				}
 			}
 			complete();
@@ -199,7 +199,7 @@ namespace ni.game.logic.actions
 		{
 			if (!Str.isNullOrEmpty(this.myCustomVar))
 			{
-				this.myExpressions.clear();
+				this.myExpressions.Clear();
 				this.myVariables.Clear();
 				
 				this.myVariablesString = lo.getLevelString(this.myCustomVar).ToString();

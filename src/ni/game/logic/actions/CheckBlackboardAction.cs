@@ -47,7 +47,7 @@ namespace ni.game.logic.actions
 				{
 					JsonSerializer action = arrayActions.getItem(i);
 					// Nested actions are created once, at load, and reused for every run.
-					this.myActions.add(ActionFabric.loadFromJson(action));
+					this.myActions.Add(ActionFabric.loadFromJson(action));
 				}
 			}
 		}
@@ -67,16 +67,16 @@ namespace ni.game.logic.actions
 				Entity referenceObjectEntity = null;
 				WorkDataComponent blackboardComponentOfObject = null;
 				
-				var refsHolder = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+				var refsHolder = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 				// Any actionTarget other than str_byVar targets the entity running the action.
 				if (this.myActionTarget == SystemStrings.str_byVar)
 				{
 					if(refsHolder != null)
 					{
-						referenceObjectEntity = refsHolder.data.get(this.myVar) as Entity;
+						referenceObjectEntity = refsHolder.data.Get(this.myVar) as Entity;
 						if(referenceObjectEntity != null)
 						{
-							blackboardComponentOfObject = referenceObjectEntity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+							blackboardComponentOfObject = referenceObjectEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 						}
 					}
 				}
@@ -92,7 +92,7 @@ namespace ni.game.logic.actions
 					// is the target's data, not the holder's.
 					if(this.myIsClear && (blackboardComponentOfObject != null))
 					{
-						blackboardComponentOfObject.data.removeKey(this.myVar);
+						blackboardComponentOfObject.data.Remove(this.myVar);
 					}
 					// Ownership of complete passes to the nested actions, hence the early return
 					// instead of a second call.

@@ -46,7 +46,7 @@ namespace ni.game.logic.actions
 				for (int i = 0; i < arrayActions.size(); i++)
 				{
 					var action = arrayActions.getItem(i);
-					this.myActions.add(ActionFabric.loadFromJson(action));
+					this.myActions.Add(ActionFabric.loadFromJson(action));
 				}
 			}
 		}
@@ -67,10 +67,10 @@ namespace ni.game.logic.actions
 				
 				if (this.myActionTarget == SystemStrings.str_byVar)
 				{
-					var refsHolder = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+					var refsHolder = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 					if (refsHolder != null)
 					{
-						referenceObjectEntity = refsHolder.data.get(this.myVar) as Entity;
+						referenceObjectEntity = refsHolder.data.Get(this.myVar) as Entity;
 					}
 				}
 				else

@@ -1,4 +1,3 @@
-using ni.ecs;
 using ni.game.based;
 using ni.events;
 using ni.game;
@@ -7,7 +6,6 @@ using ni.serialization;
 using ni.utils;
 using ni.utils.calc;
 using ni.utils.math;
-using ni.utils.properties;
 using ni.utils.str;
 using App.Cheats;
 using App.Editor.Events;
@@ -77,9 +75,9 @@ namespace ni.game.logic.actions
                 // here and a null job is stored.
                 if (myTime > 0)
                 {
-                    delayJob = GameContext.SecondaryTicker.A(myTime, delegate {
+                    delayJob = GameContext.SecondaryTicker.Add(myTime, delegate {
                         //Remove progress job.
-                        EntityUtils.removeBlackboardEntry(entity, str_delayProgressbarJob);
+                        EntityUtils.setBlackboardValue(entity, str_delayProgressbarJob, null);
 
                         GameContext.Events.fireEvent(new DelayProgressbarEvent(entity, false, this));
 

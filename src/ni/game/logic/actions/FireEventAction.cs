@@ -43,7 +43,7 @@ namespace ni.game.logic.actions
 			if(checkAllConditions (entity))
 			{
 				// A zero-delay timer defers firing to the ticker, while complete runs right away.
-				GameContext.PrimaryTicker.addTimer (0, new JobCallback(() => { 
+				GameContext.PrimaryTicker.Add (0, new JobCallback(() => { 
 					switch (myEvent)
 					{
 					case "ActionEvent":

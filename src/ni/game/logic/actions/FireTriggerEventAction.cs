@@ -38,7 +38,7 @@ namespace ni.game.logic.actions
 			if(checkAllConditions (entity))
 			{
 				// Deferred through the ticker; complete does not wait for the event to fire.
-				GameContext.PrimaryTicker.addTimer (0, new JobCallback(() => {GameContext.Events.fireEvent<TriggerCompletedEvent> (new TriggerCompletedEvent (myEvent, myMessage));}), "FireTriggerEventAction", false, 0);
+				GameContext.PrimaryTicker.Add (0, new JobCallback(() => {GameContext.Events.fireEvent<TriggerCompletedEvent> (new TriggerCompletedEvent (myEvent, myMessage));}), "FireTriggerEventAction", false, 0);
 			}
 
 			complete();

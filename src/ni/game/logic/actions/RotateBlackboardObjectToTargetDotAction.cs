@@ -55,10 +55,10 @@ namespace ni.game.logic.actions
             }
             if (checkAllConditions(entity))
             {
-                WorkDataComponent blackboard = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+                WorkDataComponent blackboard = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                 if(blackboard != null)
                 {
-                    Entity characterEntity = blackboard.data.input(myVar) as Entity;
+                    Entity characterEntity = blackboard.data.Get(myVar) as Entity;
                     // The cast with "as" yields null when the stored value is not an Entity, so a
                     // wrong type is skipped rather than thrown.
                     if (characterEntity != null && !Str.isNullOrEmpty(myDot)){

@@ -66,20 +66,20 @@ namespace ni.game.logic.actions
                 for (int i = 0; i < characterEntities.Count; i++)
                 {
                     Entity characterEntity = characterEntities[i];
-                    EntityNameIndex labelComponent = characterEntity.get<EntityNameIndex>(EntityNameIndex.TypeIndex);
+                    EntityNameIndex labelComponent = characterEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
                     // myObjName is read here but not loaded in this class, so the name filter
                     // applies only when it gets set elsewhere.
                     if (!Str.isNullOrEmpty(myObjName) && labelComponent.Name != myObjName)
                     {
                         continue;
                     }
-                    UnitsManager.sendCharacterToFollowTarget(characterEntity, targetEntity);
-                    BlackboardComponent bT_BlackboardComponent = characterEntity.get<BlackboardComponent>(BlackboardComponent.TypeId);
+                    UnitsManager.sendCharacterToFollowTarget(characterEntity, targetEntity, null);
+                    BlackboardComponent bT_BlackboardComponent = characterEntity.GetComponent<BlackboardComponent>(BlackboardComponent.TypeId);
                     // A fresh Blackboard drops any state the previous tree stored before the idle
                     // tree is installed.
-                    bT_BlackboardComponent.blackboard = new Blackboard(characterEntity);
+                    bT_BlackboardComponent.blackboard = new Blackboard(characterEntity, null);
                     bT_BlackboardComponent.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_idle));
-                    MeshAnimationState animationComponent = characterEntity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                    MeshAnimationState animationComponent = characterEntity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                     if (Str.isNullOrEmpty(myCharacterSequence))
                     {
                         animationComponent.meshAnimator.setSequence(SystemStrings.str_run0);
@@ -93,17 +93,17 @@ namespace ni.game.logic.actions
                         // The speed provider is read from the acting entity, not from the
                         // character being sent, so each pass of the loop replaces the same
                         // provider.
-                        PositionProvider speedScaleComponent = entity.get<PositionProvider>(PositionProvider.TypeIndex);
+                        PositionProvider speedScaleComponent = entity.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
                         // The getter is evaluated lazily: speed drops to 0 while the entity's
                         // blackboard holds either the disable-moving or the accepted-for-work
                         // flag, and mySpeed otherwise.
                         speedScaleComponent.provider = new FloatGetter(() =>
                         {
-                            WorkDataComponent blackboardComponent = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+                            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                             if (blackboardComponent != null)
                             {
-                                if (blackboardComponent.data.input(SystemStrings.str_disableMoving) != null ||
-                                    blackboardComponent.data.input(SystemStrings.str_acceptedForWork) != null)
+                                if (blackboardComponent.data.Get(SystemStrings.str_disableMoving) != null ||
+                                    blackboardComponent.data.Get(SystemStrings.str_acceptedForWork) != null)
                                 {
                                     return 0;
                                 }

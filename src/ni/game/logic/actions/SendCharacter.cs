@@ -66,7 +66,7 @@ namespace ni.game.logic.actions
                     JsonSerializer tmpAction = tmpActions.getItem(i);
                     // Nested actions are appended on each load, so loading the same instance twice
                     // duplicates them.
-                    myActions.add(ActionFabric.loadFromJson(tmpAction));
+                    myActions.Add(ActionFabric.loadFromJson(tmpAction));
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace ni.game.logic.actions
                     // are still set.
                     List<Dot> dots = new List<Dot>();
                     DotRegistry.LoadDotsByName((EntityBase)targetEntity, myTargetDot, dots);
-                    DotRegistry getDotManagementComponent = targetEntity.get<DotRegistry>(DotRegistry.TypeIndex);
+                    DotRegistry getDotManagementComponent = targetEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
                     for (int i = 0; i < dots.Count; i++)
                     {
                         if (!getDotManagementComponent.IsDotDisabled(dots[i].myId))
@@ -174,10 +174,10 @@ namespace ni.game.logic.actions
                 }
                 // Setup runs after every send branch. The path-following tree is expected to
                 // consume the waypoints or follow data set above.
-                BlackboardComponent bT_BlackboardComponent = entity.get<BlackboardComponent>(BlackboardComponent.TypeId);
-                bT_BlackboardComponent.blackboard = new Blackboard(entity);
+                BlackboardComponent bT_BlackboardComponent = entity.GetComponent<BlackboardComponent>(BlackboardComponent.TypeId);
+                bT_BlackboardComponent.blackboard = new Blackboard(entity, null);
                 bT_BlackboardComponent.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_pathFollowing));
-                WorkDataComponent blackboardComponent = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+                WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                 ActionsAtPlace actionsAtPlace = new ActionsAtPlace(feature, myActions);
                 Callback callback = new Callback(() =>
                 {
@@ -185,8 +185,8 @@ namespace ni.game.logic.actions
                 });
                 // The callback completes with a no-op, so completion of the at-place actions is
                 // not reported to anyone.
-                blackboardComponent.data.output(Str.create("actionsAtPlace"), callback);
-                MeshAnimationState animationComponent = entity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                blackboardComponent.data.Put(Str.create("actionsAtPlace"), callback);
+                MeshAnimationState animationComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                 if (Str.isNullOrEmpty(myCharacterSequence))
                 {
                     animationComponent.meshAnimator.setSequence(SystemStrings.str_run0);
@@ -197,7 +197,7 @@ namespace ni.game.logic.actions
                 }
                 if (isSpeedChanged)
                 {
-                    PositionProvider speedScaleComponent = entity.get<PositionProvider>(PositionProvider.TypeIndex);
+                    PositionProvider speedScaleComponent = entity.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
                     // Constant speed here, unlike SendAllCharacters, which pauses on blackboard
                     // flags.
                     speedScaleComponent.provider = new FloatGetter(() => { return mySpeed; });
@@ -222,7 +222,7 @@ namespace ni.game.logic.actions
                 targetPos = DotRegistry.GetDotPosition(target, dotName);
             }
             Vector3 point = new Vector3(targetPos.x, targetPos.y, zForObjectsIgnoringSpots);
-            SpotPathState ignorePointComponent = character.get<SpotPathState>(SpotPathState.TypeIndex);
+            SpotPathState ignorePointComponent = character.GetComponent<SpotPathState>(SpotPathState.TypeIndex);
             ignorePointComponent.Reset();
             ignorePointComponent.isCompleted = true;
             ignorePointComponent.waypoints.Add(point);

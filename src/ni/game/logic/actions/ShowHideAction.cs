@@ -43,10 +43,10 @@ namespace ni.game.logic.actions
             }
             if (checkAllConditions(entity))
             {
-                TransformComponent tmpRender = entity.get<TransformComponent>(TransformComponent.TypeIndex);
+                TransformComponent tmpRender = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
                 if (tmpRender != null)
                 {
-                    tmpRender.getRoot().setActive(myShow);
+                    tmpRender.getBaseObject().setActive(myShow);
                 }
                 GameContext.Events.fireEvent<EntityShowHideEvent>(new EntityShowHideEvent(entity, myShow));
             }

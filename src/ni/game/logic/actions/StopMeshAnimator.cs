@@ -57,7 +57,7 @@ namespace ni.game.logic.actions
             }
             if (checkAllConditions(entity))
             {
-                StopHandlerComponent meshAnimationComponent = entity.get<StopHandlerComponent>(StopHandlerComponent.TypeId);
+                StopHandlerComponent meshAnimationComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 if(myIsPlay)
                 {
                     // The play path calls RequestStop and completes at once, while the stop path
@@ -70,7 +70,7 @@ namespace ni.game.logic.actions
                     // also sets nothing.
                     if (myOutLength != 0)
                     {
-                        MeshAnimationState animationComponent = entity.get<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                        MeshAnimationState animationComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                         MeshAnimator meshAnimator = animationComponent.meshAnimator;
                         if (mySpeedCoeff == SystemStrings.str_none)
                         {

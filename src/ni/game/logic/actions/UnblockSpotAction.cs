@@ -41,17 +41,17 @@ namespace ni.game.logic.actions
             }
             if (checkAllConditions(entity))
             {
-                FeatureCallbacks bc = entity.get<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+                FeatureCallbacks bc = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
                 if (bc.descriptor.isSpotBlocker())
                 {
-                    WorkDataComponent blackboard = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
-                    if (blackboard.data.input(str_BlockedSpot) != null)
+                    WorkDataComponent blackboard = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                    if (blackboard.data.Get(str_BlockedSpot) != null)
                     {
 						// The stored value must be a Spot; the direct cast throws on anything
 						// else.
-						Spot spot = (Spot)blackboard.data.input(str_BlockedSpot);
+						Spot spot = (Spot)blackboard.data.Get(str_BlockedSpot);
 						spot.mySpotData.removeBlocker(entity);
-						blackboard.data.remove(str_BlockedSpot);
+						blackboard.data.Remove(str_BlockedSpot);
 					}
                 }
             }

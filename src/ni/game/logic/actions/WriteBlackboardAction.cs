@@ -49,7 +49,7 @@ namespace ni.game.logic.actions
                 for (int i = 0; i < tmpActions.size(); i++)
                 {
                     JsonSerializer tmpAction = tmpActions.getItem(i);
-                    myActions.add(ActionFabric.loadFromJson(tmpAction));
+                    myActions.Add(ActionFabric.loadFromJson(tmpAction));
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace ni.game.logic.actions
             }
             if (checkAllConditions(entity))
             {
-                WorkDataComponent blackboard = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+                WorkDataComponent blackboard = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                 if (blackboard != null)
                 {
                     Entity targetEntity;
@@ -72,7 +72,7 @@ namespace ni.game.logic.actions
                     // clear removes.
                     if(myActionTarget == SystemStrings.str_byVar)
                     {
-                        targetEntity = blackboard.data.input(myVar) as Entity;
+                        targetEntity = blackboard.data.Get(myVar) as Entity;
                     } else
                     {
                         targetEntity = entity;
@@ -83,7 +83,7 @@ namespace ni.game.logic.actions
                         WorkDataComponent writeBlackboard;
                         if(myActionTarget == SystemStrings.str_byVar)
                         {
-                            writeBlackboard = targetEntity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+                            writeBlackboard = targetEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                         } else
                         {
                             writeBlackboard = blackboard;
@@ -93,10 +93,10 @@ namespace ni.game.logic.actions
                         {
                             if (myIsClear)
                             {
-                                writeBlackboard.data.remove(myVar);
+                                writeBlackboard.data.Remove(myVar);
                             }
 
-                            writeBlackboard.data.output(myVarName, myVarValue);
+                            writeBlackboard.data.Put(myVarName, myVarValue);
                         }
                         // Nested actions run even when the target has no blackboard, and take over
                         // calling complete.

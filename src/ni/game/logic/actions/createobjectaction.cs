@@ -120,10 +120,10 @@ namespace ni.game.logic.actions
 
 			// JSON holds integer HSBA values; the converter maps them to the floats the renderer
 			// expects. Alpha defaults to 100, the rest to 0.
-			myHue = HsbaConverter.ToHue (actionJson.getInt ("hue", 0));
-			mySaturation = HsbaConverter.ToSaturation (actionJson.getInt ("saturation", 0));
-			myLightness = HsbaConverter.ToLightness (actionJson.getInt ("lightness", 0));
-			myAlpha = HsbaConverter.ToAlpha (actionJson.getInt ("alpha", 100));
+			myHue = HsbaConverter.convertHue (actionJson.getInt ("hue", 0));
+			mySaturation = HsbaConverter.convertSaturation (actionJson.getInt ("saturation", 0));
+			myLightness = HsbaConverter.convertLightness (actionJson.getInt ("lightness", 0));
+			myAlpha = HsbaConverter.convertAlpha (actionJson.getInt ("alpha", 100));
 
 			float redTint = actionJson.getFloat ("redTint", 1f);
 			float greenTint = actionJson.getFloat ("greenTint", 1f);
@@ -156,11 +156,11 @@ namespace ni.game.logic.actions
 
 			if (checkAllConditions (entity)) {
 				Entity newEntity = createNewEntity (false);
-				LayerComponent sortNewData = newEntity.getComponent<LayerComponent>(LayerComponent.type);
-				LayerComponent sortData = entity.getComponent<LayerComponent>(LayerComponent.type);
+				LayerComponent sortNewData = newEntity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
+				LayerComponent sortData = entity.GetComponent<LayerComponent>(LayerComponent.TypeIndex);
 				// The copy takes the source's sort value so it draws in the same layer order as
 				// the source.
-				sortNewData.mySortValue = sortData.mySortValue;
+				sortNewData.layerNumber = sortData.layerNumber;
 
 				if (myDotsForCopy != null) {
 					for (int i = 0; i < myDotsForCopy.Length; i++) {
@@ -168,8 +168,8 @@ namespace ni.game.logic.actions
 					}
 				}
 
-				TransformComponent newNacData = newEntity.getComponent<TransformComponent> (TransformComponent.type);
-				TransformComponent nacData = entity.getComponent<TransformComponent> (TransformComponent.type);
+				TransformComponent newNacData = newEntity.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
+				TransformComponent nacData = entity.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
 				
 				// Mirrors the copy on each axis where the source is flipped, so a source with
 				// scaleX -1 and a copy with scaleX 0.8 gives -0.8.
@@ -181,7 +181,7 @@ namespace ni.game.logic.actions
 						newNacData.setScaleY (-newNacData.getScaleY ());
 					}
 				}
-				EntityNameIndex gridComponent = newEntity.getComponent<EntityNameIndex> (EntityNameIndex.TypeIndex);
+				EntityNameIndex gridComponent = newEntity.GetComponent<EntityNameIndex> (EntityNameIndex.TypeIndex);
 				gridComponent.BindEntity (newEntity, myObjName);
 				// "produce" flies the copy from the source's selector dot to the target dot before
 				// finishing; any other value finishes at once.
@@ -193,13 +193,13 @@ namespace ni.game.logic.actions
 					if (dot == null) {
 						dot = DotRegistry.FindFirstDotByName (entity, SystemStrings.str_bigSelector);
 					}
-					Vector3 entityPosition = nacData.getPos ();
+					Vector3 entityPosition = nacData.getPosition ();
 					Vector3 currentPosition = dot == null ? entityPosition : entityPosition + dot.myPosition;
 					Vector3 endPosition = DotRegistry.GetDotPosition (entity, myDot);
 
 					// The returned value is discarded, so currentPosition keeps its original z
 					// here.
-					PositionUtils.OffsetZPosition (currentPosition, endPosition.z + myZOffset);
+					PositionUtils.WithZ (currentPosition, endPosition.z + myZOffset);
 
 					var tween = EffectFactory.MoveDataEffect (newEntity, currentPosition, endPosition, true, 0.3f, null);
 
@@ -207,33 +207,33 @@ namespace ni.game.logic.actions
 
 						// finishProcess runs when the tween ends; it rechecks the source because
 						// it may have been destroyed during the 0.3 s flight.
-						tween.addEndCommand(new TweenCallback (() => {
+						tween.SetOnComplete(new TweenCallback (() => {
 							finishProcess(entity, newEntity);
 						}));
 
-						tween.play ();
+						tween.Reset ();
 						TweenManager.Add (tween);
 						// Registered on the source under "produceTween" so the source's tween
 						// component tracks it.
-						entity.getComponent<TweenComponent>(TweenComponent.type).addTween(str_produceTween, tween);
+						entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex).addTween(str_produceTween, tween);
 					} else {
 						finishProcess(entity, newEntity);
 					}
 
-					ParticlesIndex particleComponent = entity.getComponent<ParticlesIndex> (ParticlesIndex.TypeIndex);
+					ParticlesIndex particleComponent = entity.GetComponent<ParticlesIndex> (ParticlesIndex.TypeIndex);
 					if (particleComponent != null) {
-						MeshAnimator animator = newNacData.getMeshAnimator ();
+						MeshAnimator animator = (MeshAnimator)newNacData.getBaseObject ();
 
 						// The copy is moved to the start point at once so the trail does not
 						// appear at its default position.
 						animator.transform.localPosition = currentPosition;
-						newNacData.setPos(currentPosition);
+						newNacData.setPosition(currentPosition);
 
 						ParticlesObject particlesHolder = trailParticleSystem ();
 						animator.addChild (particlesHolder, Vector3.zero, false);
 						// Pushes the trail 100 units along z from the animator so it renders apart
 						// from the mesh.
-						particlesHolder.transform.localPosition = PositionUtils.OffsetZPosition (particlesHolder.transform.localPosition, -100f);
+						particlesHolder.transform.localPosition = PositionUtils.WithZ (particlesHolder.transform.localPosition, -100f);
 						particleComponent.SetParticles (Str.create ("test"), particlesHolder);
 						particlesHolder.play ();
 					}
@@ -261,7 +261,7 @@ namespace ni.game.logic.actions
 			ptcObject.stop ();
 			ptcObject.transform.localRotation = Quaternion.Euler (-90f, 90f, 0f);
 
-			ptcObject.setTextureFromMA (textureName: Str.create ("winstar"), defaulttextureSequence: SystemStrings.str_idle0, cameraIndex: 0);
+			ptcObject.setTextureFromMA (maName: Str.create ("winstar"), sequence: SystemStrings.str_idle0, frameIndex: 0);
 
 			ParticleSystem.MainModule main = ptcObject.ParticleSystem.main;
 			main.duration = 0.3f;
@@ -297,11 +297,11 @@ namespace ni.game.logic.actions
 				return;
 			}
 
-			UnitsManager.placeEntityAtDot (entity: newEntity, dot: myDot, root: entity, superposePivots: mySuperposePivots, xOffset: myXOffset, yOffset: myYOffset, zOffset: myZOffset);
+			UnitsManager.placeEntityAtDot (entity: newEntity, dotName: myDot, baseEntity: entity, superposePivots: mySuperposePivots, offsetX: myXOffset, offsetY: myYOffset, offsetZ: myZOffset);
 			
-			TransformComponent newNacData = newEntity.getComponent<TransformComponent> (TransformComponent.type);
+			TransformComponent newNacData = newEntity.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
 			if (newNacData != null) {
-				MeshAnimator newManimator = newNacData.getMeshAnimator ();
+				MeshAnimator newManimator = (MeshAnimator)newNacData.getBaseObject ();
 
 				// Re-aligns the upper parts against the grid layer depth after placement.
 				newManimator.updateUpPartsPosition (LevelObject.getLevelObject ().getGridLayer ().transform.position.z);
@@ -325,19 +325,19 @@ namespace ni.game.logic.actions
 		public Entity createNewEntity (bool bind)
 		{
 			Entity newEntity = GameContext.ObjectDescriptors.createAndBindEntity (myRole, bind);
-			TransformComponent transformComponent = newEntity.getComponent<TransformComponent> (TransformComponent.type);
-			transformComponent.rotateXY (myAngle);
-			transformComponent.rotateXZ (myXZAngle);
+			TransformComponent transformComponent = newEntity.GetComponent<TransformComponent> (TransformComponent.TypeIndex);
+			transformComponent.setZAngle (myAngle);
+			transformComponent.setXZAngle (myXZAngle);
 			transformComponent.setScale (myScaleX, myScaleY);
 
-			MeshAnimationState meshAnimatorComponent = newEntity.getComponent<MeshAnimationState> (MeshAnimationState.TypeIndex);
+			MeshAnimationState meshAnimatorComponent = newEntity.GetComponent<MeshAnimationState> (MeshAnimationState.TypeIndex);
 			MeshAnimator newAnimator = meshAnimatorComponent.meshAnimator;
 			if (!myVisible) {
 				newAnimator.setActive (false);
 			}
 			
 			if (!Str.isNullOrEmpty (mySequence)) {
-				newAnimator.setSequence (sequence: mySequence, loop: true);
+				newAnimator.setSequence (sequenceName: mySequence, forceSwitching: true);
 				if (myFPS != -1) {
 					newAnimator.setSequenceFPS (mySequence, fps: myFPS);
 				}
@@ -352,7 +352,7 @@ namespace ni.game.logic.actions
 
 			// Applied after scale and rotation; the produce branch also adds myZOffset to its
 			// target z.
-			transformComponent.positionZ += myZOffset;
+			transformComponent.z += myZOffset;
 
 			return newEntity;
 		}

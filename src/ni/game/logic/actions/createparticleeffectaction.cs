@@ -48,11 +48,11 @@ namespace ni.game.logic.actions
 			if (checkAllConditions (entity)) {
 				// Position is read for every name, though only "firework" uses it.
 				Vector3 position = DotRegistry.GetDotPosition (entity, myDotName);
-				PrefabObject myEffect = BaseObject.createObject<PrefabObject>(parent: null, active: true);
+				PrefabObject myEffect = BaseObject.createObject<PrefabObject>(type: null, callOnCreate: true);
 
 				switch (myName) {
 				case "firework":
-						myEffect.setFromResource (prefabPath: myPrefabPath);
+						myEffect.setFromResource (resPath: myPrefabPath);
 
 						GameContext.AddRootChild(myEffect);
 
@@ -71,7 +71,7 @@ namespace ni.game.logic.actions
 				// effect is destroyed, so it does not outlive it.
 				IListenerHolder listenerHolder = GameContext.Events.registerListener<DarkenEvent> (listener: delegate (DarkenEvent evt) {
 					if (myEffect != null) {
-						myEffect.setActive (active : !evt.isDarken);
+						myEffect.setActive (isActive : !evt.isDarken);
 					}
 				});
 				myEffect.addDestroyHandler (new HookHandler(()=>
@@ -84,7 +84,7 @@ namespace ni.game.logic.actions
 
 				// 0 means the effect is never destroyed by this action.
 				if (myLifeTime != 0) {
-					GameContext.PrimaryTicker.addTimer (myLifeTime, new JobCallback (() => {
+					GameContext.PrimaryTicker.Add (myLifeTime, new JobCallback (() => {
 						myEffect.destroy ();
 					}), "deletingPrefab", false, 0);
 				}

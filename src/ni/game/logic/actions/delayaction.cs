@@ -46,13 +46,13 @@ namespace ni.game.logic.actions
 				{
 					// Waits a random time in [time - delta, time + delta], e.g. time 1000 and
 					// delta 200 gives 800 to 1200.
-					GameContext.SecondaryTicker.addTimerWithRange (myTime - myDeltaTime, myTime + myDeltaTime, new JobCallback (() => {
+					GameContext.SecondaryTicker.AddRandomDelay (myTime - myDeltaTime, myTime + myDeltaTime, new JobCallback (() => {
 						complete ();
 					}), "delayAction");
 				}
 				else
 				{
-					GameContext.SecondaryTicker.addTimer (myTime, new JobCallback (() => {
+					GameContext.SecondaryTicker.Add (myTime, new JobCallback (() => {
 						complete ();
 					}), "delayAction", false, 0);
 				}

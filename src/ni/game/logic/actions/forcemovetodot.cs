@@ -60,21 +60,21 @@ namespace ni.game.logic.actions
 
 			if(checkAllConditions (entity))
 			{
-				WorkComponent workerBaseDataComponent = entity.getComponent<WorkComponent> (WorkComponent.type);
+				WorkComponent workerBaseDataComponent = entity.GetComponent<WorkComponent> (WorkComponent.TypeIndex);
 				if (workerBaseDataComponent != null) {
-					AddEntityToQueueEvent workRequest = workerBaseDataComponent.targetWorkRequest;
+					AddEntityToQueueEvent workRequest = workerBaseDataComponent.workRequest;
 					if (workRequest != null) {
 						Entity entityToWorkOn = workRequest.myEntity;
 
-						Vector3 entityPosition = entity.getComponent<TransformComponent>(TransformComponent.type).getPos();
+						Vector3 entityPosition = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getPosition();
 						Vector3 currentPosition = DotRegistry.GetDotPosition (entityToWorkOn, myTargetDot);
 
 						var tween = EffectFactory.MoveDataEffect (entity, entityPosition, currentPosition, true, myTravelTime, null);
 
 						if (tween != null) {
-							tween.play ();
+							tween.Reset ();
 							TweenManager.Add (tween);
-							entity.getComponent<TweenComponent>(TweenComponent.type).addTween(str_forceMoveTween, tween);
+							entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex).addTween(str_forceMoveTween, tween);
 						}
 					}
 				}

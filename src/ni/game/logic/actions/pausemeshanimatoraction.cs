@@ -50,7 +50,7 @@ namespace ni.game.logic.actions
 			if(checkAllConditions (entity))
 			{
 				// Throws if the entity lacks a StopHandlerComponent; no null check is made.
-				StopHandlerComponent timerUpdaterComponent = entity.getComponent<StopHandlerComponent> (StopHandlerComponent.TypeId);
+				StopHandlerComponent timerUpdaterComponent = entity.GetComponent<StopHandlerComponent> (StopHandlerComponent.TypeId);
 				timerUpdaterComponent.SetStopping (myIsPause);
 			}
 			complete();

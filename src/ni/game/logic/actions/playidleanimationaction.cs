@@ -47,20 +47,20 @@ namespace ni.game.logic.actions
 			}
 
 			if (checkAllConditions (entity)) {
-				MeshAnimationState mac = entity.getComponent<MeshAnimationState> (MeshAnimationState.TypeIndex);
+				MeshAnimationState mac = entity.GetComponent<MeshAnimationState> (MeshAnimationState.TypeIndex);
 				if (mac != null && mac.meshAnimator != null) {
 					// An empty oldSequence captures the animator's current sequence once; the
 					// field keeps it for later calls.
 					if (Str.isNullOrEmpty (myOldSequence)) {
 						myOldSequence = mac.meshAnimator.getCurrentSequenceName(false);
 					}
-					mac.meshAnimator.setSequence (mySequence, loop: false);
+					mac.meshAnimator.setSequence (mySequence, forceSwitching: false);
 					// With idleTime the sequence is cut after the timer, through the stop handler;
 					// otherwise it plays to its end.
 					if (idleTime > 0) {
 						
-						StopHandlerComponent deltaTimeUpdaterComponent = entity.getComponent<StopHandlerComponent> (StopHandlerComponent.TypeId);
-						GameContext.SecondaryTicker.addTimer (idleTime, new JobCallback (() => {
+						StopHandlerComponent deltaTimeUpdaterComponent = entity.GetComponent<StopHandlerComponent> (StopHandlerComponent.TypeId);
+						GameContext.SecondaryTicker.Add (idleTime, new JobCallback (() => {
 							deltaTimeUpdaterComponent.StopWithCallback (new Callback (() => {
 
 								mac.meshAnimator.setSequence (myOldSequence, false);

@@ -35,9 +35,9 @@ namespace ni.game.logic.actions
 		public string soundPath
 		{
 			get{
-				if (mySoundPathOptions.count () > 0) {
-					int index = NIMathUtils.randomNormal (0, mySoundPathOptions.count ());
-					return mySoundPathOptions.get (index);
+				if (mySoundPathOptions.GetCount() > 0) {
+					int index = NIMathUtils.randomNormal (0, mySoundPathOptions.GetCount());
+					return mySoundPathOptions.GetAt(index);
 				} else {
 					return mySoundPath;
 				}
@@ -69,7 +69,7 @@ namespace ni.game.logic.actions
 				for(int arrayIndex = 0; arrayIndex < randomOptions.size(); arrayIndex++)
 				{
 					var arrayElement = randomOptions.getItem(arrayIndex);
-					mySoundPathOptions.add (arrayElement.getString ("playSound", string.Empty));
+					mySoundPathOptions.Add(arrayElement.getString ("playSound", string.Empty));
 				}
 			}
 			mySoundDelayBetweenSounds = actionJson.getInt ("soundDelayBetween", 0);
@@ -90,8 +90,8 @@ namespace ni.game.logic.actions
 
 		public static void stopAudioSource(EntityBase entity, Str soundLabel)
 		{
-			WorkDataComponent component = entity.getComponent<WorkDataComponent> (WorkDataComponent.TypeId);
-			AudioSource oldSoundSource = component.data.get (soundLabel) as AudioSource;
+			WorkDataComponent component = entity.GetComponent<WorkDataComponent> (WorkDataComponent.TypeId);
+			AudioSource oldSoundSource = component.data.Get(soundLabel) as AudioSource;
 			if (oldSoundSource != null) {
 				GameContext.SceneRouter.stopSoundLoop (oldSoundSource);
 			}
@@ -104,8 +104,8 @@ namespace ni.game.logic.actions
 		public static void processAudioSource(EntityBase entity, string soundPath, int count , int delayBetweenSounds, Str soundLabel)
 		{
 			if (count <= 0) {
-				WorkDataComponent component = entity.getComponent<WorkDataComponent> (WorkDataComponent.TypeId);
-				AudioSource oldSoundSource = component.data.get (soundLabel) as AudioSource;
+				WorkDataComponent component = entity.GetComponent<WorkDataComponent> (WorkDataComponent.TypeId);
+				AudioSource oldSoundSource = component.data.Get(soundLabel) as AudioSource;
 				if (oldSoundSource != null) {
 					GameContext.SceneRouter.stopSoundLoop (oldSoundSource);
 				}
@@ -113,9 +113,9 @@ namespace ni.game.logic.actions
 				// removes any stale entry.
 				oldSoundSource = GameContext.SceneRouter.playSound (soundPath, true, -1);
 				if (oldSoundSource == null){
-					component.data.remove(soundLabel);
+					component.data.Remove(soundLabel);
 				} else {
-					component.data.put (soundLabel, oldSoundSource);
+					component.data.Put(soundLabel, oldSoundSource);
 				}
 			} else {
 				AudioSource soundSource = GameContext.SceneRouter.playSound (soundPath, false, 8);
@@ -130,14 +130,14 @@ namespace ni.game.logic.actions
 				{
 					// The interval is clip length plus gap; for example a 1.5 s clip with 200
 					// gives 1700, repeated count - 1 times.
-					var timeJob = GameContext.PrimaryTicker.addTimer ((int)(soundTime * 1000f + delayBetweenSounds), new JobCallback (() => {
+					var timeJob = GameContext.PrimaryTicker.Add ((int)(soundTime * 1000f + delayBetweenSounds), new JobCallback (() => {
 						GameContext.SceneRouter.playSound (soundPath, false, 8, false);
 					}), "soundRepeater", true, count - 1);
 
 					LevelObject lObject = LevelObject.getLevelObject();
 
 					// The repeat timer is deleted with the level so it cannot outlive it.
-					lObject.addDestroyHandler (new HookHandler(()=>{GameContext.PrimaryTicker.delete(timeJob);}), null);
+					lObject.addDestroyHandler (new HookHandler(()=>{GameContext.PrimaryTicker.Cancel(timeJob);}), null);
 				}
 			}
 		}

@@ -44,34 +44,34 @@ namespace ni.game.logic.actions
 			}
 
 			if (checkAllConditions (entityToWorkOn)) {
-				AddEntityToQueueEvent workRequest = new AddEntityToQueueEvent (feature: (ActorWorkFeature)feature, myEntityToWorkOn: entityToWorkOn);
+				AddEntityToQueueEvent workRequest = new AddEntityToQueueEvent (feature: (ActorWorkFeature)feature, entity: entityToWorkOn);
 				// If actions are unavailable or any actor role has no passable path, a
 				// CantDoActions event is fired instead of queuing.
 				if (!feature.canDoActions (null) || !isPathFree ((ActorWorkFeature)feature, entityToWorkOn)) 
 				{
-					GameContext.Events.fireEvent<CantDoActionsEvent> (arg: new CantDoActionsEvent (myWorkRequest: workRequest));
+					GameContext.Events.fireEvent<CantDoActionsEvent> (arg: new CantDoActionsEvent (addEvent: workRequest));
 					complete ();
 					return;
 				}
 
 
 				GameContext.Events.fireEvent<AddEntityToQueueEvent> (workRequest);
-				TransformComponent macData = entityToWorkOn.getComponent<TransformComponent>(TransformComponent.type);
-				BaseObject meshAnimator = macData.getMeshAnimator ();
+				TransformComponent macData = entityToWorkOn.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+				BaseObject meshAnimator = macData.getBaseObject ();
 				meshAnimator.addCollider (null);
 				// A right click cancels the work and fires type and name events, then clears the
 				// listener so it fires once.
 				meshAnimator.setRBClickListener (new Callback (() => {
 
-					GameContext.Events.fireEvent<CancelWorkOnItemEvent> (arg: new CancelWorkOnItemEvent (myItem: entityToWorkOn, myWorkRequest: workRequest));
-					SerializerHolder gridQueueForWorkComponent = entityToWorkOn.getComponent<SerializerHolder> (SerializerHolder.TypeIndex);
+					GameContext.Events.fireEvent<CancelWorkOnItemEvent> (arg: new CancelWorkOnItemEvent (entity: entityToWorkOn, workRequest: workRequest));
+					SerializerHolder gridQueueForWorkComponent = entityToWorkOn.GetComponent<SerializerHolder> (SerializerHolder.TypeIndex);
 					if (gridQueueForWorkComponent != null) {
 						Str gridObjectType = gridQueueForWorkComponent.serializer.getObjectType ();
 						if (!Str.isNullOrEmpty (gridObjectType)) {
 							GameContext.Events.fireEvent<ActionEvent>(arg: new ActionEvent("RbuttonClick:EntityWithType_" + gridObjectType));
 						}
 					}
-					EntityNameIndex gridObjectCompnent = entityToWorkOn.getComponent<EntityNameIndex> (EntityNameIndex.TypeIndex);
+					EntityNameIndex gridObjectCompnent = entityToWorkOn.GetComponent<EntityNameIndex> (EntityNameIndex.TypeIndex);
 					if (gridObjectCompnent != null) {
 						Str gridObjectName = gridObjectCompnent.Name;
 						if (!Str.isNullOrEmpty (gridObjectName)) {
@@ -97,9 +97,9 @@ namespace ni.game.logic.actions
 			for (int i = 0; i < actorRoles.Count; i++) {
 				WorkerBaseFeature worker = null;
 
-				List<Node<SpotNode>> vList = WorkerBaseFeature.findPathTo (workItem: entityToWorkOn, worker: out worker, actorRole: actorRoles [i]);
-				if (vList == null || !WorkerBaseFeature.isPathPassable (pathToTarget: vList)|| worker == null) {
-					WorkerBaseFeature.showImpassablePath (pathToTarget: vList, worker: worker);
+				List<Node<SpotNode>> vList = WorkerBaseFeature.findPathTo (itemToWorkOn: entityToWorkOn, workerBaseFeature: out worker, workerRole: actorRoles [i]);
+				if (vList == null || !WorkerBaseFeature.isPathPassable (path: vList)|| worker == null) {
+					WorkerBaseFeature.showImpassablePath (path: vList, workerBaseFeature: worker);
 					return false;
 				}
 			}

@@ -37,7 +37,7 @@ namespace ni.game.logic.actions
 				for(int i = 0; i < subActions.size(); i++)
 				{
 					var subActionJson = subActions.getItem(i);
-					myActions.add(ActionFabric.loadFromJson(subActionJson));
+					myActions.Add(ActionFabric.loadFromJson(subActionJson));
 				}
 			}
 		}
@@ -48,9 +48,9 @@ namespace ni.game.logic.actions
 			if(checkAllConditions (entity))
 			{
 				// An empty list has no valid index to pick, so at least one sub-action is needed.
-				int randomIndex = NIMathUtils.randomNormal(0, myActions.count());
+				int randomIndex = NIMathUtils.randomNormal(0, myActions.GetCount());
 				// The chosen action receives complete and is responsible for calling it.
-				myActions.get (randomIndex).process (feature:feature, entity:entity, complete:complete);
+				myActions.GetAt(randomIndex).process (feature:feature, entity:entity, complete:complete);
 			}
 			else
 			{

@@ -52,10 +52,10 @@ namespace ni.game.logic.actions
 				// the entity itself.
 				if(myActionTarget == SystemStrings.str_byVar )
 				{
-					WorkDataComponent component = entity.getComponent<WorkDataComponent> (WorkDataComponent.TypeId);
+					WorkDataComponent component = entity.GetComponent<WorkDataComponent> (WorkDataComponent.TypeId);
 
 					if(component != null ) {
-						targetEntity = component.data.get(myVar) as Entity;
+						targetEntity = component.data.Get(myVar) as Entity;
 					}
 				}
 				else 
@@ -65,7 +65,7 @@ namespace ni.game.logic.actions
 				// A missing target or tagger is skipped silently, and complete still runs.
 				if (targetEntity != null)
 				{
-					var labelComponent = targetEntity.getComponent<EntityTagger>(EntityTagger.TypeIndex);
+					var labelComponent = targetEntity.GetComponent<EntityTagger>(EntityTagger.TypeIndex);
 					if(labelComponent != null)
 					{
 						labelComponent.RemoveTag(targetEntity, myLabel);

@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
-using ni.controllers;
 using ni.events;
 using ni.game.gameresources.events;
 using ni.game.logic.actions;
 using ni.game.logic.workqueue;
-using ni.game.placement;
-using ni.game.view;
 using ni.serialization;
 using ni.utils.str;
 using ni.animation.mesh;
 using ni.utils;
 using ni.game.based;
-using ni.game.logic.cityplanner;
-using ni.game.gameresources.datamodel.city;
-using ni.game.gameresources.adapters;
 using ni.utils.calc;
 using ni.utils.math;
 using UnityEngine;
@@ -67,12 +61,12 @@ namespace ni.game.logic.features
         {
             get
             {
-                if (mySoundPathOptions.size() > 0)
+                if (mySoundPathOptions.GetCount() > 0)
                 {
                     // Index is drawn over the option count as the upper bound, so it is expected
                     // to stay within the list.
-                    int num = NIMathUtils.randomNormal(0, mySoundPathOptions.size());
-                    return mySoundPathOptions.get(num);
+                    int num = NIMathUtils.randomNormal(0, mySoundPathOptions.GetCount());
+                    return mySoundPathOptions.GetAt(num);
                 }
                 return mySoundPath;
             }
@@ -135,7 +129,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < actionsBefore.size(); i++)
                 {
                     JsonSerializer child = actionsBefore.getItem(i);
-                    myActionsBeforeWorkTarget.add(ActionFabric.loadFromJson(child));
+                    myActionsBeforeWorkTarget.Add(ActionFabric.loadFromJson(child));
                 }
             }
 
@@ -145,7 +139,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < actionsBefore.size(); i++)
                 {
                     JsonSerializer child = actionsBefore.getItem(i);
-                    myCannotQueueActions.add(ActionFabric.loadFromJson(child));
+                    myCannotQueueActions.Add(ActionFabric.loadFromJson(child));
                 }
             }
 
@@ -174,7 +168,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < soundPathOptions.size(); i++)
                 {
                     JsonSerializer child = soundPathOptions.getItem(i);
-                    mySoundPathOptions.add(child.getString("playSound"));
+                    mySoundPathOptions.Add(child.getString("playSound"));
                 }
             }
 
@@ -218,11 +212,11 @@ namespace ni.game.logic.features
 
         public ActionBase getActionBeforeWorkTargetByType(Str actionType)
         {
-            for (int i = 0; i < myActionsBeforeWorkTarget.size(); i++)
+            for (int i = 0; i < myActionsBeforeWorkTarget.GetCount(); i++)
             {
-                if (myActionsBeforeWorkTarget.get(i).getType() == actionType)
+                if (myActionsBeforeWorkTarget.GetAt(i).getType() == actionType)
                 {
-                    return myActionsBeforeWorkTarget.get(i);
+                    return myActionsBeforeWorkTarget.GetAt(i);
                 }
             }
 
@@ -238,7 +232,7 @@ namespace ni.game.logic.features
         {
             base.bind(entity);
 
-            FeatureCallbacks activeContainerComponent = entity.get<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks activeContainerComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             // Reads the returnedToBase feature from the entity's descriptor, which may differ from
             // myReturnedToBaseFeature on this instance.
             FeatureBase returnledToBaseFeature = activeContainerComponent.descriptor.getFeature(SystemStrings.str_returnedToBase);
@@ -250,7 +244,7 @@ namespace ni.game.logic.features
                 if (action.hasCustomVariable())
                     action.setCustomVariables(LevelObject.getLevelObject());
             }
-            MeshAnimator entityMeshAnimator = entity.get<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
+            MeshAnimator entityMeshAnimator = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
             Str entityMeshName = entityMeshAnimator.getName();
 
             // The highlight sequence runs only for selector meshes; other entities get no listener
@@ -270,7 +264,7 @@ namespace ni.game.logic.features
                         {
                             if (WorkerBaseFeature.isAllRequiredPathsPassable(entity, this))
                             {
-                                job = GameContext.SecondaryTicker.schedule(250, () =>
+                                job = GameContext.SecondaryTicker.Add(250, () =>
                                 {
                                     updateHighlight(entity, entityMeshAnimator, SystemStrings.str_idle0, SystemStrings.str_idle2);
                                 },
@@ -287,7 +281,7 @@ namespace ni.game.logic.features
                 }
                 else
                 {
-                    job = GameContext.SecondaryTicker.schedule(250, () =>
+                    job = GameContext.SecondaryTicker.Add(250, () =>
                     {
                         updateHighlight(entity, entityMeshAnimator, SystemStrings.str_idle0, SystemStrings.str_idle2);
                     },
@@ -302,7 +296,7 @@ namespace ni.game.logic.features
                     {
                         selectorUpdateListener.unlisten();
                     }
-                    GameContext.SecondaryTicker.cancel(job);
+                    GameContext.SecondaryTicker.Cancel(job);
                 });
             }
         }
@@ -461,7 +455,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < actionacStart.size(); i++)
                 {
                     JsonSerializer tag = actionacStart.getItem(i);
-                    data.myActionsBeforeWorkWorker.add(ActionFabric.loadFromJson(tag));
+                    data.myActionsBeforeWorkWorker.Add(ActionFabric.loadFromJson(tag));
                 }
             }
 

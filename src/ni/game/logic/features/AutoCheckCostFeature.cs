@@ -1,18 +1,9 @@
 using ni.game.based;
-using ni.game.controls.level;
-using ni.game.cutscenes;
 using ni.game.logic.actions;
-using ni.game.logic.dailyeventcontrol;
-using ni.game.logic.episode;
-using ni.game.logic.scenesloader;
-using ni.game.logic.tutorials;
-using ni.game.logic.uml;
-using ni.game.necs;
 using ni.utils.calc;
 using ni.serialization;
 using System;
 using System.Collections.Generic;
-using ni.game.logic.zoom;
 using ni.utils.str;
 using ni.utils;
 using App.Editor.Events;
@@ -45,17 +36,17 @@ namespace ni.game.logic.features
         {
             base.bind(entity);
 
-            WorkDataComponent containerComponent = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent containerComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
             // Rebinding replaces any listener already stored on the entity so variable listeners
             // are not added twice.
-            Listener listener = containerComponent.data.get(str_AutoCheckCostFeatureData) as Listener;
+            Listener listener = containerComponent.data.Get(str_AutoCheckCostFeatureData) as Listener;
             if (listener != null)
             {
                 listener.unbind();
             }
 
-            containerComponent.data.put(str_AutoCheckCostFeatureData, new Listener(this, entity));
+            containerComponent.data.Put(str_AutoCheckCostFeatureData, new Listener(this, entity));
         }
 
         public override void unbind(Entity entity)
@@ -66,12 +57,12 @@ namespace ni.game.logic.features
 
         private static void unlisten(Entity entity)
         {
-            WorkDataComponent containerComponent = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
-            Listener listener = containerComponent.data.get(str_AutoCheckCostFeatureData) as Listener;
+            WorkDataComponent containerComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            Listener listener = containerComponent.data.Get(str_AutoCheckCostFeatureData) as Listener;
             if (listener != null)
             {
                 listener.unbind();
-                containerComponent.data.remove(str_AutoCheckCostFeatureData);
+                containerComponent.data.Remove(str_AutoCheckCostFeatureData);
             }
         }
 
@@ -92,7 +83,7 @@ namespace ni.game.logic.features
                     CalcVarBase calcVar = cost[i];
                     // The stored id is what the matching unbinder passes to remove the listener.
                     ulong aVariantId = GameContext.GameLogic.getVariable(calcVar.getName()).addValueListener(listener);
-                    myUnbinders.Add(() => calcVar.removeValueListener(aVariantId));
+                    myUnbinders.Add(() => GameContext.GameLogic.getVariable(calcVar.getName()).removeValueListener(aVariantId));
                 }
 
                 // Checked once at construction so a condition that is already met fires at bind

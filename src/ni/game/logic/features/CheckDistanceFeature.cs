@@ -48,7 +48,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < arr.size(); i++)
                 {
                     JsonSerializer child = arr.getItem(i);
-                    myActionsMore.add(ActionFabric.loadFromJson(child));
+                    myActionsMore.Add(ActionFabric.loadFromJson(child));
                 }
             }
 
@@ -58,7 +58,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < arr.size(); i++)
                 {
                     JsonSerializer child = arr.getItem(i);
-                    myActionsLess.add(ActionFabric.loadFromJson(child));
+                    myActionsLess.Add(ActionFabric.loadFromJson(child));
                 }
             }
         }
@@ -68,7 +68,7 @@ namespace ni.game.logic.features
             // One flag per bound entity, shared across every target, so crossings are tracked for
             // the whole group, not per target.
             bool bMore = true;
-            TransformComponent tdcFrom = from.get<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent tdcFrom = from.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
             return elapsed => {
                 var toEntitys = GameContext.ObjectDescriptors.getEntitiesWithRole(myToRole);
@@ -81,7 +81,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < toEntitys.Count; i++)
                 {
                     var To = toEntitys[i];
-                    var tdcTo = To.get<TransformComponent>(TransformComponent.TypeIndex);
+                    var tdcTo = To.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
                     if (tdcTo != null)
                     {
@@ -134,31 +134,31 @@ namespace ni.game.logic.features
         {
             base.bind(entity);
 
-            WorkDataComponent container = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent container = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
             // The callback is stored under the configured label, so two features on one entity
             // with the same label replace each other.
-            ElapsedCallback listener = container.data.get(myLabel) as ElapsedCallback;
+            ElapsedCallback listener = container.data.Get(myLabel) as ElapsedCallback;
             if (listener != null)
             {
-                GameContext.SecondaryTicker.remove(listener);
+                GameContext.SecondaryTicker.RemoveListener(listener);
             }
             
             listener = createLambda(entity);
-            container.data.put(myLabel, listener);
+            container.data.Put(myLabel, listener);
             
             // The distance check runs on every tick of the secondary ticker until unbind.
-            GameContext.SecondaryTicker.add(listener);
+            GameContext.SecondaryTicker.AddListener(listener);
         }
 
         public override void unbind(Entity entity)
         {
             base.unbind(entity);
 
-            WorkDataComponent container = entity.get<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent container = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
-            GameContext.SecondaryTicker.remove(container.data.get(myLabel) as ElapsedCallback);
-            container.data.remove(myLabel);
+            GameContext.SecondaryTicker.RemoveListener(container.data.Get(myLabel) as ElapsedCallback);
+            container.data.Remove(myLabel);
         }
     }
 }

@@ -11,7 +11,6 @@ using ni.game.spots;
 using ni.algo.graph;
 using ni.events;
 using ni.utils;
-using ni.utils.list;
 using ni.utils.math;
 using ni.serialization;
 using ni.utils.calc;
@@ -142,7 +141,7 @@ namespace ni.game.logic.features
                 for (int i = 0; i < arrayActions.size(); ++i)
                 {
                     JsonSerializer actionJson = arrayActions.getItem(i);
-                    myActions.add(ActionFabric.loadFromJson(actionJson));
+                    myActions.Add(ActionFabric.loadFromJson(actionJson));
                 }
             }
 
@@ -301,11 +300,11 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         public ActionBase getActionByType(Str actionType)
         {
-            for (int index = 0; index < myActions.size(); ++index)
+            for (int index = 0; index < myActions.GetCount(); ++index)
             {
-                if (myActions.get(index).getType() == actionType)
+                if (myActions.GetAt(index).getType() == actionType)
                 {
-                    return myActions.get(index);
+                    return myActions.GetAt(index);
                 }
             }
             return null;
@@ -315,11 +314,11 @@ namespace ni.game.logic.features
         public List<ActionBase> getActionsByType(Str actionType)
         {
             List<ActionBase> allActions = new List<ActionBase>();
-            for (int index = 0; index < myActions.size(); ++index)
+            for (int index = 0; index < myActions.GetCount(); ++index)
             {
-                if (myActions.get(index).getType() == actionType)
+                if (myActions.GetAt(index).getType() == actionType)
                 {
-                    allActions.Add(myActions.get(index));
+                    allActions.Add(myActions.GetAt(index));
                 }
             }
             return allActions;
@@ -373,10 +372,10 @@ namespace ni.game.logic.features
         //--------------------------------------------------------------------
         bool isHighlightActive(Entity entity)
         {
-            WorkDataComponent blackBoardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent blackBoardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
             // Highlighted when resources suffice or the entity has already been accepted for work.
             if ( canDoActions() == true ||
-                 blackBoardComponent.data.get(SystemStrings.str_acceptedForWork) != null)
+                 blackBoardComponent.data.Get(SystemStrings.str_acceptedForWork) != null)
             {
                 return true;
             }
@@ -460,13 +459,13 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         public bool hasActions()
         {
-            return !(myActions.isEmpty());
+            return !(myActions.IsEmpty());
         }
 
         //---------------------------------------------------------------------
         public virtual void bind( Entity entity )
         {
-            FeatureCallbacks gameObjectDescriptorComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks gameObjectDescriptorComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
 
             // Cost from a level variable is re-read on each bind, so it follows the current level.
             if (myCostVarName != Str.Empty)
@@ -479,7 +478,7 @@ namespace ni.game.logic.features
                 setupIndicator(entity, gameObjectDescriptorComponent);
             }
 
-            WorkDataComponent blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
             // Every Condition created below joins one shared ConditionBlock, so each trigger fires
             // only when all other conditions in the block also pass.
@@ -496,7 +495,7 @@ namespace ni.game.logic.features
                     if (conditionType == SystemStrings.str_blackboard)
                     {
                         Str varName = condition.getStr("var");
-                        string blackBoardVar = blackboardComponent.data.get(varName) as string;
+                        string blackBoardVar = blackboardComponent.data.Get(varName) as string;
                         if ( condition.getString("op") == "!=" )
                         {
                             bool stopCondition = blackBoardVar == condition.getString("value");
@@ -565,13 +564,13 @@ namespace ni.game.logic.features
 
                         gameObjectDescriptorComponent.AddCallback(this, () =>
                         {
-                            blackboardComponent.data.put(myUnbindKey, SystemStrings.str_unbinded);
+                            blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                             checkPathListenerHolder.unlisten();
                         });
                     }
                     else if( conditionType == SystemStrings.str_click )
                     {
-                        MeshAnimationState gameObject = entity.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                        MeshAnimationState gameObject = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                         MeshAnimator animator = gameObject.meshAnimator;
                         animator.addCollider();
                         // With no delegate the condition is true only during its own
@@ -596,19 +595,19 @@ namespace ni.game.logic.features
 
                         gameObjectDescriptorComponent.AddCallback( this, () =>
                         {
-                            blackboardComponent.data.put(myUnbindKey, SystemStrings.str_unbinded);
+                            blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                             animator.removeCollider();
                             animator.removeLBClickListener(leftButtonClickListenerHolder);
                             animator.setRBClickListener(null);
 
-                            ClickComponent clickableComponent = entity.getComponent<ClickComponent>(ClickComponent.TypeIndex);
-                            clickableComponent.isDirty = true;
+                            ClickComponent clickableComponent = entity.GetComponent<ClickComponent>(ClickComponent.TypeIndex);
+                            clickableComponent.runAtUpdatersList = true;
                         });
                     }
                     else if( conditionType == SystemStrings.str_hoverEnter ||
                              conditionType == SystemStrings.str_hoverEnterOnce )
                     {
-                        MeshAnimationState gameObject = entity.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                        MeshAnimationState gameObject = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                         BaseObject animator = gameObject.meshAnimator;
                         animator.addCollider();
                         Condition cond = new Condition(conditionBlock, null);
@@ -619,7 +618,7 @@ namespace ni.game.logic.features
                             GameContext.Events.fireEvent( new ActionEvent("hoverEnterCondition:" + animator.getName()) );
 
                             // Actions run on a ticker job instead of inside the hover callback.
-                            GameContext.PrimaryTicker.createJob(0, () =>
+                            GameContext.PrimaryTicker.Add(0, () =>
                             {
                                 if (cond.checkAllConditions() == true )
                                 {
@@ -638,20 +637,20 @@ namespace ni.game.logic.features
 
                         gameObjectDescriptorComponent.AddCallback(this, () =>
                         {
-                            blackboardComponent.data.put(myUnbindKey, SystemStrings.str_unbinded);
+                            blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                             animator.removeOnHoverEnterDelegate(hoverDelegate);
                         });
                     }
                     else if (conditionType == SystemStrings.str_hoverLeave)
                     {
-                        MeshAnimationState gameObject = entity.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                        MeshAnimationState gameObject = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                         BaseObject animator = gameObject.meshAnimator;
                         animator.addCollider();
                         Condition cond = new Condition(conditionBlock, null);
                         cond.type = conditionType;
                         Callback hoverDelegate = new Callback(() =>
                         {
-                            GameContext.PrimaryTicker.createJob(0, () =>
+                            GameContext.PrimaryTicker.Add(0, () =>
                             {
                                 if (cond.checkAllConditions() == true)
                                 {
@@ -663,7 +662,7 @@ namespace ni.game.logic.features
 
                         gameObjectDescriptorComponent.AddCallback(this, () =>
                         {
-                            blackboardComponent.data.put(myUnbindKey, SystemStrings.str_unbinded);
+                            blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                             animator.removeOnHoverLeaveDelegate(hoverDelegate);
                         });
                     }
@@ -704,7 +703,7 @@ namespace ni.game.logic.features
                                     for (int actionsIdx = 0; actionsIdx < arrayActions.size(); ++actionsIdx)
                                     {
                                         JsonSerializer actionJson = arrayActions.getItem(actionsIdx);
-                                        checkpointActions.add(ActionFabric.loadFromJson(actionJson));
+                                        checkpointActions.Add(ActionFabric.loadFromJson(actionJson));
                                     }
                                 }
 
@@ -730,7 +729,7 @@ namespace ni.game.logic.features
 
                         gameObjectDescriptorComponent.AddCallback(this, () =>
                         {
-                            blackboardComponent.data.put(myUnbindKey, SystemStrings.str_unbinded);
+                            blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                             cancelTimerTween(entity);
                         });
                     }
@@ -745,7 +744,7 @@ namespace ni.game.logic.features
 
             // Clears any marker left by a previous unbind, so a rebound feature is not seen as
             // unbound.
-            blackboardComponent.data.remove(myUnbindKey);
+            blackboardComponent.data.Remove(myUnbindKey);
         }
 
         //---------------------------------------------------------------------
@@ -754,7 +753,7 @@ namespace ni.game.logic.features
             MeshAnimator indicator = (MeshAnimator)(AnimatorRegistry.createFromResource(myIndicator));
             indicator.setSequence(SystemStrings.str_idle0);
 
-            TransformComponent transformListenersComponent = entity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent transformListenersComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             BaseObject gameObject = transformListenersComponent.getBaseObject();
             gameObject.addReferencePart(SystemStrings.str_indicator, indicator);
             Job job = null;
@@ -772,7 +771,7 @@ namespace ni.game.logic.features
                         if (checkPath(entity) == true)
                         {
                             // Polls every 250 ticks and keeps repeating.
-                            job = GameContext.SecondaryTicker.createJob(250, () =>
+                            job = GameContext.SecondaryTicker.Add(250, () =>
                             {
                                 updateHighlight(entity, indicator, SystemStrings.str_idle1, SystemStrings.str_idle0);
                             },
@@ -787,7 +786,7 @@ namespace ni.game.logic.features
             }
             else
             {
-                job = GameContext.SecondaryTicker.createJob(250, () =>
+                job = GameContext.SecondaryTicker.Add(250, () =>
                 {
                     updateHighlight(entity, indicator, SystemStrings.str_idle1, SystemStrings.str_idle0);
                 },
@@ -800,11 +799,11 @@ namespace ni.game.logic.features
                 {
                     indicatorListenerHolder.unlisten();
                 }
-                GameContext.SecondaryTicker.removeJob(job);
+                GameContext.SecondaryTicker.Cancel(job);
                 gameObject.removeReferencePart(SystemStrings.str_indicator);
                 // The indicator is destroyed on a later job, after the callback returns; the
                 // liveness check covers it having been destroyed before that.
-                GameContext.SecondaryTicker.createJob(0, () =>
+                GameContext.SecondaryTicker.Add(0, () =>
                 {
                     if (indicator.isAlive())
                     {
@@ -841,9 +840,9 @@ namespace ni.game.logic.features
         private void setupTimerProgressBar( Entity entity,
                                             Str timerCondition )
         {
-            TransformComponent transformListenersComponent = entity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
-            FeatureCallbacks gameObjectDescriptorComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
-            WorkDataComponent blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            TransformComponent transformListenersComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            FeatureCallbacks gameObjectDescriptorComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 
             // Any other value, including empty, creates no progress bar; updates then find nothing
             // under the key.
@@ -862,7 +861,7 @@ namespace ni.game.logic.features
 
                 Callback hoverEnterDelegate = new Callback(() =>
                 {
-                    GameContext.PrimaryTicker.createJob(0, () =>
+                    GameContext.PrimaryTicker.Add(0, () =>
                     {
                         EntityUtils.destroyTweenFromTweenComponent(control.getEntity(), SystemStrings.str_tweenHideProgressBar);
 
@@ -874,7 +873,7 @@ namespace ni.game.logic.features
 
                 Callback hoverLeaveDelegate = new Callback(() =>
                 {
-                    GameContext.PrimaryTicker.createJob(0, () =>
+                    GameContext.PrimaryTicker.Add(0, () =>
                     {
                         EntityUtils.destroyTweenFromTweenComponent(control.getEntity(), SystemStrings.str_tweenShowProgressBar);
 
@@ -888,7 +887,7 @@ namespace ni.game.logic.features
                 {
                     EntityUtils.destroyTweenFromTweenComponent(control.getEntity(), SystemStrings.str_tweenHideProgressBar);
                     EntityUtils.destroyTweenFromTweenComponent(control.getEntity(), SystemStrings.str_tweenShowProgressBar);
-                    blackboardComponent.data.put(myUnbindKey, SystemStrings.str_unbinded);
+                    blackboardComponent.data.Put(myUnbindKey, SystemStrings.str_unbinded);
                     gameObject.removeOnHoverEnterDelegate(hoverEnterDelegate);
                     gameObject.removeOnHoverLeaveDelegate(hoverLeaveDelegate);
                 });
@@ -904,7 +903,7 @@ namespace ni.game.logic.features
 
             if (showProgressBarTween == null)
             {
-                showProgressBarTween = new FloatTween(0.3f, progressBar.getAlpha(), 1.0f, EaseCurves2.Linear,
+                showProgressBarTween = new FloatTween(0.3f, progressBar.getAlpha(), 1.0f, EaseCurves3.Calculate,
                                           delegate (object value)
                                           {
                                               progressBar.setAlpha((float)value);
@@ -916,7 +915,7 @@ namespace ni.game.logic.features
             // Removed before restart so adding it again to TweenManager does not register it
             // twice.
             TweenManager.Remove(showProgressBarTween);
-            showProgressBarTween.start();
+            showProgressBarTween.Reset();
             return showProgressBarTween;
         }
 
@@ -937,7 +936,7 @@ namespace ni.game.logic.features
             }
 
             TweenManager.Remove(hideProgressBarTween);
-            hideProgressBarTween.start();
+            hideProgressBarTween.Reset();
             return hideProgressBarTween;
         }
 
@@ -945,14 +944,14 @@ namespace ni.game.logic.features
         static void removeProgressBar(          WorkDataComponent blackboardComponent, 
                                        Str            strWorkProgressBar )
         {
-            ProgressBarControl progressBarControl = blackboardComponent.data.get(strWorkProgressBar) as ProgressBarControl;
+            ProgressBarControl progressBarControl = blackboardComponent.data.Get(strWorkProgressBar) as ProgressBarControl;
             if (progressBarControl != null)
             {
                 progressBarControl.setActive(false);
                 // The control goes back to the pool and its blackboard entry is removed, so later
                 // updates are no-ops.
                 ProgressBarControl.pushToPool(progressBarControl);
-                blackboardComponent.data.remove(strWorkProgressBar);
+                blackboardComponent.data.Remove(strWorkProgressBar);
             }
         }
 
@@ -961,7 +960,7 @@ namespace ni.game.logic.features
                                        float          currentWorkPercentage,
                                        Str            strWorkProgressBar)
         {
-            ProgressBarControl progressBarControl = blackboardComponent.data.get(strWorkProgressBar) as ProgressBarControl;
+            ProgressBarControl progressBarControl = blackboardComponent.data.Get(strWorkProgressBar) as ProgressBarControl;
             if (progressBarControl != null)
             {
                 progressBarControl.setValue(currentWorkPercentage, animationRequired: false);
@@ -975,11 +974,11 @@ namespace ni.game.logic.features
         {
             ProgressBarControl progressBarControl = ProgressBarControl.getFromPool("UnitWorkProgressBarControl");
             progressBarControl.setActive(true);
-            blackboardComponent.data.put( strWorkProgressBar, progressBarControl );
-            TransformComponent transform = entity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            blackboardComponent.data.Put( strWorkProgressBar, progressBarControl );
+            TransformComponent transform = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             // Positioned slightly above the entity at a fixed depth of 650.
-            progressBarControl.transform.position = new Vector3(transform.x.roundXdigits(2),
-                                                                                             transform.y.roundXdigits(2) + 0.08f,
+            progressBarControl.transform.position = new Vector3(NIMathUtils.roundXdigits(transform.x, 2),
+                                                                                             NIMathUtils.roundXdigits(transform.y, 2) + 0.08f,
                                                                                              650.0f);
 
             return progressBarControl;
@@ -994,7 +993,7 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         public bool hasTimerTween( Entity entity )
         {
-            WorkDataComponent blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
             return !(getTimerTweenForFeature(blackboardComponent, myId) == null);
         }
 
@@ -1005,7 +1004,7 @@ namespace ni.game.logic.features
                                               SortedDictionary<float, Callback> timerCheckpoints,
                                               Callback     tweenCompletedDelegate )
         {
-            WorkDataComponent blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
             TimerTween timerTween = new TimerTween(
                                 time, 
                                 /*externalDelegate = */ (float value) =>
@@ -1027,7 +1026,7 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         public void cancelTimerTween( Entity entity )
         {
-            WorkDataComponent blackboardComponent = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
             TimerTween timerTween = getTimerTweenForFeature(blackboardComponent, myId);
             if ( timerTween != null )
             {
@@ -1039,7 +1038,7 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         public virtual void unbind(Entity entity)
         {
-            FeatureCallbacks gameObjectDescriptorComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks gameObjectDescriptorComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             // Runs every callback bind() registered for this feature, which is what releases
             // listeners, timers and indicators.
             gameObjectDescriptorComponent.InvokeFeature(this);
@@ -1048,14 +1047,14 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         void addTimer(WorkDataComponent blackboardComponent, int id, TimerTween job)
         {
-            LookupMap<int, TimerTween> timersJob = blackboardComponent.data.get(str_feature_timerTween) as LookupMap<int, TimerTween>;
+            LookupMap<int, TimerTween> timersJob = blackboardComponent.data.Get(str_feature_timerTween) as LookupMap<int, TimerTween>;
             if ( timersJob == null)
             {
                 timersJob = new LookupMap<int, TimerTween>();
-                blackboardComponent.data.put(str_feature_timerTween, timersJob);
+                blackboardComponent.data.Put(str_feature_timerTween, timersJob);
             }
 
-            timersJob.put(id, job);
+            timersJob.Put(id, job);
         }
 
         //---------------------------------------------------------------------
@@ -1064,14 +1063,14 @@ namespace ni.game.logic.features
 
             removeProgressBar(blackboardComponent, strWorkProgressBar);
 
-            LookupMap<int, TimerTween> timersJobDictionary = blackboardComponent.data.get(str_feature_timerTween) as LookupMap<int, TimerTween>;
+            LookupMap<int, TimerTween> timersJobDictionary = blackboardComponent.data.Get(str_feature_timerTween) as LookupMap<int, TimerTween>;
             if ( timersJobDictionary != null)
             {
-                timersJobDictionary.remove(id);
+                timersJobDictionary.Remove(id);
                 // The map is dropped once empty so a missing map means no timers on the entity.
                 if (timersJobDictionary.Count == 0)
                 {
-                    blackboardComponent.data.remove(str_feature_timerTween);
+                    blackboardComponent.data.Remove(str_feature_timerTween);
                 }
             }
         }
@@ -1079,10 +1078,10 @@ namespace ni.game.logic.features
         //---------------------------------------------------------------------
         public static TimerTween getTimerTweenForFeature(WorkDataComponent blackboardComponent, int id)
         {
-            LookupMap<int, TimerTween> timersJob = blackboardComponent.data.get(str_feature_timerTween) as LookupMap<int, TimerTween>;
+            LookupMap<int, TimerTween> timersJob = blackboardComponent.data.Get(str_feature_timerTween) as LookupMap<int, TimerTween>;
             if (timersJob != null)
             {
-                return timersJob.get(id) as TimerTween;
+                return timersJob.Get(id) as TimerTween;
             }
             return null;
         }

@@ -13,15 +13,15 @@ public static class FeatureFabric
 	static FeatureFabric()
 	{
 		myFeaturesMap = new LookupMap<Str, FeatureFabricDelegate>();
-		myFeaturesMap.A(SystemStrings.str_actorWork, () => new ActorWorkFeature());
-		myFeaturesMap.A(SystemStrings.str_buyObject, () => new BuyObjectFeature());
-		myFeaturesMap.A(Str.create("workerBase"), () => new ni.game.logic.workqueue.WorkerBaseFeature());
-		myFeaturesMap.A(Str.create("idleAnimation"), () => new IdleAnimationFeature());
-		myFeaturesMap.A(Str.create("autoCheckCost"), () => new AutoCheckCostFeature());
-		myFeaturesMap.A(Str.create("onTriggerEvent"), () => new OnTriggerEventFeature());
-		myFeaturesMap.A(Str.create("checkDistance"), () => new CheckDistanceFeature());
-		myFeaturesMap.A(Str.create("patrol"), () => new PatrolFeature());
-		myFeaturesMap.A(SystemStrings.str_featuresMenu, () => new FeaturesMenuFeature());
+		myFeaturesMap.Put(SystemStrings.str_actorWork, () => new ActorWorkFeature());
+		myFeaturesMap.Put(SystemStrings.str_buyObject, () => new BuyObjectFeature());
+		myFeaturesMap.Put(Str.create("workerBase"), () => new ni.game.logic.workqueue.WorkerBaseFeature());
+		myFeaturesMap.Put(Str.create("idleAnimation"), () => new IdleAnimationFeature());
+		myFeaturesMap.Put(Str.create("autoCheckCost"), () => new AutoCheckCostFeature());
+		myFeaturesMap.Put(Str.create("onTriggerEvent"), () => new OnTriggerEventFeature());
+		myFeaturesMap.Put(Str.create("checkDistance"), () => new CheckDistanceFeature());
+		myFeaturesMap.Put(Str.create("patrol"), () => new PatrolFeature());
+		myFeaturesMap.Put(SystemStrings.str_featuresMenu, () => new FeaturesMenuFeature());
 	}
 
 	/// <summary>
@@ -30,7 +30,7 @@ public static class FeatureFabric
 	/// </summary>
 	public static void registerFeatureFabric(Str name, FeatureFabricDelegate fabricMethod)
 	{
-		myFeaturesMap.A(name, fabricMethod);
+		myFeaturesMap.Put(name, fabricMethod);
 	}
 
 	/// <summary>
@@ -40,7 +40,7 @@ public static class FeatureFabric
 	public static FeatureBase loadFromJson(JsonSerializer featureJson)
 	{
 		var str = featureJson.getStr("name");
-		var featureFabricDelegate = myFeaturesMap.B(str);
+		var featureFabricDelegate = myFeaturesMap.Get(str);
 		FeatureBase featureBase;
 		// Whichever type is chosen, the same JSON object is passed to its loadFromJson afterwards.
 		featureBase = ((featureFabricDelegate == null) ? new FeatureBase() : featureFabricDelegate());

@@ -31,9 +31,9 @@ public class FeaturesMenuFeature : FeatureBase
 	public List<FeatureBase> getValidFeatures()
 	{
 		var list = new List<FeatureBase>();
-		for (var i = 0; i < myFeaturesInMenu.A(); i++)
+		for (var i = 0; i < myFeaturesInMenu.GetCount(); i++)
 		{
-			var featureBase = myFeaturesInMenu.b(i);
+			var featureBase = myFeaturesInMenu.GetAt(i);
 			if (featureBase.getMinLevel() <= LevelObject.getLevelObject().getLevelNum() && featureBase.checkSwitchVar())
 			{
 				list.Add(featureBase);
@@ -55,7 +55,7 @@ public class FeaturesMenuFeature : FeatureBase
 			for (var i = 0; i < array.size(); i++)
 			{
 				var item = array.getItem(i);
-				myFeaturesInMenu.b(FeatureFabric.loadFromJson(item));
+				myFeaturesInMenu.Add(FeatureFabric.loadFromJson(item));
 			}
 		}
 	}
@@ -66,8 +66,8 @@ public class FeaturesMenuFeature : FeatureBase
 	/// </summary>
 	public override void doActions(Entity entity, Callback completed = null)
 	{
-		var blackboardComponent = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-		if (blackboardComponent.data.B(SystemStrings.str_acceptedForWork) == null && !blackboardComponent.data.a(SystemStrings.str_clickActionsDisabled))
+		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+		if (blackboardComponent.data.Get(SystemStrings.str_acceptedForWork) == null && !blackboardComponent.data.ContainsKey(SystemStrings.str_clickActionsDisabled))
 		{
 			GameContext.Events.fireEvent(new FeaturesMenuEvent(this, entity, isShow: true));
 		}

@@ -57,7 +57,7 @@ public class IdleAnimationFeature : FeatureBase
 				animation.idleTime = item.getInt("idleTime");
 				animation.rMin = item.getInt("randMin");
 				animation.rMax = item.getInt("randMax");
-				myAnimations.b(animation);
+				myAnimations.Add(animation);
 			}
 		}
 	}
@@ -68,13 +68,13 @@ public class IdleAnimationFeature : FeatureBase
 	/// </summary>
 	private void queue(Entity entity, MeshAnimationState mac, Animation animation, WorkDataComponent bbc)
 	{
-		Job job = GameContext.SecondaryTicker.A(animation.rMin, animation.rMax, delegate
+		Job job = GameContext.SecondaryTicker.AddRandomDelay(animation.rMin, animation.rMax, delegate
 		{
 			// An idle animation only plays while the base animation is running and the worker is
 			// parked, so it never interrupts other sequences.
-			if (mac.meshAnimator.getCurrentSequenceName() == myBaseAnimation && entity.a<WorkDataComponent>(WorkDataComponent.TypeId).data.B(SystemStrings.str_worker_parked) != null)
+			if (mac.meshAnimator.getCurrentSequenceName() == myBaseAnimation && entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId).data.Get(SystemStrings.str_worker_parked) != null)
 			{
-				var deltaTimeUpdaterComponent = entity.a<StopHandlerComponent>(StopHandlerComponent.TypeId);
+				var deltaTimeUpdaterComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 				deltaTimeUpdaterComponent.StopWithCallback(delegate
 				{
 					mac.meshAnimator.setSequence(animation.name);
@@ -84,7 +84,7 @@ public class IdleAnimationFeature : FeatureBase
 				// resumes when the idle sequence finishes.
 				if (animation.idleTime > 0)
 				{
-					var cancelJob = GameContext.SecondaryTicker.A(animation.idleTime, delegate
+					var cancelJob = GameContext.SecondaryTicker.Add(animation.idleTime, delegate
 					{
 						if (mac.meshAnimator.getCurrentSequenceName() == animation.name)
 						{
@@ -94,8 +94,8 @@ public class IdleAnimationFeature : FeatureBase
 								deltaTimeUpdaterComponent.RequestStop();
 							});
 						}
-					}, "cancelIdleAnimation", repeat: false, 0);
-					bbc.data.A(cancelIdle, cancelJob);
+					}, "cancelIdleAnimation", repeatable: false, 0);
+					bbc.data.Put(cancelIdle, cancelJob);
 				}
 				else
 				{
@@ -110,21 +110,21 @@ public class IdleAnimationFeature : FeatureBase
 		}, animation.animId.String);
 		// Any job already stored under this key is cancelled first so that a rebind does not leave
 		// two loops for one animation.
-		if (bbc.data.B(animation.animId) is Job previousJob)
+		if (bbc.data.Get(animation.animId) is Job previousJob)
 		{
-			GameContext.SecondaryTicker.A(previousJob);
+			GameContext.SecondaryTicker.Cancel(previousJob);
 		}
-		bbc.data.A(animation.animId, job);
+		bbc.data.Put(animation.animId, job);
 	}
 
 	public override void bind(Entity entity)
 	{
 		base.bind(entity);
-		var mAC = entity.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
-		var bbc = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-		for (var i = 0; i < myAnimations.A(); i++)
+		var mAC = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+		var bbc = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+		for (var i = 0; i < myAnimations.GetCount(); i++)
 		{
-			var animation = myAnimations.b(i);
+			var animation = myAnimations.GetAt(i);
 			queue(entity, mAC, animation, bbc);
 		}
 	}
@@ -135,20 +135,20 @@ public class IdleAnimationFeature : FeatureBase
 	/// </summary>
 	public override void unbind(Entity entity)
 	{
-		var blackboardComponent = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-		for (var i = 0; i < myAnimations.A(); i++)
+		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+		for (var i = 0; i < myAnimations.GetCount(); i++)
 		{
-			var animation = myAnimations.b(i);
-			if (blackboardComponent.data.B(animation.animId) is Job job)
+			var animation = myAnimations.GetAt(i);
+			if (blackboardComponent.data.Get(animation.animId) is Job job)
 			{
-				GameContext.SecondaryTicker.A(job);
-				blackboardComponent.data.b(animation.animId);
+				GameContext.SecondaryTicker.Cancel(job);
+				blackboardComponent.data.Remove(animation.animId);
 			}
 		}
-		if (blackboardComponent.data.B(cancelIdle) is Job cancelJob)
+		if (blackboardComponent.data.Get(cancelIdle) is Job cancelJob)
 		{
-			GameContext.SecondaryTicker.A(cancelJob);
-			blackboardComponent.data.b(cancelIdle);
+			GameContext.SecondaryTicker.Cancel(cancelJob);
+			blackboardComponent.data.Remove(cancelIdle);
 		}
 		base.unbind(entity);
 	}

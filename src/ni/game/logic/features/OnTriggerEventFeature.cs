@@ -33,19 +33,19 @@ public class OnTriggerEventFeature : FeatureBase
 	public override void bind(Entity entity)
 	{
 		base.bind(entity);
-		var blackboardComponent = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
+		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 		// Drops a listener left by an earlier bind so events are not handled twice.
-		if (blackboardComponent.data.B(str_OnTriggerEventFeatureData) is IListenerHolder listenerHolder)
+		if (blackboardComponent.data.Get(str_OnTriggerEventFeatureData) is IListenerHolder listenerHolder)
 		{
 			listenerHolder.unlisten();
 		}
-		blackboardComponent.data.A(str_OnTriggerEventFeatureData, GameContext.Events.registerListener<TriggerCompletedEvent>(delegate(TriggerCompletedEvent action)
+		blackboardComponent.data.Put(str_OnTriggerEventFeatureData, GameContext.Events.registerListener<TriggerCompletedEvent>(delegate(TriggerCompletedEvent action)
 		{
 			// Only the configured trigger name runs the actions; the listener stays registered
 			// unless unlistenAfterTrigger is set.
 			if (action.TRIGGER_ACTION.Equals(myTriggerEvent.String))
 			{
-				if (myUnlistenAfterTrigger && blackboardComponent.data.B(str_OnTriggerEventFeatureData) is IListenerHolder listenerHolder2)
+				if (myUnlistenAfterTrigger && blackboardComponent.data.Get(str_OnTriggerEventFeatureData) is IListenerHolder listenerHolder2)
 				{
 					listenerHolder2.unlisten();
 				}
@@ -57,11 +57,11 @@ public class OnTriggerEventFeature : FeatureBase
 	public override void unbind(Entity entity)
 	{
 		base.unbind(entity);
-		var blackboardComponent = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-		if (blackboardComponent.data.B(str_OnTriggerEventFeatureData) is IListenerHolder listenerHolder)
+		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+		if (blackboardComponent.data.Get(str_OnTriggerEventFeatureData) is IListenerHolder listenerHolder)
 		{
 			listenerHolder.unlisten();
-			blackboardComponent.data.b(str_OnTriggerEventFeatureData);
+			blackboardComponent.data.Remove(str_OnTriggerEventFeatureData);
 		}
 	}
 }

@@ -98,32 +98,32 @@ public class PatrolFeature : FeatureBase
 		var spotA = eELevelObject.findNearestSpot(vector);
 		var spotB = eELevelObject.findNearestSpot(vector2);
 		Job idleJob = null;
-		var blackboardComponent = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-		var meshAnimatorComponent = entity.a<MeshAnimationState>(MeshAnimationState.TypeIndex);
-		var orientationComponent = entity.a<CompassDirection>(CompassDirection.TypeIndex);
+		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+		var meshAnimatorComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+		var orientationComponent = entity.GetComponent<CompassDirection>(CompassDirection.TypeIndex);
 		// Patrol needs two distinct spots; if both dots map to the same spot the entity only idles
 		// in place periodically.
 		if (spotA != null && spotB != null && spotA != spotB)
 		{
 			if (isSpeedChanged)
 			{
-				var meshComponent = entity.a<PositionProvider>(PositionProvider.TypeIndex);
+				var meshComponent = entity.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
 				// Speed drops to zero while moving is disabled or the entity is accepted for work,
 				// so the patrol pauses without being unbound.
 				meshComponent.provider = delegate
 				{
-					var blackboardComponent2 = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-					return (blackboardComponent2 != null && (blackboardComponent2.data.B(SystemStrings.str_disableMoving) != null || blackboardComponent2.data.B(SystemStrings.str_acceptedForWork) != null)) ? 0f : mySpeed;
+					var blackboardComponent2 = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+					return (blackboardComponent2 != null && (blackboardComponent2.data.Get(SystemStrings.str_disableMoving) != null || blackboardComponent2.data.Get(SystemStrings.str_acceptedForWork) != null)) ? 0f : mySpeed;
 				};
 			}
-			blackboardComponent.data.A(str_SpotA, spotA);
-			blackboardComponent.data.A(str_SpotB, spotB);
-			var pathFollowerComponent = entity.a<SpotPathState>(SpotPathState.TypeIndex);
+			blackboardComponent.data.Put(str_SpotA, spotA);
+			blackboardComponent.data.Put(str_SpotB, spotB);
+			var pathFollowerComponent = entity.GetComponent<SpotPathState>(SpotPathState.TypeIndex);
 			// Removes the listener from an earlier bind so two patrol loops never tick at once.
-			var previousListener = blackboardComponent.data.B(str_listenerPatrol) as ElapsedCallback;
+			var previousListener = blackboardComponent.data.Get(str_listenerPatrol) as ElapsedCallback;
 			if (previousListener != null)
 			{
-				GameContext.SecondaryTicker.a(previousListener);
+				GameContext.SecondaryTicker.RemoveListener(previousListener);
 			}
 			ElapsedCallback listenerA = null;
 			ElapsedCallback listenerB = null;
@@ -135,26 +135,26 @@ public class PatrolFeature : FeatureBase
 			{
 				if (!pathFollowerComponent.isCompleted)
 				{
-					GameContext.SecondaryTicker.a(listenerA);
+					GameContext.SecondaryTicker.RemoveListener(listenerA);
 					var path = getPathToSpot(eELevelObject, spotA, spotB);
 					if (myWaitTime > 0)
 					{
 						setIdleSequence(orientationComponent, meshAnimatorComponent);
-						idleJob = GameContext.SecondaryTicker.A(myWaitTime, delegate
+						idleJob = GameContext.SecondaryTicker.Add(myWaitTime, delegate
 						{
 							sendOnPath(pathFollowerComponent, path);
 							setRunSequence(meshAnimatorComponent);
-							blackboardComponent.data.A(str_listenerPatrol, listenerB);
-							GameContext.SecondaryTicker.A(listenerB);
+							blackboardComponent.data.Put(str_listenerPatrol, listenerB);
+							GameContext.SecondaryTicker.AddListener(listenerB);
 						}, "idleJobPatrol");
-						blackboardComponent.data.A(str_idleJobPatrol, idleJob);
+						blackboardComponent.data.Put(str_idleJobPatrol, idleJob);
 					}
 					else
 					{
 						sendOnPath(pathFollowerComponent, path);
 						setRunSequence(meshAnimatorComponent);
-						blackboardComponent.data.A(str_listenerPatrol, listenerB);
-						GameContext.SecondaryTicker.A(listenerB);
+						blackboardComponent.data.Put(str_listenerPatrol, listenerB);
+						GameContext.SecondaryTicker.AddListener(listenerB);
 					}
 				}
 			};
@@ -162,46 +162,46 @@ public class PatrolFeature : FeatureBase
 			{
 				if (!pathFollowerComponent.isCompleted)
 				{
-					GameContext.SecondaryTicker.a(listenerB);
+					GameContext.SecondaryTicker.RemoveListener(listenerB);
 					var path = getPathToSpot(eELevelObject, spotB, spotA);
 					if (myWaitTime > 0)
 					{
 						setIdleSequence(orientationComponent, meshAnimatorComponent);
-						idleJob = GameContext.SecondaryTicker.A(myWaitTime, delegate
+						idleJob = GameContext.SecondaryTicker.Add(myWaitTime, delegate
 						{
 							sendOnPath(pathFollowerComponent, path);
 							setRunSequence(meshAnimatorComponent);
-							blackboardComponent.data.A(str_listenerPatrol, listenerA);
-							GameContext.SecondaryTicker.A(listenerA);
+							blackboardComponent.data.Put(str_listenerPatrol, listenerA);
+							GameContext.SecondaryTicker.AddListener(listenerA);
 						}, "idleJobPatrol");
-						blackboardComponent.data.A(str_idleJobPatrol, idleJob);
+						blackboardComponent.data.Put(str_idleJobPatrol, idleJob);
 					}
 					else
 					{
 						sendOnPath(pathFollowerComponent, path);
 						setRunSequence(meshAnimatorComponent);
-						blackboardComponent.data.A(str_listenerPatrol, listenerA);
-						GameContext.SecondaryTicker.A(listenerA);
+						blackboardComponent.data.Put(str_listenerPatrol, listenerA);
+						GameContext.SecondaryTicker.AddListener(listenerA);
 					}
 				}
 			};
 			// The first leg goes from the spot nearest the entity's current position to spot A,
 			// then the A/B alternation starts.
-			var transformComponent = entity.a<TransformComponent>(TransformComponent.bmo);
-			var closestSpot = eELevelObject.findNearestSpot(transformComponent.G());
+			var transformComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+			var closestSpot = eELevelObject.findNearestSpot(transformComponent.getPosition());
 			var pathToSpot = getPathToSpot(eELevelObject, closestSpot, spotA);
 			sendOnPath(pathFollowerComponent, pathToSpot);
 			setRunSequence(meshAnimatorComponent);
-			blackboardComponent.data.A(str_listenerPatrol, listenerA);
-			GameContext.SecondaryTicker.A(listenerA);
+			blackboardComponent.data.Put(str_listenerPatrol, listenerA);
+			GameContext.SecondaryTicker.AddListener(listenerA);
 		}
 		else if (myWaitTime > 0 && myIdleSequences.Length > 0)
 		{
-			idleJob = GameContext.SecondaryTicker.A(myWaitTime, delegate
+			idleJob = GameContext.SecondaryTicker.Add(myWaitTime, delegate
 			{
 				setIdleSequence(orientationComponent, meshAnimatorComponent);
-			}, "idleJobPatrol", repeat: true);
-			blackboardComponent.data.A(str_idleJobPatrol, idleJob);
+			}, "idleJobPatrol", repeatable: true);
+			blackboardComponent.data.Put(str_idleJobPatrol, idleJob);
 		}
 	}
 
@@ -292,15 +292,15 @@ public class PatrolFeature : FeatureBase
 	public override void unbind(Entity entity)
 	{
 		base.unbind(entity);
-		entity.a<SpotPathState>(SpotPathState.TypeIndex).Reset();
-		var blackboardComponent = entity.a<WorkDataComponent>(WorkDataComponent.TypeId);
-		if (blackboardComponent.data.B(str_listenerPatrol) is ElapsedCallback listener)
+		entity.GetComponent<SpotPathState>(SpotPathState.TypeIndex).Reset();
+		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+		if (blackboardComponent.data.Get(str_listenerPatrol) is ElapsedCallback listener)
 		{
-			GameContext.SecondaryTicker.a(listener);
+			GameContext.SecondaryTicker.RemoveListener(listener);
 		}
-		blackboardComponent.data.b(str_listenerPatrol);
+		blackboardComponent.data.Remove(str_listenerPatrol);
 		// Cancels the pending idle job, which may be absent.
-		GameContext.SecondaryTicker.A(blackboardComponent.data.B(str_idleJobPatrol) as Job);
-		blackboardComponent.data.b(str_idleJobPatrol);
+		GameContext.SecondaryTicker.Cancel(blackboardComponent.data.Get(str_idleJobPatrol) as Job);
+		blackboardComponent.data.Remove(str_idleJobPatrol);
 	}
 }

@@ -59,7 +59,7 @@ public class TimerTween
 
 	private void initTween(float initialValue = 0f)
 	{
-		myTween = new FloatTween(myTime, initialValue, 1f, EaseCurves3.A, delegate(object value)
+		myTween = new FloatTween(myTime, initialValue, 1f, EaseCurves3.Calculate, delegate(object value)
 		{
 			myCurrentValue = (float)value;
 			// myNextCheckpointValue lets most updates skip the checkpoint scan entirely.
@@ -72,7 +72,7 @@ public class TimerTween
 				myTweenExternalDelegate(myCurrentValue);
 			}
 		}, true);
-		myTween.A(delegate
+		myTween.SetOnComplete(delegate
 		{
 			onTweenCompleted();
 		});

@@ -109,7 +109,7 @@ namespace ni.game.logic.workqueue {
                 var items = it.Current.Value;
                 for(int i = 0; i < items.Count; i++) {
                     var worker = items[i];
-                    var workerWork = worker.getComponent<WorkComponent>(WorkComponent.ComponentType);
+                    var workerWork = worker.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
                     
                     workerWork.workCanceled = true;
                 }

@@ -96,6 +96,17 @@ namespace ni.game.logic.workqueue
         {
         }
 
+        /// <summary>
+        /// Once the level is won no queued work is handed out any more.
+        /// </summary>
+        private static void onTriggerCompleted(TriggerCompletedEvent evt)
+        {
+            if (evt.TRIGGER_ACTION == "levelCompleted")
+            {
+                myWorkQueue.Clear();
+            }
+        }
+
         private static void onLevelUnloaded(LevelUnLoadedEvent evt)
         {
             // All queues, worker sets and marks belong to the level, so they are dropped with it.
@@ -104,11 +115,11 @@ namespace ni.game.logic.workqueue
 
         private static HashSet<Entity> getFreeWorkersAtBaseSet(Str role)
         {
-            HashSet<Entity> result = myFreeWorkersAtBase.get(role);
+            HashSet<Entity> result = myFreeWorkersAtBase.Get(role);
             if(result == null)
             {
                 result = new HashSet<Entity>();
-                myFreeWorkersAtBase.put(role, result);
+                myFreeWorkersAtBase.Put(role, result);
             }
 
             return result;
@@ -116,11 +127,11 @@ namespace ni.game.logic.workqueue
 
         private static HashSet<Entity> getFreeWorkersOutOfBaseSet(Str role)
         {
-            HashSet<Entity> result = myFreeWorkersOutOfBase.get(role);
+            HashSet<Entity> result = myFreeWorkersOutOfBase.Get(role);
             if(result == null)
             {
                 result = new HashSet<Entity>();
-                myFreeWorkersOutOfBase.put(role, result);
+                myFreeWorkersOutOfBase.Put(role, result);
             }
 
             return result;
@@ -128,11 +139,11 @@ namespace ni.game.logic.workqueue
 
         private static HashSet<Entity> getWorkersAtBaseSet(Str role)
         {
-            HashSet<Entity> result = myWorkersAtBase.get(role);
+            HashSet<Entity> result = myWorkersAtBase.Get(role);
             if(result == null)
             {
                 result = new HashSet<Entity>();
-                myWorkersAtBase.put(role, result);
+                myWorkersAtBase.Put(role, result);
             }
 
             return result;
@@ -140,11 +151,11 @@ namespace ni.game.logic.workqueue
 
         public static HashSet<Entity> getWorkersOutOfBaseSet(Str role)
         {
-            HashSet<Entity> result = myWorkersOutOfBase.get(role);
+            HashSet<Entity> result = myWorkersOutOfBase.Get(role);
             if(result == null)
             {
                 result = new HashSet<Entity>();
-                myWorkersOutOfBase.put(role, result);
+                myWorkersOutOfBase.Put(role, result);
             }
 
             return result;
@@ -177,21 +188,21 @@ namespace ni.game.logic.workqueue
                 Entity worker = GameContext.ObjectDescriptors.createAndBindEntity(role, true);
                 if(worker != null)
                 {
-                    TransformComponent displayObjectComponent = worker.getComponent<TransformComponent>(TransformComponent.TypeIndex);
-                    displayObjectComponent.getEntity().setActive(false);
+                    TransformComponent displayObjectComponent = worker.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+                    displayObjectComponent.getBaseObject().setActive(false);
                     List<WorkerBaseFeature> workerBases = getWorkerBases(role);
                     if(workerBases != null && workerBases.Count > 0)
                     {
                         WorkerBaseFeature workerBaseFeature = workerBases[0];
                         UnitsManager.placeEntityAtDot(worker, Str.create(workerBaseFeature.myDot),
                             workerBaseFeature.myWorkerBaseEntity);
-                        displayObjectComponent.updateTransform();
+                        displayObjectComponent.applyTransform();
                     }
 
                     // Parking adds the worker to the at-base and free sets; without it the new
                     // worker could never be assigned.
                     parkWorkerAtBase(worker);
-                    BlackboardComponent actorComponent = worker.getComponent<BlackboardComponent>(BlackboardComponent.TypeId);
+                    BlackboardComponent actorComponent = worker.GetComponent<BlackboardComponent>(BlackboardComponent.TypeId);
                     actorComponent.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_idle));
                 }
                 else
@@ -204,9 +215,9 @@ namespace ni.game.logic.workqueue
         public static void storeInitialCameraAndPosition(WorkDataComponent blackboardComponent, int cameraIndex,
             Vector3 position, int sequenceIndex)
         {
-            blackboardComponent.data.set(SystemStrings.str_workerParkedCamera, cameraIndex);
-            blackboardComponent.data.set(SystemStrings.str_workerParkedPosition, position);
-            blackboardComponent.data.set(SystemStrings.str_workerParkedSequence, sequenceIndex);
+            blackboardComponent.data.Put(SystemStrings.str_workerParkedCamera, cameraIndex);
+            blackboardComponent.data.Put(SystemStrings.str_workerParkedPosition, position);
+            blackboardComponent.data.Put(SystemStrings.str_workerParkedSequence, sequenceIndex);
         }
 
         /// <summary>
@@ -215,12 +226,12 @@ namespace ni.game.logic.workqueue
         /// </summary>
         public static void parkWorkerAtBase(Entity worker)
         {
-            WorkComponent entityPath = worker.getComponent<WorkComponent>(WorkComponent.TypeIndex);
-            WorkDataComponent blackboard = worker.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
-            blackboard.data.set(SystemStrings.str_worker_parked, true);
-            CompassDirection cameraIndexComponent = worker.getComponent<CompassDirection>(CompassDirection.TypeIndex);
-            TransformComponent other = worker.getComponent<TransformComponent>(TransformComponent.TypeIndex);
-            FeatureCallbacks entityProperties = worker.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            WorkComponent entityPath = worker.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
+            WorkDataComponent blackboard = worker.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            blackboard.data.Put(SystemStrings.str_worker_parked, true);
+            CompassDirection cameraIndexComponent = worker.GetComponent<CompassDirection>(CompassDirection.TypeIndex);
+            TransformComponent other = worker.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            FeatureCallbacks entityProperties = worker.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             // A worker with no feature callbacks has no role, so it is left out of all role sets.
             if(entityProperties == null)
             {
@@ -228,17 +239,17 @@ namespace ni.game.logic.workqueue
             }
 
             Str workerRole = entityProperties.descriptor.getRole();
-            MeshAnimator meshAnimator = worker.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
+            MeshAnimator meshAnimator = worker.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
             // The first park records direction, position and animation sequence. Each later park
             // restores them, so the worker always rests in the same pose.
-            if(blackboard.data.is_set(SystemStrings.str_workerParkedCamera))
+            if(blackboard.data.ContainsKey(SystemStrings.str_workerParkedCamera))
             {
-                cameraIndexComponent.SetDirection((int) blackboard.data.get(SystemStrings.str_workerParkedCamera));
+                cameraIndexComponent.SetDirection((int) blackboard.data.Get(SystemStrings.str_workerParkedCamera));
                 Vector3 position =
-                    (Vector3) blackboard.data.get(SystemStrings.str_workerParkedPosition);
+                    (Vector3) blackboard.data.Get(SystemStrings.str_workerParkedPosition);
                 other.x = position.x;
                 other.y = position.y;
-                meshAnimator.setSequence((int) blackboard.data.get(SystemStrings.str_workerParkedSequence));
+                meshAnimator.setSequence((int) blackboard.data.Get(SystemStrings.str_workerParkedSequence));
             }
             else
             {
@@ -248,11 +259,11 @@ namespace ni.game.logic.workqueue
 
             // Resources are paid only for a job that was not skipped and whose result for this
             // role is the bag result.
-            if(entityPath.myPath != null && !entityPath.myIsSkipped &&
-               entityPath.myPath.getActorData(workerRole).myResult == SystemStrings.str_bagResult)
+            if(entityPath.workRequest != null && !entityPath.myIsSkipped &&
+               entityPath.workRequest.getActorData(workerRole).myResult == SystemStrings.str_bagResult)
             {
                 FeatureBase feature =
-                    blackboard.data.get(SystemStrings.str_returnedToBase) as FeatureBase;
+                    blackboard.data.Get(SystemStrings.str_returnedToBase) as FeatureBase;
                 if(feature != null)
                 {
                     feature.doActions(worker);
@@ -264,19 +275,19 @@ namespace ni.game.logic.workqueue
                         if(variables.Count > 0)
                         {
                             // The sound name takes a random suffix between 1 and 4.
-                            GameContext.SceneRouter.playRandom("resource_get_"+NIMathUtils.randomNormal(1, 4), false, 8);
-                            GameContext.Events.fireEvent(new ResourcesAddedEvent(variables, entityPath.myWorkerBase.myWorkerBaseEntity.getComponent<TransformComponent>(TransformComponent.TypeIndex).getEntity().transform.position));
+                            GameContext.SceneRouter.playSound("resource_get_"+NIMathUtils.randomNormal(1, 4), false, 8);
+                            GameContext.Events.fireEvent(new ResourcesAddedEvent(variables, entityPath.workerBase.myWorkerBaseEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject().transform.position));
                         }
                     }
 
                     // Clearing the variable stops the same feature paying out again on a later
                     // park.
-                    blackboard.data.clear_variable(SystemStrings.str_returnedToBase);
+                    blackboard.data.Remove(SystemStrings.str_returnedToBase);
                 }
             }
 
             entityPath.returnToBase_workerArrived();
-            FeatureCallbacks newEntityProperties = worker.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks newEntityProperties = worker.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             Str role = newEntityProperties.descriptor.getRole();
             int leaveRequestCount = getWorkersToRemove(role);
             // A pending removal uses up this worker instead of counting it at base, and reduces
@@ -332,12 +343,12 @@ namespace ni.game.logic.workqueue
         /// </summary>
         public static void lockWorkers(Str role, int count = 1)
         {
-            myWorkersLockedCount.put(role, myWorkersLockedCount.get(role) + count);
+            myWorkersLockedCount.Put(role, myWorkersLockedCount.Get(role) + count);
         }
 
         public static void unlockWorkers(Str role, int count = 1)
         {
-            myWorkersLockedCount.put(role, myWorkersLockedCount.get(role) - count);
+            myWorkersLockedCount.Put(role, myWorkersLockedCount.Get(role) - count);
         }
 
         public static int getFreeWorkersCount(Str role)
@@ -366,14 +377,14 @@ namespace ni.game.logic.workqueue
 
         public static void decWorker(Str workerRole, Entity worker)
         {
-            WorkDataComponent blackboard = worker.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            WorkDataComponent blackboard = worker.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
             // Only a parked worker moves to out-of-base. Calling this twice before parking again
             // changes nothing.
-            if(blackboard.data.is_set(SystemStrings.str_worker_parked))
+            if(blackboard.data.ContainsKey(SystemStrings.str_worker_parked))
             {
                 getWorkersAtBaseSet(workerRole).Remove(worker);
                 getWorkersOutOfBaseSet(workerRole).Add(worker);
-                blackboard.data.clear_variable(SystemStrings.str_worker_parked);
+                blackboard.data.Remove(SystemStrings.str_worker_parked);
             }
 
             GameContext.Events.fireEvent(
@@ -392,17 +403,17 @@ namespace ni.game.logic.workqueue
 
         public static int getWorkersLockedCount(Str role)
         {
-            return myWorkersLockedCount.get(role);
+            return myWorkersLockedCount.Get(role);
         }
 
         public static int getWorkersToRemove(Str role)
         {
-            return myWorkersRemove.get(role);
+            return myWorkersRemove.Get(role);
         }
 
         public static void setWorkersToRemove(Str role, int counter)
         {
-            myWorkersRemove.put(role, counter);
+            myWorkersRemove.Put(role, counter);
         }
 
         /// <summary>
@@ -426,7 +437,7 @@ namespace ni.game.logic.workqueue
             else
             {
                 //leave must happen after get back to base
-                myWorkersRemove.put(role, myWorkersRemove.get(role) + 1);
+                myWorkersRemove.Put(role, myWorkersRemove.Get(role) + 1);
             }
         }
 
@@ -505,7 +516,7 @@ namespace ni.game.logic.workqueue
             PriorityQueue q = getQueue(role);
             if(q == null) return false;
             if(q.count() == 0) return false;
-            List<WorkerBaseFeature> acceptors = myWorkerAcceptors.get(role);
+            List<WorkerBaseFeature> acceptors = myWorkerAcceptors.Get(role);
             // With no bases registered for the role, queued work waits.
             if(acceptors != null && acceptors.Count > 0)
             {
@@ -528,7 +539,7 @@ namespace ni.game.logic.workqueue
 
         public static List<WorkerBaseFeature> getWorkerBases(Str role)
         {
-            return myWorkerAcceptors.get(role);
+            return myWorkerAcceptors.Get(role);
         }
 
         /***
@@ -536,11 +547,11 @@ namespace ni.game.logic.workqueue
          */
         public static void registerWorkerRole(Str role, WorkerBaseFeature workerBaseFeature)
         {
-            List<WorkerBaseFeature> list = myWorkerAcceptors.get(role);
+            List<WorkerBaseFeature> list = myWorkerAcceptors.Get(role);
             if(list == null)
             {
                 list = new List<WorkerBaseFeature>();
-                myWorkerAcceptors.put(role, list);
+                myWorkerAcceptors.Put(role, list);
             }
             
             list.Add(workerBaseFeature);
@@ -548,7 +559,7 @@ namespace ni.game.logic.workqueue
 
         public static void unRegisterWorkerRole(Str role, WorkerBaseFeature workerBaseFeature)
         {
-            List<WorkerBaseFeature> list = myWorkerAcceptors.get(role);
+            List<WorkerBaseFeature> list = myWorkerAcceptors.Get(role);
             if(list != null)
             {
                 list.Remove(workerBaseFeature);
@@ -557,13 +568,13 @@ namespace ni.game.logic.workqueue
 
         private static void _destroyCheckMark(Entity checkMark)
         {
-            ToggleableEffect animationComponent = checkMark.getComponent<ToggleableEffect>(ToggleableEffect.TypeIndex);
+            ToggleableEffect animationComponent = checkMark.GetComponent<ToggleableEffect>(ToggleableEffect.TypeIndex);
             if(animationComponent != null)
             {
                 animationComponent.apply(checkMark);
             }
 
-            GameContext.ParticlePool.destroyEntity(checkMark);
+            GameContext.ParticlePool.Release(checkMark);
         }
 
         /// <summary>
@@ -571,11 +582,11 @@ namespace ni.game.logic.workqueue
         /// </summary>
         public static bool removeCheckMark(Entity entity, bool workCancel = false)
         {
-            mapJobs.remove(entity);
-            Entity checkMark = mapCheckMarks.get(entity);
+            mapJobs.Remove(entity);
+            Entity checkMark = mapCheckMarks.Get(entity);
             if(checkMark != null)
             {
-                mapCheckMarks.remove(entity);
+                mapCheckMarks.Remove(entity);
                 _destroyCheckMark(checkMark);
                 GameContext.Events.fireEvent(new CheckMarkEvent(entity, false, workCancel));
                 return true;
@@ -607,7 +618,7 @@ namespace ni.game.logic.workqueue
 
         public static void tryCancelWorkOnItem(Entity entity)
         {
-            cancelWorkOnItem(entity, mapJobs.get(entity));
+            cancelWorkOnItem(entity, mapJobs.Get(entity));
         }
 
         public static bool cancelWorkOnItem(Entity entity, AddEntityToQueueEvent acceptedJob)
@@ -633,16 +644,16 @@ namespace ni.game.logic.workqueue
                 for(int i = 0; i < acceptedJob.getActorRoles().Count; i++)
                 {
                     getQueue(acceptedJob.getActorRoles()[i]).remove(acceptedJob);
-                    myDotsResult.clear();
+                    myDotsResult.Clear();
                     DotRegistry.LoadDotsByName(entity, acceptedJob.getActorData(acceptedJob.getActorRoles()[i]).myInteractionDot, myDotsResult);
-                    DotRegistry dotRegistry = entity.getComponent<DotRegistry>(DotRegistry.TypeIndex);
-                    for(int j = 0; j < myDotsResult.size(); j++)
+                    DotRegistry dotRegistry = entity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
+                    for(int j = 0; j < myDotsResult.GetCount(); j++)
                     {
-                        dotRegistry.EnableDot(myDotsResult.get(j).myId);
+                        dotRegistry.EnableDot(myDotsResult.GetAt(j).myId);
                     }
                 }
 
-                mapJobs.remove(entity);
+                mapJobs.Remove(entity);
                 FeatureBase feature = acceptedJob.myFeatureBase;
                 if(feature != null)
                 {
@@ -652,14 +663,14 @@ namespace ni.game.logic.workqueue
                     if(feature.getCost().Count > 0)
                     {
                         GameContext.Events.fireEvent(new ResourcesAddedEvent(feature.getCost(),
-                            entity.getComponent<TransformComponent>(TransformComponent.TypeIndex).getEntity()
+                            entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getBaseObject()
                                 .transform.position));
                         GameContext.Events.fireEvent(new RefundCostEvent(feature.getCost()));
                     }
                 }
 
-                WorkDataComponent blackboard = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
-                blackboard.data.set(SystemStrings.str_acceptedForWork, null);
+                WorkDataComponent blackboard = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                blackboard.data.Put(SystemStrings.str_acceptedForWork, null);
                 return true;
             }
 
@@ -668,11 +679,11 @@ namespace ni.game.logic.workqueue
 
         private static PriorityQueue getQueue(Str role)
         {
-            PriorityQueue queue = myWorkQueue.get(role);
+            PriorityQueue queue = myWorkQueue.Get(role);
             if(queue == null)
             {
                 queue = new PriorityQueue(new QueueEntryComparer());
-                myWorkQueue.put(role, queue);
+                myWorkQueue.Put(role, queue);
             }
 
             return queue;
@@ -692,7 +703,7 @@ namespace ni.game.logic.workqueue
                 return false;
             }
 
-            FeatureCallbacks props = evt.myEntity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks props = evt.myEntity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             // A request is refused if the entity's descriptor holds another feature under this
             // name, unless the entity has a features menu.
             if(props != null && props.descriptor.getFeature(evt.myFeatureBase.getName()) != evt.myFeatureBase && props.descriptor.getFeature(SystemStrings.str_featuresMenu) == null)
@@ -700,7 +711,7 @@ namespace ni.game.logic.workqueue
                 return false;
             }
 
-            AddEntityToQueueEvent alreadyHas = mapJobs.get(evt.myEntity);
+            AddEntityToQueueEvent alreadyHas = mapJobs.Get(evt.myEntity);
             if(alreadyHas != null)
             {
                 // A duplicate request counts as added but leaves the mark unchanged, so no
@@ -727,19 +738,19 @@ namespace ni.game.logic.workqueue
 
         private static void addCheckMark(FeatureBase queueForWork, AddEntityToQueueEvent evt)
         {
-            TransformComponent displayObjectComponent = evt.myEntity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent displayObjectComponent = evt.myEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             // The cost is spent when the job is queued; cancelWorkOnItem refunds it.
             queueForWork.canDoActionsAndSpend();
             List<CalcVarBase> cost = queueForWork.getCost();
             if(cost.Count > 0)
             {
-                GameContext.Events.fireEvent(new ResourcesRemovedEvent(cost, displayObjectComponent.getEntity().transform.position));
+                GameContext.Events.fireEvent(new ResourcesRemovedEvent(cost, displayObjectComponent.getBaseObject().transform.position));
             }
 
             Entity checkMark = new MeshAnimatorSerializer(str_arrowapply, SystemStrings.str_idle0).createEntity(null);
             TransformComponent checkMarkDisplay =
-                checkMark.getComponent<TransformComponent>(TransformComponent.TypeIndex);
-            BaseObject baseObject = checkMarkDisplay.getEntity();
+                checkMark.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+            BaseObject baseObject = checkMarkDisplay.getBaseObject();
             DisplayObject gridLayer = LevelObject.getLevelObject().getGridLayer();
             gridLayer.addChild(baseObject, new Vector3());
             Dot dot = DotRegistry.FindSelectorDot(evt.myEntity);
@@ -753,24 +764,24 @@ namespace ni.game.logic.workqueue
                 NIMathUtils.roundXdigits(dotPosition.y, 2),
                 gridLayer.transform.localPosition.z - 90 - dotPosition.z));
             checkMarkDisplay.setScale(AppConfig2.GetCheckMarkScale(), AppConfig2.GetCheckMarkScale());
-            checkMarkDisplay.updateTransform();
-            mapCheckMarks.put(evt.myEntity, checkMark);
-            mapJobs.put(evt.myEntity, evt);
-            WorkDataComponent blackboard = evt.myEntity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
-            blackboard.data.set(SystemStrings.str_acceptedForWork, SystemStrings.str_acceptedForWork);
+            checkMarkDisplay.applyTransform();
+            mapCheckMarks.Put(evt.myEntity, checkMark);
+            mapJobs.Put(evt.myEntity, evt);
+            WorkDataComponent blackboard = evt.myEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+            blackboard.data.Put(SystemStrings.str_acceptedForWork, SystemStrings.str_acceptedForWork);
             List<Str> roles = evt.getActorRoles();
             for(int i = 0; i < roles.Count; i++)
             {
                 GameContext.Events.fireEvent(new VoiceEvent(roles[i]));
             }
 
-            Tween tween = EffectFactory.AlphaEffect(baseObject.rendererHolder, true, 0, 1, 0.25f, (EaseFunction) EaseCurves2.Linear);
+            Tween tween = EffectFactory.AlphaEffect(baseObject.rendererHolder, true, 0, 1, 0.25f, (EaseFunction) EaseCurves3.Calculate);
             TweenManager.Add(tween);
             // The fade tween is stopped and destroyed together with the mark, so it never runs on
             // a destroyed object.
             baseObject.addDestroyHandler(() =>
             {
-                tween.stop(false);
+                tween.Complete(false);
                 tween.destroy(false);
             });
             GameContext.Events.fireEvent(new CheckMarkEvent(evt.myEntity, true, false));
@@ -783,7 +794,7 @@ namespace ni.game.logic.workqueue
 
         public static bool isEntityMarked(Entity entity)
         {
-            return mapCheckMarks.get(entity) != null;
+            return mapCheckMarks.Get(entity) != null;
         }
 
         /// <summary>
@@ -791,15 +802,15 @@ namespace ni.game.logic.workqueue
         /// </summary>
         public static void clearQueue()
         {
-            myWorkersRemove.clear();
-            myWorkersAtBase.clear();
-            myWorkersOutOfBase.clear();
-            myFreeWorkersAtBase.clear();
-            myFreeWorkersOutOfBase.clear();
-            myWorkersLockedCount.clear();
-            mapCheckMarks.clear();
-            mapJobs.clear();
-            myWorkQueue.clear();
+            myWorkersRemove.Clear();
+            myWorkersAtBase.Clear();
+            myWorkersOutOfBase.Clear();
+            myFreeWorkersAtBase.Clear();
+            myFreeWorkersOutOfBase.Clear();
+            myWorkersLockedCount.Clear();
+            mapCheckMarks.Clear();
+            mapJobs.Clear();
+            myWorkQueue.Clear();
         }
 
         /// <summary>

@@ -83,45 +83,45 @@ namespace ni.game.logic.workqueue {
                 UnitsManager.insertBrain(entity, AIEngine.getBTree(SystemStrings.str_idle));
 
                 // create Worker
-                FeatureCallbacks roleTypeComponent = entity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+                FeatureCallbacks roleTypeComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
                 GameContext.ObjectDescriptors.getRoleTypeHandler(roleTypeComponent.descriptor.getRoleType())(entity, roleTypeComponent.descriptor.getRoleType());
 
                 // UpdateWorkerData: pos, camera, seq
-                TransformComponent transformDataComponent = entity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+                TransformComponent transformDataComponent = entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
-                WorkDataComponent parkedComp = entity.getComponent<WorkDataComponent>(WorkDataComponent.TypeId);
-                parkedComp.data.set(str_worker_parked, true);
+                WorkDataComponent parkedComp = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                parkedComp.data.Put(str_worker_parked, true);
                 transformDataComponent.applyTransform();
 
-                CompassDirection cameraComponent   = entity.getComponent<CompassDirection>(CompassDirection.TypeIndex);
-                MeshAnimationState changeableComponent = entity.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+                CompassDirection cameraComponent   = entity.GetComponent<CompassDirection>(CompassDirection.TypeIndex);
+                MeshAnimationState changeableComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
                 cameraComponent.SetDirection(changeableComponent.meshAnimator.getCameraIndex());
                 UnitWorkQueue.storeInitialCameraAndPosition(parkedComp, changeableComponent.meshAnimator.getCameraIndex(), transformDataComponent.getPosition(), changeableComponent.meshAnimator.getCurrentSequenceIndex());
 
                 // create Worker's BaseObject
-                myWorkerBaseEntity = GameContext.ParticlePool.createEntity();
-                myWorkerBaseEntity.addComponent(GameContext.ParticlePool.createComponent<SerializerHolder>());
-                myWorkerBaseEntity.addComponent(GameContext.ParticlePool.createComponent<DotRegistry>());
-                ToggleableEffect fc = myWorkerBaseEntity.addComponent<ToggleableEffect>(GameContext.ParticlePool.createComponent<ToggleableEffect>());
-                fc.policies.add(CommonSerializer._DestroyEntityPolicy);
+                myWorkerBaseEntity = GameContext.ParticlePool.CreateEntity();
+                myWorkerBaseEntity.AddComponent(GameContext.ParticlePool.CreateComponent<SerializerHolder>());
+                myWorkerBaseEntity.AddComponent(GameContext.ParticlePool.CreateComponent<DotRegistry>());
+                ToggleableEffect fc = myWorkerBaseEntity.AddComponent<ToggleableEffect>(GameContext.ParticlePool.CreateComponent<ToggleableEffect>());
+                fc.effects.Add(CommonSerializer._DestroyEntityPolicy);
                 BaseObject workerBaseObject = BaseObject.createObject<BaseObject>(null, true);
-                TransformComponent tdcWorkerBase = myWorkerBaseEntity.addComponent<TransformComponent>(GameContext.ParticlePool.createComponent<TransformComponent>());
+                TransformComponent tdcWorkerBase = myWorkerBaseEntity.AddComponent<TransformComponent>(GameContext.ParticlePool.CreateComponent<TransformComponent>());
                 tdcWorkerBase.setBaseObject(workerBaseObject);
 
                 workerBaseObject.name = "WORKERBASE: " + myRole;
                 
                 EELevelObject levelObject = (EELevelObject) LevelObject.getLevelObject();
                 levelObject.getGridLayer().addChild(workerBaseObject);
-                tdcWorkerBase.posX = transformDataComponent.posX;
-                tdcWorkerBase.posY = transformDataComponent.posY;
+                tdcWorkerBase.x = transformDataComponent.x;
+                tdcWorkerBase.y = transformDataComponent.y;
 
                 // "register" and fire registerWorkerRole
-                GameContext.ParticlePool.registerEntity(myWorkerBaseEntity);
+                GameContext.ParticlePool.Register(myWorkerBaseEntity);
                 // Deferred by one tick on the secondary ticker. The worker's rendered z is read
                 // from its transform only after the current frame has applied it. The
                 // registerWorkerRole event fires only after the base has its final z.
-                GameContext.SecondaryTicker.schedule(0, () => {
-                        tdcWorkerBase.posZ = transformDataComponent.getBaseObject()._sys_transform.localPosition.z;
+                GameContext.SecondaryTicker.Add(0, () => {
+                        tdcWorkerBase.z = transformDataComponent.getBaseObject()._sys_transform.localPosition.z;
                         GameContext.Events.fireEvent(new ActionEvent("registerWorkerRole"));
                     }, "create worker base");
             }
@@ -140,13 +140,13 @@ namespace ni.game.logic.workqueue {
         /// </summary>
         private static void destroyImpossiblePath() {
             if ( myShowImpassablePath != null ) {
-                GameContext.PrimaryTicker.cancel(myShowImpassablePath);
+                GameContext.PrimaryTicker.Cancel(myShowImpassablePath);
                 myShowImpassablePath = null;
             }
             if ( myCreateImpassablePath.Count > 0 ) {
                 for ( int i = 0; i < myCreateImpassablePath.Count; i++ ) {
                     Job job = myCreateImpassablePath[i];
-                    GameContext.PrimaryTicker.cancel(job);
+                    GameContext.PrimaryTicker.Cancel(job);
                 }
                 myCreateImpassablePath.Clear();
             }
@@ -212,7 +212,7 @@ namespace ni.game.logic.workqueue {
                     // clean blockers' tweens
                     for ( int i = 0; i < myBlockersTweens.Count; i++ ) {
                         var tween = myBlockersTweens[i];
-                        tween.stop(false);
+                        tween.Complete(false);
                         tween.destroy(false);
                     }
                     myBlockersTweens.Clear();
@@ -228,7 +228,7 @@ namespace ni.game.logic.workqueue {
                                 tween = EffectFactory.TripleScaleEffect(blocker, true);
                                 EntityUtils.addTweenToTweenComponent(blocker, EffectFactory.PulseScaleKey, tween);
                             }
-                            tween.restart();
+                            tween.Reset();
                             TweenManager.Add(tween);
                             myBlockersTweens.Add(tween);
                         }
@@ -242,7 +242,7 @@ namespace ni.game.logic.workqueue {
 
                     // Clearing the field before destroyImpossiblePath keeps that call from
                     // cancelling the job that is currently running.
-                    myShowImpassablePath = GameContext.PrimaryTicker.schedule(2000, () => { myShowImpassablePath = null; destroyImpossiblePath();}, "destroy path");
+                    myShowImpassablePath = GameContext.PrimaryTicker.Add(2000, () => { myShowImpassablePath = null; destroyImpossiblePath();}, "destroy path");
                     return true;
                 }
             } 
@@ -257,8 +257,8 @@ namespace ni.game.logic.workqueue {
         private static int getNearestDot(ActionList<Vector3> interactionDots, Vector3 point, out float minSqrMagnitude) {
             int index = -1;
             minSqrMagnitude = float.MaxValue;
-            for ( int i = 0; i < interactionDots.count(); i++ ) {
-                Vector2 sub = new Vector2(point.x - interactionDots.get(i).x, point.y - interactionDots.get(i).y);
+            for ( int i = 0; i < interactionDots.GetCount(); i++ ) {
+                Vector2 sub = new Vector2(point.x - interactionDots.GetAt(i).x, point.y - interactionDots.GetAt(i).y);
                 if ( sub.sqrMagnitude < minSqrMagnitude ) {
                     minSqrMagnitude = sub.sqrMagnitude;
                     index           = i;
@@ -299,13 +299,13 @@ namespace ni.game.logic.workqueue {
         public static List<Node<SpotNode>> findPath(EntityBase from, EntityBase to, Str interactionDotName = null) {
             // initial unit's spot
             EELevelObject levelObject = (EELevelObject) LevelObject.getLevelObject();
-            Vector3 fromPos = from.getComponent<TransformComponent>(TransformComponent.TypeIndex).getPosition();
+            Vector3 fromPos = from.GetComponent<TransformComponent>(TransformComponent.TypeIndex).getPosition();
             // fromSpot and toSpot are used without a null check. findNearestSpot is assumed to
             // always return a spot.
             Spot fromSpot  = levelObject.findNearestSpot(fromPos);
 
             // target entity's spot
-            TransformComponent tdc = to.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent tdc = to.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (tdc == null) {
                 return null;
             }
@@ -343,7 +343,7 @@ namespace ni.game.logic.workqueue {
                 bool bInteractionDot = false;
                 if ( !Str.isNullOrEmpty(interactionDotName) ) {
                     myDotsResult.Clear();
-                    DotRegistry cDots = to.getComponent<DotRegistry>(DotRegistry.TypeIndex);
+                    DotRegistry cDots = to.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
                     cDots.AddDots(myDotsResult);
                     for (int i = myDotsResult.Count - 1; i >= 0; i--) {
                         // Keeps dots whose data equals interactionDotName or contains
@@ -377,16 +377,16 @@ namespace ni.game.logic.workqueue {
                     }
 
                     if (myDotsResult.Count > 0) {
-                        myDotsPositionsResult.clear();
+                        myDotsPositionsResult.Clear();
                         for ( int i = 0; i < myDotsResult.Count; i++ ) {
-                            myDotsPositionsResult.add(DotRegistry.ComputeDotPosition(to, myDotsResult[i], tdc, false));
+                            myDotsPositionsResult.Add(DotRegistry.ComputeDotPosition(to, myDotsResult[i], tdc, false));
                         }
 
                         int interactionDotIndex = cutPathToInteractionDots(path, myDotsPositionsResult);
                         // Reserves the chosen dot so the next worker routed to this target picks a
                         // different one.
                         cDots.DisableDot(myDotsResult[interactionDotIndex].myId);
-                        toPos = myDotsPositionsResult.get(interactionDotIndex);
+                        toPos = myDotsPositionsResult.GetAt(interactionDotIndex);
                         bInteractionDot = true;
                     }
                 }
@@ -407,7 +407,7 @@ namespace ni.game.logic.workqueue {
         private static void createWayPoint(List<Node<SpotNode>> path, int index) {
             // Waypoints appear one by one, 5 ticks apart, starting from the worker's end of the
             // path.
-            Job job = GameContext.PrimaryTicker.schedule(5 * index, () => { _createWayPoint(path, index); }, "show waypoints");
+            Job job = GameContext.PrimaryTicker.Add(5 * index, () => { _createWayPoint(path, index); }, "show waypoints");
             myCreateImpassablePath.Add(job);
         }
 
@@ -418,7 +418,7 @@ namespace ni.game.logic.workqueue {
 
         private static void _createWayPoint(List<Node<SpotNode>> path, int index) {
             Entity wrongPointEntity = new MeshAnimatorSerializer(str_wrongpoint, SystemStrings.str_idle0).createEntity();
-            TransformComponent tdcWrongPoint = wrongPointEntity.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent tdcWrongPoint = wrongPointEntity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             BaseObject wrongPoint = tdcWrongPoint.getBaseObject();
 
             Vector3 pos = path[index].getValue().myPosition;
@@ -443,7 +443,7 @@ namespace ni.game.logic.workqueue {
                     startAlpha = 0.4f + (index - numOpacities0) * (0.6f / num60Points);
                 }
             }
-            TweenComponent atc = wrongPointEntity.getComponent<TweenComponent>(TweenComponent.TypeIndex);
+            TweenComponent atc = wrongPointEntity.GetComponent<TweenComponent>(TweenComponent.TypeIndex);
             if ( atc != null ) {
                 var tween = EffectFactory.FadeInEffect(wrongPointEntity, 0.2f, startAlpha, true, true);
                 if ( tween != null ) {
@@ -522,13 +522,13 @@ namespace ni.game.logic.workqueue {
         /// the path into the follower and stores the request on the worker. It always returns true.
         /// </summary>
         public bool processWorkRequest(AddEntityToQueueEvent evt, List<Node<SpotNode>> path, EntityBase worker) {
-            BlackboardComponent treeComponent = worker.getComponent<BlackboardComponent>(BlackboardComponent.TypeId);
+            BlackboardComponent treeComponent = worker.GetComponent<BlackboardComponent>(BlackboardComponent.TypeId);
             treeComponent.blackboard.setRootTask(AIEngine.getBTree(SystemStrings.str_runToWork));
 
             //set run sequence
-            MeshAnimationState worker_MeshAnimatorComponent = worker.getComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
+            MeshAnimationState worker_MeshAnimatorComponent = worker.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
             ni.animation.mesh.MeshAnimator m = worker_MeshAnimatorComponent.meshAnimator;
-            FeatureCallbacks     wrt        = worker.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks     wrt        = worker.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             Str              workerRole   = wrt.descriptor.getRole();
             if ( Str.isNullOrEmpty(evt.getActorData(workerRole, 0).myActorRunSequence) ) {
                 m.setSequence(SystemStrings.str_run0, false);
@@ -536,7 +536,7 @@ namespace ni.game.logic.workqueue {
                 m.setSequence(evt.getActorData(workerRole, 0).myActorRunSequence, false);
             }
 
-            SpotPathState pathFollowerComponent = worker.getComponent<SpotPathState>(SpotPathState.TypeIndex);
+            SpotPathState pathFollowerComponent = worker.GetComponent<SpotPathState>(SpotPathState.TypeIndex);
             pathFollowerComponent.Reset();
             // startSpot evaluates atPlace lazily each time it is checked. It keeps both the worker
             // and the event's target alive until the follower is reset.
@@ -554,11 +554,11 @@ namespace ni.game.logic.workqueue {
             }
 
             //store the work request at the worker
-            WorkComponent cp = worker.getComponent<WorkComponent>(WorkComponent.TypeIndex);
+            WorkComponent cp = worker.GetComponent<WorkComponent>(WorkComponent.TypeIndex);
             cp.workRequest = evt;
             cp.workerBase = this;
             cp.arrived = false;
-            cp.targetCallbacks = evt.myEntity.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            cp.targetCallbacks = evt.myEntity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
 
             treeComponent.blackboard.setBoolVar(SystemStrings.str_IsRunningToWork, true);
             
@@ -572,7 +572,7 @@ namespace ni.game.logic.workqueue {
         /// has no workerBase feature. Otherwise atPlace measures against the target's frame AABB.
         /// </summary>
         private static bool getTargetForUnitWithoutBase(EntityBase target, out Vector2 targetPosition, out Bounds boundsTarget) {
-            FeatureCallbacks tdcTarget = target.getComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
+            FeatureCallbacks tdcTarget = target.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             if ( (tdcTarget.descriptor.getFeature(SystemStrings.str_workerBase) as WorkerBaseFeature)  == null ) {
                 targetPosition = DotRegistry.GetDotPosition(target, null);
                 boundsTarget = default;
@@ -638,13 +638,13 @@ namespace ni.game.logic.workqueue {
                 return false;
             }
             
-            TransformComponent tdcWorker = worker.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent tdcWorker = worker.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (tdcWorker == null) {
                 throw new MissingComponentException("tdcWorker cannot be null");
             }
             Vector2 workerPosition = DotRegistry.GetDotPosition(worker, null);
 
-            TransformComponent tdcTarget = target.getComponent<TransformComponent>(TransformComponent.TypeIndex);
+            TransformComponent tdcTarget = target.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             if (tdcTarget == null) {
                 throw new MissingComponentException("tdcTarget cannot be null");
             }
@@ -673,7 +673,7 @@ namespace ni.game.logic.workqueue {
                     //is point within a `rectangle` with alpha > 0
                     if (result) {
                         // worker has reached the target
-                        Vector2 insidePosition = tdcWorker.getPosition2D();
+                        Vector2 insidePosition = tdcWorker.getPosition();
                         Vector2 outsidePosition = tdcWorker.getLastPosition();
                         // Bisects between the last outside position and the current inside one
                         // until they are within 0.05 units. The worker is then snapped to the

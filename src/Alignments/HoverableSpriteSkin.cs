@@ -1,0 +1,10 @@
+namespace Alignments
+{
+	/// <summary>
+	/// Hoverable sprite skins; HoverableSpriteSkins.ParseHoverableSpriteSkin maps names to it
+	/// (none yet).
+	/// </summary>
+	public enum HoverableSpriteSkin
+	{
+	}
+}

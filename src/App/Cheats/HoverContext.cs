@@ -1,0 +1,52 @@
+using Alignments;
+using App.Editor.Events;
+using App.Jobs;
+using ni.game.logic.features;
+
+namespace App.Cheats
+{
+	/// <summary>
+	/// The level entity under the mouse. Level objects report hover enter and leave here from
+	/// their hover delegates; update, once a frame after the systems ran, takes the reports over
+	/// into instance, fires EntityHoverLeaveEvent and EntityHoverEnterEvent, and EntityClickEvent
+	/// for a left click while an entity is under the mouse.
+	/// </summary>
+	public static class HoverContext
+	{
+		public static Entity instance;
+
+		public static Entity onEnterHoveringObject;
+
+		public static Entity onLeaveHoveringObject;
+
+		public static void update()
+		{
+			Entity left = onLeaveHoveringObject;
+			Entity entered = onEnterHoveringObject;
+			onLeaveHoveringObject = null;
+			onEnterHoveringObject = null;
+			if (left != null)
+			{
+				if (instance == left)
+				{
+					instance = null;
+				}
+				GameContext.Events.fireEvent(new EntityHoverLeaveEvent(left));
+			}
+			if (entered != null)
+			{
+				instance = entered;
+				GameContext.Events.fireEvent(new EntityHoverEnterEvent(entered));
+			}
+			if (instance != null && GameContext.Windows.isLBClicked())
+			{
+				GameContext.Events.fireEvent(new EntityClickEvent(instance));
+			}
+		}
+
+		public static void playHoverSound()
+		{
+			GameContext.SceneRouter.playSound(AppConfig2.GetDefaultButtonHoverSound());
+		}
+	}
+}

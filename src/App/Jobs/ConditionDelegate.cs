@@ -1,0 +1,4 @@
+namespace App.Jobs
+{
+	public delegate bool ConditionDelegate();
+}

@@ -1,0 +1,4 @@
+namespace App.Jobs
+{
+	public delegate object JobChainArgsFunc(object arg, JobContext context);
+}

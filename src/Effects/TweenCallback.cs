@@ -1,0 +1,4 @@
+namespace Effects
+{
+	public delegate void TweenCallback();
+}

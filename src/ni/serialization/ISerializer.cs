@@ -1,0 +1,9 @@
+namespace ni.serialization
+{
+	/// <summary>
+	/// Marks a serializer that ISerializable objects read from and write to (JsonSerializer).
+	/// </summary>
+	public interface ISerializer
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace ni.ui.std
+{
+	/// <summary>
+	/// Corner a screen-space panel is pinned to.
+	/// </summary>
+	public enum AlignmentStd
+	{
+		TopLeft
+	}
+}
