@@ -1,0 +1,235 @@
+// Stand-in for the Unity editor's play mode: builds the start scene as the project's scene holds it,
+// runs frames through the engine stand-in's loop and plays the host's commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using App.Jobs;
+using ni.game.based;
+using System.IO;
+using System.Text;
+using ni.core;
+using ni.ui;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public static class Host
+	{
+		private static GameObject ourLauncher;
+
+		/// <summary>
+		/// What Play does in the editor: the start scene with its orthographic main camera and the
+		/// Launcher object. Awake of the Launcher runs here, Start on the first frame.
+		/// </summary>
+		public static void BuildStartScene()
+		{
+			if (SceneManager.sceneCount == 0)
+			{
+				SceneManager.CreateScene("Start");
+			}
+
+			GameObject cameraObject = new GameObject("Main Camera");
+			cameraObject.tag = "MainCamera";
+			Camera camera = cameraObject.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = 5.4f;
+			cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+
+			ourLauncher = new GameObject("Launcher");
+			ourLauncher.AddComponent<Launcher>();
+		}
+
+		/// <summary>
+		/// Runs one command line; false when it names nothing that can be found.
+		/// </summary>
+		public static bool Execute(string line, TextWriter output)
+		{
+			string trimmed = line.Trim();
+			if (trimmed.Length == 0 || trimmed.StartsWith("#"))
+			{
+				return true;
+			}
+
+			int space = trimmed.IndexOf(' ');
+			string command = space < 0 ? trimmed : trimmed.Substring(0, space);
+			string argument = space < 0 ? string.Empty : trimmed.Substring(space + 1).Trim();
+
+			switch (command)
+			{
+				case "frames":
+					EngineLoop.RunFrames(int.Parse(argument));
+					return true;
+				case "click":
+					return Click(argument, 0);
+				case "rclick":
+					return Click(argument, 1);
+				case "mouse":
+					string[] xy = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					EngineLoop.SetMousePosition(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0f));
+					EngineLoop.RunFrame();
+					return true;
+				case "key":
+					KeyCode key;
+					if (!Enum.TryParse(argument, out key))
+					{
+						Console.Error.WriteLine("no key " + argument);
+						return false;
+					}
+					EngineLoop.PressKey(key);
+					EngineLoop.RunFrame();
+					return true;
+				case "type":
+					EngineLoop.SetInputString(argument);
+					EngineLoop.RunFrame();
+					return true;
+				case "screen":
+					output.Write(Screen());
+					return true;
+				default:
+					Console.Error.WriteLine("unknown command " + command);
+					return false;
+			}
+		}
+
+		/// <summary>
+		/// A click (down one frame, up the next) at the screen point of the collider centre of the
+		/// active object with that name nearest the camera; the game's own raycast decides what is hit.
+		/// </summary>
+		public static bool Click(string name, int button)
+		{
+			Collider target = null;
+			foreach (GameObject gameObject in AllObjects())
+			{
+				if (gameObject.name != name || !gameObject.activeInHierarchy)
+				{
+					continue;
+				}
+				Collider collider = gameObject.GetComponent<Collider>();
+				if (collider != null && collider.enabled &&
+					(target == null || collider.bounds.center.z < target.bounds.center.z))
+				{
+					target = collider;
+				}
+			}
+
+			if (target == null)
+			{
+				Console.Error.WriteLine("nothing to click named " + name);
+				return false;
+			}
+
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(target.bounds.center));
+			EngineLoop.SetMouseButton(button, true);
+			EngineLoop.RunFrame();
+			EngineLoop.SetMouseButton(button, false);
+			EngineLoop.RunFrame();
+			return true;
+		}
+
+		/// <summary>
+		/// The open windows, top first (the window manager's layers from the top, each newest
+		/// first), each with its active objects that show a renderer or text, indented by depth;
+		/// then this frame's OnGUI labels. A window paused under a fog screen is marked so.
+		/// </summary>
+		public static string Screen()
+		{
+			StringBuilder text = new StringBuilder();
+			IList layers = (IList)typeof(WindowManager).GetField("myLayers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameContext.Windows);
+			FieldInfo windowsField = typeof(WindowsLayer).GetField("myWindows", BindingFlags.NonPublic | BindingFlags.Instance);
+			for (int i = layers.Count - 1; i >= 0; i--)
+			{
+				IList windows = (IList)windowsField.GetValue(layers[i]);
+				for (int j = windows.Count - 1; j >= 0; j--)
+				{
+					BaseObject window = windows[j] as BaseObject;
+					if (window == null)
+					{
+						continue;
+					}
+					SceneBaseObject scene = window as SceneBaseObject;
+					string title = scene != null && scene.getPath() != null ? scene.getPath().String : window.name;
+					text.Append("window ").Append(title);
+					text.Append(window.gameObject.activeSelf ? "\n" : " (paused, behind the fog)\n");
+					foreach (Transform child in window.transform)
+					{
+						Describe(child, 1, text);
+					}
+				}
+			}
+			foreach (EngineLoop.GuiLabel label in EngineLoop.GuiLabels)
+			{
+				text.Append("gui ").Append(label.Text).Append('\n');
+			}
+			return text.ToString();
+		}
+
+		private static void Describe(Transform node, int depth, StringBuilder text)
+		{
+			GameObject gameObject = node.gameObject;
+			if (!gameObject.activeSelf || gameObject.name.StartsWith("MA: "))
+			{
+				return;
+			}
+
+			TMP_Text label = gameObject.GetComponent<TMP_Text>();
+			bool shown = (label != null && label.enabled) || IsDrawn(gameObject);
+			foreach (Transform child in node)
+			{
+				shown |= child.gameObject.activeSelf && child.name.StartsWith("MA: ") && IsDrawn(child.gameObject);
+			}
+			if (shown)
+			{
+				text.Append(' ', depth * 2).Append(gameObject.name);
+				if (label != null && !string.IsNullOrEmpty(label.text))
+				{
+					text.Append(": \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+				}
+				text.Append('\n');
+			}
+			foreach (Transform child in node)
+			{
+				Describe(child, shown ? depth + 1 : depth, text);
+			}
+		}
+
+		private static bool IsDrawn(GameObject gameObject)
+		{
+			Renderer renderer = gameObject.GetComponent<Renderer>();
+			return renderer != null && renderer.enabled;
+		}
+
+		private static IEnumerable<GameObject> AllObjects()
+		{
+			List<GameObject> roots = new List<GameObject>();
+			for (int i = 0; i < SceneManager.sceneCount; i++)
+			{
+				roots.AddRange(SceneManager.GetSceneAt(i).GetRootGameObjects());
+			}
+			if (ourLauncher != null && !roots.Contains(ourLauncher))
+			{
+				roots.Add(ourLauncher);
+			}
+
+			Stack<Transform> stack = new Stack<Transform>();
+			foreach (GameObject root in roots)
+			{
+				if (root != null)
+				{
+					stack.Push(root.transform);
+				}
+			}
+			while (stack.Count > 0)
+			{
+				Transform node = stack.Pop();
+				yield return node.gameObject;
+				for (int i = node.childCount - 1; i >= 0; i--)
+				{
+					stack.Push(node.GetChild(i));
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Boots the game once per test process as the Player does: the working directory at the
+	/// repository root (resources are read relative to it), saves under a temporary folder, the
+	/// start scene built, then frames run until the start has settled.
+	/// </summary>
+	public class GameFixture
+	{
+		public const int BootFrames = 300;
+
+		public readonly string BootScreen;
+
+		public GameFixture()
+		{
+			string root = AppContext.BaseDirectory;
+			while (!Directory.Exists(Path.Combine(root, "Assets")))
+			{
+				root = Path.GetDirectoryName(root);
+			}
+			Directory.SetCurrentDirectory(root);
+
+			string saves = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(saves);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saves);
+
+			Host.BuildStartScene();
+			EngineLoop.RunFrames(BootFrames);
+			BootScreen = Host.Screen();
+		}
+
+		public string Screen()
+		{
+			return Host.Screen();
+		}
+
+		public void Frames(int count)
+		{
+			EngineLoop.RunFrames(count);
+		}
+
+		public void Click(string name)
+		{
+			Assert.True(Host.Click(name, 0), "nothing to click named " + name);
+		}
+	}
+
+	[CollectionDefinition("Game")]
+	public class GameCollection : ICollectionFixture<GameFixture>
+	{
+	}
+}
