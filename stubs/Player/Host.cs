@@ -96,7 +96,8 @@ namespace Player
 
 		/// <summary>
 		/// A click (down one frame, up the next) at the screen point of the collider centre of the
-		/// active object with that name nearest the camera; the game's own raycast decides what is hit.
+		/// active object with that name nearest the camera (its own collider, else the first in its
+		/// children, such as its animator's); the game's own raycast decides what is hit.
 		/// </summary>
 		public static bool Click(string name, int button)
 		{
@@ -107,7 +108,7 @@ namespace Player
 				{
 					continue;
 				}
-				Collider collider = gameObject.GetComponent<Collider>();
+				Collider collider = gameObject.GetComponent<Collider>() ?? gameObject.GetComponentInChildren<Collider>();
 				if (collider != null && collider.enabled &&
 					(target == null || collider.bounds.center.z < target.bounds.center.z))
 				{
@@ -132,11 +133,13 @@ namespace Player
 		/// <summary>
 		/// The open windows, top first (the window manager's layers from the top, each newest
 		/// first), each with its active objects that show a renderer or text, indented by depth;
-		/// then this frame's OnGUI labels. A window paused under a fog screen is marked so.
+		/// then the popups shown under the game's root object, then this frame's OnGUI labels. A
+		/// window paused under a fog screen is marked so.
 		/// </summary>
 		public static string Screen()
 		{
 			StringBuilder text = new StringBuilder();
+			HashSet<BaseObject> printed = new HashSet<BaseObject>();
 			IList layers = (IList)typeof(WindowManager).GetField("myLayers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameContext.Windows);
 			FieldInfo windowsField = typeof(WindowsLayer).GetField("myWindows", BindingFlags.NonPublic | BindingFlags.Instance);
 			for (int i = layers.Count - 1; i >= 0; i--)
@@ -145,7 +148,7 @@ namespace Player
 				for (int j = windows.Count - 1; j >= 0; j--)
 				{
 					BaseObject window = windows[j] as BaseObject;
-					if (window == null)
+					if (window == null || !printed.Add(window))
 					{
 						continue;
 					}
@@ -156,6 +159,27 @@ namespace Player
 					foreach (Transform child in window.transform)
 					{
 						Describe(child, 1, text);
+					}
+				}
+			}
+			// Popups and tooltips the game keeps under its root object rather than in a window layer.
+			BaseObject root = GameContext.RootObject();
+			if (root != null)
+			{
+				foreach (Transform child in root.transform)
+				{
+					BaseObject popup = child.GetComponent<BaseObject>();
+					if (popup != null && !printed.Contains(popup) && child.gameObject.activeInHierarchy)
+					{
+						StringBuilder content = new StringBuilder();
+						foreach (Transform part in child)
+						{
+							Describe(part, 1, content);
+						}
+						if (content.Length > 0)
+						{
+							text.Append("popup ").Append(child.name).Append('\n').Append(content);
+						}
 					}
 				}
 			}

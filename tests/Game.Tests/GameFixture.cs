@@ -49,6 +49,32 @@ namespace Game.Tests
 		{
 			Assert.True(Host.Click(name, 0), "nothing to click named " + name);
 		}
+
+		/// <summary>
+		/// Creates a player profile through the create-player window when none exists yet.
+		/// </summary>
+		public void EnsureProfile()
+		{
+			if (App.Jobs.GameContext.Stats.GetProfileCount() > 0)
+			{
+				return;
+			}
+			Click("NameEditBox");
+			EngineLoop.SetInputString("Tester");
+			Frames(2);
+			Click("OkButton");
+			Frames(60);
+		}
+
+		/// <summary>
+		/// Back to the main menu as its GOTO_MENU action does, with a profile.
+		/// </summary>
+		public void GoToMainMenu()
+		{
+			EnsureProfile();
+			App.Jobs.GameContext.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU"));
+			Frames(120);
+		}
 	}
 
 	[CollectionDefinition("Game")]
