@@ -1,4 +1,5 @@
 using Alignments;
+using UnityEngine;
 using App.Editor.Events;
 using App.Jobs;
 using ni.game.logic.features;
@@ -9,7 +10,8 @@ namespace App.Cheats
 	/// The level entity under the mouse. Level objects report hover enter and leave here from
 	/// their hover delegates; update, once a frame after the systems ran, takes the reports over
 	/// into instance, fires EntityHoverLeaveEvent and EntityHoverEnterEvent, and EntityClickEvent
-	/// for a left click while an entity is under the mouse.
+	/// for a left click completed (released) while an entity is under the mouse, after the
+	/// entity's own click listeners ran.
 	/// </summary>
 	public static class HoverContext
 	{
@@ -38,7 +40,7 @@ namespace App.Cheats
 				instance = entered;
 				GameContext.Events.fireEvent(new EntityHoverEnterEvent(entered));
 			}
-			if (instance != null && GameContext.Windows.isLBClicked())
+			if (instance != null && Input.GetMouseButtonUp(0))
 			{
 				GameContext.Events.fireEvent(new EntityClickEvent(instance));
 			}

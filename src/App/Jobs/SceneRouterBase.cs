@@ -9,7 +9,8 @@ namespace App.Jobs
 	/// <summary>
 	/// Plays the game's sound scenes: each is the clip at resource Sounds/&lt;name&gt; (locale
 	/// folder first, then Common), played on an AudioSource of the router's own object. Looped
-	/// sounds count as music and stop while music is disabled.
+	/// sounds count as music and stop while music is disabled. The player's options
+	/// (MUSIC_CHECKBOX_STATE, SOUND_CHECKBOX_STATE) win over the configured PlayMusic / PlaySound.
 	/// </summary>
 	public class SceneRouterBase
 	{
@@ -40,7 +41,7 @@ namespace App.Jobs
 			}
 			myHolder = new GameObject("SceneRouter");
 			UnityEngine.Object.DontDestroyOnLoad(myHolder);
-			myMusicEnabled = AppConfig2.IsPlayMusic();
+			myMusicEnabled = isMusicOn();
 		}
 
 		public AudioSource playSound(Str soundPath)
@@ -55,7 +56,7 @@ namespace App.Jobs
 		/// </summary>
 		public AudioSource playSound(string soundPath, bool loop = false, int maxInstances = 8, bool restart = true)
 		{
-			if (myHolder == null || string.IsNullOrEmpty(soundPath) || !AppConfig2.IsPlaySound())
+			if (myHolder == null || string.IsNullOrEmpty(soundPath) || !GameContext.Stats.getBool("SOUND_CHECKBOX_STATE", AppConfig2.IsPlaySound()))
 			{
 				return null;
 			}
@@ -158,13 +159,18 @@ namespace App.Jobs
 		}
 
 		/// <summary>
-		/// Drops every sound at a scene change; music is enabled again as configured.
+		/// Drops every sound at a scene change; music is enabled again as the player chose.
 		/// </summary>
 		public void Clear()
 		{
 			stopAllSounds();
 			myPaused = false;
-			myMusicEnabled = AppConfig2.IsPlayMusic();
+			myMusicEnabled = isMusicOn();
+		}
+
+		private static bool isMusicOn()
+		{
+			return GameContext.Stats.getBool("MUSIC_CHECKBOX_STATE", AppConfig2.IsPlayMusic());
 		}
 
 		private AudioSource start(PlayingSound sound, bool loop)

@@ -168,7 +168,7 @@ namespace egypt.ui
 				NIButtonMesh button = (NIButtonMesh)child;
 				button.setEnabled(isEnabled);
 				return true;
-			});
+			}, true);
 		}
 
 		private void initPlayModeButton(Str buttonName, string buttonText, Str gameplayMode)

@@ -16,7 +16,8 @@ namespace ni.ui
 	/// A sliced back (size_x columns by size_y rows) drawn as one mesh. myWidths and myHeights
 	/// hold the start offset at [0] and the part sizes at [1..size]; myUVX and myUVY hold the
 	/// size + 1 texture edges, counted from the top left. The mesh hangs right and down from the
-	/// object's position. When a layout sets its size, the middle part stretches.
+	/// object's position. When a layout sets its size, the middle part stretches. A mesh collider
+	/// covers the mesh; whoever wants its events registers it.
 	/// </summary>
 	public class Multiline : DisplayObject
 	{
@@ -38,6 +39,8 @@ namespace ni.ui
 			myMesh = new Mesh();
 			myMesh.name = "Multiline";
 			addComponent<MeshFilter>().sharedMesh = myMesh;
+			myCollider = addComponent<MeshCollider>();
+			myCollider.sharedMesh = myMesh;
 			myMeshRenderer = addComponent<MeshRenderer>();
 			myMeshRenderer.sharedMaterial = MaterialUtils.allocMaterialHSBA("Multiline");
 			rendererHolder = new RendererHolder(myMeshRenderer, TransformDataComponent, delegate { }, () => true);

@@ -7,7 +7,7 @@ namespace ni.ui
 {
 	/// <summary>
 	/// Player options, each an optional checkbox kept in the player's stats: "MusicCheckbox",
-	/// "FullscreenCheckbox", "CustomCursorCheckbox" and "HintsCheckbox". The hints choice also
+	/// "SoundCheckbox", "FullscreenCheckbox", "CustomCursorCheckbox" and "HintsCheckbox". The hints choice also
 	/// decides whether tutorial scripts run again once the pause window closes.
 	/// </summary>
 	public class OptionsWindow : UIWindowBase
@@ -19,6 +19,7 @@ namespace ni.ui
 		public static bool lastTutorialScriptsState = true;
 
 		private const string MUSIC_STATE = "MUSIC_CHECKBOX_STATE";
+		private const string SOUND_STATE = "SOUND_CHECKBOX_STATE";
 		private const string CURSOR_STATE = "CUSTOM_CURSOR_CHECKBOX_STATE";
 		private const string HINT_STATE = "CURRENT_HINT_CHECKBOX_STATE";
 
@@ -30,6 +31,10 @@ namespace ni.ui
 			{
 				GameContext.Stats.setBool(MUSIC_STATE, isChecked);
 				GameContext.SceneRouter.enableMusic(isChecked);
+			});
+			initCheckbox("SoundCheckbox", GameContext.Stats.getBool(SOUND_STATE, AppConfig2.IsPlaySound()), delegate(bool isChecked)
+			{
+				GameContext.Stats.setBool(SOUND_STATE, isChecked);
 			});
 			initCheckbox("FullscreenCheckbox", Screen.fullScreen, delegate(bool isChecked)
 			{

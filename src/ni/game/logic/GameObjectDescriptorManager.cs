@@ -206,6 +206,13 @@ namespace ni.game.logic
 
 			if (descriptor != null)
 			{
+				// The role type's handler gives the new entity what its kind needs (work and
+				// movement for characters) before its features are bound.
+				RoleTypeHandler handler = getRoleTypeHandler(descriptor.getRoleType());
+				if (handler != null)
+				{
+					handler(entity, role);
+				}
 				if (bind)
 				{
 					descriptor.bind(entity);
@@ -253,14 +260,19 @@ namespace ni.game.logic
 		}
 
 		/// <summary>
-		/// Level end: forgets the role fabrics of the level and every binding.
+		/// Level end: forgets the role fabrics of the level and unbinds every bound entity, so
+		/// their features let go of what they hold (listeners, timers, worker base registrations).
 		/// </summary>
 		public void removeAllRoles()
 		{
 			myRoleFabrics.Clear();
 			for (int i = 0; i < myDescriptors.Count; i++)
 			{
-				myDescriptors[i].getBoundEntities().Clear();
+				List<Entity> bound = new List<Entity>(myDescriptors[i].getBoundEntities());
+				for (int j = 0; j < bound.Count; j++)
+				{
+					myDescriptors[i].unbind(bound[j]);
+				}
 			}
 		}
 	}

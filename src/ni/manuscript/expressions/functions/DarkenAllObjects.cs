@@ -48,10 +48,18 @@ namespace ni.manuscript.expressions.functions
 			GameContext.Events.fireEvent(new DarkenEvent(isDarken));
 		}
 
+		/// <summary>
+		/// An object destroyed this frame is still in the hierarchy until the frame ends, but its
+		/// entity is gone: it is left out.
+		/// </summary>
 		private static void setDarken(BaseObject[] objects, bool isDarken)
 		{
 			for (int i = 0; i < objects.Length; i++)
 			{
+				if (!objects[i].isAlive())
+				{
+					continue;
+				}
 				TextObjectTMP text = objects[i] as TextObjectTMP;
 				if (text != null)
 				{

@@ -18,6 +18,11 @@ namespace ni.manuscript.expressions.functions
 		private IListenerHolder myClickListener;
 		private IListenerHolder myMenuListener;
 		private bool myIsClicked;
+		/// <summary>
+		/// Set by a press made while the command waits: a click whose press came before, such as
+		/// the one that ended the previous command, does not count when it is released.
+		/// </summary>
+		private bool myIsPressed;
 
 		public WaitForClickOnEntity()
 			: base("waitForClickOnEntity")
@@ -53,6 +58,7 @@ namespace ni.manuscript.expressions.functions
 			if (myClickListener == null)
 			{
 				myIsClicked = false;
+				myIsPressed = false;
 				myClickListener = GameContext.Events.registerListener<EntityClickEvent>(evt => onClick(evt.myEntity));
 				myMenuListener = GameContext.Events.registerListener<FeaturesMenuEvent>(evt =>
 				{
@@ -62,6 +68,10 @@ namespace ni.manuscript.expressions.functions
 					}
 				});
 				GameContext.Events.fireEvent(new WaitForClickOnEntityExpressionEvent(myRole, true));
+			}
+			else if (GameContext.Windows.isLBClicked())
+			{
+				myIsPressed = true;
 			}
 			if (!myIsClicked)
 			{
@@ -78,7 +88,7 @@ namespace ni.manuscript.expressions.functions
 		private void onClick(Entity entity)
 		{
 			List<Entity> entities = GameContext.ObjectDescriptors.getEntitiesWithRole(myRole);
-			if (entities != null && entities.Contains(entity))
+			if (myIsPressed && entities != null && entities.Contains(entity))
 			{
 				myIsClicked = true;
 			}
