@@ -190,20 +190,35 @@ namespace Player
 			return text.ToString();
 		}
 
-		private static void Describe(Transform node, int depth, StringBuilder text)
+		/// <summary>
+		/// An object that shows its art through one animator child ("MA: name") is printed under its
+		/// own name; animators standing on their own, such as a level's entities, under theirs.
+		/// </summary>
+		private static void Describe(Transform node, int depth, StringBuilder text, bool folded = false)
 		{
 			GameObject gameObject = node.gameObject;
-			if (!gameObject.activeSelf || gameObject.name.StartsWith("MA: "))
+			if (!gameObject.activeSelf || folded)
 			{
 				return;
 			}
 
-			TMP_Text label = gameObject.GetComponent<TMP_Text>();
-			bool shown = (label != null && label.enabled) || IsDrawn(gameObject);
+			Transform animator = null;
+			int animators = 0;
 			foreach (Transform child in node)
 			{
-				shown |= child.gameObject.activeSelf && child.name.StartsWith("MA: ") && IsDrawn(child.gameObject);
+				if (child.gameObject.activeSelf && child.name.StartsWith("MA: ") && IsDrawn(child.gameObject))
+				{
+					animator = child;
+					animators++;
+				}
 			}
+			if (animators != 1)
+			{
+				animator = null;
+			}
+
+			TMP_Text label = gameObject.GetComponent<TMP_Text>();
+			bool shown = (label != null && label.enabled) || IsDrawn(gameObject) || animator != null;
 			if (shown)
 			{
 				text.Append(' ', depth * 2).Append(gameObject.name);
@@ -215,7 +230,7 @@ namespace Player
 			}
 			foreach (Transform child in node)
 			{
-				Describe(child, shown ? depth + 1 : depth, text);
+				Describe(child, shown ? depth + 1 : depth, text, child == animator);
 			}
 		}
 
