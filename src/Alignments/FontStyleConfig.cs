@@ -33,19 +33,6 @@ namespace Alignments
             return style;
         }
 
-        public void serialize(JsonSerializer serializer)
-        {
-            JsonSerializer.Array styles = serializer.addArray("styles");
-            foreach (Style style in myStyles.Values)
-            {
-                JsonSerializer item = styles.addItem();
-                item.add("name", style.name);
-                item.add("fontSize", style.fontSize);
-                item.add("color", ((int)(style.color.r * 255)).ToString("X2") + ((int)(style.color.g * 255)).ToString("X2")
-                    + ((int)(style.color.b * 255)).ToString("X2") + ((int)(style.color.a * 255)).ToString("X2"));
-            }
-        }
-
         public void unSerialize(JsonSerializer serializer)
         {
             myStyles.Clear();
