@@ -59,6 +59,12 @@ namespace Game.Tests
 			{
 				return;
 			}
+			// The menu asks for a player when it opens without one.
+			if (!Screen().Contains("window Data/Windows/createPlayerWindow"))
+			{
+				App.Jobs.GameContext.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU"));
+				Frames(120);
+			}
 			Click("NameEditBox");
 			EngineLoop.SetInputString("Tester");
 			Frames(2);
@@ -74,6 +80,17 @@ namespace Game.Tests
 			EnsureProfile();
 			App.Jobs.GameContext.Events.fireEvent(new ni.game.gameresources.events.ActionEvent("GOTO_MENU"));
 			Frames(120);
+			Assert.StartsWith("window Data/Windows/mainMenuStandard\n", Screen());
+		}
+
+		/// <summary>
+		/// The player's hints option as the options window's checkbox sets it: the option and the
+		/// tutorial scripts' state a level start and the pause give back.
+		/// </summary>
+		public void SetHints(bool showHints)
+		{
+			App.Jobs.GameContext.Stats.setBool("CURRENT_HINT_CHECKBOX_STATE", showHints);
+			ni.ui.OptionsWindow.lastTutorialScriptsState = showHints;
 		}
 	}
 

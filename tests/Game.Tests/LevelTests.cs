@@ -68,7 +68,7 @@ namespace Game.Tests
 				myGame.Frames(10);
 			}
 			GameContext.Stats.setBool("MAP_COMICS_PLAYED", true);
-			GameContext.Stats.setBool("CURRENT_HINT_CHECKBOX_STATE", false);
+			myGame.SetHints(false);
 			foreach (string gameplayMode in new[] { "newbie", "expert", "relax" })
 			{
 				for (int level = 1; level <= 2; level++)

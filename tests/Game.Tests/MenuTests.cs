@@ -67,6 +67,8 @@ namespace Game.Tests
 		public void AModeButtonSetsTheModeLocksTheModeButtonsAndGoesOn()
 		{
 			myGame.GoToMainMenu();
+			// The map opens at once: no briefing comics are left waiting when the test ends.
+			GameContext.Stats.setBool("MAP_COMICS_PLAYED", true);
 			Assert.Contains("UserName: \"" + GameContext.Stats.getUserProfileName() + "\"", myGame.Screen());
 
 			myGame.Click("ExpertModeButton");
@@ -79,6 +81,7 @@ namespace Game.Tests
 			Assert.False(IsEnabled("RelaxModeButton"));
 			Assert.True(IsEnabled("OptionsButton"));
 			Assert.Equal("GOTO_MAP_FROM_LOBBY", GameContext.Stats.getString("LAST_MAP_ENTER_ACTION"));
+			myGame.Frames(150);
 		}
 
 		[Fact]

@@ -73,7 +73,7 @@ namespace Game.Tests
 		{
 			myGame.GoToMainMenu();
 			GameContext.Stats.setBool(mode() + "_COMPLETED_LEVEL_1", false);
-			GameContext.Stats.setBool("CURRENT_HINT_CHECKBOX_STATE", showHints);
+			myGame.SetHints(showHints);
 			fire("PLAY_LEVEL_1");
 			myGame.Frames(160);
 			string dialog = myGame.Screen();
@@ -310,7 +310,7 @@ namespace Game.Tests
 		{
 			myGame.GoToMainMenu();
 			GameContext.Stats.setBool(mode() + "_GIFT_FOUND_0", false);
-			GameContext.Stats.setBool("CURRENT_HINT_CHECKBOX_STATE", true);
+			myGame.SetHints(true);
 			loadLevel2ToGameplay();
 			myGame.Frames(30);
 			Assert.Equal("0", ((EELevelObject)LevelObject.getLevelObject()).getLevelString(Str.create("giftIndex")).String);
@@ -331,6 +331,8 @@ namespace Game.Tests
 			loadLevel2ToGameplay();
 			Assert.Null(GameObject.Find("MA: casket1"));
 			GameContext.Stats.setBool(mode() + "_GIFT_FOUND_0", false);
+			// The first click's gameplay start lands here, not in the next test's menu.
+			myGame.Frames(30);
 		}
 
 		[Fact]

@@ -47,7 +47,8 @@ namespace App.LevelEditor
 		private readonly bool[] visibleLayers;
 		private readonly bool[] frozenLayers;
 		private int currentLayer;
-		private bool borderVisible = true;
+		// The border is the level UI's, which outlives the sessions.
+		private static bool borderVisible = true;
 		private bool pipetteActive;
 		private IListenerHolder reloadListener;
 

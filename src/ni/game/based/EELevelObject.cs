@@ -372,6 +372,26 @@ namespace ni.game.based
 		{
 			base.serialize(serializer);
 
+			// LevelObject reads these keys but writes none: the name, strings and triggers go back as
+			// loaded, the start values as they are now.
+			JsonSerializer loaded = getSerializer();
+			if (loaded != null && loaded.getString("levelName", string.Empty).Length > 0)
+			{
+				serializer.add("levelName", loaded.getString("levelName", string.Empty));
+			}
+			if (getStartValues() != null)
+			{
+				getStartValues().serialize(serializer.addObject("startConditions"));
+			}
+			if (loaded != null && loaded.getObject("levelStrings") != null)
+			{
+				serializer.addObject("levelStrings", loaded.getObject("levelStrings"));
+			}
+			if (loaded != null && loaded.getArray("triggers") != null)
+			{
+				serializer.addArray("triggers", loaded.getArray("triggers").getJSONArray());
+			}
+
 			writeCoeff(serializer, "workerRunSpeedCoeff", myWorkerRunSpeed);
 			writeCoeff(serializer, "workerJobSpeedCoeff", myWorkerJobSpeed);
 			writeCoeff(serializer, "characterRunSpeedCoeff", myCharacterRunSpeed);

@@ -6,7 +6,7 @@ namespace ni.utils.str
 	/// Interned string: create returns one shared instance per text, so two Str values are equal
 	/// exactly when they are the same object, and a Str serves as a dictionary key by reference.
 	/// </summary>
-	public sealed class Str
+	public sealed class Str : System.IComparable<Str>
 	{
 		private static readonly Dictionary<string, Str> ourPool = new Dictionary<string, Str>();
 
@@ -69,6 +69,14 @@ namespace ni.utils.str
 				result[i] = create(parts[i]);
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Ordinal order of the texts, so lists of Str sort by name; null comes first.
+		/// </summary>
+		public int CompareTo(Str other)
+		{
+			return other == null ? 1 : string.CompareOrdinal(myString, other.myString);
 		}
 
 		public override string ToString()

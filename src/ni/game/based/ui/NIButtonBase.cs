@@ -1,4 +1,5 @@
 using App.Jobs;
+using ni.game.gameresources.events;
 using ni.serialization;
 using ni.ui;
 using ni.utils.str;
@@ -14,6 +15,11 @@ namespace ni.game.based.ui
 	public class NIButtonBase : SpriteObject
 	{
 		public delegate void onButtonPressed(NIButtonBase self);
+
+		/// <summary>
+		/// "buttonAction": fired as an ActionEvent after the listeners of each click.
+		/// </summary>
+		public string BUTTON_ACTION = string.Empty;
 
 		private NIButtonStates myCurrentState = NIButtonStates.up;
 		private bool myEnabled = true;
@@ -145,6 +151,10 @@ namespace ni.game.based.ui
 					{
 						myActionDelegate(this);
 					}
+					if (!string.IsNullOrEmpty(BUTTON_ACTION))
+					{
+						GameContext.Events.fireEvent(new ActionEvent(BUTTON_ACTION, this));
+					}
 				});
 			}
 		}
@@ -155,6 +165,7 @@ namespace ni.game.based.ui
 		protected override void _unSerializeImpl(JsonSerializer serializer, bool callOnCreate)
 		{
 			base._unSerializeImpl(serializer, false);
+			BUTTON_ACTION = serializer.getString("buttonAction", string.Empty);
 			string sprites = serializer.getString("sprites", string.Empty);
 			if (!string.IsNullOrEmpty(sprites))
 			{

@@ -1,0 +1,417 @@
+using System.IO;
+using System.Text.Json;
+using App.Cheats;
+using App.Editor.Events;
+using App.Jobs;
+using App.LevelEditor;
+using ni.animation;
+using ni.game.based;
+using ni.game.based.ui;
+using ni.ui;
+using ni.utils.str;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The in-game editors: the level editor (CheatCommands.LoadTempLevel) and the composite
+	/// animation editor (the SceneView window). Files the editors write into the game data are
+	/// put back as shipped.
+	/// </summary>
+	[Collection("Game")]
+	public class EditorTests
+	{
+		private const string Level1File = "Assets/Resources/Common/Data/Levels/level001.txt";
+		private const string AnimationIndexFile = "Assets/Resources/Common/Animation/meshAnimator.txt";
+		private const string CustomAnimationFolder = "Assets/Resources/Common/Animation/custom";
+
+		private readonly GameFixture myGame;
+
+		public EditorTests(GameFixture game)
+		{
+			myGame = game;
+		}
+
+		/// <summary>
+		/// Level 1 played from the main menu. A briefing that an earlier test left unfinished still
+		/// has its completion pending, and that takes the first level start on to the map; the
+		/// level is then played again.
+		/// </summary>
+		private void playLevel1()
+		{
+			myGame.GoToMainMenu();
+			GameContext.Stats.setBool("CURRENT_HINT_CHECKBOX_STATE", false);
+			for (int attempt = 0; attempt < 2 && LevelObject.getLevelObject() == null; attempt++)
+			{
+				GameContext.BootManager().playLevel("1");
+				myGame.Frames(100);
+			}
+			Assert.True(LevelObject.getLevelObject() != null, myGame.Screen());
+		}
+
+		/// <summary>
+		/// Level 1 played, then loaded again in the level editor.
+		/// </summary>
+		private LevelEditor2 openLevelEditor()
+		{
+			playLevel1();
+			CheatCommands.LoadTempLevel(1);
+			myGame.Frames(60);
+			return CheatCommands.GetEditorSession();
+		}
+
+		/// <summary>
+		/// Out of the editor and back to the main menu, as the other tests start from there.
+		/// </summary>
+		private void leaveEditor()
+		{
+			GameContext.IsGameplayRunning(false);
+			myGame.GoToMainMenu();
+		}
+
+		private void clickEntity(string name)
+		{
+			GameObject target = GameObject.Find(name);
+			Collider collider = target.GetComponent<Collider>() ?? target.GetComponentInChildren<Collider>();
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(collider.bounds.center));
+			myGame.Frames(2);
+			myGame.Click(name);
+			myGame.Frames(5);
+		}
+
+		/// <summary>
+		/// A click on the object at path (names joined by '/'), as the player's click is made.
+		/// </summary>
+		private void clickObject(string path)
+		{
+			GameObject target = GameObject.Find(path);
+			Assert.True(target != null, "no active object " + path);
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center));
+			EngineLoop.SetMouseButton(0, true);
+			myGame.Frames(1);
+			EngineLoop.SetMouseButton(0, false);
+			myGame.Frames(3);
+		}
+
+		/// <summary>
+		/// A left click with Ctrl held at a point of the level.
+		/// </summary>
+		private void ctrlClick(Vector3 worldPoint)
+		{
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(worldPoint));
+			myGame.Frames(2);
+			EngineLoop.SetMouseButton(0, true);
+			EngineLoop.PressKey(KeyCode.LeftControl);
+			myGame.Frames(1);
+			EngineLoop.SetMouseButton(0, false);
+			myGame.Frames(3);
+		}
+
+		private static TransformComponent transformOf(Entity entity)
+		{
+			return entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
+		}
+
+		private static JsonElement farmRecord(JsonElement level)
+		{
+			foreach (JsonElement entity in level.GetProperty("entities").EnumerateArray())
+			{
+				if (entity.GetProperty("name").GetString() == "farm")
+				{
+					return entity;
+				}
+			}
+			throw new Xunit.Sdk.XunitException("no farm in the level file");
+		}
+
+		[Fact]
+		public void LevelEditorOpensOnALevelSavesItAndLoadsItAgain()
+		{
+			byte[] shipped = File.ReadAllBytes(Level1File);
+			try
+			{
+				LevelEditor2 session = openLevelEditor();
+				Assert.NotNull(session);
+				Assert.True(GameContext.IsGameplayRunning());
+				string screen = myGame.Screen();
+				Assert.Contains("window Data/Windows/EditorMainPanel", screen);
+				Assert.Contains("window LevelEditorMainWindow", screen);
+				Assert.Contains("window Data/Windows/EditorPropertiesWindow", screen);
+				Assert.Contains("window Data/Levels/level001", screen);
+				Assert.Equal("1", GameObject.Find("LevelNumberInputField").GetComponent<InputFieldObject>().getValue());
+				Assert.False(session.IsEditing());
+
+				// A click selects the farm; the properties window shows it.
+				clickEntity("MA: farm");
+				Assert.Equal(1, session.GetSelectionCount());
+				screen = myGame.Screen();
+				Assert.Contains("TitleText: \"farm\"", screen);
+				Assert.Contains("ValueText: \"1.5\"", screen);
+
+				// The right arrow (handed on by CheatCommands.OnKeyDown) moves it a step.
+				session.a(new KeyDownEvent(KeyCode.RightArrow));
+				Assert.True(session.IsEditing());
+
+				// Save writes the level's own file and loads it again in the editor.
+				myGame.Click("SaveButton");
+				myGame.Frames(60);
+				using (JsonDocument saved = JsonDocument.Parse(File.ReadAllText(Level1File)))
+				{
+					JsonElement level = saved.RootElement;
+					Assert.Equal(1.51, farmRecord(level).GetProperty("x").GetDouble(), 3);
+					Assert.Equal(20, level.GetProperty("startConditions").GetProperty("gold").GetInt32());
+					Assert.Equal("Feed the village", level.GetProperty("levelName").GetString());
+					Assert.Equal(1, level.GetProperty("triggers").GetArrayLength());
+					Assert.Equal(9, level.GetProperty("spots").GetArrayLength());
+				}
+				Assert.True(GameContext.IsGameplayRunning());
+				Assert.Contains("window Data/Windows/EditorMainPanel", myGame.Screen());
+				Assert.Equal(0, session.GetSelectionCount());
+				Assert.Equal(1.51f, GameObject.Find("MA: farm").transform.position.x, 3);
+				Assert.False(session.IsEditing());
+			}
+			finally
+			{
+				File.WriteAllBytes(Level1File, shipped);
+			}
+
+			// Exit without changes asks nothing: the level is played again outside the editor.
+			myGame.Click("ExitButton");
+			myGame.Frames(100);
+			Assert.False(GameContext.IsGameplayRunning());
+			string after = myGame.Screen();
+			Assert.DoesNotContain("EditorMainPanel", after);
+			Assert.Contains("window Data/Levels/level001", after);
+			Assert.Equal(1.5f, GameObject.Find("MA: farm").transform.position.x, 3);
+			leaveEditor();
+		}
+
+		[Fact]
+		public void TempLevelNumbersOutsideTheLevelsAreRefused()
+		{
+			// Without a level there is nothing to edit.
+			myGame.GoToMainMenu();
+			LevelEditor2 before = CheatCommands.GetEditorSession();
+			CheatCommands.LoadTempLevel(1);
+			myGame.Frames(10);
+			Assert.Same(before, CheatCommands.GetEditorSession());
+			Assert.False(GameContext.IsGameplayRunning());
+
+			// In a level, a number past the levels (2, no test levels) throws before anything changes.
+			playLevel1();
+			Assert.Throws<NullArgumentException>(() => CheatCommands.LoadTempLevel(3));
+			Assert.Throws<NullArgumentException>(() => CheatCommands.LoadTempLevel(0));
+			Assert.Same(before, CheatCommands.GetEditorSession());
+			Assert.False(GameContext.IsGameplayRunning());
+			myGame.GoToMainMenu();
+		}
+
+		[Fact]
+		public void EditorKeysNudgeFlipDeleteAndDropTheSelection()
+		{
+			try
+			{
+				LevelEditor2 session = openLevelEditor();
+				EELevelObject level = (EELevelObject)LevelObject.getLevelObject();
+				clickEntity("MA: farm");
+				Entity farm = session.GetSelectedEntity();
+				Assert.NotNull(farm);
+				TransformComponent transform = transformOf(farm);
+
+				session.a(new KeyDownEvent(KeyCode.UpArrow));
+				session.a(new KeyDownEvent(KeyCode.LeftArrow));
+				session.a(new KeyDownEvent(KeyCode.LeftArrow));
+				Assert.Equal(1.48f, transform.x, 3);
+				Assert.Equal(-0.49f, transform.y, 3);
+
+				// Home mirrors in x, End in y.
+				session.a(new KeyDownEvent(KeyCode.Home));
+				Assert.Equal(-1f, transform.getScaleX());
+				Assert.Equal(1f, transform.getScaleY());
+				session.a(new KeyDownEvent(KeyCode.End));
+				Assert.Equal(-1f, transform.getScaleY());
+
+				// Escape drops the selection; Delete then removes nothing.
+				session.a(new KeyDownEvent(KeyCode.Escape));
+				Assert.Equal(0, session.GetSelectionCount());
+				session.a(new KeyDownEvent(KeyCode.Delete));
+				Assert.Equal(3, level.getEntities(1).Count);
+
+				// Delete removes a selected object from its layer and the scene.
+				session.SelectEntity(farm);
+				session.a(new KeyDownEvent(KeyCode.Delete));
+				myGame.Frames(2);
+				Assert.Equal(2, level.getEntities(1).Count);
+				Assert.DoesNotContain(farm, level.getEntities(1));
+				Assert.Null(GameObject.Find("MA: farm"));
+				Assert.Equal(0, session.GetSelectionCount());
+			}
+			finally
+			{
+				leaveEditor();
+			}
+		}
+
+		[Fact]
+		public void CtrlClickPlacesTheChosenObjectOnTheCurrentLayerOrAPathSpot()
+		{
+			try
+			{
+				LevelEditor2 session = openLevelEditor();
+				EELevelObject level = (EELevelObject)LevelObject.getLevelObject();
+				int spots = level.getSpots().GetCount();
+
+				// The toolbar's lists choose what is placed: category "Editor" (after "Spots"), its
+				// first animator.
+				clickObject("CategoriesDropDownList/DropdownButton");
+				myGame.Click("Item1");
+				Assert.Equal("editorsample", session.editorHud.GetSelectedObject().String);
+				ctrlClick(new Vector3(3f, 2f, 0f));
+				Assert.Single(level.getEntities(0));
+				Entity placed = level.getEntities(0)[0];
+				Assert.Same(placed, session.GetSelectedEntity());
+				Assert.Equal(3f, transformOf(placed).x, 2);
+				Assert.Equal(2f, transformOf(placed).y, 2);
+				Assert.True(session.IsEditing());
+
+				// A spot type places a path spot, not a layer object.
+				clickObject("CategoriesDropDownList/DropdownButton");
+				myGame.Click("Item0");
+				clickObject("ObjectsDropDownList/DropdownButton");
+				clickObject("ObjectsDropDownList/Item1");
+				Assert.Equal("spot1", session.editorHud.GetSelectedObject().String);
+				ctrlClick(new Vector3(-3f, 2f, 0f));
+				Assert.Equal(spots + 1, level.getSpots().GetCount());
+				Assert.Single(level.getEntities(0));
+				SpotHolder spot = level.getSpots().GetAt(spots).GetComponent<SpotHolder>(SpotHolder.TypeIndex);
+				Assert.Equal(1, spot.spot.getType());
+				Assert.Equal(-3f, spot.spot.transform.position.x, 2);
+
+				// Without Ctrl a click on empty ground places nothing.
+				EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(new Vector3(3f, -3f, 0f)));
+				myGame.Frames(2);
+				EngineLoop.SetMouseButton(0, true);
+				myGame.Frames(1);
+				EngineLoop.SetMouseButton(0, false);
+				myGame.Frames(3);
+				Assert.Single(level.getEntities(0));
+				Assert.Equal(spots + 1, level.getSpots().GetCount());
+			}
+			finally
+			{
+				leaveEditor();
+			}
+		}
+
+		[Fact]
+		public void HideButtonHidesTheEditorPanelsUntilTheShowButton()
+		{
+			try
+			{
+				openLevelEditor();
+				myGame.Click("HideButton");
+				myGame.Frames(10);
+				string screen = myGame.Screen();
+				Assert.DoesNotContain("EditorMainPanel", screen);
+				Assert.DoesNotContain("EditorPropertiesWindow", screen);
+
+				// The show button, left in the hide button's place, brings the panel back.
+				myGame.Click("NIButton");
+				myGame.Frames(10);
+				screen = myGame.Screen();
+				Assert.Contains("window Data/Windows/EditorMainPanel", screen);
+				Assert.Contains("window Data/Windows/EditorPropertiesWindow", screen);
+			}
+			finally
+			{
+				leaveEditor();
+			}
+		}
+
+		[Fact]
+		public void CompositeEditorOpensLoadsAnAnimationSavesItAndCloses()
+		{
+			byte[] shippedIndex = File.ReadAllBytes(AnimationIndexFile);
+			bool hadCustomFolder = Directory.Exists(CustomAnimationFolder);
+			string savedFile = CompositeAnimationEditor.BuildAnimationPath("h4composite");
+			try
+			{
+				myGame.GoToMainMenu();
+				GameContext.Windows.openWindow<SceneView>(SceneView.cvg);
+				myGame.Frames(10);
+				Assert.True(GameContext.IsGameplayRunning());
+				Assert.NotNull(CheatCommands.GetDebugSession());
+				string screen = myGame.Screen();
+				Assert.Contains("window Data/Windows/MAEditor", screen);
+				Assert.Contains("Text: \"editorsample\"", screen);
+
+				// Load makes the chosen animation the one part of a new composite.
+				myGame.Click("LoadButton");
+				myGame.Frames(10);
+				screen = myGame.Screen();
+				Assert.Contains("ItemText: \"idle0\"", screen);
+				Assert.Contains("ItemText: \"run0\"", screen);
+				Assert.Contains("ItemText: \"Main\"", screen);
+				Assert.Contains("ItemText: \"editorsample\"", screen);
+				Assert.Contains("FrameText: \"Frame 0\"", screen);
+
+				myGame.Click("AddPartButton");
+				myGame.Frames(5);
+				myGame.Click("NextFrameButton");
+				myGame.Frames(5);
+				screen = myGame.Screen();
+				Assert.Contains("ItemText: \"editorsample0\"", screen);
+				Assert.Contains("FrameText: \"Frame 1\"", screen);
+
+				// Save under the typed name: the file, the registry and the animation index.
+				myGame.Click("NameField");
+				EngineLoop.SetInputString(new string('\b', 20) + "h4composite");
+				myGame.Frames(2);
+				myGame.Click("SaveButton");
+				myGame.Frames(5);
+				Assert.True(File.Exists(savedFile));
+				using (JsonDocument saved = JsonDocument.Parse(File.ReadAllText(savedFile)))
+				{
+					JsonElement composite = saved.RootElement.GetProperty("objects")[0];
+					Assert.Equal("h4composite", composite.GetProperty("name").GetString());
+					Assert.True(composite.GetProperty("composite").GetBoolean());
+					Assert.Equal(2, composite.GetProperty("parts").GetArrayLength());
+					Assert.Equal("editorsample0", composite.GetProperty("parts")[1].GetProperty("partName").GetString());
+				}
+				Assert.True(AnimatorRegistry.getJson(Str.create("h4composite")).getBool("composite", false));
+				Assert.Contains("Animation/custom/h4composite", File.ReadAllText(AnimationIndexFile));
+
+				// Loading again lists the animations anew, sorted by name: the saved composite too.
+				myGame.Click("LoadButton");
+				myGame.Frames(5);
+				NIDropDownList animations = GameObject.Find("AnimationsList").GetComponent<NIDropDownList>();
+				Assert.Equal("editorsample", animations.getItem(0).String);
+				Assert.Equal("h4composite", animations.getItem(1).String);
+				Assert.Contains("ItemText: \"Main\"", myGame.Screen());
+
+				// Close ends the session and goes back to the screen under the editor.
+				myGame.Click("CloseButton");
+				myGame.Frames(120);
+				Assert.False(GameContext.IsGameplayRunning());
+				Assert.Null(CheatCommands.GetDebugSession());
+				screen = myGame.Screen();
+				Assert.DoesNotContain("MAEditor", screen);
+				Assert.Contains("window Data/Windows/mainMenuStandard", screen);
+			}
+			finally
+			{
+				File.WriteAllBytes(AnimationIndexFile, shippedIndex);
+				if (File.Exists(savedFile))
+				{
+					File.Delete(savedFile);
+				}
+				if (!hadCustomFolder && Directory.Exists(CustomAnimationFolder))
+				{
+					Directory.Delete(CustomAnimationFolder);
+				}
+				leaveEditor();
+			}
+		}
+	}
+}
