@@ -87,6 +87,11 @@ namespace Game.Tests
 		{
 			GameObject target = GameObject.Find(path);
 			Assert.True(target != null, "no active object " + path);
+			clickObject(target);
+		}
+
+		private void clickObject(GameObject target)
+		{
 			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(target.GetComponent<Collider>().bounds.center));
 			EngineLoop.SetMouseButton(0, true);
 			myGame.Frames(1);
@@ -297,6 +302,37 @@ namespace Game.Tests
 				myGame.Frames(3);
 				Assert.Single(level.getEntities(0));
 				Assert.Equal(spots + 1, level.getSpots().GetCount());
+			}
+			finally
+			{
+				leaveEditor();
+			}
+		}
+
+		[Fact]
+		public void RenderingWindowAddsAHueRangeWhoseHueTheColorPickerSets()
+		{
+			try
+			{
+				openLevelEditor();
+				myGame.Click("RenderingWindowCheckbox");
+				myGame.Frames(3);
+				clickEntity("MA: farm");
+				myGame.Click("AddColoringButton");
+				myGame.Frames(3);
+				NISpinControl fromHue = GameObject.Find("FromHueSpinControl").GetComponent<NISpinControl>();
+				Assert.Equal(0f, fromHue.getValue());
+
+				// The picker opens over the editor windows on the range's hue; a little blue turns
+				// it past red, and OK hands the hue back to the row.
+				clickObject("FromColorPickerButton");
+				Assert.StartsWith("window Data/Windows/ColorPickerWindow\n", myGame.Screen());
+				ColorPickerWindow picker = Object.FindObjectOfType<ColorPickerWindow>();
+				Assert.Equal(127.5f, picker.getChildByName<NISpinControl>("RedSpin").getValue());
+				clickObject(picker.getChildByName("BlueSpin").transform.Find("UpButton").gameObject);
+				clickObject(picker.getChildByName("OkButton").gameObject);
+				Assert.DoesNotContain("ColorPickerWindow", myGame.Screen());
+				Assert.Equal(359f, fromHue.getValue());
 			}
 			finally
 			{

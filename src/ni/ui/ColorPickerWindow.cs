@@ -21,7 +21,7 @@ namespace ni.ui
 
 		public static ColorPickerWindow create(Color color, ColorPickedCallback callback)
 		{
-			ColorPickerWindow window = App.Jobs.GameContext.Windows.openWindow<ColorPickerWindow>(str_windowPath, WindowType.Popup);
+			ColorPickerWindow window = App.Jobs.GameContext.Windows.openWindow<ColorPickerWindow>(str_windowPath, WindowType.SystemTopNoModal);
 			window.myCallback = callback;
 			window.myRedSpin.setValue(color.r * 255f, false);
 			window.myGreenSpin.setValue(color.g * 255f, false);
