@@ -456,6 +456,19 @@ namespace Game.Tests
 			myGame.Click("ContinueButton");
 			myGame.Frames(60);
 			Assert.DoesNotContain("window Data/Windows/PauseGameBoxStandard", myGame.Screen());
+
+			// Map, confirmed: the pause box goes with the level and leaves the map's icons free.
+			myGame.Click("PauseButton");
+			myGame.Frames(60);
+			myGame.Click("MapButton");
+			myGame.Frames(60);
+			myGame.Click("ActionButton");
+			myGame.Frames(150);
+			Assert.StartsWith("window Data/Windows/map\n", myGame.Screen());
+			Assert.Null(GameObject.Find("ContinueButton"));
+			myGame.Click("PlayLevelButton1");
+			myGame.Frames(150);
+			Assert.Contains("window Data/Levels/level001", myGame.Screen());
 		}
 	}
 }

@@ -366,6 +366,11 @@ namespace Game.Tests
 			string again = myGame.Screen();
 			Assert.Contains("giftsCounterText: \"" + (shown + 1) + " / 20\"", again);
 			Assert.DoesNotContain("SpecialResourceIcon", again);
+
+			// Hovering a placed gift names it.
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(GameObject.Find("gift3").GetComponentInChildren<Collider>().bounds.center));
+			myGame.Frames(40);
+			Assert.Contains("\"Gift of the Pharaoh 4\"", myGame.Screen());
 			myGame.Click("BackButton");
 			myGame.Frames(30);
 		}

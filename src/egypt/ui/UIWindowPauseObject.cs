@@ -38,10 +38,10 @@ namespace egypt.ui
 
             myReplayButton = getChildByName<NIButtonMesh>("ReplayButton");
 
-            // When a level unloads, the hide cleanup runs so the click blocker is released.
+            // When a level unloads, the window is hidden so the click blocker is released.
             GameContext.Events.registerListener<LevelUnLoadedEvent>((evt) =>
             {
-                onHide();
+                hideNow();
             });
         }
         
