@@ -4,7 +4,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using App.Cheats;
 using App.Jobs;
+using App.LevelEditor;
+using ni.animation;
 using ni.game.based;
 using System.IO;
 using System.Text;
@@ -71,16 +74,37 @@ namespace Player
 					EngineLoop.SetMousePosition(new Vector3(float.Parse(xy[0]), float.Parse(xy[1]), 0f));
 					EngineLoop.RunFrame();
 					return true;
+				case "hover":
+					return Hover(argument);
 				case "key":
+				case "hold":
+				case "release":
 					KeyCode key;
 					if (!Enum.TryParse(argument, out key))
 					{
 						Console.Error.WriteLine("no key " + argument);
 						return false;
 					}
-					EngineLoop.PressKey(key);
+					if (command == "hold")
+					{
+						EngineLoop.HoldKey(key);
+					}
+					else if (command == "release")
+					{
+						EngineLoop.ReleaseKey(key);
+					}
+					else
+					{
+						EngineLoop.PressKey(key);
+					}
 					EngineLoop.RunFrame();
 					return true;
+				case "focus":
+					EngineLoop.SendApplicationFocus(bool.Parse(argument));
+					EngineLoop.RunFrame();
+					return true;
+				case "menu":
+					return Menu(argument);
 				case "type":
 					EngineLoop.SetInputString(argument);
 					EngineLoop.RunFrame();
@@ -95,11 +119,84 @@ namespace Player
 		}
 
 		/// <summary>
+		/// The Unity editor's menu items that start the studio's tools on the running game: the
+		/// level editor on level N (over a loaded level), the composite animation editor (over the
+		/// current screen) and the animation importer.
+		/// </summary>
+		public static bool Menu(string item)
+		{
+			string[] parts = item.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			try
+			{
+				switch (parts.Length > 0 ? parts[0] : string.Empty)
+				{
+					case "level-editor":
+						CheatCommands.LoadTempLevel(int.Parse(parts[1]));
+						break;
+					case "animation-editor":
+						GameContext.Windows.openWindow<SceneView>(SceneView.cvg);
+						break;
+					case "import-animations":
+						AnimatorImporter.importAnimation();
+						break;
+					default:
+						Console.Error.WriteLine("no menu item " + item);
+						return false;
+				}
+			}
+			catch (Exception exception)
+			{
+				// As in the editor, an exception of a menu item goes to the console.
+				Debug.LogException(exception);
+			}
+			EngineLoop.RunFrame();
+			return true;
+		}
+
+		/// <summary>
+		/// The mouse moved onto the active object with that name, at the point a click on it
+		/// would take, and a frame run so that it is hovered.
+		/// </summary>
+		public static bool Hover(string name)
+		{
+			Collider target = FindTarget(name);
+			if (target == null)
+			{
+				Console.Error.WriteLine("nothing to hover named " + name);
+				return false;
+			}
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(target.bounds.center));
+			EngineLoop.RunFrame();
+			return true;
+		}
+
+		/// <summary>
 		/// A click (down one frame, up the next) at the screen point of the collider centre of the
 		/// active object with that name nearest the camera (its own collider, else the first in its
 		/// children, such as its animator's); the game's own raycast decides what is hit.
 		/// </summary>
 		public static bool Click(string name, int button)
+		{
+			Collider target = FindTarget(name);
+			if (target == null)
+			{
+				Console.Error.WriteLine("nothing to click named " + name);
+				return false;
+			}
+
+			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(target.bounds.center));
+			EngineLoop.SetMouseButton(button, true);
+			EngineLoop.RunFrame();
+			EngineLoop.SetMouseButton(button, false);
+			EngineLoop.RunFrame();
+			return true;
+		}
+
+		/// <summary>
+		/// The enabled collider of the active object with that name nearest the camera: its own,
+		/// else the first in its children, such as its animator's.
+		/// </summary>
+		private static Collider FindTarget(string name)
 		{
 			Collider target = null;
 			foreach (GameObject gameObject in AllObjects())
@@ -115,19 +212,7 @@ namespace Player
 					target = collider;
 				}
 			}
-
-			if (target == null)
-			{
-				Console.Error.WriteLine("nothing to click named " + name);
-				return false;
-			}
-
-			EngineLoop.SetMousePosition(Camera.main.WorldToScreenPoint(target.bounds.center));
-			EngineLoop.SetMouseButton(button, true);
-			EngineLoop.RunFrame();
-			EngineLoop.SetMouseButton(button, false);
-			EngineLoop.RunFrame();
-			return true;
+			return target;
 		}
 
 		/// <summary>

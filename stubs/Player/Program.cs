@@ -1,7 +1,8 @@
 // Stand-in for the Unity editor's play mode: what pressing Play does, then the host's commands.
 // Usage, from the repository root: dotnet run --project stubs/Player [-- SCRIPT]
 // Commands (one a line, from SCRIPT or standard input): frames N, click NAME, rclick NAME,
-// mouse X Y, key KEY, type TEXT, screen, quit. After the last command the screen is printed once.
+// mouse X Y, hover NAME, key KEY, hold KEY, release KEY, type TEXT, focus true|false,
+// menu ITEM, screen, quit. After the last command the screen is printed once.
 using System;
 using System.IO;
 

@@ -8,7 +8,7 @@ namespace UnityEngine
 	/// <summary>
 	/// The stand-in's frame loop, used by the host (stubs/Player) and by tests in place of the
 	/// Unity editor's play mode. The host sets the input (SetMousePosition, SetMouseButton,
-	/// PressKey, SetInputString, SetScrollWheel) and calls RunFrame. A frame, in Unity's order:
+	/// PressKey, HoldKey, ReleaseKey, SetInputString, SetScrollWheel) and calls RunFrame. A frame, in Unity's order:
 	/// Time advances by 1/60 s (scaled by Time.timeScale), the input is applied, Start for the
 	/// behaviours not started yet, Update, coroutines, LateUpdate, OnGUI (labels into GuiLabels),
 	/// then the destroys and scene unloads due at frame end. Only enabled behaviours of active
@@ -23,6 +23,8 @@ namespace UnityEngine
 		private static readonly List<GuiLabel> s_GuiLabels = new List<GuiLabel>();
 		private static readonly bool[] s_PendingButtons = new bool[3];
 		private static readonly List<KeyCode> s_PendingKeys = new List<KeyCode>();
+		private static readonly HashSet<KeyCode> s_HeldKeys = new HashSet<KeyCode>();
+		private static readonly List<KeyCode> s_PendingReleases = new List<KeyCode>();
 		private static Vector3 s_PendingMouse;
 		private static string s_PendingInputString = string.Empty;
 		private static float s_PendingScroll;
@@ -55,6 +57,19 @@ namespace UnityEngine
 
 		/// <summary>The key is down in the next frame and up in the one after.</summary>
 		public static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
+
+		/// <summary>The key is down in the next frame and stays held until ReleaseKey.</summary>
+		public static void HoldKey(KeyCode key)
+		{
+			s_HeldKeys.Add(key);
+			s_PendingKeys.Add(key);
+		}
+
+		/// <summary>A held key goes up in the next frame.</summary>
+		public static void ReleaseKey(KeyCode key)
+		{
+			if (s_HeldKeys.Remove(key)) s_PendingReleases.Add(key);
+		}
 
 		/// <summary>Input.inputString of the next frame.</summary>
 		public static void SetInputString(string text) => s_PendingInputString = text ?? string.Empty;
@@ -110,6 +125,8 @@ namespace UnityEngine
 			Time.Reset();
 			Array.Clear(s_PendingButtons, 0, s_PendingButtons.Length);
 			s_PendingKeys.Clear();
+			s_HeldKeys.Clear();
+			s_PendingReleases.Clear();
 			s_PendingMouse = Vector3.zero;
 			s_PendingInputString = string.Empty;
 			s_PendingScroll = 0f;
@@ -158,9 +175,12 @@ namespace UnityEngine
 				Input.s_ButtonUp[b] = was && !s_PendingButtons[b];
 			}
 			Input.s_KeysUp.Clear();
+			Input.s_KeysDown.ExceptWith(s_HeldKeys);
 			Input.s_KeysUp.UnionWith(Input.s_KeysDown);
-			Input.s_KeysHeld.ExceptWith(Input.s_KeysDown);
+			Input.s_KeysUp.UnionWith(s_PendingReleases);
+			Input.s_KeysHeld.ExceptWith(Input.s_KeysUp);
 			Input.s_KeysDown.Clear();
+			s_PendingReleases.Clear();
 			foreach (KeyCode key in s_PendingKeys)
 			{
 				Input.s_KeysDown.Add(key);
