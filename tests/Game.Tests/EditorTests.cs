@@ -15,9 +15,9 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The in-game editors: the level editor (CheatCommands.LoadTempLevel) and the composite
-	/// animation editor (the SceneView window). Files the editors write into the game data are
-	/// put back as shipped.
+	/// The in-game editors: the level editor (CheatCommands.LoadTempLevel), the composite
+	/// animation editor (the SceneView window) and the animation importer. Files the editors
+	/// write into the game data are put back as shipped.
 	/// </summary>
 	[Collection("Game")]
 	public class EditorTests
@@ -25,6 +25,7 @@ namespace Game.Tests
 		private const string Level1File = "Assets/Resources/Common/Data/Levels/level001.txt";
 		private const string AnimationIndexFile = "Assets/Resources/Common/Animation/meshAnimator.txt";
 		private const string CustomAnimationFolder = "Assets/Resources/Common/Animation/custom";
+		private const string ImportFolder = "Assets/Resources/Common/Animation/importtest";
 
 		private readonly GameFixture myGame;
 
@@ -447,6 +448,48 @@ namespace Game.Tests
 					Directory.Delete(CustomAnimationFolder);
 				}
 				leaveEditor();
+			}
+		}
+
+		[Fact]
+		public void ImporterConvertsATexturePackerSheetAndListsItInTheIndex()
+		{
+			byte[] shippedIndex = File.ReadAllBytes(AnimationIndexFile);
+			try
+			{
+				// Two 100 x 50 pixel frames of "sample_walk" side by side on a 200 x 50 sheet.
+				Directory.CreateDirectory(ImportFolder);
+				File.WriteAllText(ImportFolder + "/sheet.json", "{\"frames\": ["
+					+ "{\"filename\": \"sample_walk/0.png\", \"frame\": {\"x\": 0, \"y\": 0, \"w\": 100, \"h\": 50}},"
+					+ "{\"filename\": \"sample_walk/1.png\", \"frame\": {\"x\": 100, \"y\": 0, \"w\": 100, \"h\": 50}}],"
+					+ "\"meta\": {\"size\": {\"w\": 200, \"h\": 50}}}");
+
+				AnimatorImporter.importAnimation();
+
+				using (JsonDocument converted = JsonDocument.Parse(File.ReadAllText(ImportFolder + "/sheetMA.txt")))
+				{
+					JsonElement animator = converted.RootElement.GetProperty("objects")[0];
+					Assert.Equal("sample", animator.GetProperty("name").GetString());
+					JsonElement walk = animator.GetProperty("sequences")[0];
+					Assert.Equal("walk", walk.GetProperty("name").GetString());
+					Assert.Equal(2, walk.GetProperty("frames").GetArrayLength());
+					JsonElement second = walk.GetProperty("frames")[1];
+					Assert.Equal(1.0, second.GetProperty("w").GetDouble(), 3);
+					Assert.Equal(0.5, second.GetProperty("h").GetDouble(), 3);
+					Assert.Equal(0.5, second.GetProperty("u").GetDouble(), 3);
+					Assert.Equal(0.5, second.GetProperty("cu").GetDouble(), 3);
+				}
+				string index = File.ReadAllText(AnimationIndexFile);
+				Assert.Contains("Animation/importtest/sheet", index);
+				Assert.Contains("Animation/editor/editor", index);
+			}
+			finally
+			{
+				File.WriteAllBytes(AnimationIndexFile, shippedIndex);
+				if (Directory.Exists(ImportFolder))
+				{
+					Directory.Delete(ImportFolder, true);
+				}
 			}
 		}
 	}
