@@ -453,6 +453,12 @@ namespace Game.Tests
 			Assert.Contains("FirstText: \"Restart the level?\"", myGame.Screen());
 			myGame.Click("CancelButton");
 			myGame.Frames(30);
+			// Replay asks again after No.
+			myGame.Click("ReplayButton");
+			myGame.Frames(60);
+			Assert.Contains("FirstText: \"Restart the level?\"", myGame.Screen());
+			myGame.Click("CancelButton");
+			myGame.Frames(30);
 			myGame.Click("ContinueButton");
 			myGame.Frames(60);
 			Assert.DoesNotContain("window Data/Windows/PauseGameBoxStandard", myGame.Screen());
