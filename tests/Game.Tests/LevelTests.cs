@@ -197,11 +197,13 @@ namespace Game.Tests
 			Assert.DoesNotContain("window Data/Windows/LevelStartWindow", myGame.Screen());
 			Assert.DoesNotContain("gameplay:started", actions);
 
-			myGame.Click("MA: farm");
+			// The first click, with the pointer resting on the farm, only starts the play.
+			clickEntity("MA: farm");
 			myGame.Frames(30);
 			listener.unlisten();
 			Assert.Contains("gameplay:started", actions);
 			screen = myGame.Screen();
+			Assert.DoesNotContain("InfoHeader: \"Farm\"", screen);
 			Assert.Contains("workers: \"2|2\"", screen);
 			Assert.Contains("gold: \"20\"", screen);
 			Assert.Contains("taskText: \"Harvest 0/10 food\"", screen);

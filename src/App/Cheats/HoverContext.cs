@@ -8,14 +8,17 @@ namespace App.Cheats
 {
 	/// <summary>
 	/// The level entity under the mouse. Level objects report hover enter and leave here from
-	/// their hover delegates; update, once a frame after the systems ran, takes the reports over
-	/// into instance, fires EntityHoverLeaveEvent and EntityHoverEnterEvent, and EntityClickEvent
-	/// for a left click completed (released) while an entity is under the mouse, after the
-	/// entity's own click listeners ran.
+	/// their hover delegates; update, once a frame after the systems ran, takes the reports over,
+	/// fires EntityHoverLeaveEvent and EntityHoverEnterEvent, sets instance to the hovered entity,
+	/// or to null while ClickBlocker is on outside the level editor (level objects take a press
+	/// only from instance), and fires EntityClickEvent for a left click completed (released) while
+	/// instance is set, after the entity's own click listeners ran.
 	/// </summary>
 	public static class HoverContext
 	{
 		public static Entity instance;
+
+		private static Entity hovered;
 
 		public static Entity onEnterHoveringObject;
 
@@ -29,17 +32,18 @@ namespace App.Cheats
 			onEnterHoveringObject = null;
 			if (left != null)
 			{
-				if (instance == left)
+				if (hovered == left)
 				{
-					instance = null;
+					hovered = null;
 				}
 				GameContext.Events.fireEvent(new EntityHoverLeaveEvent(left));
 			}
 			if (entered != null)
 			{
-				instance = entered;
+				hovered = entered;
 				GameContext.Events.fireEvent(new EntityHoverEnterEvent(entered));
 			}
+			instance = ClickBlocker.isActive() && !GameContext.IsGameplayRunning() ? null : hovered;
 			if (instance != null && Input.GetMouseButtonUp(0))
 			{
 				GameContext.Events.fireEvent(new EntityClickEvent(instance));
