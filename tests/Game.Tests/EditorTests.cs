@@ -367,6 +367,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LevelBorderBoxShowsTheLevelBorderOverTheHiddenLevelUIAndSavesItsState()
+		{
+			try
+			{
+				playLevel1();
+				Assert.True(GameObject.Find("LevelMainUIWindow_LevelBorder/border1/part0") != null, myGame.Screen());
+				CheatCommands.LoadTempLevel(1);
+				myGame.Frames(60);
+				NICheckbox box = GameObject.Find("ShowBorderCheckbox").GetComponent<NICheckbox>();
+				for (int i = 0; i < 2; i++)
+				{
+					myGame.Click("ShowBorderCheckbox");
+					myGame.Frames(5);
+					Assert.Equal(box.isChecked(), GameObject.Find("LevelEditor_LevelBorder/border1/part0") != null);
+					Assert.Equal(box.isChecked(), SettingsStorage.GetBool("ShowBorderInEditor", !box.isChecked()));
+				}
+			}
+			finally
+			{
+				leaveEditor();
+			}
+		}
+
+		[Fact]
 		public void CompositeEditorOpensLoadsAnAnimationSavesItAndCloses()
 		{
 			byte[] shippedIndex = File.ReadAllBytes(AnimationIndexFile);

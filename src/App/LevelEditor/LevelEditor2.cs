@@ -8,6 +8,7 @@ using ni.game.based;
 using ni.game.spots;
 using ni.serialization;
 using ni.ui;
+using ni.ui.borders;
 using ni.utils.str;
 using UnityEngine;
 using GameContext = App.Jobs.GameContext;
@@ -47,8 +48,7 @@ namespace App.LevelEditor
 		private readonly bool[] visibleLayers;
 		private readonly bool[] frozenLayers;
 		private int currentLayer;
-		// The border is the level UI's, which outlives the sessions.
-		private static bool borderVisible = true;
+		private BorderTiled border;
 		private bool pipetteActive;
 		private IListenerHolder reloadListener;
 
@@ -216,14 +216,25 @@ namespace App.LevelEditor
 		}
 
 		/// <summary>
-		/// The level border is switched through the boot manager, which only toggles it.
+		/// The level UI, which holds the level's border, is hidden while the editor runs, so the
+		/// editor window shows that shared border through a proxy of its own.
 		/// </summary>
 		public void SetBorderVisible(bool visible)
 		{
-			if (visible != borderVisible)
+			if (border == null)
 			{
-				GameContext.BootManager().toggleShowLevelBorder();
-				borderVisible = visible;
+				border = BaseObject.createObject<BorderTiled>(null, false);
+				border.name = "LevelEditor_LevelBorder";
+				editorHud.addChild(border);
+				border.initialize(Str.create("border1"), Str.create("borderup2"));
+			}
+			if (visible)
+			{
+				border.show();
+			}
+			else
+			{
+				border.hide();
 			}
 		}
 
