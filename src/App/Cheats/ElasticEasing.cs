@@ -262,15 +262,11 @@ namespace App.Cheats
 
         public static float ComputeElasticOutIn(float time, float duration, float start, float change)
         {
-            if (time == 0f)
+            if (time < duration / 2f)
             {
-                return 0f;
+                return ComputeElasticOut(time * 2f, duration, start, change / 2f);
             }
-            if ((time = time / duration) == 1f)
-            {
-                return 0f;
-            }
-            return change * Mathf.Pow(2f, -10f * time) * Mathf.Sin(time * 6.2831855f / 0.3f);
+            return ComputeElasticIn(time * 2f - duration, duration, start + change / 2f, change / 2f);
         }
     }
 }
