@@ -18,6 +18,7 @@ namespace App.DebugTools
 		public virtual void ClearAndReset()
 		{
 			this.Clear();
+			this.StackOffset = 0f;
 		}
 
 		public virtual void Clear()
