@@ -26,8 +26,7 @@ namespace App.DebugTools
 		private string myTextKey;
         private string myProfit;
         /// <summary>
-        /// Built from myProfit in unSerialize. clone does not copy this list, so the clone starts
-        /// with an empty one.
+        /// Built from myProfit in unSerialize. clone copies this list into a new one.
         /// </summary>
         private List<CalcVarBase> myProfitCalcs = new List<CalcVarBase>();
 
@@ -46,6 +45,7 @@ namespace App.DebugTools
             OpenGodBoxExpression expression = (OpenGodBoxExpression)base.clone();
             expression.myTextKey = myTextKey;
             expression.myProfit = myProfit;
+            expression.myProfitCalcs = new List<CalcVarBase>(myProfitCalcs);
             return expression;
         }
 
@@ -63,12 +63,13 @@ namespace App.DebugTools
 
             if (!string.IsNullOrEmpty(myProfit))
             {
-                // Format is "name=value" pairs separated by ';'. An entry without '=' throws on
-                // the index 1 access.
+                // Format is "name=value" pairs separated by ';'. An entry without '=' is skipped.
                 string[] profitActions = myProfit.Split(';');
                 foreach (var profitAction in profitActions)
                 {
                     string[] profitActionDescription = profitAction.Split('=');
+                    if (profitActionDescription.Length < 2)
+                        continue;
                     myProfitCalcs.Add(new CalcVarInt(Str.create(profitActionDescription[0]), NIMathUtils.ParseToInt(profitActionDescription[1]), 0, string.Empty));
                 }
             }
