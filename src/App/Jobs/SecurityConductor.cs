@@ -7,14 +7,19 @@ namespace App.Jobs
 	{
 		private readonly object o1;
 		private readonly object o2;
+		private static readonly object tieLock = new object();
+		private readonly bool tied;
 
 		/// <summary>
 		/// Locks are always taken in hash order so two threads locking the same pair cannot
-		/// deadlock. Equal hashes give no fixed order.
+		/// deadlock. Equal hashes are first serialised through a shared tie lock.
 		/// </summary>
 		public OrderedLock(object o1, object o2)
 		{
-			if (o1.GetHashCode() < o2.GetHashCode())
+			int h1 = o1.GetHashCode();
+			int h2 = o2.GetHashCode();
+			tied = h1 == h2;
+			if (h1 < h2)
 			{
 				this.o1 = o1;
 				this.o2 = o2;
@@ -25,6 +30,10 @@ namespace App.Jobs
 				this.o1 = o2;
 			}
 
+			if (tied)
+			{
+				Monitor.Enter(tieLock);
+			}
 			Monitor.Enter(this.o1);
 			Monitor.Enter(this.o2);
 		}
@@ -34,6 +43,10 @@ namespace App.Jobs
 			// Released in reverse order of taking.
 			Monitor.Exit(o2);
 			Monitor.Exit(o1);
+			if (tied)
+			{
+				Monitor.Exit(tieLock);
+			}
 		}
 	}
 
