@@ -667,10 +667,12 @@ namespace App.LevelEditor
                 return;
             }
 
-            // Walks backwards because Delete removes the part from myActiveParts during the walk.
-            for (int i = (myActiveParts.Count - 1); i >= 0; i = (i - 1))
+            // Walks a copy of the selection, because Delete removes the part from myActiveParts
+            // and updatePartsZ clears the selection during the walk.
+            List<Entity> selectedParts = new List<Entity>(myActiveParts);
+            for (int i = (selectedParts.Count - 1); i >= 0; i = (i - 1))
             {
-                Entity obj = myActiveParts[i];
+                Entity obj = selectedParts[i];
                 TransformSelectedPart(a, obj);
             }
         }
@@ -894,6 +896,7 @@ namespace App.LevelEditor
                 // With a scene, SetCurrentFrame stores frame -1 (a no-op, because HasValidFrame is
                 // false) and then moves to frame 0. Without a scene nothing can pass
                 // HasValidFrame, so only the transforms are synced.
+                this.frame = -1;
                 SetCurrentFrame(0);
             }
             else
