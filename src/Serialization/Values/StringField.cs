@@ -38,9 +38,9 @@ namespace Serialization.Values
 
         public override object WriteValue(System.IO.BinaryWriter writer)
         {
-            // A field that was never set or read still holds null here, and BinaryWriter.Write
-            // throws on a null string.
-            writer.Write(value);
+            // A field that was never set or read still holds null here, so it is written as an
+            // empty string, since BinaryWriter.Write throws on a null string.
+            writer.Write(value ?? string.Empty);
             return value;
         }
 
