@@ -185,9 +185,13 @@ namespace egypt.logic.features
                 {
                     addActorToProduction(entity, evt.myWorker, blackboardComponent, myWorkerIconsTooltip);
                     var role  = EntityUtils.getRole(evt.myWorker);
-					// Throws if the arriving worker's role was not listed in baseActorsCost,
-					// because the dictionary indexer is used rather than TryGetValue.
-					var actorsData = myBaseActorCostData[role];
+					// A role not listed in baseActorsCost is looked up in upgradeActorsCost; a role
+					// listed in neither gets no actor data.
+					List<ActorData> actorsData;
+					if (!myBaseActorCostData.TryGetValue(role, out actorsData))
+					{
+						myUpgradeActorCostData.TryGetValue(role, out actorsData);
+					}
                     if(actorsData != null && actorsData.Count > 0)
                     {
                         // Only the first entry for the role is used, so every worker of that role
@@ -320,8 +324,8 @@ namespace egypt.logic.features
 
         /// <summary>
         /// Drops the worker count by one. Falling below the base cost stops production. Falling
-        /// below base plus upgrade slows the remaining time back down and restores the base actions
-        /// on completion.
+        /// from base plus upgrade to one less slows the remaining time back down and restores the
+        /// base actions on completion.
         /// </summary>
         private void removeActorFromProduction(Entity entity, WorkDataComponent blackboardComponent, WorkerIconsTooltip myWorkerIconsTooltip)
         {
@@ -335,7 +339,7 @@ namespace egypt.logic.features
                 StopHandlerComponent stopHandlerComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 stopHandlerComponent.SetStopping(true);
             }
-            else if (arrivedActorsCount < myBaseActorCostTotalCount + myUpgradeActorCostTotalCount)
+            else if (arrivedActorsCount == myBaseActorCostTotalCount + myUpgradeActorCostTotalCount - 1)
             {
                 var timerTween = FeatureBase.getTimerTweenForFeature(blackboardComponent, id);
                 if (timerTween != null)
