@@ -631,10 +631,13 @@ namespace egypt.ui
                                     if (ReferenceEquals(ev.Entity, creator))
                                     {
                                         UnitWorkNode.AssignProgressBar(newEntity, null);
-                                        myProgressBarStr = null;
-                                        myProgressBarIconRes = null;
+                                        if (ReferenceEquals(myTargetEntity, newEntity))
+                                        {
+                                            myProgressBarStr = null;
+                                            myProgressBarIconRes = null;
 
-                                        initialize(newEntity);
+                                            initialize(newEntity);
+                                        }
 
                                         removeProgressBarListener.unlisten();
                                     }
