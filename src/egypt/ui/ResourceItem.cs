@@ -65,8 +65,7 @@ namespace egypt.ui
         }
 
         /// <summary>
-        /// Pools are keyed by icon name only, so a reused item keeps the variable name it was
-        /// created with and not the varName passed here.
+        /// Pools are keyed by icon name only; a reused item is given the varName passed here.
         /// </summary>
         public static ResourceItem getOrCreate(Str iconName, Str varName)
         {
@@ -83,7 +82,10 @@ namespace egypt.ui
                 return item;
             }
 
-            return itemsStack.Pop();
+            ResourceItem pooled = itemsStack.Pop();
+            pooled.myVarName = varName;
+            pooled.name = "ResourceItem_" + varName;
+            return pooled;
         }
 
         /// <summary>
