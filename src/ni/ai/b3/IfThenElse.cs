@@ -47,6 +47,7 @@ namespace ni.ai.b3
 					childResult = this.myThen.doJob(entity, blackboard, NodeResult.Running);
 					if (childResult == NodeResult.Running)
 					{
+						currentNode.myNode = this.myThen;
 						return NodeResult.Running;
 					}
 					blackboard.popStackEntry(this.myThen);
@@ -57,6 +58,7 @@ namespace ni.ai.b3
 					childResult = this.myElse.doJob(entity, blackboard, NodeResult.Running);
 					if (childResult == NodeResult.Running)
 					{
+						currentNode.myNode = this.myElse;
 						return NodeResult.Running;
 					}
 					blackboard.popStackEntry(this.myElse);
