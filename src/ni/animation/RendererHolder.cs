@@ -256,10 +256,10 @@ namespace ni.animation
 
 		public void setHueRangeList(List<Vector4> hueRangeList, List<Vector4> hueRangeColorsList)
 		{
-			// The lists are stored by reference and shared with every child, so later edits to
-			// them show up everywhere.
-			myHueRangeList = hueRangeList;
-			myHueRangeColorsList = hueRangeColorsList;
+			// Each holder keeps its own copy of the lists, so later additions are applied once per
+			// holder.
+			myHueRangeList = hueRangeList != null ? new List<Vector4>(hueRangeList) : null;
+			myHueRangeColorsList = hueRangeColorsList != null ? new List<Vector4>(hueRangeColorsList) : null;
 			updateShader();
 			myForeachPartDelegate((part) =>
 			{
@@ -461,12 +461,16 @@ namespace ni.animation
 
 			Renderer.material.SetVector("_Tint", tint);
 
-			// An empty or null list writes nothing, so values written before stay on the material.
+			// An empty or null list sets the range count to zero, so no earlier ranges apply.
 			if (myHueRangeList != null && myHueRangeList.Count != 0)
 			{
 				Renderer.material.SetVectorArray("_Ranges", myHueRangeList);
 				Renderer.material.SetVectorArray("_RangesColors", myHueRangeColorsList);
 				Renderer.material.SetInt("_RangesLength", myHueRangeList.Count);
+			}
+			else
+			{
+				Renderer.material.SetInt("_RangesLength", 0);
 			}
 
 			if (myIsBlending)
