@@ -187,7 +187,9 @@ namespace ni.animation.mesh
                     }
                 }
 
-                // Needs at least two key points; with one, index -1 is read.
+                // With a single key point no channel can change, so there is nothing to interpolate.
+                if (myKeyPoints.Length < 2)
+                    return;
                 KeyPoint previousKeyFrame = myKeyPoints[nextKeyIndex - 1];
                 KeyPoint nextKeyFrame = myKeyPoints[nextKeyIndex];
 
