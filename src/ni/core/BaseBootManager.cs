@@ -427,8 +427,7 @@ namespace ni.core
 		{
 			if (AppConfig2.IsShowSplash1() && !Str.isNullOrEmpty(AppConfig2.GetSplashLevel()) )
 			{
-				if (File.Exists("Assets/Resources/Common/splash1.png") 
-				    || File.Exists("Assets/Resources/Common/splash1.jpg"))
+				if (Resources.Load("Common/splash1") != null)
 				{
 					GameContext.Levels.loadLevelOrWindow(AppConfig2.GetSplashLevel(), 0);
 					splashTimer = AppConfig2.GetSplashTimeout();
@@ -452,8 +451,7 @@ namespace ni.core
 			splashTimer = 0;
 			if (AppConfig2.IsShowSplash2() && !Str.isNullOrEmpty(AppConfig2.GetSplashLevel2()))
 			{
-				if (File.Exists("Assets/Resources/Common/splash2.png")
-				    || File.Exists("Assets/Resources/Common/splash2.jpg"))
+				if (Resources.Load("Common/splash2") != null)
 				{
 					GameContext.Levels.loadLevelOrWindow(AppConfig2.GetSplashLevel2(), 0);
 					splashTimer2 = AppConfig2.GetSplashTimeout();
@@ -476,8 +474,7 @@ namespace ni.core
 			splashTimer2 = 0;
 			if (AppConfig2.IsShowSplash3() && !Str.isNullOrEmpty(AppConfig2.GetSplashLevel3()))
 			{
-				if (File.Exists("Assets/Resources/Common/splash3.png") 
-				    || File.Exists("Assets/Resources/Common/splash3.jpg"))
+				if (Resources.Load("Common/splash3") != null)
 				{
 					GameContext.Levels.loadLevelOrWindow(AppConfig2.GetSplashLevel3(), 0);
 					splashTimer3 = AppConfig2.GetSplashTimeout();
@@ -500,8 +497,7 @@ namespace ni.core
 			splashTimer3 = 0;
 			if (AppConfig2.IsShowSplash4() && !Str.isNullOrEmpty(AppConfig2.GetSplashLevel4()))
 			{
-				if (File.Exists("Assets/Resources/Common/splash4.png") 
-				    || File.Exists("Assets/Resources/Common/splash4.jpg"))
+				if (Resources.Load("Common/splash4") != null)
 				{
 					GameContext.Levels.loadLevelOrWindow(AppConfig2.GetSplashLevel4(), 0);
 					splashTimer4 = AppConfig2.GetSplashTimeout();
