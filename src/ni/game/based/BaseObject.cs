@@ -880,10 +880,10 @@ namespace ni.game.based
                 myOnUpdateDelegate();
             }
             
-            // Any mouse movement while a button is held starts a drag, with no threshold, provided
-            // no other object is dragging. The delta is measured from the position recorded at
+            // Any mouse movement while a button pressed on this object is held starts a drag, with
+            // no threshold, provided no other object is dragging. The delta is measured from the position recorded at
             // mouse-down or in the last frame.
-            if (myLBObjectPressed || myRBMousePressed) {
+            if (myLBObjectPressed || myRBObjectPressed) {
                 Vector3 mouse = WindowManager.getMousePoint();
                 Vector3 diff = mouse - myDragMousesPosition;
                 myDragMousesPosition = mouse;
@@ -1885,7 +1885,7 @@ namespace ni.game.based
             float boundsMax_1 = bounds.max.y;
             float relativeX = minEdge - oldMinEdge;
             bounds.min = new Vector3(relativeX, boundsMin_1, 0.0f);
-            bounds.max = new Vector3(width - relativeX, boundsMax_1, 0.0f);
+            bounds.max = new Vector3(relativeX + width, boundsMax_1, 0.0f);
             setMaxAABB(bounds);
             return width;
         }
