@@ -429,7 +429,7 @@ namespace ni.game.based
 					levelObject.setLevelNum(levelNum);
 				}
 			}
-			else
+			else if (myPrevLevelNum > 0)
 			{
 				levelObject.setLevelNum(myPrevLevelNum);
 			}
