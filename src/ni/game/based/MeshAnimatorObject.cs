@@ -190,10 +190,10 @@ namespace ni.game.based
 		/// </summary>
 		public void applyMesh()
 		{
-			myResName = Str.create(getAnimationObjectNameDropDownList().Value);
-			if (!Str.isNullOrEmpty(myResName))
+			Str resName = Str.create(getAnimationObjectNameDropDownList().Value);
+			if (!Str.isNullOrEmpty(resName))
 			{
-				setMesh(myResName);
+				setMesh(resName);
 				applyConfig();
 			}
 		}
