@@ -176,11 +176,11 @@ namespace ni.game.based
 
 			// The scenarios array is left out entirely when empty, and _unSerializeImpl allows it
 			// to be missing.
-			if((myBriefing != null) || (myAfterword != null) || (myDialogs.Count > 0) || (myScripts.Count > 0)) {
+			if((myBriefing != null) || (myAfterword != null) || (myForewordComics != null) || (myAfterwordComics != null) || (myDialogs.Count > 0) || (myScripts.Count > 0)) {
 			  JsonSerializer.Array scenarios    = serializer.addArray ("scenarios");
 				if(myBriefing != null)       myBriefing.serialize(scenarios.addItem());
 				if(myAfterword != null)     myAfterword.serialize(scenarios.addItem());
-				// Comics alone do not create the array, so a scene with only comics saves none of
+				// Comics alone also create the array, so a scene with only comics still saves
 				// them.
 				if(myForewordComics != null)     myForewordComics.serialize(scenarios.addItem());
 				if(myAfterwordComics != null)     myAfterwordComics.serialize(scenarios.addItem());
