@@ -130,10 +130,7 @@ namespace ni.game.based.ui
 				serializer.add("clickSound", myClickSound);
 			}
 			
-			if (myBlockRepeatedClick)
-			{
-				serializer.add("myBlockRepeatedClick", myBlockRepeatedClick);
-			}
+			serializer.add("myBlockRepeatedClick", myBlockRepeatedClick);
 			
 			if (myKeyCode != KeyCode.None)
 			{
