@@ -190,13 +190,13 @@ namespace ni.game.logic.actions
 						else if (this.isScaleXChanged)
 						{
 							float deltaValue = deltaScaleX * v;
-							var newValue = this.myScaleX - deltaValue;
+							var newValue = oldScaleX + deltaScaleX - deltaValue;
 							tdc.setScale(newValue, oldScaleY);
 						}
 						else if (this.isScaleYChanged)
 						{
 							float deltaValue = deltaScaleY * v;
-							var newValue = this.myScaleY - deltaValue;
+							var newValue = oldScaleY + deltaScaleY - deltaValue;
 							tdc.setScale(oldScaleX, newValue);
 						}
 						
