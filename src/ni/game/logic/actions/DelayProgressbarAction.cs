@@ -71,8 +71,7 @@ namespace ni.game.logic.actions
             {
                 Job delayJob = null;
 
-                // With zero or negative time no job is scheduled, so completion never fires from
-                // here and a null job is stored.
+                // With zero or negative time no job is scheduled and the action completes at once.
                 if (myTime > 0)
                 {
                     delayJob = GameContext.SecondaryTicker.Add(myTime, delegate {
@@ -83,6 +82,11 @@ namespace ni.game.logic.actions
 
                         complete();
                     }, "DelayProgressbarJob");
+                }
+                else
+                {
+                    complete();
+                    return;
                 }
 
                 // Stored on the blackboard so other code can look up or cancel the running delay.
