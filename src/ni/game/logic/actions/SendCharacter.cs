@@ -83,6 +83,7 @@ namespace ni.game.logic.actions
             {
                 List<Entity> targetEntities = null;
                 List<Entity> alternativeTargetEntities = null;
+                Str targetDot = myTargetDot;
                 if (mySearchBy == SystemStrings.str_role)
                 {
                     targetEntities = GameContext.ObjectDescriptors.getEntitiesWithRole(myTarget);
@@ -107,9 +108,9 @@ namespace ni.game.logic.actions
                     }
                     else
                     {
-                        // This overwrites the loaded field, so later runs of this same instance
-                        // keep using the alternative dot even when primary targets reappear.
-                        myTargetDot = myAlternativeDot;
+                        // Only this run uses the alternative dot; the loaded field is kept for
+                        // later runs of this same instance.
+                        targetDot = myAlternativeDot;
                         targetEntities = alternativeTargetEntities;
                     }
                 }
@@ -117,12 +118,16 @@ namespace ni.game.logic.actions
                 if (isClosestPath)
                 {
                     // Picks the passable target with the fewest path nodes, falling back to the
-                    // alternative set if none is passable. In this branch the dot is not switched
-                    // to myAlternativeDot.
+                    // alternative set if none is passable. The dot is switched to myAlternativeDot
+                    // when an alternative target is chosen.
                     targetEntity = getEntityWithShortestPath(entity, targetEntities);
                     if (targetEntity == null && alternativeTargetEntities != null && alternativeTargetEntities.Count != 0)
                     {
                         targetEntity = getEntityWithShortestPath(entity, alternativeTargetEntities);
+                        if (targetEntity != null)
+                        {
+                            targetDot = myAlternativeDot;
+                        }
                     }
                 } else
                 {
@@ -130,7 +135,10 @@ namespace ni.game.logic.actions
                     if (targets.Count == 0 && alternativeTargetEntities != null && alternativeTargetEntities.Count != 0)
                     {
                         targets = getTargetsWithUnblockedPath(entity, alternativeTargetEntities);
-                        myTargetDot = myAlternativeDot;
+                        if (targets.Count != 0)
+                        {
+                            targetDot = myAlternativeDot;
+                        }
                     }
                     if (targets.Count != 0)
                     {
@@ -148,7 +156,7 @@ namespace ni.game.logic.actions
                 }
                 if (myIgnoreSpots)
                 {
-                    sendIgnoringSpots(entity, targetEntity, myTargetDot);
+                    sendIgnoringSpots(entity, targetEntity, targetDot);
                 }
                 else if (sendToFreeDot)
                 {
@@ -156,13 +164,13 @@ namespace ni.game.logic.actions
                     // dot is disabled the character is not sent, yet the tree and callback below
                     // are still set.
                     List<Dot> dots = new List<Dot>();
-                    DotRegistry.LoadDotsByName((EntityBase)targetEntity, myTargetDot, dots);
+                    DotRegistry.LoadDotsByName((EntityBase)targetEntity, targetDot, dots);
                     DotRegistry getDotManagementComponent = targetEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
                     for (int i = 0; i < dots.Count; i++)
                     {
                         if (!getDotManagementComponent.IsDotDisabled(dots[i].myId))
                         {
-                            UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, myTargetDot, dots[i]);
+                            UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, targetDot, dots[i]);
                             getDotManagementComponent.DisableDot(dots[i].myId);
                             break;
                         }
@@ -170,7 +178,7 @@ namespace ni.game.logic.actions
                 }
                 else
                 {
-                    UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, myTargetDot);
+                    UnitsManager.sendCharacterToFollowTarget(entity, targetEntity, targetDot);
                 }
                 // Setup runs after every send branch. The path-following tree is expected to
                 // consume the waypoints or follow data set above.
