@@ -34,7 +34,7 @@ namespace ni.game.logic.actions
 		}
 
 		/// <summary>
-		/// complete is never called when conditions fail.
+		/// complete is called at once when conditions fail.
 		/// </summary>
 		public override void process (FeatureBase feature, Entity entity, Callback complete)
 		{
@@ -79,6 +79,8 @@ namespace ni.game.logic.actions
 				} else {
 					complete ();
 				}
+			} else {
+				complete ();
 			}
 		}
 
