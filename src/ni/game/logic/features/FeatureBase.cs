@@ -262,6 +262,7 @@ namespace ni.game.logic.features
             if ( myTime != 0 ) return myTime;
 
             JsonSerializer.Array conditions = myFeatureJson.getArray("conditions");
+            if (conditions == null) return 0;
             for ( int index = 0; index < conditions.size(); ++index)
             {
                 JsonSerializer condition = conditions.getItem(index);
