@@ -70,6 +70,7 @@ public class FeaturesMenuFeature : FeatureBase
 		if (blackboardComponent.data.Get(SystemStrings.str_acceptedForWork) == null && !blackboardComponent.data.ContainsKey(SystemStrings.str_clickActionsDisabled))
 		{
 			GameContext.Events.fireEvent(new FeaturesMenuEvent(this, entity, isShow: true));
+			completed?.Invoke();
 		}
 	}
 }
