@@ -294,6 +294,8 @@ namespace ni.game.logic.workqueue
             // the pending count by one.
             if(leaveRequestCount > 0)
             {
+                getWorkersOutOfBaseSet(role).Remove(worker);
+                getFreeWorkersOutOfBaseSet(role).Remove(worker);
                 removeWorker(worker);
                 setWorkersToRemove(role, leaveRequestCount - 1);
             }
@@ -430,6 +432,7 @@ namespace ni.game.logic.workqueue
                 foreach(Entity worker in atBase)
                 {
                     atBase.Remove(worker);
+                    getFreeWorkersAtBaseSet(role).Remove(worker);
                     removeWorker(worker);
                     break;
                 }
