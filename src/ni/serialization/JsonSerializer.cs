@@ -429,7 +429,7 @@ namespace ni.serialization
         public static TSerializable unSerialize<TSerializable> (string filePath, TSerializable obj)
             where TSerializable : ISerializable
         {
-            JsonSerializer serializer = create(filePath);
+            JsonSerializer serializer = create(filePath, true);
             if (serializer == null)
             {
                 return default(TSerializable);
