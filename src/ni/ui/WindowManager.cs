@@ -103,9 +103,11 @@ namespace ni.ui {
 				BaseObject windowOnTop = windowsLayer.getWindowOnTop();
 				// Only a change of top window raises onWindowOnTopEvent; re-removing around the
 				// same top window fires nothing.
-				if (windowOnTop != null && windowOnTop != myOnTopWindow) {
-					myOnTopWindow = windowOnTop;
-					myOnTopWindow.onWindowOnTopEvent();
+				if (windowOnTop != null) {
+					if (windowOnTop != myOnTopWindow) {
+						myOnTopWindow = windowOnTop;
+						myOnTopWindow.onWindowOnTopEvent();
+					}
 					break;
 				}
 			}
