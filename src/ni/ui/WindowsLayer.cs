@@ -83,7 +83,7 @@ namespace ni.ui {
       for (int i = myWindows.Count - 1; i >= 0; i--) {
         BaseObject window = myWindows[i];
         if (window == obj)
-          return true;
+          return !(myIsModal && count != 0);
         if (window != null)
           if (window.isActiveDeeply())
             count++;
