@@ -58,7 +58,7 @@ namespace ni.ui.alignment
 		public void removeAlignmentRule(CalcRule rule)
 		{
 			List<RuleLink> alignmentLinks = getAlignmentLinks();
-			for (int i = 0; i < alignmentLinks.Count; i++)
+			for (int i = alignmentLinks.Count - 1; i >= 0; i--)
 			{
 				RuleLink ruleLink = alignmentLinks[i];
 				if (ruleLink.myCalcRule == rule)
