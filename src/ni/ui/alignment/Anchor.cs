@@ -197,8 +197,8 @@ namespace ni.ui.alignment
 		}
 
 		/// <summary>
-		/// Here only relative's x is listed as a source, because _left reads no width from
-		/// relative.
+		/// Here relative's x and the width of `what` used by the basis are listed as sources,
+		/// because _left reads no width from relative.
 		/// </summary>
 		private static void left(AlignmentHolder what, AlignmentHolder relative, float offsetX, Anchor basis, bool isLinked = false)
 		{
@@ -211,6 +211,7 @@ namespace ni.ui.alignment
 			{
 				CalcRule calcRule = _createRule(what, relative, Str.Empty, what.getAbsoluteX());
 				calcRule.addSourceValue(relative.getAbsoluteX(), false);
+				calcRule.addSourceValue(what.getWidthCalcVar(), false);
 				calcRule.delegateCalcFunction = (() => Anchor._left(what, relative, offsetX, basis, isLinked));
 			}
 		}
@@ -243,6 +244,7 @@ namespace ni.ui.alignment
 			{
 				CalcRule calcRule = _createRule(what, relative, Str.Empty, what.getAbsoluteY());
 				calcRule.addSourceValue(relative.getAbsoluteY(), false);
+				calcRule.addSourceValue(what.getHeightCalcVar(), false);
 				calcRule.delegateCalcFunction = (() => Anchor._top(what, relative, offsetY, basis, isLinked));
 			}
 		}
