@@ -153,7 +153,7 @@ namespace ni.ui.borders
                     // only while the slot is still empty, so the first available source wins.
                     // Corner 1, for example, comes from part1, else part3 flipped in X, else part7
                     // flipped in Y.
-                    if (_myRealBorder.myParts[1] == null)
+                    if (_myRealBorder.myParts[1] == null && AnimatorRegistry.isObjectExists(name, str_part3))
                         createPart(1, myResName, str_part3, -1.0f, 1.0f);
                     if (_myRealBorder.myParts[1] == null)
                         createPart(1, myResName, str_part7, 1.0f, -1.0f);
@@ -161,7 +161,7 @@ namespace ni.ui.borders
                     if (_myRealBorder.myParts[2] == null)
                         createPart(2, myResName, str_part8, 1.0f, -1.0f);
 
-                    if (_myRealBorder.myParts[3] == null)
+                    if (_myRealBorder.myParts[3] == null && AnimatorRegistry.isObjectExists(name, str_part1))
                         createPart(3, myResName, str_part1, -1.0f, 1.0f);
                     if (_myRealBorder.myParts[3] == null)
                         createPart(3, myResName, str_part9, 1.0f, -1.0f);
@@ -172,7 +172,7 @@ namespace ni.ui.borders
                     if (_myRealBorder.myParts[6] == null)
                         createPart(6, myResName, str_part4, -1.0f, 1.0f);
 
-                    if (_myRealBorder.myParts[7] == null)
+                    if (_myRealBorder.myParts[7] == null && AnimatorRegistry.isObjectExists(name, str_part1))
                         createPart(7, myResName, str_part1, 1.0f, -1.0f);
                     if (_myRealBorder.myParts[7] == null)
                         createPart(7, myResName, str_part9, -1.0f, 1.0f);
@@ -180,7 +180,7 @@ namespace ni.ui.borders
                     if (_myRealBorder.myParts[8] == null)
                         createPart(8, myResName, str_part2, 1.0f, -1.0f);
 
-                    if (_myRealBorder.myParts[9] == null)
+                    if (_myRealBorder.myParts[9] == null && AnimatorRegistry.isObjectExists(name, str_part7))
                         createPart(9, myResName, str_part7, -1.0f, 1.0f);
                     if (_myRealBorder.myParts[9] == null)
                         createPart(9, myResName, str_part3, 1.0f, -1.0f);
