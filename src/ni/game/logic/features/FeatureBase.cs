@@ -154,11 +154,13 @@ namespace ni.game.logic.features
                 if (!string.IsNullOrEmpty(costString))
                 {
                     // Format is "name=value;name=value", e.g. "gold=10;wood=2.5" gives two float
-                    // costs of 10 and 2.5. An entry without '=' throws on varInfo[1].
+                    // costs of 10 and 2.5. An entry without '=' is skipped.
                     string[] costStrings = costString.Split(';');
                     foreach (string costVarString in costStrings)
                     {
                         string[] varInfo = costVarString.Split('=');
+                        if (varInfo.Length < 2)
+                            continue;
 
                         myCost.Add(new CalcVarFloat(Str.create(varInfo[0]),
                                                   NIMathUtils.ParseToFloat(varInfo[1])));
@@ -829,6 +831,8 @@ namespace ni.game.logic.features
                 foreach (string costVarString in costStrings)
                 {
                     string[] varInfo = costVarString.Split('=');
+                    if (varInfo.Length < 2)
+                        continue;
 
                     myCost.Add(new CalcVarFloat(Str.create(varInfo[0]),
                                               NIMathUtils.ParseToFloat(varInfo[1])));
