@@ -88,7 +88,8 @@ namespace ni.game.logic.actions
 						myEffect.destroy ();
 					}), "deletingPrefab", false, 0);
 				}
-				// complete is called only when conditions pass.
+				complete ();
+			} else {
 				complete ();
 			}
 		}
