@@ -114,6 +114,22 @@ namespace Game.Tests
 			myGame.Frames(3);
 		}
 
+		/// <summary>
+		/// A click on the checkbox of the composite editor's part list row for the part.
+		/// </summary>
+		private void clickPartRow(string partName)
+		{
+			foreach (App.Editor.Checkboxes.DotListRow row in Object.FindObjectOfType<PartList>().GetComponentsInChildren<App.Editor.Checkboxes.DotListRow>())
+			{
+				if (row.DescriptorRow().String == partName)
+				{
+					clickObject(row.GetTotalWeight().gameObject);
+					return;
+				}
+			}
+			throw new Xunit.Sdk.XunitException("no part row " + partName);
+		}
+
 		private static TransformComponent transformOf(Entity entity)
 		{
 			return entity.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
@@ -450,6 +466,17 @@ namespace Game.Tests
 				Assert.Equal("editorsample", animations.getItem(0).String);
 				Assert.Equal("h4composite", animations.getItem(1).String);
 				Assert.Contains("ItemText: \"Main\"", myGame.Screen());
+
+				// Delete with two parts selected, the second with Shift held, removes both.
+				myGame.Click("AddPartButton");
+				myGame.Frames(5);
+				clickPartRow("editorsample");
+				EngineLoop.HoldKey(KeyCode.LeftShift);
+				clickPartRow("editorsample0");
+				EngineLoop.ReleaseKey(KeyCode.LeftShift);
+				CheatCommands.GetDebugSession().HandleKeyDown(new KeyDownEvent(KeyCode.Delete));
+				myGame.Frames(5);
+				Assert.Equal(new[] { "Main" }, CheatCommands.GetDebugSession().GetPartNames().ConvertAll(name => name.String));
 
 				// Close ends the session and goes back to the screen under the editor.
 				myGame.Click("CloseButton");
