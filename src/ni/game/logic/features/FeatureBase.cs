@@ -154,11 +154,13 @@ namespace ni.game.logic.features
                 if (!string.IsNullOrEmpty(costString))
                 {
                     // Format is "name=value;name=value", e.g. "gold=10;wood=2.5" gives two float
-                    // costs of 10 and 2.5. An entry without '=' throws on varInfo[1].
+                    // costs of 10 and 2.5. An entry without '=' is skipped.
                     string[] costStrings = costString.Split(';');
                     foreach (string costVarString in costStrings)
                     {
                         string[] varInfo = costVarString.Split('=');
+                        if (varInfo.Length < 2)
+                            continue;
 
                         myCost.Add(new CalcVarFloat(Str.create(varInfo[0]),
                                                   NIMathUtils.ParseToFloat(varInfo[1])));
@@ -262,6 +264,7 @@ namespace ni.game.logic.features
             if ( myTime != 0 ) return myTime;
 
             JsonSerializer.Array conditions = myFeatureJson.getArray("conditions");
+            if (conditions == null) return 0;
             for ( int index = 0; index < conditions.size(); ++index)
             {
                 JsonSerializer condition = conditions.getItem(index);
@@ -828,6 +831,8 @@ namespace ni.game.logic.features
                 foreach (string costVarString in costStrings)
                 {
                     string[] varInfo = costVarString.Split('=');
+                    if (varInfo.Length < 2)
+                        continue;
 
                     myCost.Add(new CalcVarFloat(Str.create(varInfo[0]),
                                               NIMathUtils.ParseToFloat(varInfo[1])));
