@@ -157,7 +157,7 @@ namespace Serialization.Values
             blackboard = null;
         }
 
-        public static int TypeId = TypeRegistry.A(typeof(BlackboardComponent)).A();
+        public static int TypeId = TypeRegistry.GetEntry(typeof(BlackboardComponent)).GetIndex();
     }
 }
 
@@ -255,6 +255,6 @@ namespace App.Editor.Events
             isForced = false;
         }
 
-        public static readonly int TypeId = TypeRegistry.A(typeof(StopHandlerComponent)).A();
+        public static readonly int TypeId = TypeRegistry.GetEntry(typeof(StopHandlerComponent)).GetIndex();
     }
 }

@@ -24,6 +24,6 @@ namespace Modifiers
 			enabled = true;
 		}
 
-		public static int TypeIndex = TypeRegistry.A(typeof(ToggleableEffect)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(ToggleableEffect)).GetIndex();
 	} 
 }

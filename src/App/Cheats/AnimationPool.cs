@@ -126,7 +126,7 @@ namespace App.Cheats
 			Bits aspect = new Bits();
 			for (int i = 0; i < types.Length; i++)
 			{
-				aspect.set(TypeRegistry.A(types[i]).A());
+				aspect.set(TypeRegistry.GetEntry(types[i]).GetIndex());
 			}
 			return aspect;
 		}

@@ -67,7 +67,7 @@ namespace App.Cheats
 		/// </summary>
 		public IComponent AddComponent(IComponent component)
 		{
-			int typeIndex = TypeRegistry.A(component.GetType()).A();
+			int typeIndex = TypeRegistry.GetEntry(component.GetType()).GetIndex();
 			if (typeIndex >= components.Length)
 			{
 				System.Array.Resize(ref components, System.Math.Max(typeIndex + 1, components.Length * 2));

@@ -26,7 +26,7 @@ namespace App.Cheats
 		/// <summary>
 		/// The entry of the type, registered on first use.
 		/// </summary>
-		public static TypeRegistry A(Type type)
+		public static TypeRegistry GetEntry(Type type)
 		{
 			lock (registryByType)
 			{
@@ -44,7 +44,7 @@ namespace App.Cheats
 		/// <summary>
 		/// The type's index.
 		/// </summary>
-		public int A()
+		public int GetIndex()
 		{
 			return index;
 		}

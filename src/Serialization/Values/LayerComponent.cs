@@ -7,7 +7,7 @@ namespace Serialization.Values
 	/// </summary>
 	public class LayerComponent : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(LayerComponent)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(LayerComponent)).GetIndex();
 
 		public int layerNumber;
 

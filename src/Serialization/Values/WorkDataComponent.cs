@@ -10,7 +10,7 @@ namespace Serialization.Values
     /// </summary>
     public class WorkDataComponent : IComponent
     {
-        public static int TypeId = TypeRegistry.A(typeof(WorkDataComponent)).A();
+        public static int TypeId = TypeRegistry.GetEntry(typeof(WorkDataComponent)).GetIndex();
 
         public LookupMap<Str, object> data = new LookupMap<Str, object>();
 

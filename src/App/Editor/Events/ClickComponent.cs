@@ -9,7 +9,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class ClickComponent : IComponent
 	{
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(ClickComponent)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(ClickComponent)).GetIndex();
 
 		public BaseObject baseObject;
 

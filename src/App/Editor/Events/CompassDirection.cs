@@ -5,7 +5,7 @@ namespace App.Editor.Events
 {
 	public class CompassDirection : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(CompassDirection)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(CompassDirection)).GetIndex();
 
 		/// <summary>
 		/// -1 is the unset value. It is still mapped through DirectionFromAngle like any other

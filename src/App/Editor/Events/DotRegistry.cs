@@ -515,7 +515,7 @@ namespace App.Editor.Events
 			file.writeAllContent(jsonSerializer.serialize());
 		}
 
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(DotRegistry)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(DotRegistry)).GetIndex();
 
 		private static LookupMap<long, ni.game.spots.Dot> localDots = new LookupMap<long, ni.game.spots.Dot>();
 

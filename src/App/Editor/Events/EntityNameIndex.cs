@@ -11,7 +11,7 @@ namespace App.Editor.Events
 	{
 		private static readonly Dictionary<Str, List<Entity>> entitiesByName = new Dictionary<Str, List<Entity>>();
 
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(EntityNameIndex)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(EntityNameIndex)).GetIndex();
 
 		private static readonly Str defaultNewName = Str.create("newObject");
 

@@ -16,7 +16,7 @@ namespace App.Editor.Events
 
 		public List<Str> tags = new List<Str>();
 
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(EntityTagger)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(EntityTagger)).GetIndex();
 
 		public Callback onChanged;
 

@@ -4,7 +4,7 @@ namespace App.Editor.Events
 {
 	public class FacingState : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(FacingState)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(FacingState)).GetIndex();
 
 		public float angle = -1f;
 

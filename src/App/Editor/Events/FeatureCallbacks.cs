@@ -62,6 +62,6 @@ namespace App.Editor.Events
 			descriptor = null;
 		}
 
-		public static int TypeIndex = TypeRegistry.A(typeof(FeatureCallbacks)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(FeatureCallbacks)).GetIndex();
 	} 
 }

@@ -4,7 +4,7 @@ namespace App.Editor.Events
 {
 	public class FlagHolder : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(FlagHolder)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(FlagHolder)).GetIndex();
 
 		public bool flag;
 

@@ -18,6 +18,6 @@ namespace App.Editor.Events
 			meshAnimator = null;
 		}
 
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(MeshAnimationState)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(MeshAnimationState)).GetIndex();
 	} 
 }

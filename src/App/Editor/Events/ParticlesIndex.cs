@@ -7,7 +7,7 @@ namespace App.Editor.Events
 {
 	public class ParticlesIndex : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(ParticlesIndex)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(ParticlesIndex)).GetIndex();
 
 		private LookupMap<Str, ParticlesObject> particles;
 

@@ -5,7 +5,7 @@ namespace App.Editor.Events
 {
 	public class PositionHolder : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(PositionHolder)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(PositionHolder)).GetIndex();
 
 		public Vector3 position;
 

@@ -5,7 +5,7 @@ namespace App.Editor.Events
 {
 	public class PositionProvider : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(PositionProvider)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(PositionProvider)).GetIndex();
 
 		public FloatGetter provider;
 

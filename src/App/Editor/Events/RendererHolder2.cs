@@ -5,7 +5,7 @@ namespace App.Editor.Events
 {
 	public class RendererHolder2 : IComponent
 	{
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(RendererHolder2)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(RendererHolder2)).GetIndex();
 
 		public RendererHolder renderer;
 

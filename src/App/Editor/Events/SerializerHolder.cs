@@ -7,7 +7,7 @@ namespace App.Editor.Events
 	{
 		public CommonSerializer serializer;
 
-		public static int TypeIndex = TypeRegistry.A(typeof(SerializerHolder)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(SerializerHolder)).GetIndex();
 
 		/// <summary>
 		/// Clearing this makes the dot name lookups in DotRegistry return null.

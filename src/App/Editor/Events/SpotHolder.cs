@@ -5,7 +5,7 @@ namespace App.Editor.Events
 {
 	public class SpotHolder : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(SpotHolder)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(SpotHolder)).GetIndex();
 
 		public Spot spot;
 

@@ -8,7 +8,7 @@ namespace App.Editor.Events
 {
 	public class SpotPathState : IComponent
 	{
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(SpotPathState)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(SpotPathState)).GetIndex();
 
 		public readonly List<Vector3> waypoints = new List<Vector3>();
 

@@ -4,7 +4,7 @@ namespace App.Editor.Events
 {
 	public class TextHolder : IComponent
 	{
-		public static int TypeIndex = TypeRegistry.A(typeof(TextHolder)).A();
+		public static int TypeIndex = TypeRegistry.GetEntry(typeof(TextHolder)).GetIndex();
 
 		public string text;
 

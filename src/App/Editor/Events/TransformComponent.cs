@@ -16,7 +16,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class TransformComponent : IComponent
 	{
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(TransformComponent)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(TransformComponent)).GetIndex();
 
 		private const int PendingX = 1;
 		private const int PendingY = 2;

@@ -11,7 +11,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class TweenComponent : IComponent
 	{
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(TweenComponent)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(TweenComponent)).GetIndex();
 
 		private readonly Dictionary<Str, Tween> tweens = new Dictionary<Str, Tween>();
 

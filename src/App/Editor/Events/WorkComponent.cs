@@ -10,7 +10,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class WorkComponent : IComponent
 	{
-		public static readonly int TypeIndex = TypeRegistry.A(typeof(WorkComponent)).A();
+		public static readonly int TypeIndex = TypeRegistry.GetEntry(typeof(WorkComponent)).GetIndex();
 
 		public AddEntityToQueueEvent workRequest;
 
