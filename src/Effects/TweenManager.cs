@@ -59,7 +59,7 @@ namespace Effects
 		/// </summary>
 		public static void update()
 		{
-			frameBudget.A();
+			frameBudget.Restart();
 			if (currentIndex <= 0 || currentIndex >= tweens.Count)
 			{
 				currentIndex = tweens.Count - 1;
@@ -78,7 +78,7 @@ namespace Effects
 				{
 					tween.update(false);
 				}
-				float elapsed = frameBudget.B();
+				float elapsed = frameBudget.GetElapsedSeconds();
 				if (elapsed >= 0.01f)
 				{
 					return;

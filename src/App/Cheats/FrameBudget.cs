@@ -3,8 +3,8 @@ using System.Diagnostics;
 namespace App.Cheats
 {
 	/// <summary>
-	/// Stopwatch for work spread over a frame: A() restarts it, B() reads the seconds since then,
-	/// A(name) reports a step that ran too long.
+	/// Stopwatch for work spread over a frame: Restart starts it again, GetElapsedSeconds reads the
+	/// seconds since then, ReportSlowStep reports a step that ran too long.
 	/// </summary>
 	public class FrameBudget
 	{
@@ -16,20 +16,20 @@ namespace App.Cheats
 			myName = name;
 		}
 
-		public void A()
+		public void Restart()
 		{
 			myStopwatch.Reset();
 			myStopwatch.Start();
 		}
 
-		public float B()
+		public float GetElapsedSeconds()
 		{
 			return (float) myStopwatch.Elapsed.TotalSeconds;
 		}
 
-		public void A(string stepName)
+		public void ReportSlowStep(string stepName)
 		{
-			UnityEngine.Debug.LogWarning(myName + ": " + stepName + " took " + B().ToString("0.000") + " s");
+			UnityEngine.Debug.LogWarning(myName + ": " + stepName + " took " + GetElapsedSeconds().ToString("0.000") + " s");
 		}
 	}
 }

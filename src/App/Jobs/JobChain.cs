@@ -134,7 +134,7 @@ namespace App.Jobs
 						// Advanced before running so a throwing step is not run again.
 						index++;
 
-						jobTimeWatcher.A();
+						jobTimeWatcher.Restart();
 						try
 						{
 							var result0 = step.Run(arg, Context);
@@ -146,9 +146,9 @@ namespace App.Jobs
 						}
 
 						// Steps taking longer than 0.1 seconds are reported under the chain name.
-						if (jobTimeWatcher.B() > 0.1)
+						if (jobTimeWatcher.GetElapsedSeconds() > 0.1)
 						{
-							jobTimeWatcher.A(name);
+							jobTimeWatcher.ReportSlowStep(name);
 						}
 
 						return;
@@ -362,11 +362,11 @@ namespace App.Jobs
 		{
 			if (currentIteration == 0)
 			{
-				jobTimeWatcher.A();
+				jobTimeWatcher.Restart();
 			}
 
 			currentIteration++;
-			var nextIterationTime = jobTimeWatcher.B();
+			var nextIterationTime = jobTimeWatcher.GetElapsedSeconds();
 			if (nextIterationTime > warningTimeSeconds || currentIteration > 100)
 			{
 				GameContext.PrimaryTicker.Add(0, new JobCallback(step), "JobChainIteration", false, 0);

@@ -117,11 +117,11 @@ namespace App.Jobs
 
 				job.IsRunning = true;
 				job.LastRunTime = time;
-				ourWatcher.A();
+				ourWatcher.Restart();
 				job.Run();
-				if (ourWatcher.B() > 0.1f)
+				if (ourWatcher.GetElapsedSeconds() > 0.1f)
 				{
-					ourWatcher.A(job.Name);
+					ourWatcher.ReportSlowStep(job.Name);
 				}
 				job.IsRunning = false;
 
