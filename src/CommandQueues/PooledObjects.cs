@@ -24,7 +24,7 @@ namespace CommandQueues
         {
             if (gate.A())
             {
-                Command command = (Command)commandFactory.C();
+                Command command = (Command)commandFactory.Obtain();
                 command.SetFinishTarget(target);
                 pending.Add(command);
             }
@@ -38,7 +38,7 @@ namespace CommandQueues
         {
             if (gate.A())
             {
-                Command command = (Command)commandFactory.C();
+                Command command = (Command)commandFactory.Obtain();
                 command.SetCancelTarget(target);
                 pending.Add(command);
             }
@@ -71,7 +71,7 @@ namespace CommandQueues
                         command.target.f();
                         break;
                 }
-                commandFactory.a(command);
+                commandFactory.Free(command);
             }
             pending.Clear();
         }
@@ -124,7 +124,7 @@ namespace Serialization.Values
     {
         public CommandFactory()
         {
-            this.A(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)null, (IPoolSizer)null);
+            this.Setup(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)null, (IPoolSizer)null);
         }
 
         public object CreateNamed(string name)

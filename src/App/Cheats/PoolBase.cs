@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace App.Cheats
 {
 	/// <summary>
-	/// A pool of reusable objects: C takes one (made by the factory when none is free), a gives
-	/// one back, cleaned by the cleaner if there is one. At most the set size is kept.
+	/// A pool of reusable objects: Obtain takes one (made by the factory when none is free), Free
+	/// gives one back, cleaned by the cleaner if there is one. At most the set size is kept.
 	/// </summary>
 	public class PoolBase
 	{
@@ -21,7 +21,7 @@ namespace App.Cheats
 		/// <summary>
 		/// Sets the pool up. The sizer may be null; the pool keeps maxSize objects at most.
 		/// </summary>
-		public void A(string key, int maxSize, IPoolFactory factory, IPoolCleaner cleaner, IPoolSizer sizer)
+		public void Setup(string key, int maxSize, IPoolFactory factory, IPoolCleaner cleaner, IPoolSizer sizer)
 		{
 			this.key = key;
 			this.maxSize = maxSize;
@@ -29,7 +29,7 @@ namespace App.Cheats
 			this.cleaner = cleaner;
 		}
 
-		public object C()
+		public object Obtain()
 		{
 			if (free.Count > 0)
 			{
@@ -38,7 +38,7 @@ namespace App.Cheats
 			return string.IsNullOrEmpty(key) ? factory.Create() : factory.CreateNamed(key);
 		}
 
-		public void a(object pooled)
+		public void Free(object pooled)
 		{
 			if (cleaner != null)
 			{

@@ -523,7 +523,7 @@ namespace Serialization.Values
     {
         public BitsFactory()
         {
-            this.A(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)this, (IPoolSizer)null);
+            this.Setup(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)this, (IPoolSizer)null);
         }
 
         public void Reset(object pooled)
