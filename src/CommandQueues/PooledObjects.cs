@@ -7,11 +7,11 @@ namespace CommandQueues
 {
     public class CommandQueue
     {
-        private App.Cheats.a gate;
+        private App.Cheats.IUpdateGate gate;
         private CommandFactory commandFactory = new CommandFactory();
         private ActionList<Command> pending = new ActionList<Command>(8);
 
-        public CommandQueue(App.Cheats.a gate)
+        public CommandQueue(App.Cheats.IUpdateGate gate)
         {
             this.gate = gate;
         }
@@ -22,7 +22,7 @@ namespace CommandQueues
         /// </summary>
         public void QueueFinish(EntityBase target)
         {
-            if (gate.A())
+            if (gate.IsUpdating())
             {
                 Command command = (Command)commandFactory.Obtain();
                 command.SetFinishTarget(target);
@@ -30,13 +30,13 @@ namespace CommandQueues
             }
             else
             {
-                target.F();
+                target.Activate();
             }
         }
 
         public void QueueCancel(EntityBase target)
         {
-            if (gate.A())
+            if (gate.IsUpdating())
             {
                 Command command = (Command)commandFactory.Obtain();
                 command.SetCancelTarget(target);
@@ -44,7 +44,7 @@ namespace CommandQueues
             }
             else
             {
-                target.f();
+                target.Retire();
             }
         }
 
@@ -65,10 +65,10 @@ namespace CommandQueues
                 switch (command.kind)
                 {
                     case Command.CommandKind.Finish:
-                        command.target.F();
+                        command.target.Activate();
                         break;
                     case Command.CommandKind.Cancel:
-                        command.target.f();
+                        command.target.Retire();
                         break;
                 }
                 commandFactory.Free(command);

@@ -339,7 +339,7 @@ namespace egypt {
 			
 			listenEvents<ni.game.logic.TriggerCompletedEvent>(evt => {
 				if (evt.TRIGGER_ACTION == "gin") {
-					EntityList ginWater = GameContext.ParticlePool.a(GameContext.ParticlePool.A( new System.Type[] { typeof( EntityNameIndex ), typeof( MeshAnimationState ), typeof( TextHolder ), typeof( TweenComponent ) } ).a());
+					EntityList ginWater = GameContext.ParticlePool.GetEntities(GameContext.ParticlePool.GetAspect( new System.Type[] { typeof( EntityNameIndex ), typeof( MeshAnimationState ), typeof( TextHolder ), typeof( TweenComponent ) } ).copy());
 					for (int i = 0; i < ginWater.GetCount(); i++) {
 						Entity ginWaterEntity = (Entity) ginWater.GetAt(i).getEntity();
 						EntityNameIndex gDescr = ginWaterEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);

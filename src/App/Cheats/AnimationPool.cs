@@ -13,7 +13,7 @@ namespace App.Cheats
 	/// entities waits in a CommandQueue until they are done, so no system sees the set change
 	/// under it.
 	/// </summary>
-	public class AnimationPool : a
+	public class AnimationPool : IUpdateGate
 	{
 		private readonly int maxFreeEntities;
 
@@ -42,7 +42,7 @@ namespace App.Cheats
 			pending = new CommandQueue(this);
 		}
 
-		bool a.A()
+		bool IUpdateGate.IsUpdating()
 		{
 			return updating;
 		}
@@ -121,7 +121,7 @@ namespace App.Cheats
 		/// <summary>
 		/// The pattern of entities having every one of the given component types.
 		/// </summary>
-		public Bits A(params Type[] types)
+		public Bits GetAspect(params Type[] types)
 		{
 			Bits aspect = new Bits();
 			for (int i = 0; i < types.Length; i++)
@@ -134,7 +134,7 @@ namespace App.Cheats
 		/// <summary>
 		/// The live registered entities matching the pattern, in registration order.
 		/// </summary>
-		public ComponentList<EntityBase> a(Bits aspect)
+		public ComponentList<EntityBase> GetEntities(Bits aspect)
 		{
 			ActionList<EntityBase> result = new ActionList<EntityBase>(16);
 			for (int i = 0; i < entities.Count; i++)

@@ -133,7 +133,7 @@ namespace App.Cheats
 		/// <summary>
 		/// Second half of AnimationPool.Register: the entity joins the set the systems see.
 		/// </summary>
-		public void F()
+		public void Activate()
 		{
 			if (pool != null)
 			{
@@ -145,7 +145,7 @@ namespace App.Cheats
 		/// Second half of AnimationPool.Release: the entity leaves the set the systems see and it
 		/// and its components go back to the pool.
 		/// </summary>
-		public void f()
+		public void Retire()
 		{
 			if (pool != null)
 			{

@@ -13,15 +13,15 @@ namespace App.Editor.Events
 	/// </summary>
 	public class AnimationSystem : IGameSystem
 	{
-		private readonly Bits animated = GameContext.ParticlePool.A(typeof(StopHandlerComponent));
+		private readonly Bits animated = GameContext.ParticlePool.GetAspect(typeof(StopHandlerComponent));
 
-		private readonly Bits transformed = GameContext.ParticlePool.A(typeof(TransformComponent));
+		private readonly Bits transformed = GameContext.ParticlePool.GetAspect(typeof(TransformComponent));
 
 		public void update(float dt)
 		{
 			float realDelta = ClickBlocker.d(false);
 			float gameDelta = ClickBlocker.d(true);
-			ComponentList<EntityBase> entities = GameContext.ParticlePool.a(animated);
+			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(animated);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);
@@ -37,7 +37,7 @@ namespace App.Editor.Events
 				}
 			}
 
-			entities = GameContext.ParticlePool.a(transformed);
+			entities = GameContext.ParticlePool.GetEntities(transformed);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);

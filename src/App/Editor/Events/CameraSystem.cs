@@ -13,7 +13,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class CameraSystem : IGameSystem
 	{
-		private readonly Bits aspect = GameContext.ParticlePool.A(typeof(CompassDirection), typeof(MeshAnimationState));
+		private readonly Bits aspect = GameContext.ParticlePool.GetAspect(typeof(CompassDirection), typeof(MeshAnimationState));
 
 		private readonly Dictionary<EntityBase, int> lastDirections = new Dictionary<EntityBase, int>();
 
@@ -21,7 +21,7 @@ namespace App.Editor.Events
 
 		public void update(float dt)
 		{
-			ComponentList<EntityBase> entities = GameContext.ParticlePool.a(aspect);
+			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(aspect);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);

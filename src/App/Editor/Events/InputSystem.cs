@@ -11,11 +11,11 @@ namespace App.Editor.Events
 	/// </summary>
 	public class InputSystem : IGameSystem
 	{
-		private readonly Bits aspect = GameContext.ParticlePool.A(typeof(ClickComponent));
+		private readonly Bits aspect = GameContext.ParticlePool.GetAspect(typeof(ClickComponent));
 
 		public void update(float dt)
 		{
-			ComponentList<EntityBase> entities = GameContext.ParticlePool.a(aspect);
+			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(aspect);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);

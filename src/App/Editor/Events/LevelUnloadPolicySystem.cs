@@ -14,11 +14,11 @@ namespace App.Editor.Events
 	/// </summary>
 	public class LevelUnloadPolicySystem : IGameSystem
 	{
-		private readonly Bits aspect = GameContext.ParticlePool.A(typeof(TransformComponent), typeof(ToggleableEffect));
+		private readonly Bits aspect = GameContext.ParticlePool.GetAspect(typeof(TransformComponent), typeof(ToggleableEffect));
 
 		public void update(float dt)
 		{
-			ComponentList<EntityBase> entities = GameContext.ParticlePool.a(aspect);
+			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(aspect);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);

@@ -14,7 +14,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class TimeSystem : IGameSystem
 	{
-		private readonly Bits aspect = GameContext.ParticlePool.A(typeof(SpotPathState), typeof(PositionProvider), typeof(TransformComponent));
+		private readonly Bits aspect = GameContext.ParticlePool.GetAspect(typeof(SpotPathState), typeof(PositionProvider), typeof(TransformComponent));
 
 		public void update(float dt)
 		{
@@ -22,7 +22,7 @@ namespace App.Editor.Events
 			{
 				return;
 			}
-			ComponentList<EntityBase> entities = GameContext.ParticlePool.a(aspect);
+			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(aspect);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);

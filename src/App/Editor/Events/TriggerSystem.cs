@@ -12,7 +12,7 @@ namespace App.Editor.Events
 	/// </summary>
 	public class TriggerSystem : IGameSystem
 	{
-		private readonly Bits aspect = GameContext.ParticlePool.A(typeof(BlackboardComponent));
+		private readonly Bits aspect = GameContext.ParticlePool.GetAspect(typeof(BlackboardComponent));
 
 		public void update(float dt)
 		{
@@ -20,7 +20,7 @@ namespace App.Editor.Events
 			{
 				return;
 			}
-			ComponentList<EntityBase> entities = GameContext.ParticlePool.a(aspect);
+			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(aspect);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
 				EntityBase entity = entities.GetAt(i);

@@ -51,7 +51,7 @@ namespace egypt.logic.actions
         {
             myIconsToShow.Clear();
 
-            ComponentList<EntityBase> entities = GameContext.ParticlePool.a(GameContext.ParticlePool.A(typeof(MeshAnimationState), typeof(EntityNameIndex)).a());
+            ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(GameContext.ParticlePool.GetAspect(typeof(MeshAnimationState), typeof(EntityNameIndex)).copy());
 
             for (int i = 0, len = entities.GetCount(); i < len; ++i)
             {

@@ -57,7 +57,7 @@ namespace ni.utils.bits
 		/// <summary>
 		/// A copy of this set.
 		/// </summary>
-		public Bits a()
+		public Bits copy()
 		{
 			Bits copy = new Bits();
 			copy.myWords = (ulong[])myWords.Clone();
