@@ -52,9 +52,9 @@ namespace Alignments
         /// <summary>
         /// Removes the first occurrence of item; false when it is not in the list.
         /// </summary>
-        public bool A(T item)
+        public bool Remove(T item)
         {
-            int index = B(item);
+            int index = IndexOf(item);
             if (index < 0)
             {
                 return false;
@@ -66,7 +66,7 @@ namespace Alignments
         /// <summary>
         /// Index of the first occurrence of item, or -1.
         /// </summary>
-        public int B(T item)
+        public int IndexOf(T item)
         {
             return Array.IndexOf(elements, item, 0, length);
         }
@@ -74,7 +74,7 @@ namespace Alignments
         /// <summary>
         /// Appends every item to list, in order, and returns list.
         /// </summary>
-        public List<T> A(List<T> list)
+        public List<T> CopyTo(List<T> list)
         {
             for (int i = 0; i < length; i++)
             {

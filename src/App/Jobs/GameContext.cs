@@ -289,7 +289,7 @@ namespace App.Jobs
         /// </summary>
         public static void SetGameplayMode(Str str)
         {
-            int index = gameplayModeNames.B(str);
+            int index = gameplayModeNames.IndexOf(str);
             if (index >= 0)
             {
                 GameplayLogic.setVariableValue(SystemStrings.str_gameplayModeIndex, index);

@@ -82,12 +82,12 @@ namespace App.Editor.Events
 			{
 				RemoveLocalDot(dot);
 			}
-			dots.A(dot);
+			dots.Remove(dot);
 		}
 
 		public System.Collections.Generic.List<ni.game.spots.Dot> AddDots(System.Collections.Generic.List<ni.game.spots.Dot> list)
 		{
-			return dots.A(list);
+			return dots.CopyTo(list);
 		}
 
 		/// <summary>
