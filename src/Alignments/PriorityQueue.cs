@@ -58,7 +58,7 @@ namespace Alignments
         /// <summary>
         /// The entry after entry, or null after the last one or for an entry not in the queue.
         /// </summary>
-        public WorkQueueEntry C(WorkQueueEntry entry)
+        public WorkQueueEntry next(WorkQueueEntry entry)
         {
             int index = entries.IndexOf(entry);
             if (index < 0 || index + 1 >= entries.Count)
@@ -91,7 +91,7 @@ namespace Alignments
         /// <summary>
         /// Empties the queue.
         /// </summary>
-        public void A()
+        public void clear()
         {
             entries.Clear();
         }

@@ -106,7 +106,7 @@ namespace App.Jobs
 			try
 			{
 				myQueueLock.Enter();
-				myQueue.A();
+				myQueue.clear();
 			}
 			finally
 			{

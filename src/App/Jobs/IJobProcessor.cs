@@ -240,7 +240,7 @@ namespace App.Jobs
 		{
 			myFirstJob = null;
 			myLastJob = null;
-			myQueue.A();
+			myQueue.clear();
 			myNextDueTime = myIdleTime;
 		}
 
@@ -302,7 +302,7 @@ namespace App.Jobs
 			while (entry != null)
 			{
 				result.Add((Job) entry.getValue());
-				entry = myQueue.C(entry);
+				entry = myQueue.next(entry);
 			}
 
 			return result;
