@@ -380,8 +380,8 @@ namespace App.Jobs
             float elapsedMs=(ClickBlocker.d(true) * 1000f);
             levelTimeVar.inc( elapsedMs );
             Windows.Tick();
-            PrimaryTicker.C();
-            SecondaryTicker.C();
+            PrimaryTicker.Tick();
+            SecondaryTicker.Tick();
             ParticlePool.update(ClickBlocker.d(true));
             FrameUpdater.CheckDisplayChanges();
         }

@@ -15,7 +15,7 @@ namespace App.Jobs
 		/// The tick, called once a frame: applies the queued requests, advances the clock, runs
 		/// every job that is due, then calls the elapsed listeners.
 		/// </summary>
-		public void C()
+		public void Tick()
 		{
 			applyRequests();
 
