@@ -93,18 +93,18 @@ namespace ScreenEvents
 			float time;
 			if (isUnscaled)
 			{
-				time = ClickBlocker.E(true);
+				time = ClickBlocker.getTime(true);
 			}
 			else
 			{
-				time = ClickBlocker.E(false);
+				time = ClickBlocker.getTime(false);
 			}
 			float now = time;
 			// Same timing as FloatTween: elapsed <= 0 marks a first update and seeds elapsed and
 			// lastTime.
 			if (this.elapsed <= 0f)
 			{
-				this.elapsed = ClickBlocker.d(isUnscaled);
+				this.elapsed = ClickBlocker.getDeltaTime(isUnscaled);
 				this.lastTime = now;
 			}
 			else

@@ -194,18 +194,18 @@ namespace ScreenEvents
 			float time;
 			if (isUnscaled)
 			{
-				time = ClickBlocker.E(true);
+				time = ClickBlocker.getTime(true);
 			}
 			else
 			{
-				time = ClickBlocker.E(false);
+				time = ClickBlocker.getTime(false);
 			}
 			float now = time;
 			// elapsed <= 0 marks a first update, either new or after Reset. elapsed is seeded and
 			// lastTime recorded, so the next call measures a delta from here.
 			if (this.elapsed <= 0f)
 			{
-				this.elapsed = ClickBlocker.d(isUnscaled);
+				this.elapsed = ClickBlocker.getDeltaTime(isUnscaled);
 				this.lastTime = now;
 			}
 			else

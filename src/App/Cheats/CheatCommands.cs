@@ -273,7 +273,7 @@ namespace App.Cheats
     }
     private static void TogglePause()
     {
-      ClickBlocker.setPaused(!ClickBlocker.f());
+      ClickBlocker.setPaused(!ClickBlocker.isPaused());
     }
     private static bool CanPause()
     {
@@ -406,14 +406,14 @@ namespace App.Cheats
     {
       // The step is 0.05 at or below a scale of 1 and 0.5 above it, so 1.0 goes to 1.05 and 1.5
       // goes to 2.0; this method sets no upper bound.
-      float timeScale = ClickBlocker.A();
+      float timeScale = ClickBlocker.getTimeScale();
       if (timeScale <= 1f)
       {
-        ClickBlocker.B(timeScale + 0.05f);
+        ClickBlocker.setTimeScale(timeScale + 0.05f);
       }
       else
       {
-        ClickBlocker.B(timeScale + 0.5f);
+        ClickBlocker.setTimeScale(timeScale + 0.5f);
       }
     }
     private static bool CanTimeFaster()
@@ -424,19 +424,19 @@ namespace App.Cheats
     {
       // The step is 0.05 at or below 1 and 0.5 above it, so 1.2 goes to 0.7; any result below 0 is
       // then set to 0.
-      float timeScale = ClickBlocker.A();
+      float timeScale = ClickBlocker.getTimeScale();
       if (timeScale <= 1f)
       {
-        ClickBlocker.B(timeScale - 0.05f);
+        ClickBlocker.setTimeScale(timeScale - 0.05f);
       }
       else
       {
-        ClickBlocker.B(timeScale - 0.5f);
+        ClickBlocker.setTimeScale(timeScale - 0.5f);
       }
-      timeScale = ClickBlocker.A();
+      timeScale = ClickBlocker.getTimeScale();
       if (timeScale < 0f)
       {
-        ClickBlocker.B(0f);
+        ClickBlocker.setTimeScale(0f);
       }
     }
     private static bool CanTimeSlower()
@@ -461,11 +461,11 @@ namespace App.Cheats
     }
     private static void ApplySlowTimeScale(object value)
     {
-      ClickBlocker.B((float)value);
+      ClickBlocker.setTimeScale((float)value);
     }
     private static void ApplyFastTimeScale(object value)
     {
-      ClickBlocker.B((float)value);
+      ClickBlocker.setTimeScale((float)value);
     }
     /// <summary>
     /// Holds the load listener so the callback can remove itself; it is created for each

@@ -37,7 +37,7 @@ namespace App.Cheats
 		/// Advances both clocks to the given Time.realtimeSinceStartup; the first call only starts
 		/// the clock.
 		/// </summary>
-		public static void a(float realtimeSinceStartup)
+		public static void advance(float realtimeSinceStartup)
 		{
 			realDelta = 0f;
 			if (lastRealtime >= 0f && realtimeSinceStartup > lastRealtime)
@@ -53,7 +53,7 @@ namespace App.Cheats
 		/// <summary>
 		/// Seconds this frame lasted on the game clock (true) or the real one (false).
 		/// </summary>
-		public static float d(bool gameClock)
+		public static float getDeltaTime(bool gameClock)
 		{
 			return gameClock ? gameDelta : realDelta;
 		}
@@ -61,17 +61,17 @@ namespace App.Cheats
 		/// <summary>
 		/// Seconds on the game clock (true) or the real one (false).
 		/// </summary>
-		public static float E(bool gameClock)
+		public static float getTime(bool gameClock)
 		{
 			return gameClock ? gameTime : realTime;
 		}
 
-		public static float A()
+		public static float getTimeScale()
 		{
 			return timeScale;
 		}
 
-		public static void B(float scale)
+		public static void setTimeScale(float scale)
 		{
 			timeScale = scale;
 		}
@@ -83,7 +83,7 @@ namespace App.Cheats
 			notify(wasActive);
 		}
 
-		public static bool f()
+		public static bool isPaused()
 		{
 			return paused;
 		}

@@ -376,13 +376,13 @@ namespace App.Jobs
         /// </summary>
         public static void UpdateFrame()
         {
-            ClickBlocker.a (Time.realtimeSinceStartup);
-            float elapsedMs=(ClickBlocker.d(true) * 1000f);
+            ClickBlocker.advance (Time.realtimeSinceStartup);
+            float elapsedMs=(ClickBlocker.getDeltaTime(true) * 1000f);
             levelTimeVar.inc( elapsedMs );
             Windows.Tick();
             PrimaryTicker.Tick();
             SecondaryTicker.Tick();
-            ParticlePool.update(ClickBlocker.d(true));
+            ParticlePool.update(ClickBlocker.getDeltaTime(true));
             FrameUpdater.CheckDisplayChanges();
         }
 

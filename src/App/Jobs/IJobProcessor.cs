@@ -187,7 +187,7 @@ namespace App.Jobs
 		public JobProcessor(bool isRealTime = false, JobHooks listener = null)
 		{
 			myIsRealTime = isRealTime;
-			myTime = ClickBlocker.E(myIsRealTime);
+			myTime = ClickBlocker.getTime(myIsRealTime);
 			myNextDueTime = myIdleTime;
 
 			if (listener != null)

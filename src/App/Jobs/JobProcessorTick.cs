@@ -19,7 +19,7 @@ namespace App.Jobs
 		{
 			applyRequests();
 
-			float now = ClickBlocker.E(myIsRealTime);
+			float now = ClickBlocker.getTime(myIsRealTime);
 			float elapsed = now - myTime;
 			myTime = now;
 			long time = GetTime();

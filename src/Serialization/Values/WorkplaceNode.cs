@@ -123,7 +123,7 @@ namespace Serialization.Values
                 if (me2.IntValue == evt.getTotalActorsAmount())
                 {
                     // First time lets fire the BeforeWorkEvent
-                    targetData.data.Put(str_lastTimeSnapshot, (object)ClickBlocker.E(true));
+                    targetData.data.Put(str_lastTimeSnapshot, (object)ClickBlocker.getTime(true));
                     targetData.data.Put(SystemStrings.str_workPercentage, (object)0f);
 
                     GameContext.Events.fireEvent(new BeforeWorkOnItemEvent(entity));
@@ -313,7 +313,7 @@ namespace Serialization.Values
                     num1 = (float)obj1;
                 }
                 float percentageComplete = num1;
-                float realTimeSnapshot = ClickBlocker.E(true);
+                float realTimeSnapshot = ClickBlocker.getTime(true);
                 // Remaining time is the unfinished share of the duration minus the time elapsed
                 // since the last snapshot. For example, with 10 s at 0.4 done and 1 s elapsed,
                 // 10*0.6-1 leaves 5 s, so the progress becomes 0.5.

@@ -19,8 +19,8 @@ namespace App.Editor.Events
 
 		public void update(float dt)
 		{
-			float realDelta = ClickBlocker.d(false);
-			float gameDelta = ClickBlocker.d(true);
+			float realDelta = ClickBlocker.getDeltaTime(false);
+			float gameDelta = ClickBlocker.getDeltaTime(true);
 			ComponentList<EntityBase> entities = GameContext.ParticlePool.GetEntities(animated);
 			for (int i = 0; i < entities.GetCount(); i++)
 			{
