@@ -172,7 +172,7 @@ namespace Game.Tests
 				Assert.Contains("ValueText: \"1.5\"", screen);
 
 				// The right arrow (handed on by CheatCommands.OnKeyDown) moves it a step.
-				session.a(new KeyDownEvent(KeyCode.RightArrow));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.RightArrow));
 				Assert.True(session.IsEditing());
 
 				// Save writes the level's own file and loads it again in the editor.
@@ -241,28 +241,28 @@ namespace Game.Tests
 				Assert.NotNull(farm);
 				TransformComponent transform = transformOf(farm);
 
-				session.a(new KeyDownEvent(KeyCode.UpArrow));
-				session.a(new KeyDownEvent(KeyCode.LeftArrow));
-				session.a(new KeyDownEvent(KeyCode.LeftArrow));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.UpArrow));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.LeftArrow));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.LeftArrow));
 				Assert.Equal(1.48f, transform.x, 3);
 				Assert.Equal(-0.49f, transform.y, 3);
 
 				// Home mirrors in x, End in y.
-				session.a(new KeyDownEvent(KeyCode.Home));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.Home));
 				Assert.Equal(-1f, transform.getScaleX());
 				Assert.Equal(1f, transform.getScaleY());
-				session.a(new KeyDownEvent(KeyCode.End));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.End));
 				Assert.Equal(-1f, transform.getScaleY());
 
 				// Escape drops the selection; Delete then removes nothing.
-				session.a(new KeyDownEvent(KeyCode.Escape));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.Escape));
 				Assert.Equal(0, session.GetSelectionCount());
-				session.a(new KeyDownEvent(KeyCode.Delete));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.Delete));
 				Assert.Equal(3, level.getEntities(1).Count);
 
 				// Delete removes a selected object from its layer and the scene.
 				session.SelectEntity(farm);
-				session.a(new KeyDownEvent(KeyCode.Delete));
+				session.HandleKeyDown(new KeyDownEvent(KeyCode.Delete));
 				myGame.Frames(2);
 				Assert.Equal(2, level.getEntities(1).Count);
 				Assert.DoesNotContain(farm, level.getEntities(1));

@@ -451,7 +451,7 @@ namespace App.Cheats
       {
         if (editorSession != null)
         {
-          editorSession.a(keyEvent);
+          editorSession.HandleKeyDown(keyEvent);
         }
         if (debugSession != null)
         {

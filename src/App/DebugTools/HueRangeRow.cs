@@ -134,14 +134,14 @@ namespace App.DebugTools
 				var entities = levelObject.getEntities(layer);
 				for (var j = 0; j < entities.Count; j++)
 				{
-					CheatCommands.GetEditorSession().A((EntityBase)entities[j], true);
+					CheatCommands.GetEditorSession().SetPickable((EntityBase)entities[j], true);
 				}
 			}
 		}
 
 		public void EndPipette()
 		{
-			CheatCommands.GetEditorSession().D();
+			CheatCommands.GetEditorSession().EndPipette();
 		}
 
         private void onFromHueSpinControlChanged(float value)
@@ -230,7 +230,7 @@ namespace App.DebugTools
 		private void onFromPipetteClicked(NIButtonBase button)
 		{
 			ApplyPipetteFilter();
-			CheatCommands.GetEditorSession().A(true);
+			CheatCommands.GetEditorSession().SetPipetteActive(true);
 			// Repeating job that previews the sampled hue on each tick. The click handler stops
 			// it.
 			pipetteProcessJob = GameContext.PrimaryTicker.Add(40, pipetteGrabProcess, "PipetteJob", true, 0);
@@ -242,7 +242,7 @@ namespace App.DebugTools
 		private void onToPipetteClicked(NIButtonBase button)
 		{
 			ApplyPipetteFilter();
-			CheatCommands.GetEditorSession().A(true);
+			CheatCommands.GetEditorSession().SetPipetteActive(true);
 			pipetteProcessJob = GameContext.PrimaryTicker.Add(40, pipetteGrabToProcess, "PipetteJob", true, 0);
 			pipetteProcessListenerHolder = GameContext.Events.registerListener<MouseClickEvent>(onClickWhileGrabbingTo);
 		}

@@ -279,7 +279,7 @@ namespace App.LevelEditor
 		/// mirror them in x and y, the arrows nudge them (ten times further with Shift) and Escape
 		/// clears the selection.
 		/// </summary>
-		public void a(KeyDownEvent keyEvent)
+		public void HandleKeyDown(KeyDownEvent keyEvent)
 		{
 			switch (keyEvent.myKeyCode)
 			{
@@ -606,7 +606,7 @@ namespace App.LevelEditor
 		/// <summary>
 		/// Pipette: makes entity hit-testable (or not) for sampling colours.
 		/// </summary>
-		public void A(EntityBase entity, bool pickable)
+		public void SetPickable(EntityBase entity, bool pickable)
 		{
 			SpotUtility.SetHoverEnabled(entity, pickable);
 		}
@@ -614,7 +614,7 @@ namespace App.LevelEditor
 		/// <summary>
 		/// Pipette: while active, clicks sample colours and select nothing.
 		/// </summary>
-		public void A(bool active)
+		public void SetPipetteActive(bool active)
 		{
 			pipetteActive = active;
 		}
@@ -622,7 +622,7 @@ namespace App.LevelEditor
 		/// <summary>
 		/// Ends the pipette and gives the objects back their layers' hover states.
 		/// </summary>
-		public void D()
+		public void EndPipette()
 		{
 			pipetteActive = false;
 			HideLayers();
