@@ -97,7 +97,7 @@ namespace Effects
 		/// <summary>
 		/// Makes child a child of parent.
 		/// </summary>
-		public static void A(GameObject parent, GameObject child, bool worldPositionStays)
+		public static void SetParent(GameObject parent, GameObject child, bool worldPositionStays)
 		{
 			child.transform.SetParent(parent.transform, worldPositionStays);
 		}

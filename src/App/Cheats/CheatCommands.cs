@@ -172,7 +172,7 @@ namespace App.Cheats
       }
       resourcesBalancePanel = ResourcesBalancePanel.create();
       resourcesBalancePanel.setAlignment(AlignmentStd.TopLeft);
-      PositionUtils.A(canvas, resourcesBalancePanel.gameObject, false);
+      PositionUtils.SetParent(canvas, resourcesBalancePanel.gameObject, false);
     }
     private static void AddResources()
     {
