@@ -134,7 +134,7 @@ namespace Player
 						CheatCommands.LoadTempLevel(int.Parse(parts[1]));
 						break;
 					case "animation-editor":
-						GameContext.Windows.openWindow<SceneView>(SceneView.cvg);
+						GameContext.Windows.openWindow<SceneView>(SceneView.WindowPath);
 						break;
 					case "import-animations":
 						AnimatorImporter.importAnimation();

@@ -415,7 +415,7 @@ namespace Game.Tests
 			try
 			{
 				myGame.GoToMainMenu();
-				GameContext.Windows.openWindow<SceneView>(SceneView.cvg);
+				GameContext.Windows.openWindow<SceneView>(SceneView.WindowPath);
 				myGame.Frames(10);
 				Assert.True(GameContext.IsGameplayRunning());
 				Assert.NotNull(CheatCommands.GetDebugSession());

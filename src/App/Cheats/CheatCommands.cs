@@ -141,7 +141,7 @@ namespace App.Cheats
         GameContext.Shortcuts.registerShortcutAction(returnZoomAction, new Callback(ReturnZoom), new ConditionDelegate(CanReturnZoom), false);
         GameContext.Shortcuts.registerShortcutAction(timeFasterAction, new Callback(TimeFaster), new ConditionDelegate(CanTimeFaster), false);
         GameContext.Shortcuts.registerShortcutAction(timeSlowerAction, new Callback(TimeSlower), new ConditionDelegate(CanTimeSlower), false);
-        GameContext.Windows.registerWindowFabric(SceneView.cvg, new r());
+        GameContext.Windows.registerWindowFabric(SceneView.WindowPath, new SceneViewFabric());
         // Key presses are forwarded to the editor and animation debug sessions from here; see
         // OnKeyDown.
         GameContext.Events.registerListener<KeyDownEvent>(new EventCallback<KeyDownEvent>(OnKeyDown));

@@ -9,7 +9,7 @@ using GameContext = App.Jobs.GameContext;
 namespace App.LevelEditor
 {
 	/// <summary>
-	/// The composite animation editor's screen, opened as a window from cvg through the factory r
+	/// The composite animation editor's screen, opened as a window from WindowPath through the factory SceneViewFabric
 	/// that CheatCommands registers. Opening it starts the editor session (CheatCommands'
 	/// debug session) in editor mode; CompositeAnimationEditor.CloseEditor ends it. Children read
 	/// from the window file: "ToolBox", "Timeline", "PartList", "Root" (where the composite is
@@ -17,7 +17,7 @@ namespace App.LevelEditor
 	/// </summary>
 	public class SceneView : ComponentStack
 	{
-		public static readonly Str cvg = Str.create("Data/Windows/MAEditor");
+		public static readonly Str WindowPath = Str.create("Data/Windows/MAEditor");
 
 		public ToolBox MyToolBox;
 
