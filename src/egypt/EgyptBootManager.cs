@@ -113,8 +113,8 @@ namespace egypt
 
 		public override void showUI(bool isShow)
 		{
-			// The UI is never shown while gameplay is running, whatever isShow is.
-			myLevelMainUIWindow.showUI(!GameContext.IsGameplayRunning() && isShow);
+			// The UI is never shown while an editor is running, whatever isShow is.
+			myLevelMainUIWindow.showUI(!GameContext.IsEditorRunning() && isShow);
 		}
 
 #pragma warning disable 162
@@ -660,7 +660,7 @@ namespace egypt
 
 			GameContext.Events.registerListener(delegate (BordersRefreshEvent evt)
 			{
-				setOuterBordersVisible(!GameContext.IsGameplayRunning());
+				setOuterBordersVisible(!GameContext.IsEditorRunning());
 			});
 
 			myLevelWinPopup = GameContext.Windows.openWindow<egypt.ui.LevelWinPopup>(str_DataWindows_LevelWinPopup, WindowType.System, null, false);
@@ -1106,9 +1106,9 @@ namespace egypt
 		{
 			processShortcuts();
 			base.Update();
-			// Camera adjustment and layer exclusion run every frame, but only when gameplay is not
+			// Camera adjustment and layer exclusion run every frame, but only when no editor is
 			// running.
-			if (AppConfig2.IsAdjustCamera() && !GameContext.IsGameplayRunning())
+			if (AppConfig2.IsAdjustCamera() && !GameContext.IsEditorRunning())
 			{
 				CameraUtils.adjustBetween_21x9_And_4x3(GameContext.MainCamera(), 5.4f);
 				CameraUtils.excludeLayer(GameContext.MainCamera(), "Offscreen");
@@ -1183,8 +1183,8 @@ namespace egypt
 		{
 			base.onLevelLoadedHandler(anEvent);
 
-			// Level bookkeeping runs only when gameplay is not yet running.
-			if (!GameContext.IsGameplayRunning())
+			// Level bookkeeping runs only when no editor is running.
+			if (!GameContext.IsEditorRunning())
 			{
 				int levelNum = anEvent.levelObject.getLevelNum();
 

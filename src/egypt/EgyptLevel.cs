@@ -136,9 +136,9 @@ namespace egypt {
 			base.onEntityLoaded(layer, entity);
 			
 			EntityNameIndex handleDescriptor = entity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
-			// Entities loaded while gameplay is already running are ignored, so only the initial
-			// level load can set myWorkerBase.
-			if( GameContext.IsGameplayRunning() ) return;
+			// Entities loaded while an editor is running are ignored, so only a level load outside
+			// an editor can set myWorkerBase.
+			if( GameContext.IsEditorRunning() ) return;
 			if ( handleDescriptor.DefaultName == strHerobase ) {
 				myWorkerBase = entity;
 			}
@@ -167,9 +167,9 @@ namespace egypt {
 
 			base.onLoaded();
 
-			// On a reload during running gameplay, the birds, intro dialog, listeners and booster
-			// list below are all skipped.
-			if( GameContext.IsGameplayRunning() ) return;
+			// On a load in an editor, the birds, intro dialog, listeners and booster list below are
+			// all skipped.
+			if( GameContext.IsEditorRunning() ) return;
 			
 			// Bird holders are static and created only once, then reused across level instances;
 			// each load just reactivates them and the destroy handler deactivates them.

@@ -67,7 +67,7 @@ namespace Game.Tests
 		/// </summary>
 		private void leaveEditor()
 		{
-			GameContext.IsGameplayRunning(false);
+			GameContext.IsEditorRunning(false);
 			myGame.GoToMainMenu();
 		}
 
@@ -155,7 +155,7 @@ namespace Game.Tests
 			{
 				LevelEditor2 session = openLevelEditor();
 				Assert.NotNull(session);
-				Assert.True(GameContext.IsGameplayRunning());
+				Assert.True(GameContext.IsEditorRunning());
 				string screen = myGame.Screen();
 				Assert.Contains("window Data/Windows/EditorMainPanel", screen);
 				Assert.Contains("window LevelEditorMainWindow", screen);
@@ -187,7 +187,7 @@ namespace Game.Tests
 					Assert.Equal(1, level.GetProperty("triggers").GetArrayLength());
 					Assert.Equal(9, level.GetProperty("spots").GetArrayLength());
 				}
-				Assert.True(GameContext.IsGameplayRunning());
+				Assert.True(GameContext.IsEditorRunning());
 				Assert.Contains("window Data/Windows/EditorMainPanel", myGame.Screen());
 				Assert.Equal(0, session.GetSelectionCount());
 				Assert.Equal(1.51f, GameObject.Find("MA: farm").transform.position.x, 3);
@@ -201,7 +201,7 @@ namespace Game.Tests
 			// Exit without changes asks nothing: the level is played again outside the editor.
 			myGame.Click("ExitButton");
 			myGame.Frames(100);
-			Assert.False(GameContext.IsGameplayRunning());
+			Assert.False(GameContext.IsEditorRunning());
 			string after = myGame.Screen();
 			Assert.DoesNotContain("EditorMainPanel", after);
 			Assert.Contains("window Data/Levels/level001", after);
@@ -218,14 +218,14 @@ namespace Game.Tests
 			CheatCommands.LoadTempLevel(1);
 			myGame.Frames(10);
 			Assert.Same(before, CheatCommands.GetEditorSession());
-			Assert.False(GameContext.IsGameplayRunning());
+			Assert.False(GameContext.IsEditorRunning());
 
 			// In a level, a number past the levels (2, no test levels) throws before anything changes.
 			playLevel1();
 			Assert.Throws<NullArgumentException>(() => CheatCommands.LoadTempLevel(3));
 			Assert.Throws<NullArgumentException>(() => CheatCommands.LoadTempLevel(0));
 			Assert.Same(before, CheatCommands.GetEditorSession());
-			Assert.False(GameContext.IsGameplayRunning());
+			Assert.False(GameContext.IsEditorRunning());
 			myGame.GoToMainMenu();
 		}
 
@@ -417,7 +417,7 @@ namespace Game.Tests
 				myGame.GoToMainMenu();
 				GameContext.Windows.openWindow<SceneView>(SceneView.WindowPath);
 				myGame.Frames(10);
-				Assert.True(GameContext.IsGameplayRunning());
+				Assert.True(GameContext.IsEditorRunning());
 				Assert.NotNull(CheatCommands.GetDebugSession());
 				string screen = myGame.Screen();
 				Assert.Contains("window Data/Windows/MAEditor", screen);
@@ -481,7 +481,7 @@ namespace Game.Tests
 				// Close ends the session and goes back to the screen under the editor.
 				myGame.Click("CloseButton");
 				myGame.Frames(120);
-				Assert.False(GameContext.IsGameplayRunning());
+				Assert.False(GameContext.IsEditorRunning());
 				Assert.Null(CheatCommands.GetDebugSession());
 				screen = myGame.Screen();
 				Assert.DoesNotContain("MAEditor", screen);

@@ -108,7 +108,7 @@ namespace App.Cheats
       }
       CreateEditorSession();
       GameContext.InitializeSystems(false);
-      GameContext.IsGameplayRunning(true);
+      GameContext.IsEditorRunning(true);
       // The number is zero-padded to three digits, so level 7 loads "Data/Levels/level007" and
       // level 42 loads "Data/Levels/level042".
       GameContext.Levels.loadLevelAsync(Str.create("Data/Levels/level" + levelNumber.ToString("D3")), 0, false, false);
@@ -228,12 +228,12 @@ namespace App.Cheats
       GameContext.BootManager().toggleShowBuildVersionStats();
     }
     /// <summary>
-    /// Most cheat conditions return true only while gameplay is not running; CanUpgradeBuildings
+    /// Most cheat conditions return true only while no editor is running; CanUpgradeBuildings
     /// and CanReturnZoom use the opposite check.
     /// </summary>
     private static bool CanToggleBuildVersion()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void CreateTestWindow()
     {
@@ -269,7 +269,7 @@ namespace App.Cheats
     }
     private static bool CanUpgradeBuildings()
     {
-      return GameContext.IsGameplayRunning();
+      return GameContext.IsEditorRunning();
     }
     private static void TogglePause()
     {
@@ -277,7 +277,7 @@ namespace App.Cheats
     }
     private static bool CanPause()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     /// <summary>
     /// Eases the time scale from 1 to 0 over 1.5 seconds; SpeedUpTime runs the same tween from 0
@@ -293,7 +293,7 @@ namespace App.Cheats
     }
     private static bool CanSlowTime()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void SpeedUpTime()
     {
@@ -305,7 +305,7 @@ namespace App.Cheats
     }
     private static bool CanSpeedUpTime()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnAddResources()
     {
@@ -313,7 +313,7 @@ namespace App.Cheats
     }
     private static bool CanAddResources()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnAddGlobalFaith()
     {
@@ -321,7 +321,7 @@ namespace App.Cheats
     }
     private static bool CanAddGlobalFaith()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnToggleUI()
     {
@@ -329,7 +329,7 @@ namespace App.Cheats
     }
     private static bool CanToggleUI()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void ToggleBorder()
     {
@@ -337,7 +337,7 @@ namespace App.Cheats
     }
     private static bool CanToggleBorder()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnUnlockAllSpots()
     {
@@ -345,7 +345,7 @@ namespace App.Cheats
     }
     private static bool CanUnlockAllSpots()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnLevelCompleted()
     {
@@ -353,7 +353,7 @@ namespace App.Cheats
     }
     private static bool CanCompleteLevel()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OpenCheatWindow()
     {
@@ -366,7 +366,7 @@ namespace App.Cheats
     }
     private static bool CanOpenCheatWindow()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnOpenResourcesBalance()
     {
@@ -374,7 +374,7 @@ namespace App.Cheats
     }
     private static bool CanOpenResourcesBalance()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void ChangeCameraSaturation()
     {
@@ -390,7 +390,7 @@ namespace App.Cheats
     }
     private static bool CanChangeCameraSaturation()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void ReturnZoom()
     {
@@ -400,7 +400,7 @@ namespace App.Cheats
     }
     private static bool CanReturnZoom()
     {
-      return GameContext.IsGameplayRunning();
+      return GameContext.IsEditorRunning();
     }
     private static void TimeFaster()
     {
@@ -418,7 +418,7 @@ namespace App.Cheats
     }
     private static bool CanTimeFaster()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void TimeSlower()
     {
@@ -441,13 +441,13 @@ namespace App.Cheats
     }
     private static bool CanTimeSlower()
     {
-      return !GameContext.IsGameplayRunning();
+      return !GameContext.IsEditorRunning();
     }
     private static void OnKeyDown(KeyDownEvent keyEvent)
     {
-      // Keys reach the editor and debug sessions only while gameplay is running, and only for the
+      // Keys reach the editor and debug sessions only while an editor is running, and only for the
       // sessions that currently exist.
-      if (GameContext.IsGameplayRunning())
+      if (GameContext.IsEditorRunning())
       {
         if (editorSession != null)
         {

@@ -43,7 +43,7 @@ namespace App.Cheats
 				hovered = entered;
 				GameContext.Events.fireEvent(new EntityHoverEnterEvent(entered));
 			}
-			instance = ClickBlocker.isActive() && !GameContext.IsGameplayRunning() ? null : hovered;
+			instance = ClickBlocker.isActive() && !GameContext.IsEditorRunning() ? null : hovered;
 			if (instance != null && Input.GetMouseButtonUp(0))
 			{
 				GameContext.Events.fireEvent(new EntityClickEvent(instance));

@@ -156,7 +156,7 @@ namespace App.Cheats
 
 		public void ConfigureCamera()
 		{
-			if (AppConfig2.IsAdjustCamera() && !GameContext.IsGameplayRunning())
+			if (AppConfig2.IsAdjustCamera() && !GameContext.IsEditorRunning())
 			{
 				ni.camera.CameraUtils.adjustBetween_21x9_And_4x3(GameContext.MainCamera(), 5.4f);
 			}

@@ -45,9 +45,9 @@ namespace App.DebugTools
 			showSpotsCheckbox = getChildByName<NICheckboxMesh>("ShowSpotsCheckbox");
 			if (showSpotsCheckbox != null)
 			{
-				// Shows as checked during gameplay or when the saved flag is set. Otherwise it
+				// Shows as checked in an editor or when the saved flag is set. Otherwise it
 				// reflects the first spot's renderer.
-				showSpotsCheckbox.setChecked(GameContext.IsGameplayRunning() || DebugConfig.getBool("ShowSpotsInPlayMode", true) || areSpotsVisible());
+				showSpotsCheckbox.setChecked(GameContext.IsEditorRunning() || DebugConfig.getBool("ShowSpotsInPlayMode", true) || areSpotsVisible());
 				showSpotsCheckbox.addListener(onShowSpotsToggled);
 			}
 
@@ -132,8 +132,8 @@ namespace App.DebugTools
 
 		private void onShowSpotsToggled(NIButtonBaseMesh button)
 		{
-			// Spots cannot be hidden during gameplay. The box is forced back to checked.
-			if (!GameContext.IsGameplayRunning())
+			// Spots cannot be hidden outside an editor. The box is forced back to checked.
+			if (!GameContext.IsEditorRunning())
 			{
 				var levelObject = LevelObject.getLevelObject() as EELevelObject;
 				if (levelObject != null)

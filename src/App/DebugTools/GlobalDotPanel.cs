@@ -73,8 +73,8 @@ namespace App.DebugTools
 
 		private void OnDotMoved(ni.game.spots.DotMovedEvent movedEvent)
 		{
-			// Ignores moves when gameplay is not running or the panel is hidden.
-			if (!global::App.Jobs.GameContext.IsGameplayRunning() || !this.isActiveDeeply()) {
+			// Ignores moves when no editor is running or the panel is hidden.
+			if (!global::App.Jobs.GameContext.IsEditorRunning() || !this.isActiveDeeply()) {
 				return;
 			}
 

@@ -72,7 +72,7 @@ namespace App.Jobs
             Shortcuts = new ShortcutManager();
             ObjectDescriptors = new GameObjectDescriptorManager();
 
-            gameplayRunning = false;
+            editorRunning = false;
             gameplayModeNames = new ActionList<Str>(8);
             gameplayModeVisible = new ActionList<bool>(8);
             gameplayModeEnabled = new ActionList<bool>(8);
@@ -175,18 +175,18 @@ namespace App.Jobs
             return mainCamera;
         }
 
-        static bool gameplayRunning;
-        public static bool IsGameplayRunning(){
-            return gameplayRunning;
+        static bool editorRunning;
+        public static bool IsEditorRunning(){
+            return editorRunning;
         }
         /// <summary>
         /// BordersRefreshEvent fires only when the value actually changes. Setting the same value
         /// again sends nothing.
         /// </summary>
-        public static void IsGameplayRunning(bool running)
+        public static void IsEditorRunning(bool running)
         {
-            bool previous = gameplayRunning;
-            gameplayRunning = running;
+            bool previous = editorRunning;
+            editorRunning = running;
 
             if (running != previous)
             {

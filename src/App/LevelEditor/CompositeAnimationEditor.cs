@@ -1098,7 +1098,7 @@ namespace App.LevelEditor
             this.ClearSelection(false);
             this.ClearParts();
             CheatCommands.ClearDebugSession();
-            GameContext.IsGameplayRunning(false);
+            GameContext.IsEditorRunning(false);
             GameContext.Levels.loadLevelOrWindow(GameContext.Levels.getPreviousStatePath(), 0);
             destroy();
         }
@@ -1250,7 +1250,7 @@ namespace App.LevelEditor
 
             internal void OnMouseClick(MouseClickEvent e)
             {
-                if (!GameContext.IsGameplayRunning())
+                if (!GameContext.IsEditorRunning())
                 {
                     return;
                 }
@@ -1262,7 +1262,7 @@ namespace App.LevelEditor
 
                 // A left click that hits nothing, or any other button, clears the selection. It
                 // refreshes only when something was selected. Clicks are ignored while Alt or
-                // Control is held, or while gameplay is not running.
+                // Control is held, or while no editor is running.
                 if (GameContext.Windows.isRaycastHitsEmpty() || !e.isLeftButtonClick)
                 {
                     this.editor.ClearSelection(this.editor.myActiveParts.Count != 0);

@@ -128,7 +128,7 @@ namespace App.LevelEditor
 
 		/// <summary>
 		/// Ends the session's editing: the selection and dot spots go, the reload listener stops,
-		/// and gameplay is no longer in editor mode, so the next load of a level is a normal one.
+		/// and the game is no longer in editor mode, so the next load of a level is a normal one.
 		/// </summary>
 		public void RestartEditor()
 		{
@@ -141,7 +141,7 @@ namespace App.LevelEditor
 			DestroyDotSpots();
 			isLevelLoading = false;
 			pipetteActive = false;
-			GameContext.IsGameplayRunning(false);
+			GameContext.IsEditorRunning(false);
 		}
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace App.LevelEditor
 		private void Update()
 		{
 			LevelEditor2 session = CheatCommands.GetEditorSession();
-			if (session == null || !GameContext.IsGameplayRunning())
+			if (session == null || !GameContext.IsEditorRunning())
 			{
 				OnDisable();
 				return;

@@ -50,7 +50,7 @@ namespace App.LevelEditor
 			}
 			CheatCommands.CreateDebugSession();
 			CheatCommands.GetDebugSession().SetScene(this);
-			GameContext.IsGameplayRunning(true);
+			GameContext.IsEditorRunning(true);
 			ReloadResources();
 		}
 

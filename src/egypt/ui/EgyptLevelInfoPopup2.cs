@@ -842,14 +842,14 @@ namespace egypt.ui
 
 		protected override void onCreated()
 		{
-			// Events are handled only outside gameplay. A level load enables the popup and event
-			// handling only when gameplay is not running.
+			// Events are handled only outside an editor. A level load enables the popup and event
+			// handling only when no editor is running.
 			listenEvents<LevelLoadedEvent>(delegate(LevelLoadedEvent evt)
 			{
-				enablePopup(!GameContext.IsGameplayRunning());
+				enablePopup(!GameContext.IsEditorRunning());
 				cleanUp();
 
-				myListenEvents = !GameContext.IsGameplayRunning();
+				myListenEvents = !GameContext.IsEditorRunning();
 			});
 
 			listenEvents<LevelUnLoadedEvent>(delegate

@@ -285,9 +285,9 @@ namespace egypt.ui
 			GameContext.AddRootChild (myEgyptLevelInfoPopup);
 			myGameplayListeners = new List<IListenerHolder> ();
 			myGameplayTweens = new List<Tween> ();
-			// Hover listeners are attached here only when gameplay isn't running yet. Otherwise
+			// Hover listeners are attached here only when no editor is running. Otherwise
 			// LevelLoadedEvent attaches them after the next unload.
-			if (!GameContext.IsGameplayRunning ()) {
+			if (!GameContext.IsEditorRunning ()) {
 				initListeners ();
 			}
 			listenEvents<LevelUnLoadedEvent> ((evt) => {
@@ -308,7 +308,7 @@ namespace egypt.ui
 			});
 
 			listenEvents<LevelLoadedEvent> ((evt) => {
-				if (!GameContext.IsGameplayRunning ()) {
+				if (!GameContext.IsEditorRunning ()) {
 					initListeners ();
 				}
 			});

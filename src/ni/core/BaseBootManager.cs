@@ -376,7 +376,7 @@ namespace ni.core
                 levelNum = "0" + levelNum;
             }
 
-            if (GameContext.IsGameplayRunning() ||
+            if (GameContext.IsEditorRunning() ||
                 (AppConfig2.IsDebugMode() && !DebugConfig.getBool("ShowComicsAndDialogs", true)))
             {
                 GameContext.Levels.loadLevelAsync(Str.create("Data/Levels/level" + levelNum), 0, true, false); 
@@ -719,7 +719,7 @@ namespace ni.core
 
 		protected void processForeword(LevelObject levelObject, JobCallback completed)
 		{
-	        if (GameContext.IsGameplayRunning())
+	        if (GameContext.IsEditorRunning())
 		    {
                  completed();
                  return;
@@ -742,7 +742,7 @@ namespace ni.core
 
 		protected void processAfterword(LevelObject levelObject, JobCallback completed)
 		{
-            if (GameContext.IsGameplayRunning())
+            if (GameContext.IsEditorRunning())
 			{
 				completed();
 				return;

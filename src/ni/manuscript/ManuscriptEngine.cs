@@ -145,12 +145,12 @@ namespace ni.manuscript
 		}
 
 		/// <summary>
-		/// Nothing runs while execution is disallowed or while gameplay is running. The loop goes
+		/// Nothing runs while execution is disallowed or while an editor is running. The loop goes
 		/// backwards because finished scripts are removed during the pass.
 		/// </summary>
 		public static void update()
 		{
-			if (!myExecutionAllowed || GameContext.IsGameplayRunning())
+			if (!myExecutionAllowed || GameContext.IsEditorRunning())
 			{
 				return;
 			}

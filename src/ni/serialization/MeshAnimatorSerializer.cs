@@ -578,9 +578,9 @@ namespace ni.serialization
 
             myMeshAnimator.useAlphaWithCollider = myUseAlphaWithCollider;
             myMeshAnimator.enableAtRuntime = myEnableAtRuntime;
-            // The object is enabled while gameplay runs even if it is not enabled at runtime.
+            // The object is enabled while an editor runs even if it is not enabled at runtime.
             // Otherwise it is enabled only when myEnableAtRuntime is set.
-            myMeshAnimator.setEnabled(App.Jobs.GameContext.IsGameplayRunning() || myEnableAtRuntime);
+            myMeshAnimator.setEnabled(App.Jobs.GameContext.IsEditorRunning() || myEnableAtRuntime);
             myMeshAnimator.stopAnimation = myStopAnimation;
 
             StopHandlerComponent updateComponent = myEntity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);

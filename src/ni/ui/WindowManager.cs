@@ -709,8 +709,8 @@ namespace ni.ui {
 		}
 
 		public bool isKeyPressed(KeyCode keyCode) {
-			// Blocking applies only while gameplay is not running.
-			if (myKeyBlock && !GameContext.IsGameplayRunning()) {
+			// Blocking applies only while no editor is running.
+			if (myKeyBlock && !GameContext.IsEditorRunning()) {
 				return false;
 			}
 			

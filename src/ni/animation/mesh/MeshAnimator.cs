@@ -507,10 +507,10 @@ namespace ni.animation.mesh
 					SequenceFrameCount = frames.Length;
 				}
 				
-				// Outside gameplay, the first switch to idle starts on a random frame so that
+				// Outside an editor, the first switch to idle starts on a random frame so that
 				// copies of the same object do not animate in lockstep. It steps through setFrame
 				// up to that frame so composite key frames are replayed.
-				if (!GameContext.IsGameplayRunning() && mySequenceChangesCount == 1 && myIdleSequence == myCurrentSequence.myIndex && frames.Length > 1)
+				if (!GameContext.IsEditorRunning() && mySequenceChangesCount == 1 && myIdleSequence == myCurrentSequence.myIndex && frames.Length > 1)
 				{
 					//First change sequence only for idle animation
 					int frameNum = NIMathUtils.randomNormal(0, frames.Length - 1);
@@ -536,9 +536,9 @@ namespace ni.animation.mesh
 				updateCollider();
 			}
 			
-			// With no frames the renderer is disabled. Outside gameplay it is enabled only if
+			// With no frames the renderer is disabled. Outside an editor it is enabled only if
 			// enableAtRuntime is set.
-			setEnabled(frames != null && (GameContext.IsGameplayRunning() || enableAtRuntime));
+			setEnabled(frames != null && (GameContext.IsEditorRunning() || enableAtRuntime));
 			
 			if (isComposite())
 			{

@@ -238,7 +238,7 @@ namespace ni.game.based
 		public override void onLoaded()
 		{
 			base.onLoaded();
-			if (GameContext.IsGameplayRunning())
+			if (GameContext.IsEditorRunning())
 			{
 				return;
 			}
@@ -328,10 +328,10 @@ namespace ni.game.based
 		{
 			Spot spot = createObject<Spot>(null, true);
 			spot.name = "SPOT: " + ourSpotTypeNames[type].String;
-			spot.setup(SPOT_RADIUS, GameContext.IsGameplayRunning());
+			spot.setup(SPOT_RADIUS, GameContext.IsEditorRunning());
 			spot.setType(type);
 			getGridLayer().addChild(spot, position);
-			spot.GetComponent<MeshRenderer>().enabled = GameContext.IsGameplayRunning();
+			spot.GetComponent<MeshRenderer>().enabled = GameContext.IsEditorRunning();
 
 			SpotObject spotEntity = new SpotObject();
 			TransformComponent transform = spotEntity.AddComponent<TransformComponent>(GameContext.ParticlePool.CreateComponent<TransformComponent>());

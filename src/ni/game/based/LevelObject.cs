@@ -146,8 +146,8 @@ namespace ni.game.based
 
 		void OnApplicationFocus(bool hasFocus)
 		{
-			// No auto-pause when focus is lost while gameplay is running.
-			if (GameContext.IsGameplayRunning())
+			// No auto-pause when focus is lost while an editor is running.
+			if (GameContext.IsEditorRunning())
 			{
 				return;
 			}

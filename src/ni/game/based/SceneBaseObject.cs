@@ -218,11 +218,11 @@ namespace ni.game.based
 				} else if(name == "forewordComics")        {myForewordComics = new Comics(); myForewordComics.unSerialize(node);}
 				else if(name == "afterwordComics")        {myAfterwordComics = new Comics(); myAfterwordComics.unSerialize(node);}
 				else {
-				  // In debug mode outside gameplay, the ShowComicsAndDialogs setting can skip
+				  // In debug mode outside an editor, the ShowComicsAndDialogs setting can skip
 				  // "dialog_" scripts so they are not kept.
 				  if(AppConfig2.IsDebugMode() && 
 				     !DebugConfig.getBool("ShowComicsAndDialogs", true) &&
-				     GameContext.IsGameplayRunning() == false && 
+				     GameContext.IsEditorRunning() == false && 
 				     name.StartsWith("dialog_")) {
 				    continue;
 				  }

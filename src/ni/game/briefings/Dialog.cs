@@ -75,9 +75,9 @@ namespace ni.game.briefings
         /// </summary>
         public void start()
         {
-            // While gameplay is running no frame is shown; the pending job is cancelled and the
+            // While an editor is running no frame is shown; the pending job is cancelled and the
             // dialog stays where it is.
-            if (GameContext.IsGameplayRunning())
+            if (GameContext.IsEditorRunning())
             {
                 cancelJob();
                 return;
