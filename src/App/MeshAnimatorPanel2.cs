@@ -153,7 +153,7 @@ namespace App
                     // the call throws.
                     StopHandlerComponent g               =   meshAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                     if(stopAnimationCheckbox.isChecked())   g.StopWithCallback(null);
-                    else                                    g.RequestStop();
+                    else                                    g.Play();
                 }
             }
         }

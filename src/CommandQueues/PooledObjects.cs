@@ -191,7 +191,7 @@ namespace App.Editor.Events
             return stopRequested;
         }
 
-        public void RequestStop()
+        public void Play()
         {
             SetRunning(true);
         }

@@ -654,7 +654,7 @@ namespace egypt {
 			}
 
 			StopHandlerComponent highlightingSelector = mySpecialSelector.getEntity().GetComponent<StopHandlerComponent>( StopHandlerComponent.TypeId );
-			highlightingSelector.RequestStop();
+			highlightingSelector.Play();
 			getGridLayer().addChild( mySpecialSelector, new UnityEngine.Vector3(), false );
 
 			TransformComponent vec4 = targetEntity.GetComponent<TransformComponent>( TransformComponent.TypeIndex );

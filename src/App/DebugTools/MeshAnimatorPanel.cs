@@ -289,15 +289,15 @@ namespace App.DebugTools
                 // The entity is expected to carry a StopHandlerComponent; the result is used
                 // without a null check.
                 StopHandlerComponent stopHandler = meshAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
-                // Checking the box stops at once with no callback, while clearing it calls
-                // RequestStop instead.
+                // Checking the box stops at once with no callback, while clearing it calls Play
+                // instead.
                 if (stopAnimationCheckbox.isChecked())
                 {
                     stopHandler.StopWithCallback(null);
                 }
                 else
                 {
-                    stopHandler.RequestStop();
+                    stopHandler.Play();
                 }
             }
         }

@@ -351,7 +351,7 @@ namespace Serialization.Values
                         animator.setCurrentSequenceFPS(TypeConvert.asInt(workerData.data.Get(str_originalWorkFPS)));
                         workerData.data.Remove(str_originalWorkFPS);
                     }
-                    stopHandler.RequestStop();
+                    stopHandler.Play();
                     workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
                 }));
                 return ni.ai.b3.NodeResult.Running;

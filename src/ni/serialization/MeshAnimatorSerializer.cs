@@ -589,7 +589,7 @@ namespace ni.serialization
                 updateComponent.StopWithCallback(null);
             } else
             {
-                updateComponent.RequestStop();
+                updateComponent.Play();
             }
 
             // Applies the header's original scale and angles, which unSerialize later multiplies

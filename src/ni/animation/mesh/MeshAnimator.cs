@@ -1574,7 +1574,7 @@ namespace ni.animation.mesh
 					StopHandlerComponent deltaTimeUpdaterComponent = splineAnimator.getEntity().GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
 					splineAnimator.registerForUpdates();
 					splineAnimator.TransformDataComponent.hasPositionInChild = true;
-					deltaTimeUpdaterComponent.RequestStop();
+					deltaTimeUpdaterComponent.Play();
 					return splineAnimator;
 				}
 				

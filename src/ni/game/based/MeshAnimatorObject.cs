@@ -329,7 +329,7 @@ namespace ni.game.based
 
 				if (animationDataComponent != null)
 				{
-					animationDataComponent.RequestStop();
+					animationDataComponent.Play();
 				}
 			}
 			else

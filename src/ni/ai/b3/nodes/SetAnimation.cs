@@ -37,7 +37,7 @@ namespace ni.ai.b3.nodes
 			}
 			if (stopHandler != null)
 			{
-				stopHandler.RequestStop();
+				stopHandler.Play();
 			}
 			return NodeResult.Success;
 		}

@@ -110,7 +110,7 @@ namespace ni.game.logic.actions
 							deltaTimeUpdaterComponent.StopWithCallback(delegate()
 							                                                 {
 								meshAnimatorComponent.meshAnimator.setSequence(this.mySequence, false);
-								deltaTimeUpdaterComponent.RequestStop();
+								deltaTimeUpdaterComponent.Play();
 							});
 						}
 						else

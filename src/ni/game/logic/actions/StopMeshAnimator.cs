@@ -60,9 +60,9 @@ namespace ni.game.logic.actions
                 StopHandlerComponent meshAnimationComponent = entity.GetComponent<StopHandlerComponent>(StopHandlerComponent.TypeId);
                 if(myIsPlay)
                 {
-                    // The play path calls RequestStop and completes at once, while the stop path
+                    // The play path calls Play and completes at once, while the stop path
                     // waits for the animator's callback.
-                    meshAnimationComponent.RequestStop();
+                    meshAnimationComponent.Play();
                     complete();
                 } else
                 {

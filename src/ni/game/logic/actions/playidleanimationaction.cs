@@ -64,7 +64,7 @@ namespace ni.game.logic.actions
 							deltaTimeUpdaterComponent.StopWithCallback (new Callback (() => {
 
 								mac.meshAnimator.setSequence (myOldSequence, false);
-								deltaTimeUpdaterComponent.RequestStop ();
+								deltaTimeUpdaterComponent.Play ();
 								complete ();
 							}));
 						}), "cancelIdleAnimation", false, 0);

@@ -78,7 +78,7 @@ public class IdleAnimationFeature : FeatureBase
 				deltaTimeUpdaterComponent.StopWithCallback(delegate
 				{
 					mac.meshAnimator.setSequence(animation.name);
-					deltaTimeUpdaterComponent.RequestStop();
+					deltaTimeUpdaterComponent.Play();
 				});
 				// A positive idleTime ends the idle after that time; otherwise the base animation
 				// resumes when the idle sequence finishes.
@@ -91,7 +91,7 @@ public class IdleAnimationFeature : FeatureBase
 							deltaTimeUpdaterComponent.StopWithCallback(delegate
 							{
 								mac.meshAnimator.setSequence(myBaseAnimation, mySkipBaseIn);
-								deltaTimeUpdaterComponent.RequestStop();
+								deltaTimeUpdaterComponent.Play();
 							});
 						}
 					}, "cancelIdleAnimation", repeatable: false, 0);
