@@ -121,9 +121,9 @@ namespace Game.Tests
 		{
 			foreach (App.Editor.Checkboxes.DotListRow row in Object.FindObjectOfType<PartList>().GetComponentsInChildren<App.Editor.Checkboxes.DotListRow>())
 			{
-				if (row.DescriptorRow().String == partName)
+				if (row.GetValue().String == partName)
 				{
-					clickObject(row.GetTotalWeight().gameObject);
+					clickObject(row.GetItemCheckbox().gameObject);
 					return;
 				}
 			}

@@ -61,7 +61,7 @@ namespace App.LevelEditor
 			EntityBase selected = session.GetSelectedPart();
 			for (int i = 0; i < rows.Count; i++)
 			{
-				rows[i].SetItemChecked(selected != null && session.FindPart(rows[i].DescriptorRow()) == selected);
+				rows[i].SetItemChecked(selected != null && session.FindPart(rows[i].GetValue()) == selected);
 			}
 		}
 
@@ -71,11 +71,11 @@ namespace App.LevelEditor
 			row.loadFromFile(rowPath);
 			addChild(row, default(Vector3), false);
 			row.SetValue(partName);
-			row.GetTotalWeight().addListener(delegate(NIButtonBase checkbox)
+			row.GetItemCheckbox().addListener(delegate(NIButtonBase checkbox)
 			{
-				SelectPart(partName, row.GetChildren());
+				SelectPart(partName, row.IsItemChecked());
 			});
-			row.GetWeight().addListener(delegate(NIButtonBase button)
+			row.GetMoveUpButton().addListener(delegate(NIButtonBase button)
 			{
 				MovePart(partName, -1);
 			});

@@ -26,10 +26,7 @@ namespace App.Editor.Checkboxes
 			itemText = getChildByName<TextObjectTMP>( "ItemText" );
 		}
 
-		/// <summary>
-		/// Returns the checkbox state, despite the name.
-		/// </summary>
-		public bool GetChildren()
+		public bool IsItemChecked()
 		{
 			return itemCheckbox.isChecked();
 		}
@@ -39,16 +36,12 @@ namespace App.Editor.Checkboxes
 			itemCheckbox.setChecked( isChecked );
 		}
 
-		/// <summary>
-		/// Returns the row's checkbox, and GetWeight below returns the up button; they are used as
-		/// they stand.
-		/// </summary>
-		public NICheckbox GetTotalWeight()
+		public NICheckbox GetItemCheckbox()
 		{
 			return itemCheckbox;
 		}
 
-		public NIButton GetWeight()
+		public NIButton GetMoveUpButton()
 		{
 			return upButton;
 		}
@@ -64,7 +57,7 @@ namespace App.Editor.Checkboxes
 			itemText.setText( value.String );
 		}
 
-		public Str DescriptorRow()
+		public Str GetValue()
 		{
 			return value;
 		}
