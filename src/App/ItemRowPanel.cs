@@ -34,23 +34,11 @@ namespace App
                     itemText            =   getChildByName<TextObjectTMP>("ItemText");
                 }
                 
-                /// <summary>
-                /// Hides the base method with a different return type. Through a WeightedPanel
-                /// reference the base list is returned instead of the checkbox state.
-                /// </summary>
-                public new bool             GetChildren()               {return checkBox.isChecked();}
+                public bool                 IsItemChecked()             {return checkBox.isChecked();}
                 public void                 SetItemChecked(bool value)  {checkBox.setChecked(value);}
-                /// <summary>
-                /// Hides the base weight sum. A call through a WeightedPanel reference still gets
-                /// the float total.
-                /// </summary>
-                public new bool             GetTotalWeight()            {return checkBox2.isChecked();}
+                public bool                 IsSelectChecked()           {return checkBox2.isChecked();}
                 public void                 SetSelectChecked(bool value) {checkBox2.setChecked(value);}
-                /// <summary>
-                /// Hides the base GetWeight, so the result depends on the static type of the
-                /// reference.
-                /// </summary>
-                public new bool             GetWeight()                 {return checkBoxDropdown.isChecked();}
+                public bool                 IsDropdownChecked()         {return checkBoxDropdown.isChecked();}
                 public void                 SetDropdownChecked(bool value) {checkBoxDropdown.setChecked(value);}
                 public NICheckbox           GetItemCheckbox()           {return checkBox;}
                 public NICheckbox           GetSelectCheckbox()         {return checkBox2;}

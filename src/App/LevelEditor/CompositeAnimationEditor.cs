@@ -155,7 +155,7 @@ namespace App.LevelEditor
                             KeyFrameBuilder.AddKeyFrameToSequence(kf, sequenceItem.myCameras.GetAt(j));
                             if (copyTransform)
                             {
-                                KeyFrameBuilder.SetKeyFrameVisibility(kf, ((ItemRowPanel)((WeightedPanel)allParts[i]).GetChildren()[j]).GetTotalWeight());
+                                KeyFrameBuilder.SetKeyFrameVisibility(kf, ((ItemRowPanel)allParts[i].GetChildren()[j]).IsSelectChecked());
                             }
                         }
                     }
@@ -166,7 +166,7 @@ namespace App.LevelEditor
                     KeyFrameBuilder.AddKeyFrameToSequence(keyFrame, sequenceItem);
                     if (copyTransform)
                     {
-                        KeyFrameBuilder.SetKeyFrameVisibility(keyFrame, allParts[i].GetTotalWeight());
+                        KeyFrameBuilder.SetKeyFrameVisibility(keyFrame, allParts[i].IsSelectChecked());
                     }
                 }
             }

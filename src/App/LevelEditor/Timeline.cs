@@ -144,10 +144,10 @@ namespace App.LevelEditor
 				row.transform.localPosition = new Vector3(0f, y, -0.1f);
 				y -= row.getWindowSize().y;
 				Sequence sequence = composite.getSequence(row.GetText());
-				List<WeightedPanel> cameraRows = ((WeightedPanel)row).GetChildren();
+				List<WeightedPanel> cameraRows = row.GetChildren();
 				for (int camera = 0; camera < cameraRows.Count; camera++)
 				{
-					bool shown = row.GetWeight() && sequence.myCameras.GetAt(camera) != null;
+					bool shown = row.IsDropdownChecked() && sequence.myCameras.GetAt(camera) != null;
 					cameraRows[camera].setActive(shown);
 					if (shown)
 					{
@@ -190,7 +190,7 @@ namespace App.LevelEditor
 			for (int i = 0; i < rows.Count; i++)
 			{
 				ItemRowPanel row = rows[i];
-				List<WeightedPanel> cameraRows = ((WeightedPanel)row).GetChildren();
+				List<WeightedPanel> cameraRows = row.GetChildren();
 				bool owner = row == clickedRow || cameraRows.Contains(clickedRow);
 				if (owner)
 				{
