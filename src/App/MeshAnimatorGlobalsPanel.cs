@@ -123,7 +123,7 @@ namespace App
             /// Resets every sequence of this type to 30 FPS and drops its category, then saves at
             /// once instead of waiting for apply.
             /// </summary>
-            public new void                 GetWidth()
+            public void                     ResetToDefaults()
             {
                 ActionList<Str> sequences   =   meshAnimator.getSequences();
                 for(int i=0;i<sequences.GetCount();i++)

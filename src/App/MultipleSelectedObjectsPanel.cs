@@ -32,7 +32,7 @@ namespace App
                 moveToCategoryDropDownList  =   getChildByName<NIDropDownList>("MoveToCategoryDropDownList");
             }
             
-            public new void                 GetWidth()
+            public void                     BindToSelection()
             {
                 if(UpdateFoldState())     return ;
                 moveToCategoryDropDownList.initialize(AnimatorRegistry.getCategories());
@@ -77,7 +77,7 @@ namespace App
             /// <summary>
             /// Removes the category of every selected object and saves immediately.
             /// </summary>
-            public new void                 GetHeight()
+            public void                     RemoveCategories()
             {
                 List<Entity> entities    =   CheatCommands.GetEditorSession().GetSelectedEntities();
                 for (int i=0;i<entities.Count;i++)  {

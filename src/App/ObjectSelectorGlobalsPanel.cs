@@ -37,8 +37,7 @@ namespace App
 			
 			public void                     SetSelector(Str n)
 			{
-				// base is used because this class hides UpdateFoldState with a reset method.
-				if(base.UpdateFoldState())     return ;
+				if(UpdateFoldState())     return ;
 				setName                 =   n;
 				// Assumes the registry returns an entry for every name. A null entry throws below.
 				ObjectSelectorRegistryItem i    =   ObjectSelector.getObjectSelectorRegistryItem(setName);
@@ -79,7 +78,7 @@ namespace App
 			/// <summary>
 			/// Resets the live scale to 1 and the registry entry to its default values.
 			/// </summary>
-			public new void                 GetHeight()
+			public void                     ResetToDefault()
 			{
 				EntityTagger c                      =   getObjectSelectorScaleComponent();
 				if(c!=null)                 c.SetXScale(1);
@@ -89,12 +88,11 @@ namespace App
 			}
 			
 			/// <summary>
-			/// Hides the base fold check. Calling it resets the scale and saves, which is not a
-			/// fold-state query.
+			/// Resets the scale and the registry entry, and saves.
 			/// </summary>
-			public new void                 UpdateFoldState()
+			public void                     ResetAndSave()
 			{
-				GetHeight();
+				ResetToDefault();
 				ObjectSelector.saveRegistry();
 			}
 		}

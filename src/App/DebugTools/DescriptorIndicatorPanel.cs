@@ -26,10 +26,9 @@ namespace App.DebugTools
 		}
 
 		/// <summary>
-		/// Hides the base GetWidth; despite the name it refreshes the three indicators for the
-		/// single selected entity and returns nothing.
+		/// Refreshes the three indicators for the single selected entity.
 		/// </summary>
-		public new void GetWidth()
+		public void RefreshIndicators()
 		{
 			// Nothing is shown or changed when zero or several entities are selected.
 			global::App.Cheats.EntityBase selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();

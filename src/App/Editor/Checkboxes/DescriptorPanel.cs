@@ -128,7 +128,7 @@ namespace App.Editor.Checkboxes
 
 		public void updateDescriptorIndicators()
 		{
-			descriptorIndicators.GetWidth();
+			descriptorIndicators.RefreshIndicators();
 		}
 		
 		public void updateTransformProperty()
@@ -141,7 +141,7 @@ namespace App.Editor.Checkboxes
 
 		private void showDescriptorIndicators()
 		{
-			descriptorIndicators.GetWidth();
+			descriptorIndicators.RefreshIndicators();
 			descriptorIndicators.transform.localPosition = new UnityEngine.Vector3( 0.46f, decorCheckbox.transform.localPosition.y, -0.1f );
 			descriptorIndicators.setActive( isActive: true );
 		}

@@ -62,8 +62,7 @@ namespace App.Editor.Checkboxes
 			}
 			else if (Control.GetEditorSession().GetSelectionCount() > 1)
 			{
-				// Despite its name this binds the panel to the selection.
-				multipleSelectedPanel.GetWidth();
+				multipleSelectedPanel.BindToSelection();
 				Add(multipleSelectedPanel);
 			}
 		}
