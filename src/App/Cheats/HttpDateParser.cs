@@ -49,8 +49,8 @@ namespace App.Cheats
 			}
 
 			// May have form -0500 or EST or EDT
+			int offsetHours = 0;
 			int offsetMinutes = 0;
-			int offsetSeconds = 0;
 			int lastSpacePos = s.LastIndexOf(' ');
 			if (lastSpacePos >= 0)
 			{
@@ -60,16 +60,14 @@ namespace App.Cheats
 					// The sign is inverted so that adding the offset yields UTC. For "-0500",
 					// 11:14 becomes 16:14 GMT.
 					var coe = (lastPart[0] == '-' ? 1 : -1); 
-					// Despite the names, these hold hours and minutes, and they are added with
-					// AddHours and AddMinutes below.
-					offsetMinutes = NIMathUtils.ParseToInt(lastPart.Substring(1, 2)) * coe;
-					offsetSeconds = NIMathUtils.ParseToInt(lastPart.Substring(3, 2)) * coe;
+					offsetHours = NIMathUtils.ParseToInt(lastPart.Substring(1, 2)) * coe;
+					offsetMinutes = NIMathUtils.ParseToInt(lastPart.Substring(3, 2)) * coe;
 					s = s.Substring(0, lastSpacePos + 1) + "GMT";
 				}
 				else if (timezones[lastPart] != null)
 				{
 					// Named zones are whole hours only. EST (-5) adds 5 hours.
-					offsetMinutes = -(int)timezones[lastPart];
+					offsetHours = -(int)timezones[lastPart];
 					s = s.Substring(0, lastSpacePos + 1) + "GMT";
 				}
 			}
@@ -97,8 +95,8 @@ namespace App.Cheats
 			// Throws FormatException for anything that does not fit the "dd MMM yyyy HH:mm:ss GMT"
 			// shape after normalizing.
 			DateTime d = DateTime.ParseExact(s, "dd MMM yyyy HH':'mm':'ss 'GMT'", MyCultureInfo);
-			d = d.AddHours(offsetMinutes);
-			d = d.AddMinutes(offsetSeconds);
+			d = d.AddHours(offsetHours);
+			d = d.AddMinutes(offsetMinutes);
 			return d.ToLocalTime();
 		}
 	}
