@@ -89,8 +89,7 @@ namespace egypt.ui
                             }
                         }
 
-                        // The literal 3 must stay equal to ITEMS_ON_PAGE, the same as in setPage.
-                        int itemNum = myPageNumber * 3 + btnNum;
+                        int itemNum = myPageNumber * ITEMS_ON_PAGE + btnNum;
                         string aName = GameContext.GetCurrentGameplayMode().String;
                         int sciencePoints = GameContext.Stats.getInt(aName + "_SCIENCE_POINTS");
                         if (sciencePoints >= getItemCost(itemNum))
@@ -219,7 +218,7 @@ namespace egypt.ui
            int sciencePoints = GameContext.Stats.getInt(playerStr + "_SCIENCE_POINTS");
            for (int i = 0; i < ITEMS_ON_PAGE; ++i)
            {
-               int itemNum = pageNumber * 3 + i;
+               int itemNum = pageNumber * ITEMS_ON_PAGE + i;
                setText("item_name" + i, "%SCIENCE_ITEM" + itemNum + "%", string.Empty);
                bool isExplored = EgyptLogicHelper.isScienceItemExplored(itemNum);
                myScienceIcons[i].setMesh(getScienceIconName(itemNum));
