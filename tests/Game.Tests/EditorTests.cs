@@ -411,7 +411,7 @@ namespace Game.Tests
 		{
 			byte[] shippedIndex = File.ReadAllBytes(AnimationIndexFile);
 			bool hadCustomFolder = Directory.Exists(CustomAnimationFolder);
-			string savedFile = CompositeAnimationEditor.BuildAnimationPath("h4composite");
+			string savedFile = CompositeAnimationEditor.BuildAnimationPath("savedcomposite");
 			try
 			{
 				myGame.GoToMainMenu();
@@ -443,7 +443,7 @@ namespace Game.Tests
 
 				// Save under the typed name: the file, the registry and the animation index.
 				myGame.Click("NameField");
-				EngineLoop.SetInputString(new string('\b', 20) + "h4composite");
+				EngineLoop.SetInputString(new string('\b', 20) + "savedcomposite");
 				myGame.Frames(2);
 				myGame.Click("SaveButton");
 				myGame.Frames(5);
@@ -451,20 +451,20 @@ namespace Game.Tests
 				using (JsonDocument saved = JsonDocument.Parse(File.ReadAllText(savedFile)))
 				{
 					JsonElement composite = saved.RootElement.GetProperty("objects")[0];
-					Assert.Equal("h4composite", composite.GetProperty("name").GetString());
+					Assert.Equal("savedcomposite", composite.GetProperty("name").GetString());
 					Assert.True(composite.GetProperty("composite").GetBoolean());
 					Assert.Equal(2, composite.GetProperty("parts").GetArrayLength());
 					Assert.Equal("editorsample0", composite.GetProperty("parts")[1].GetProperty("partName").GetString());
 				}
-				Assert.True(AnimatorRegistry.getJson(Str.create("h4composite")).getBool("composite", false));
-				Assert.Contains("Animation/custom/h4composite", File.ReadAllText(AnimationIndexFile));
+				Assert.True(AnimatorRegistry.getJson(Str.create("savedcomposite")).getBool("composite", false));
+				Assert.Contains("Animation/custom/savedcomposite", File.ReadAllText(AnimationIndexFile));
 
 				// Loading again lists the animations anew, sorted by name: the saved composite too.
 				myGame.Click("LoadButton");
 				myGame.Frames(5);
 				NIDropDownList animations = GameObject.Find("AnimationsList").GetComponent<NIDropDownList>();
 				Assert.Equal("editorsample", animations.getItem(0).String);
-				Assert.Equal("h4composite", animations.getItem(1).String);
+				Assert.Equal("savedcomposite", animations.getItem(1).String);
 				Assert.Contains("ItemText: \"Main\"", myGame.Screen());
 
 				// Delete with two parts selected, the second with Shift held, removes both.
