@@ -106,7 +106,7 @@ namespace App
                             SerializerHolder c           =   e.GetComponent<SerializerHolder>(SerializerHolder.TypeIndex);
                             // Compares by reference, so a match depends on both Strs being the
                             // same instance, not just equal text.
-                            if(c!=null && (object)objectType==(object)c.serializer.getObjectType() && e.HasEntityComponent(MeshAnimationState.TypeIndex))
+                            if(c!=null && objectType == c.serializer.getObjectType() && e.HasEntityComponent(MeshAnimationState.TypeIndex))
                             {
                                 MeshAnimator anim    =   e.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex).meshAnimator;
                                 if(anim!=null)

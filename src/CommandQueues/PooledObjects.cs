@@ -124,7 +124,7 @@ namespace Serialization.Values
     {
         public CommandFactory()
         {
-            this.Setup(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)null, (IPoolSizer)null);
+            this.Setup(string.Empty, 256, this, null, null);
         }
 
         public object CreateNamed(string name)

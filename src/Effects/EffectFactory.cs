@@ -72,7 +72,7 @@ namespace Effects
                 target.TransformDataComponent.applyTransform();
             }, isPooling);
 
-            return new TweenSequence((Tween)tween, isPooling);
+            return new TweenSequence(tween, isPooling);
         }
 
         /**

@@ -652,7 +652,7 @@ namespace egypt
 			}
 
 			myAchieveFoundTooltip = GameContext.Windows.openWindow<egypt.ui.AchieveFoundWindow>(str_DataWindows_AchieveFound, WindowType.SystemTop, null, false);
-			myAchieveFoundTooltip.myPositionOffset = new Vector3(0.29f, (float)AppConfig.AchieveTooltipOffsetY, -1f);
+			myAchieveFoundTooltip.myPositionOffset = new Vector3(0.29f, AppConfig.AchieveTooltipOffsetY, -1f);
 			myAchieveFoundTooltip.hideNow();
 			GameContext.AddRootChild(myAchieveFoundTooltip);
 

@@ -341,7 +341,7 @@ namespace egypt {
 				if (evt.TRIGGER_ACTION == "gin") {
 					EntityList ginWater = GameContext.ParticlePool.GetEntities(GameContext.ParticlePool.GetAspect( new System.Type[] { typeof( EntityNameIndex ), typeof( MeshAnimationState ), typeof( TextHolder ), typeof( TweenComponent ) } ).copy());
 					for (int i = 0; i < ginWater.GetCount(); i++) {
-						Entity ginWaterEntity = (Entity) ginWater.GetAt(i).getEntity();
+						Entity ginWaterEntity = ginWater.GetAt(i).getEntity();
 						EntityNameIndex gDescr = ginWaterEntity.GetComponent<EntityNameIndex>(EntityNameIndex.TypeIndex);
 						if (gDescr.Name == EgyptStrings.str_ginWater) {
 							string rect = ginWaterEntity.GetComponent<TextHolder>( TextHolder.TypeIndex ).text;

@@ -124,7 +124,7 @@ namespace App.Cheats
       GameContext.Shortcuts.registerShortcutAction(toggleBuildVersionAction, new Callback(ToggleShowBuildVersion), new ConditionDelegate(CanToggleBuildVersion), false);
       if (AppConfig2.IsDebugMode() && AppConfig2.IsCheatMode())
       {
-        GameContext.Shortcuts.addShortcut(new Shortcut(KeyCode.T, Str.create("editor.clone.left"), true, false, false, new Callback(CreateTestWindow), (ConditionDelegate)null, false, (Callback)null));
+        GameContext.Shortcuts.addShortcut(new Shortcut(KeyCode.T, Str.create("editor.clone.left"), true, false, false, new Callback(CreateTestWindow), null, false, null));
         GameContext.Shortcuts.registerShortcutAction(upgradeBuildingsAction, new Callback(UpgradeBuildings), new ConditionDelegate(CanUpgradeBuildings), false);
         GameContext.Shortcuts.registerShortcutAction(pauseAction, new Callback(TogglePause), new ConditionDelegate(CanPause), false);
         GameContext.Shortcuts.registerShortcutAction(timeSlowAction, new Callback(SlowDownTime), new ConditionDelegate(CanSlowTime), false);
@@ -164,7 +164,7 @@ namespace App.Cheats
       {
         try
         {
-          BaseObject.destroy((UnityEngine.Object)resourcesBalancePanel.gameObject, 0f);
+          BaseObject.destroy(resourcesBalancePanel.gameObject, 0f);
         }
         catch (Exception)
         {
@@ -238,7 +238,7 @@ namespace App.Cheats
     private static void CreateTestWindow()
     {
       WindowAnimationHandler handler = new WindowAnimationHandler();
-      handler.windowAnimator = AnimatorRegistry.createFromResource<MeshAnimator>(Str.create("window"), false, false, (Type)null);
+      handler.windowAnimator = AnimatorRegistry.createFromResource<MeshAnimator>(Str.create("window"), false, false, null);
       handler.windowAnimator.setSequence(SystemStrings.str_idle0, false);
       handler.windowAnimator.setFrame(0);
       handler.windowAnimator.registerHoverCollider(handler.windowAnimator.getCollider(), null);

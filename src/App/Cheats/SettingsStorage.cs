@@ -23,19 +23,19 @@ namespace App.Cheats
 		public static int Get(string key, int defaultValue)
 		{
 			int result;
-			return int.TryParse(Get(key, (string) null), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+			return int.TryParse(Get(key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
 		}
 
 		public static bool GetBool(string key, bool defaultValue)
 		{
 			bool result;
-			return bool.TryParse(Get(key, (string) null), out result) ? result : defaultValue;
+			return bool.TryParse(Get(key, null), out result) ? result : defaultValue;
 		}
 
 		public static float GetFloat(string key, float defaultValue)
 		{
 			float result;
-			return float.TryParse(Get(key, (string) null), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
+			return float.TryParse(Get(key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
 		}
 
 		public static void Set(string key, string value, bool save)

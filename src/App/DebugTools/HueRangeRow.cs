@@ -134,7 +134,7 @@ namespace App.DebugTools
 				var entities = levelObject.getEntities(layer);
 				for (var j = 0; j < entities.Count; j++)
 				{
-					CheatCommands.GetEditorSession().SetPickable((EntityBase)entities[j], true);
+					CheatCommands.GetEditorSession().SetPickable(entities[j], true);
 				}
 			}
 		}

@@ -164,7 +164,7 @@ namespace App.Jobs
 				return 1;
 			}
 
-			return Mathf.Clamp((float) (time - StartTime) / (float) (DueTime - StartTime), 0, 1);
+			return Mathf.Clamp((time - StartTime) / (float) (DueTime - StartTime), 0, 1);
 		}
 
 		private static int ourJobCount = 0;
@@ -210,7 +210,7 @@ namespace App.Jobs
 			}
 
 			var job = new Job(delegateToCall, jobName, repeatable ? time : 0, simultaneity);
-			return scheduleJob((long) time, job);
+			return scheduleJob(time, job);
 		}
 
 		public Job AddRandomDelay(int mean, int deviation, JobCallback delegateToCall, string jobName)

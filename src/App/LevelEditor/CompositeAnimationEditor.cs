@@ -479,7 +479,7 @@ namespace App.LevelEditor
             Entity result = CreateEmptyObject();
             // Only mesh-animator parts get an animation state. The renderer and transform are
             // bound for any part type.
-            if (((object)sequencePart.mySequencePart).GetType().IsSubclassOf(typeof(MeshAnimator)) || ((object)sequencePart.mySequencePart).GetType() == typeof(MeshAnimator))
+            if (sequencePart.mySequencePart.GetType().IsSubclassOf(typeof(MeshAnimator)) || sequencePart.mySequencePart.GetType() == typeof(MeshAnimator))
             {
                 MeshAnimationState m = result.AddComponent<MeshAnimationState>(GameContext.ParticlePool.CreateComponent<MeshAnimationState>());
                 m.isEnabled = false;

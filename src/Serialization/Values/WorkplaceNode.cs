@@ -56,7 +56,7 @@ namespace Serialization.Values
         {
             if (!Str.isNullOrEmpty(rotateActorToTargetDot))
             {
-                ni.utils.EntityUtils.rotateEntityToPoint(actor, (Vector2)DotRegistry.GetDotPosition((EntityBase)target, rotateActorToTargetDot));
+                ni.utils.EntityUtils.rotateEntityToPoint(actor, (Vector2)DotRegistry.GetDotPosition(target, rotateActorToTargetDot));
             }
             else if (orientationCamera >= 0)
             {
@@ -64,16 +64,16 @@ namespace Serialization.Values
             }
             else
             {
-                rotateTowardsCenter((EntityBase)actor, (EntityBase)target);
+                rotateTowardsCenter(actor, target);
             }
 
             if (rotateTargetToActor)
             {
-                rotateTowardsCenter((EntityBase)target, (EntityBase)actor);
+                rotateTowardsCenter(target, actor);
             }
             else if (!Str.isNullOrEmpty(rotateTargetToActorDot))
             {
-                ni.utils.EntityUtils.rotateEntityToPoint(target, (Vector2)DotRegistry.GetDotPosition((EntityBase)actor, rotateTargetToActorDot));
+                ni.utils.EntityUtils.rotateEntityToPoint(target, (Vector2)DotRegistry.GetDotPosition(actor, rotateTargetToActorDot));
             }
         }
 
@@ -106,10 +106,10 @@ namespace Serialization.Values
                 {
                     // Seeds the per-role counter so the cast below has a value. The count is used
                     // as the index into this role's actor data.
-                    targetData.data.Put(actorRole, (object)0);
+                    targetData.data.Put(actorRole, 0);
                 }
                 ActorData actorData = evtActorWorkFeature.getActorData(actorRole, (int)targetData.data.Get(actorRole));
-                targetData.data.Put(actorRole, (object)((int)targetData.data.Get(actorRole) + 1));
+                targetData.data.Put(actorRole, (int)targetData.data.Get(actorRole) + 1);
                 // Shared arrival counter on the queue event. The first arriver claims the target,
                 // and the last one to arrive starts the work.
                 me2.IntValue = ++evt.myWorkersAtWorkPlace;
@@ -123,8 +123,8 @@ namespace Serialization.Values
                 if (me2.IntValue == evt.getTotalActorsAmount())
                 {
                     // First time lets fire the BeforeWorkEvent
-                    targetData.data.Put(str_lastTimeSnapshot, (object)ClickBlocker.getTime(true));
-                    targetData.data.Put(SystemStrings.str_workPercentage, (object)0f);
+                    targetData.data.Put(str_lastTimeSnapshot, ClickBlocker.getTime(true));
+                    targetData.data.Put(SystemStrings.str_workPercentage, 0f);
 
                     GameContext.Events.fireEvent(new BeforeWorkOnItemEvent(entity));
                     // Let all Busy workers perform their prework action
@@ -156,15 +156,15 @@ namespace Serialization.Values
                     GameContext.Events.fireEvent(new StartWorkOnItemEvent(entity));
                 }
                 animator.setSequence(actorData.myActorSequence, false);
-                workerData.data.Put(SystemStrings.str_actorSequenceOnWork, (object)actorData.myActorSequence);
-                workerData.data.Put(SystemStrings.str_actorSequenceOnFinish, (object)actorData.myActorSequenceOnFinish);
+                workerData.data.Put(SystemStrings.str_actorSequenceOnWork, actorData.myActorSequence);
+                workerData.data.Put(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish);
                 float currentSequenceFPS = animator.getCurrentSequenceFPS();
                 // Slows the animation by the same factor that lengthens the work time. The
                 // original FPS is stored so it can be restored when the work stops.
                 animator.setCurrentSequenceFPS((int)(currentSequenceFPS / meWorkComponent.myJobSpeed.Invoke()));
                 // Clearing the process state makes the tick fall into the timed work branch.
                 workerData.data.Remove(SystemStrings.str_workingProcess);
-                workerData.data.Put(str_originalWorkFPS, (object)currentSequenceFPS);
+                workerData.data.Put(str_originalWorkFPS, currentSequenceFPS);
 
                 // Possibly rotate the actor/target towards each other.
                 rotateActorAndTarget(
@@ -177,7 +177,7 @@ namespace Serialization.Values
 
                 blackboard.setStringVar(SystemStrings.str_actorSequenceOnFinish, actorData.myActorSequenceOnFinish.String);
                 // Reference comparison: Str values are compared by identity throughout this node.
-                blackboard.setBoolVar(SystemStrings.str_actorBagOnFinish, (object)actorData.myResult == (object)SystemStrings.str_bagResult);
+                blackboard.setBoolVar(SystemStrings.str_actorBagOnFinish, actorData.myResult == SystemStrings.str_bagResult);
 
                 // Play the start of cooperate action sound.
                 if (!string.IsNullOrEmpty(evtActorWorkFeature.soundPath))
@@ -201,11 +201,11 @@ namespace Serialization.Values
             }
             Str str1 = (Str)workerData.data.Get(SystemStrings.str_workingProcess);
             // If the work is being stopped...
-            if ((object)str1 == (object)SystemStrings.str_stopping)
+            if (str1 == SystemStrings.str_stopping)
             {
                 // Waits for the animator to leave the work sequence before FPS is restored and the
                 // state is marked stopped.
-                if ((object)animator.getCurrentSequenceName(true) != workerData.data.Get(SystemStrings.str_actorSequenceOnWork))
+                if (animator.getCurrentSequenceName(true) != workerData.data.Get(SystemStrings.str_actorSequenceOnWork))
                 {
                     if (workerData.data.ContainsKey(str_originalWorkFPS))
                     {
@@ -213,11 +213,11 @@ namespace Serialization.Values
                         animator.setCurrentSequenceFPS(TypeConvert.asInt(workerData.data.Get(str_originalWorkFPS)));
                         workerData.data.Remove(str_originalWorkFPS);
                     }
-                    workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
+                    workerData.data.Put(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
                 }
                 return ni.ai.b3.NodeResult.Running;
             }
-            else if ((object)str1 == (object)SystemStrings.str_stopped)
+            else if (str1 == SystemStrings.str_stopped)
             {
                 // If we are in the completion stage...
                 if (me2.IntValue != evtActorWorkFeature.getTotalActorsCount())
@@ -241,7 +241,7 @@ namespace Serialization.Values
                 {
                     myDots.Clear();
                     DotRegistry.LoadDotsByName(
-                        (EntityBase)entity,
+                        entity,
                         evtActorWorkFeature.getActorData(evtActorWorkFeature.getActorRoles()[index], 0).myInteractionDot,
                         myDots);
 
@@ -290,7 +290,7 @@ namespace Serialization.Values
                 if (evtReturnedFeature != null)
                 {
                     // Stored on the worker so a later step can apply the returned-to-base feature.
-                    workerData.data.Put(SystemStrings.str_returnedToBase, (object)evtReturnedFeature);
+                    workerData.data.Put(SystemStrings.str_returnedToBase, evtReturnedFeature);
                 }
 
                 workerData.data.Remove(SystemStrings.str_workPercentage);
@@ -325,15 +325,15 @@ namespace Serialization.Values
                     if (me2.IntValue == evtActorWorkFeature.getTotalActorsCount())
                     {
                         float percentageNow = 1f - currentWorkersDuration / evtEntityDuration;
-                        targetData.data.Put(SystemStrings.str_workPercentage, (object)percentageNow);
-                        targetData.data.Put(str_lastTimeSnapshot, (object)realTimeSnapshot);
+                        targetData.data.Put(SystemStrings.str_workPercentage, percentageNow);
+                        targetData.data.Put(str_lastTimeSnapshot, realTimeSnapshot);
                         updateProgressBarState(targetData, percentageNow);
                     }
                     return ni.ai.b3.NodeResult.Running;
                 }
                 // Entering the stopping state before the stop request means later ticks no longer
                 // run the timer.
-                workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopping);
+                workerData.data.Put(SystemStrings.str_workingProcess, SystemStrings.str_stopping);
                 if (evtActorWorkFeature.mySoundDuringAction)
                 {
                     PlaySoundAction.stopAudioSource(me, evtActorWorkFeature.mySoundLabel);
@@ -352,7 +352,7 @@ namespace Serialization.Values
                         workerData.data.Remove(str_originalWorkFPS);
                     }
                     stopHandler.Play();
-                    workerData.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_stopped);
+                    workerData.data.Put(SystemStrings.str_workingProcess, SystemStrings.str_stopped);
                 }));
                 return ni.ai.b3.NodeResult.Running;
             }
@@ -369,11 +369,11 @@ namespace Serialization.Values
             AddEntityToQueueEvent evt = workComponent.workRequest;
             Entity evtSelf = evt.myEntity;
             Str str1 = (Str)myWorkingComponent.data.Get(SystemStrings.str_workingProcess);
-            if ((object)str1 != (object)SystemStrings.str_arrived)
+            if (str1 != SystemStrings.str_arrived)
             {
                 // If this is the first time we are checking, inform listeners of the arrival event.
                 GameContext.Events.fireEvent(new WorkerArrivedEvent(e, evtSelf, blackboard));
-                myWorkingComponent.data.Put(SystemStrings.str_workingProcess, (object)SystemStrings.str_arrived);
+                myWorkingComponent.data.Put(SystemStrings.str_workingProcess, SystemStrings.str_arrived);
             }
             if (workComponent.workCanceled)
             {
@@ -451,7 +451,7 @@ namespace Serialization.Values
             ProgressBarControl fromPool = ProgressBarControl.getFromPool("UnitWorkProgressBarControl");
             myActiveProgressBarControls.Add(fromPool);
             fromPool.setActive(true);
-            citySelfWorkComponent.data.Put(str_conquerProgressBar, (object)fromPool);
+            citySelfWorkComponent.data.Put(str_conquerProgressBar, fromPool);
 
             TransformComponent cityTransformComponent = city.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
             // Places the bar 0.08 above the top of the animation frame. The x and y values are
@@ -523,7 +523,7 @@ namespace Serialization.Values
     {
         public BitsFactory()
         {
-            this.Setup(string.Empty, 256, (IPoolFactory)this, (IPoolCleaner)this, (IPoolSizer)null);
+            this.Setup(string.Empty, 256, this, this, null);
         }
 
         public void Reset(object pooled)

@@ -866,7 +866,7 @@ namespace egypt.ui
 					// Hover is skipped for spots, easter-egg items, marked entities and entities
 					// under construction. The Str checks compare references, which relies on
 					// Str.create returning the same instance for the same text.
-					if (dc != null && (object)dc.DefaultName != strSpot && (object)EntityUtils.getRoleType(evt.entity) != str_easterEggItem && !UnitWorkQueue.isEntityMarked(evt.entity) && !EntityUtils.isUnderConstruction(evt.entity))
+					if (dc != null && dc.DefaultName != strSpot && EntityUtils.getRoleType(evt.entity) != str_easterEggItem && !UnitWorkQueue.isEntityMarked(evt.entity) && !EntityUtils.isUnderConstruction(evt.entity))
 					{
 						myType = LevelInfoPopupType.RequiredResourcesAndWorkers;
 						showPopup(evt.entity);
@@ -1034,7 +1034,7 @@ namespace egypt.ui
 					CreateObjectAction createObjectAction = actions[i] as CreateObjectAction;
 					// The as-cast result is used without a null check. Every createObject action
 					// is assumed to be a CreateObjectAction.
-					if ((object)createObjectAction.getDot() == SystemStrings.str_spawn_item || (object)createObjectAction.getDot() == SystemStrings.str_spawn_food)
+					if (createObjectAction.getDot() == SystemStrings.str_spawn_item || createObjectAction.getDot() == SystemStrings.str_spawn_food)
 					{
 						Str producedObjectRole = GameContext.ObjectDescriptors.getDescriptor(createObjectAction.getRole()).getName();
 						Str sequence = createObjectAction.getSequence();

@@ -360,7 +360,7 @@ namespace egypt.ui
 
 			listenEvents<EntityShowHideEvent>((EntityShowHideEvent evt) => {
 				if (!evt.myIsShow) {
-					processLeaveHover((Entity)evt.myEntity.getEntity());
+					processLeaveHover(evt.myEntity.getEntity());
 				}
 			});
 

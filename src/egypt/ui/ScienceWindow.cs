@@ -113,7 +113,7 @@ namespace egypt.ui
                                 // Counts the shown points down from the current total to the total
                                 // after payment over 1 second, e.g. 120 to 90 for an item costing
                                 // 30.
-                                myCoinsTween = new FloatTween(1f, sciencePoints, sciencePoints - getItemCost(itemNum), (EaseFunction)EaseCurves3.Calculate, (value) =>
+                                myCoinsTween = new FloatTween(1f, sciencePoints, sciencePoints - getItemCost(itemNum), EaseCurves3.Calculate, (value) =>
                                 {
                                     mySciencePointsText.setTextAsIs(StringUtils.formatInt(TypeConvert.asInt(value)));
                                 }, false);

@@ -219,7 +219,7 @@ namespace ni.serialization
 		{
 			if (entity == null)
 			{
-				myEntity = (Entity)GameContext.ParticlePool.CreateEntity();
+				myEntity = GameContext.ParticlePool.CreateEntity();
 				myEntity.AddComponent(GameContext.ParticlePool.CreateComponent<TransformComponent>());
 			}
 			else

@@ -259,7 +259,7 @@ namespace ni.ui {
 			// frozen blurred snapshot of the scene.
 			RenderTexture renderTexture = new RenderTexture(width, height, 24) {name = "createBlurScreen_rt"};
 			camera.targetTexture = renderTexture;
-			Texture2D screenShot = new Texture2D((int) width, (int) height, TextureFormat.RGB24, false);
+			Texture2D screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 			renderTexture.name = "createBlurScreen_screenShot";
 			camera.Render();
 			RenderTexture.active = renderTexture;
@@ -379,7 +379,7 @@ namespace ni.ui {
 			if (withFog) {
 				BaseObject blurScreen = createBlurScreen();
 				GameContext.Levels.createShadingTween(() => {
-					UIWindowBaseObject window = (UIWindowBaseObject)openWindow<TWindow>(windowFile, windowType);
+					UIWindowBaseObject window = openWindow<TWindow>(windowFile, windowType);
 					BaseObject collisionShape = window.getChildByName(blurScreen.name);
 					if (collisionShape != null) {
 						collisionShape.destroy();

@@ -184,7 +184,7 @@ namespace ni.utils
 
 		public static void setUnderConstruction(EntityBase entity, bool underConstruction)
 		{
-			setBlackboardValue(entity, SystemStrings.str_EntityUnderConstruction, underConstruction ? (object)true : null);
+			setBlackboardValue(entity, SystemStrings.str_EntityUnderConstruction, underConstruction ? true : null);
 		}
 
 		/// <summary>

@@ -463,7 +463,7 @@ namespace egypt.logic.actions
                 {
                     if (myHideBackTween == null)
                     {
-                        myHideBackTween = EffectFactory.FadeOutEffect((EntityBase)myIconBackground.getEntity(), true);
+                        myHideBackTween = EffectFactory.FadeOutEffect(myIconBackground.getEntity(), true);
                         EntityUtils.addTweenToTweenComponent(buildingOwner, Str.create("hideIconBackTween"), myHideBackTween);
                         // When the background has faded, the index moves to the next icon and a
                         // new show cycle is scheduled, which keeps the carousel looping.

@@ -79,7 +79,7 @@ namespace egypt.logic.actions
             // with point0, point1 and point3, only two points are used.
             while (curDot != null)
             {
-                myPathList.Add(DotRegistry.ComputeDotPosition((EntityBase)entity, curDot, null, false));
+                myPathList.Add(DotRegistry.ComputeDotPosition(entity, curDot, null, false));
 
                 ++pathPointType;
                 curDot = getPathDot(dots, pathPointType);

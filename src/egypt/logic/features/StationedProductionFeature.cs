@@ -170,7 +170,7 @@ namespace egypt.logic.features
             base.bind(entity);
 
             var myWorkerIconsTooltip = WorkerIconsTooltip.getWorkerIconsTooltip();
-            var iconPos = DotRegistry.GetDotPosition((EntityBase)entity, myIconDot);
+            var iconPos = DotRegistry.GetDotPosition(entity, myIconDot);
             myWorkerIconsTooltip.transform.position = new Vector3(iconPos.x, iconPos.y, iconZPosition);
             FeatureCallbacks unbindComponent = entity.GetComponent<FeatureCallbacks>(FeatureCallbacks.TypeIndex);
             WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
@@ -205,7 +205,7 @@ namespace egypt.logic.features
                         // myDotsResult is static and shared by all instances, so it is cleared
                         // before each lookup.
                         myDotsResult.Clear();
-                        DotRegistry.LoadDotsByName((EntityBase)evt.myTarget, actorData.myInteractionDot, myDotsResult);
+                        DotRegistry.LoadDotsByName(evt.myTarget, actorData.myInteractionDot, myDotsResult);
                         var dotRegistry = evt.myTarget.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
                         for (int i = 0; i < myDotsResult.GetCount(); i++)
                         {

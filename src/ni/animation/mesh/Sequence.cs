@@ -193,7 +193,7 @@ namespace ni.animation.mesh
 				var keyFrame = myKeyFrames[i2];
 				// Part names are compared by reference, so only the same Str instance matches, not
 				// an equal string.
-				if((object)keyFrame.myPartName == (object)partName && keyFrame.myFrame == frameIndex)
+				if(keyFrame.myPartName == partName && keyFrame.myFrame == frameIndex)
 					keyFrames.Add(keyFrame);
 			}
 		}

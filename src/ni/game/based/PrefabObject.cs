@@ -93,7 +93,7 @@ namespace ni.game.based
 		/// </summary>
 		public TPrefabInstance getPrefabInstance<TPrefabInstance>()
 		{
-		  return (TPrefabInstance) myPrefabInstance.GetComponent<TPrefabInstance>();
+		  return myPrefabInstance.GetComponent<TPrefabInstance>();
 		}
 
     /// <summary>

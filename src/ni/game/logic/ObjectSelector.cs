@@ -130,7 +130,7 @@ namespace ni.game.logic
 		public static void addObjectSelector(Str selectorName, Entity entity, Str customSelectorResourceName = null)
 		{
 			LookupMap<Entity, Entity> selects = getSelects(selectorName);
-			if (selects.Get((Entity)entity.getEntity()) != null) return;
+			if (selects.Get(entity.getEntity()) != null) return;
 			MeshAnimationState ec = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 			if (ec == null) return;
 			MeshAnimator objMA = ec.meshAnimator;
@@ -185,7 +185,7 @@ namespace ni.game.logic
 				}
 			}
 			
-			selects.Put(entity, (Entity)selectorEntity.getEntity());
+			selects.Put(entity, selectorEntity.getEntity());
 			ec = selectorEntity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 			MeshAnimator selectorMA = ec.meshAnimator;
 			EELevelObject lo = (EELevelObject)LevelObject.getLevelObject();
@@ -298,10 +298,10 @@ namespace ni.game.logic
 			}
 			
 			LookupMap<Entity, Entity> selects = getSelects(selectorName);
-			Entity selectEntity = selects.Get((Entity)entity.getEntity());
+			Entity selectEntity = selects.Get(entity.getEntity());
 			if (selectEntity != null)
 			{
-				selects.Put((Entity)entity.getEntity(), null);
+				selects.Put(entity.getEntity(), null);
 				// An optional toggle effect on the marker is applied before the marker is
 				// released.
 				ToggleableEffect effect = selectEntity.GetComponent<ToggleableEffect>(ToggleableEffect.TypeIndex);

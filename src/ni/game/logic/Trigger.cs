@@ -108,7 +108,7 @@ namespace ni.game.logic {
             myUnlistenAfterCompleted = serializer.getBool("unlistenAfterCompleted", false);
 
             // Stays null when the key is absent.
-            myParameter = serializer.getString("parameter", (string)null);
+            myParameter = serializer.getString("parameter", null);
 
             myCondition.unSerialize(serializer);
         }

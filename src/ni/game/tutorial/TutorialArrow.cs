@@ -19,11 +19,11 @@ namespace ni.game.tutorial
 			UnityEngine.Vector3 pos = transform.position;
 			// Two tweens make one back-and-forth cycle along the arrow's own right axis: 0 to
 			// distance, then back to 0, both from the start position captured above.
-			var t1 = new ScreenEvents.FloatTween (1f, 0f, distance, (Effects.EaseFunction)Effects.EaseCurves2.EaseInOut, delegate (object value) {
+			var t1 = new ScreenEvents.FloatTween (1f, 0f, distance, Effects.EaseCurves2.EaseInOut, delegate (object value) {
 				float k = (float)value;
 				transform.position = pos + transform.right * k;
 			}, false);
-			var t2 = new ScreenEvents.FloatTween (1f, distance, 0f, (Effects.EaseFunction)Effects.EaseCurves2.EaseInOut, delegate (object value) {
+			var t2 = new ScreenEvents.FloatTween (1f, distance, 0f, Effects.EaseCurves2.EaseInOut, delegate (object value) {
 				float k = (float)value;
 				transform.position = pos + transform.right * k;
 			}, false);

@@ -226,7 +226,7 @@ namespace ni.game.tutorial
 			// Converts the centre to the top-left pivot (left by half width, up by half height)
 			// and rounds to 2 decimals.
 			transform.position = new UnityEngine.Vector3 ((float)ni.utils.math.NIMathUtils.roundXdigits (x - getWindowWidth () / 2f, 2),
-				(float)ni.utils.math.NIMathUtils.roundXdigits (y + getWindowHeight () / 2f, 2), (float)vector.z);
+				(float)ni.utils.math.NIMathUtils.roundXdigits (y + getWindowHeight () / 2f, 2), vector.z);
 		}
 	}
 }

@@ -161,7 +161,7 @@ namespace ni.game.units
 				var mpc = bird.GetComponent<App.Editor.Events.PositionProvider> (App.Editor.Events.PositionProvider.TypeIndex);
 				if (mpc == null)
 				{
-					mpc = bird.AddComponent<App.Editor.Events.PositionProvider> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.PositionProvider> ());
+					mpc = bird.AddComponent<App.Editor.Events.PositionProvider> (App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.PositionProvider>());
 				}
 				UnitsManager.insertBrain (bird, ni.ai.b3.AIEngine.getBTree (ni.game.logic.SystemStrings.str_pathFollowing));
 				mpc.provider = () => {

@@ -8,9 +8,9 @@ namespace ni.game.units
 		/// </summary>
 		static public void insertBrain (App.Editor.Events.Entity entity, ni.ai.b3.Node startBrainTask)
 		{
-			entity.AddComponent<App.Editor.Events.CompassDirection> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.CompassDirection> ());
-			entity.AddComponent<App.Editor.Events.SpotPathState> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.SpotPathState> ());
-			var m = entity.AddComponent<Serialization.Values.BlackboardComponent> ((App.Cheats.IComponent)App.Jobs.GameContext.ParticlePool.CreateComponent<Serialization.Values.BlackboardComponent> ());
+			entity.AddComponent<App.Editor.Events.CompassDirection> (App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.CompassDirection>());
+			entity.AddComponent<App.Editor.Events.SpotPathState> (App.Jobs.GameContext.ParticlePool.CreateComponent<App.Editor.Events.SpotPathState>());
+			var m = entity.AddComponent<Serialization.Values.BlackboardComponent> (App.Jobs.GameContext.ParticlePool.CreateComponent<Serialization.Values.BlackboardComponent>());
 			m.blackboard = new ni.ai.b3.Blackboard (entity);
 			m.blackboard.setRootTask (startBrainTask);
 		}

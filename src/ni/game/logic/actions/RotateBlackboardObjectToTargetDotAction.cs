@@ -62,7 +62,7 @@ namespace ni.game.logic.actions
                     // The cast with "as" yields null when the stored value is not an Entity, so a
                     // wrong type is skipped rather than thrown.
                     if (characterEntity != null && !Str.isNullOrEmpty(myDot)){
-                        EntityUtils.rotateEntityToPoint(characterEntity, DotRegistry.GetDotPosition((EntityBase)entity, myDot));
+                        EntityUtils.rotateEntityToPoint(characterEntity, DotRegistry.GetDotPosition(entity, myDot));
                     }
                 }
             }

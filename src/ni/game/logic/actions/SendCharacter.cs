@@ -164,7 +164,7 @@ namespace ni.game.logic.actions
                     // dot is disabled the character is not sent, yet the tree and callback below
                     // are still set.
                     List<Dot> dots = new List<Dot>();
-                    DotRegistry.LoadDotsByName((EntityBase)targetEntity, targetDot, dots);
+                    DotRegistry.LoadDotsByName(targetEntity, targetDot, dots);
                     DotRegistry getDotManagementComponent = targetEntity.GetComponent<DotRegistry>(DotRegistry.TypeIndex);
                     for (int i = 0; i < dots.Count; i++)
                     {

@@ -1086,7 +1086,7 @@ namespace ni.game.logic.features
             LookupMap<int, TimerTween> timersJob = blackboardComponent.data.Get(str_feature_timerTween) as LookupMap<int, TimerTween>;
             if (timersJob != null)
             {
-                return timersJob.Get(id) as TimerTween;
+                return timersJob.Get(id);
             }
             return null;
         }

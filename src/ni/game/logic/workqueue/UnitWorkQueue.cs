@@ -778,7 +778,7 @@ namespace ni.game.logic.workqueue
                 GameContext.Events.fireEvent(new VoiceEvent(roles[i]));
             }
 
-            Tween tween = EffectFactory.AlphaEffect(baseObject.rendererHolder, true, 0, 1, 0.25f, (EaseFunction) EaseCurves3.Calculate);
+            Tween tween = EffectFactory.AlphaEffect(baseObject.rendererHolder, true, 0, 1, 0.25f, EaseCurves3.Calculate);
             TweenManager.Add(tween);
             // The fade tween is stopped and destroyed together with the mark, so it never runs on
             // a destroyed object.
