@@ -233,10 +233,7 @@ namespace App.Jobs
 
         private static IPlatformBridge CreatePlatformBridge()
         {
-            IPlatformBridge bridge;
-            bridge = new DefaultPlatformBridge();
-
-            return bridge;
+            return new DefaultPlatformBridge();
         }
         static ni.core.BaseBootManager bootManager;
 
@@ -245,11 +242,7 @@ namespace App.Jobs
 
         static FontStyleConfig LoadFontStyles()
         {
-            FontStyleConfig styles;
-
-            styles = JsonSerializer.unSerializeAsText<FontStyleConfig>("Config/fontStyles", new FontStyleConfig());
-
-            return styles;
+            return JsonSerializer.unSerializeAsText<FontStyleConfig>("Config/fontStyles", new FontStyleConfig());
         }
 
         public static int GetGameplayModeCount() { return gameplayModeNames.GetCount(); }

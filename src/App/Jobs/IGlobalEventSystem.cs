@@ -66,8 +66,7 @@ namespace App.Jobs
 			}
 
 			// A repeatable job reuses its first delay as its interval.
-			var result = scheduleJob(time, new Job(delegateToCall, jobName, repeatable ? time : 0, simultaneity));
-			return result;
+			return scheduleJob(time, new Job(delegateToCall, jobName, repeatable ? time : 0, simultaneity));
 		}
 
 		public void Enqueue(Job job)

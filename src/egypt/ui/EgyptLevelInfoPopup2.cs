@@ -1292,9 +1292,7 @@ namespace egypt.ui
 		/// </summary>
 		protected float clampY(float y)
 		{
-			float clippedPos = Mathf.Min(y, CameraUtils.getRightTopPoint().y);
-
-			return clippedPos;
+			return Mathf.Min(y, CameraUtils.getRightTopPoint().y);
 		}
 	}
 }

@@ -176,9 +176,7 @@ namespace ni.ui {
 			IBaseObjectFabric objectFabric;
 			myWindowFactories.TryGetValue(windowFile, out objectFabric);
 			if (objectFabric != null) {
-				BaseObject baseObject = objectFabric.createInstance();
-				UIWindowBaseObject result = (UIWindowBaseObject) baseObject;
-				return result;
+				return (UIWindowBaseObject) objectFabric.createInstance();
 			}
 			return BaseObject.createObject<UIWindowBaseObject>(type, false);
 		}

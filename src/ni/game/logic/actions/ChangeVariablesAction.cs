@@ -64,8 +64,7 @@ namespace ni.game.logic.actions
 				CalcRule rule = _logicManager.addRule(strRule, new CalcVarBase[] { varOprand }, varyRule);
 				rule.delegateCalcFunction = delegate()
 				{
-					float newValue = TypeConvert.asFloat(varOprand.getValue());
-					return newValue;
+					return TypeConvert.asFloat(varOprand.getValue());
 				};
 			}
 			else

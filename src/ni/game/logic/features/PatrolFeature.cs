@@ -285,8 +285,7 @@ public class PatrolFeature : FeatureBase
 		spotGraph.clearNodeStates();
 		// Blocked spots cost 10000 instead of 1, so paths avoid them when any alternative exists
 		// but can still pass through them.
-		var path = WaveSearch<SpotNode>.findPath(spotGraph.getNode(startSpot.mySpotData), spotGraph.getNode(finishSpot.mySpotData), (SpotNode spot) => spot.isBlocked() ? 10000 : 1);
-		return path;
+		return WaveSearch<SpotNode>.findPath(spotGraph.getNode(startSpot.mySpotData), spotGraph.getNode(finishSpot.mySpotData), (SpotNode spot) => spot.isBlocked() ? 10000 : 1);
 	}
 
 	public override void unbind(Entity entity)
