@@ -113,7 +113,7 @@ namespace App.Editor.Events
 		/// <summary>
 		/// Visits global dots in order and stops as soon as the visitor returns false.
 		/// </summary>
-		public static void ForEachDot(App.Jobs.F visitor)
+		public static void ForEachDot(App.Jobs.DotVisitor visitor)
 		{
 			for (int i = 0; i < globalDots.GetCount(); i++)
 			{

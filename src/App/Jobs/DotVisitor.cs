@@ -3,5 +3,5 @@ namespace App.Jobs
 	/// <summary>
 	/// Visitor of DotRegistry.ForEachDot; returning false stops the walk.
 	/// </summary>
-	public delegate bool F(ni.game.spots.Dot dot);
+	public delegate bool DotVisitor(ni.game.spots.Dot dot);
 }
