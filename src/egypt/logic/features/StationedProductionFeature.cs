@@ -61,9 +61,9 @@ namespace egypt.logic.features
 		public Dictionary<Str, List<ActorData>> myUpgradeActorCostData = new Dictionary<Str, List<ActorData>>();
 		public int myUpgradeActorCostTotalCount;
 
-		public Str temp= Str.create("worker");
+		public Str myActorRole= Str.create("worker");
 
-		public Str actorRole { get{ return temp; } }
+		public Str actorRole { get{ return myActorRole; } }
 
 		public int baseActorCost { get { return myBaseActorCostTotalCount; } }
         public int upgradeActorCost { get { return myUpgradeActorCostTotalCount; } }
