@@ -223,14 +223,14 @@ namespace Effects
         public static float EaseOut(float time, float duration, float start, float change)
         {
             // 1.5707964 is π/2 as a float, so time/duration maps onto a quarter wave. At halfway
-            // the value is start plus about 29% of the change.
-            return -change * Mathf.Cos(time / duration * 1.5707964f) + change + start;
+            // sin(π/4) ≈ 0.707, so about 71% of the change is covered.
+            return change * Mathf.Sin(time / duration * 1.5707964f) + start;
         }
 
         public static float EaseIn(float time, float duration, float start, float change)
         {
-            // At halfway sin(π/4) ≈ 0.707, so about 71% of the change is covered.
-            return change * Mathf.Sin(time / duration * 1.5707964f) + start;
+            // At halfway the value is start plus about 29% of the change.
+            return -change * Mathf.Cos(time / duration * 1.5707964f) + change + start;
         }
 
         public static float EaseInOut(float time, float duration, float start, float change)

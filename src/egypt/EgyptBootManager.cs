@@ -441,7 +441,10 @@ namespace egypt
 				indicator.addDestroyHandler(delegate
 				{
 					TweenComponent component = entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex);
-					component.destroyTween(SystemStrings.str_indicator);
+					if (component != null)
+					{
+						component.destroyTween(SystemStrings.str_indicator);
+					}
 				});
 
 				TweenComponent tweenComponent = entity.GetComponent<TweenComponent>(TweenComponent.TypeIndex);

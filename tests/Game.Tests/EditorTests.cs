@@ -514,6 +514,14 @@ namespace Game.Tests
 					+ "{\"filename\": \"sample_walk/0.png\", \"frame\": {\"x\": 0, \"y\": 0, \"w\": 100, \"h\": 50}},"
 					+ "{\"filename\": \"sample_walk/1.png\", \"frame\": {\"x\": 100, \"y\": 0, \"w\": 100, \"h\": 50}}],"
 					+ "\"meta\": {\"size\": {\"w\": 200, \"h\": 50}}}");
+				// A Lua sheet with LF line ends: an indented header right after the previous
+				// sequence's info line, and a last value with a space but no comma after it.
+				File.WriteAllText(ImportFolder + "/luasheet.lua", "texinfo = createTextureInfoEx('walk')\n"
+					+ "{ dx=0, dy=0, w=100, h=50, u=0, v=0, cu=0.5, cv=1 }\n"
+					+ "addTextureInfoExNodes(texinfo, nodes, frames, 12)\n"
+					+ "  texinfo = createTextureInfoEx('run')\n"
+					+ "{ dx=250, dy=0, w=100, h=50, u=0.5, v=0, cu=1, cv=1 }\n"
+					+ "addTextureInfoExNodes(texinfo, nodes, frames, 24)\n");
 
 				AnimatorImporter.importAnimation();
 
@@ -529,6 +537,16 @@ namespace Game.Tests
 					Assert.Equal(0.5, second.GetProperty("h").GetDouble(), 3);
 					Assert.Equal(0.5, second.GetProperty("u").GetDouble(), 3);
 					Assert.Equal(0.5, second.GetProperty("cu").GetDouble(), 3);
+				}
+				using (JsonDocument converted = JsonDocument.Parse(File.ReadAllText(ImportFolder + "/luasheetMA.txt")))
+				{
+					JsonElement sequences = converted.RootElement.GetProperty("objects")[0].GetProperty("sequences");
+					Assert.Equal(2, sequences.GetArrayLength());
+					Assert.Equal("walk", sequences[0].GetProperty("name").GetString());
+					Assert.Equal("run", sequences[1].GetProperty("name").GetString());
+					Assert.Equal(24, sequences[1].GetProperty("fps").GetInt32());
+					Assert.Equal(2.5, sequences[1].GetProperty("frames")[0].GetProperty("px").GetDouble(), 3);
+					Assert.Equal(1.0, sequences[0].GetProperty("frames")[0].GetProperty("cv").GetDouble(), 3);
 				}
 				string index = File.ReadAllText(AnimationIndexFile);
 				Assert.Contains("Animation/importtest/sheet", index);

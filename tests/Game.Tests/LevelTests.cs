@@ -384,6 +384,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ChangeVariablesTakesANegativeLiteralAsTheOperandOfEachOperator()
+		{
+			myGame.GoToMainMenu();
+			setVariable("gold", 1);
+			setVariable("food", 4);
+			setVariable("stone", 10);
+			ni.game.logic.actions.ActionBase action = ni.game.logic.actions.ActionFabric.loadFromJson(JsonSerializer.createFromText(
+				"{\"action\": \"changeVariables\", \"variables\": \"gold=-5;food*-2;stone-3\"}"));
+			bool completed = false;
+			action.process(null, null, () => completed = true);
+
+			Assert.True(completed);
+			Assert.Equal(-5f, variable("gold"));
+			Assert.Equal(-8f, variable("food"));
+			Assert.Equal(7f, variable("stone"));
+		}
+
+		[Fact]
 		public void CompletingTheTasksWinsTheLevelWithStarsStatsAndTheNextLevelOpen()
 		{
 			playLevel1();

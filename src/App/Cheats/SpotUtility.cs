@@ -160,7 +160,8 @@ namespace App.Cheats
 				}
 
 				// With a context the dot spots follow the selection and the method ends; otherwise
-				// the animated-entity check below runs.
+				// the animated-entity check below runs, which without a context has nowhere to keep
+				// dot spots.
 				if (context != null) {
 					ToggleDotSpots(entity, selected, context);
 					return;
@@ -168,7 +169,7 @@ namespace App.Cheats
 			}
 
 			global::App.Editor.Events.MeshAnimationState animationState = entity.GetComponent<global::App.Editor.Events.MeshAnimationState>(global::App.Editor.Events.MeshAnimationState.TypeIndex);
-			if (animationState != null) {
+			if (animationState != null && context != null) {
 				ToggleDotSpots(entity, selected, context);
 			}
 		}

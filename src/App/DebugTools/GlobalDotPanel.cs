@@ -110,8 +110,9 @@ namespace App.DebugTools
 					global::App.Editor.Events.DotRegistry.PublishLocalDot(this.TargetDot);
 				}
 
-				// Assumes an entity is selected; a null selection throws here.
-				global::App.Editor.Events.SerializerHolder serializer = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity().GetComponent<global::App.Editor.Events.SerializerHolder>(global::App.Editor.Events.SerializerHolder.TypeIndex);
+				// With no single entity selected there is no spot to update.
+				global::App.Editor.Events.Entity selected = global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity();
+				global::App.Editor.Events.SerializerHolder serializer = selected != null ? selected.GetComponent<global::App.Editor.Events.SerializerHolder>(global::App.Editor.Events.SerializerHolder.TypeIndex) : null;
 				if (serializer != null) {
 					global::App.Cheats.CheatCommands.GetEditorSession().UpdateSpotForDot(global::App.Cheats.CheatCommands.GetEditorSession().GetSelectedEntity(), this.TargetDot);
 				}

@@ -157,6 +157,9 @@ namespace egypt.ui
 				tooltip.setActive (false);
 
 				GameContext.SecondaryTicker.Add (300 * i, () => {
+					// A level unload in between has already put the label back into its pool.
+					if (!myBusyFlyingResources.Contains (tooltip))
+						return;
 					tooltip.setActive (true);
 					tooltip.setAlpha (1f);
 					// The label rises 1 unit above the target over 0.8, and its alpha fades from 1

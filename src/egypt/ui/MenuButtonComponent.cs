@@ -532,14 +532,14 @@ namespace egypt.ui
                 myIsNeedButtonResUpdate = false;
             }
 
-            // Only active buttons poll. Any earlier job is removed first so repeated initialize
-            // calls don't stack updaters.
+            // Only active buttons poll. Any earlier job is removed first, whatever the new state,
+            // so repeated initialize calls neither stack updaters nor keep one on a locked button.
+            if (myButtonResUpdater != null)
+                GameContext.SecondaryTicker.Cancel(myButtonResUpdater);
+
             if (myIsNeedButtonResUpdate)
             {
                 updateButtonRes(targetEntity);
-
-                if (myButtonResUpdater != null)
-                    GameContext.SecondaryTicker.Cancel(myButtonResUpdater);
 
                 myButtonResUpdater = GameContext.SecondaryTicker.Add(500, () =>
                 {

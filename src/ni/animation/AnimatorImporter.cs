@@ -25,17 +25,17 @@ namespace ni.animation
 		private const string FRAMES = "frames, ";
 
 		/// <summary>
-		/// Reads the number that follows key and ends at the nearer of the next comma or space. If
-		/// either delimiter is missing, IndexOf returns -1, and that value is picked as the end, so
-		/// Substring throws. The key must be present, or indKey becomes key.Length - 1. The result
-		/// is divided by scale. For example, "dx=250," with scale 100 gives 2.5.
+		/// Reads the number that follows key and ends at the nearer of the next comma or space; a
+		/// delimiter that does not follow is not taken. The key must be present, or indKey becomes
+		/// key.Length - 1. The result is divided by scale. For example, "dx=250," with scale 100
+		/// gives 2.5.
 		/// </summary>
 		private static float getValueFromLua(string line, string key, float scale = 1f)
 		{
 			int indKey = line.IndexOf(key, StringComparison.Ordinal) + key.Length;
 			int indEnd = line.IndexOf(",", indKey, StringComparison.Ordinal);
 			int indEnd2 = line.IndexOf(" ", indKey, StringComparison.Ordinal);
-			if (indEnd > indEnd2)
+			if (indEnd < 0 || (indEnd2 >= 0 && indEnd > indEnd2))
 			{
 				indEnd = indEnd2;
 			}
@@ -49,11 +49,11 @@ namespace ni.animation
 		/// </summary>
 		private static int importMeshAnimatorSequenceFromLua(JsonSerializer.Array sequences, string[] lines, int index)
 		{
-			string line = lines[index];
-			// Takes the text after the opening call prefix and drops the last three characters,
-			// which are the closing quote, paren and line end. For example, "texinfo =
-			// createTextureInfoEx('run')\r" after Trim becomes "run".
-			string sequenceName = line.Substring(BEGIN_SEQUENCE.Length, line.Length - BEGIN_SEQUENCE.Length - 3);
+			string line = lines[index].Trim();
+			// Takes the text after the opening call prefix and drops the last two characters, the
+			// closing quote and paren. For example, "texinfo = createTextureInfoEx('run')\r" after
+			// Trim becomes "run".
+			string sequenceName = line.Substring(BEGIN_SEQUENCE.Length, line.Length - BEGIN_SEQUENCE.Length - 2);
 			JsonSerializer sequence = sequences.addItem();
 			sequence.add("name", sequenceName);
 			JsonSerializer.Array frames = sequence.addArray("frames");
@@ -122,10 +122,9 @@ namespace ni.animation
 				string line = lines[i].Trim();
 				if (line.StartsWith(BEGIN_SEQUENCE))
 				{ // sequence
-					// The loop's own i++ is applied after this assignment, so the line at the
-					// returned index is skipped. The sequence parser already returns one past the
-					// info line.
-					i = importMeshAnimatorSequenceFromLua(originalSerializer.Sequences, lines, i);
+					// The sequence parser returns the next line to examine and the loop's own i++
+					// follows this assignment, so one is taken off.
+					i = importMeshAnimatorSequenceFromLua(originalSerializer.Sequences, lines, i) - 1;
 				}
 			}
 

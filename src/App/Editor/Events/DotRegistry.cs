@@ -311,10 +311,11 @@ namespace App.Editor.Events
 			ActionList<ni.game.spots.Dot> ownerDots = dotsByOwner.Get(key);
 			if (ownerDots != null)
 			{
-				// Matches by reference here, but the global pass below matches by id.
+				// Matches by id, as the global pass below does, so the registered clone of a
+				// published dot is found too.
 				for (int i = ownerDots.GetCount() - 1; i >= 0; i--)
 				{
-					if (ownerDots.GetAt(i) == dot)
+					if (ownerDots.GetAt(i).myId == dot.myId)
 					{
 						ownerDots.RemoveAt(i);
 					}

@@ -349,20 +349,21 @@ namespace egypt.logic.actions
 
         /// <summary>
         /// Pending hide jobs are run at once before being cancelled so their fade tweens start
-        /// rather than leaving an icon stuck on screen.
+        /// rather than leaving an icon stuck on screen; hide jobs that have already run are left
+        /// alone.
         /// </summary>
         void cancelIconsShow()
         {
             GameContext.SecondaryTicker.Cancel(myShowJob);
 
-            if (myHideIconJob != null)
+            if (myHideIconJob != null && !myHideIconJob.IsFinished)
             {
                 myHideIconJob.Run();
                 GameContext.SecondaryTicker.Cancel(myHideIconJob);
                 myHideIconJob = null;
             }
 
-            if (myHideBackJob != null)
+            if (myHideBackJob != null && !myHideBackJob.IsFinished)
             {
                 myHideBackJob.Run();
                 GameContext.SecondaryTicker.Cancel(myHideBackJob);
@@ -370,9 +371,12 @@ namespace egypt.logic.actions
             }
         }
 
+        /// <summary>
+        /// Nothing is shown while work is in progress, nor on a building that got no icons.
+        /// </summary>
         bool canBeShown()
         {
-            return !myIsUnderWork;
+            return !myIsUnderWork && myIcon != null;
         }
 
         /// <summary>

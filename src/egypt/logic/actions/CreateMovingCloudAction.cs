@@ -100,7 +100,8 @@ namespace egypt.logic.actions
             Bounds cloudBounds = cloudTDC.getBaseObject().calculateMaxAABB();
 
             // Overlap is checked every 100 ms, freezing workers under the cloud and releasing the
-            // ones that have left.
+            // ones that have left. The check of an earlier run stops first.
+            GameContext.SecondaryTicker.Cancel(myWorkersFreezeJob);
             myWorkersFreezeJob = GameContext.SecondaryTicker.Add(100, delegate {
 
                 HashSet<Entity> workersSet = UnitWorkQueue.getWorkersOutOfBaseSet(SystemStrings.str_worker);

@@ -1072,10 +1072,10 @@ namespace ni.animation.mesh
 			
 			if (sequence._sys_endOfAnimationDelegate != null)
 			{
-				sequence._sys_endOfAnimationDelegate();
+				bool result = sequence._sys_endOfAnimationDelegate();
 				sequence._sys_endOfAnimationDelegate = null;
 				
-				return true;
+				return result;
 			}
 			else
 			{
@@ -1116,12 +1116,12 @@ namespace ni.animation.mesh
 				CurFrameIndex += frameCount;
 				
 				// The end check fires on reaching the last frame, not on passing it. When an end
-				// delegate ran, the index is held on the last frame; otherwise it wraps with a
-				// modulo so the loop continues.
+				// delegate ran and returned true, the index is held on the last frame; otherwise it
+				// wraps with a modulo so the loop continues.
 				if (CurFrameIndex >= SequenceFrameCount - 1)
 				{
-					// A true result means a one-shot _sys_endOfAnimationDelegate was consumed, as
-					// set up for outro clips, so the sequence stops on its final frame.
+					// A true result comes from a one-shot _sys_endOfAnimationDelegate that holds the
+					// end, as set up for outro clips, so the sequence stops on its final frame.
 					if (_sys_processEndOfAnimationDelegate(myCurrentSequence))
 					{
 						CurFrameIndex = SequenceFrameCount - 1;
@@ -1303,7 +1303,7 @@ namespace ni.animation.mesh
 						for (int j = 0; j < sequence.myCameras.GetCount(); j++)
 						{
 							Sequence subSequence = sequence.myCameras.GetAt(j);
-							if (subSequence.myKeyFrames != null)
+							if (subSequence != null && subSequence.myKeyFrames != null)
 							{
 								for (int k = subSequence.myKeyFrames.GetCount() - 1; k >= 0; k--)
 								{

@@ -184,8 +184,11 @@ namespace ni.game.tutorial
 					myObjects.Remove (pc.getBaseObject ());
 					myTutorialWindow.removeFromDispatcherPump (pc.getBaseObject ());
 					var tec = entity.GetComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
-					// Assumes every highlighted entity has a TweenComponent.
-					tec.destroyTween (str_tutorial_brightness_effect);
+					// Only an entity with a TweenComponent got the glow tween in addObject.
+					if (tec != null)
+					{
+						tec.destroyTween (str_tutorial_brightness_effect);
+					}
 				}
 				myEntities.Remove (entity);
 			}
@@ -223,7 +226,10 @@ namespace ni.game.tutorial
 					}
 					myTutorialWindow.removeFromDispatcherPump (pc.getBaseObject ());
 					var tec = entity.GetComponent<App.Editor.Events.TweenComponent> (App.Editor.Events.TweenComponent.TypeIndex);
-					tec.destroyTween (str_tutorial_brightness_effect);
+					if (tec != null)
+					{
+						tec.destroyTween (str_tutorial_brightness_effect);
+					}
 				}
 			}
 			myEntities.Clear ();

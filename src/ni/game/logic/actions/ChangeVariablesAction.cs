@@ -116,16 +116,12 @@ namespace ni.game.logic.actions
 		
 		private void processOperation(string expression)
 		{
-			// Operators are tested in the order + - = *, and only the first match is used. An
-			// expression with none of them, such as an empty piece after a trailing ';', is
-			// ignored.
+			// Operators are tested in the order + = * -, and only the first match is used, so a
+			// negative literal after = or * stays the operand. An expression with none of them,
+			// such as an empty piece after a trailing ';', is ignored.
 			if (expression.Contains("+"))
 			{
 				this.process(expression, '+', this.createAddOperation);
-			}
-			else if (expression.Contains("-"))
-			{
-				this.process(expression, '-', this.createMinusOperation);
 			}
 			else if (expression.Contains("="))
 			{
@@ -134,6 +130,10 @@ namespace ni.game.logic.actions
 			else if (expression.Contains("*"))
 			{
 				this.process(expression, '*', this.createMulOperation);
+			}
+			else if (expression.Contains("-"))
+			{
+				this.process(expression, '-', this.createMinusOperation);
 			}
 		}
 		

@@ -90,16 +90,14 @@ namespace ni.game.logic.actions
                     }
                     if (isSpeedChanged)
                     {
-                        // The speed provider is read from the acting entity, not from the
-                        // character being sent, so each pass of the loop replaces the same
-                        // provider.
-                        PositionProvider speedScaleComponent = entity.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
-                        // The getter is evaluated lazily: speed drops to 0 while the entity's
+                        // Each character being sent gets its own speed provider.
+                        PositionProvider speedScaleComponent = characterEntity.GetComponent<PositionProvider>(PositionProvider.TypeIndex);
+                        // The getter is evaluated lazily: speed drops to 0 while the character's
                         // blackboard holds either the disable-moving or the accepted-for-work
                         // flag, and mySpeed otherwise.
                         speedScaleComponent.provider = new FloatGetter(() =>
                         {
-                            WorkDataComponent blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
+                            WorkDataComponent blackboardComponent = characterEntity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
                             if (blackboardComponent != null)
                             {
                                 if (blackboardComponent.data.Get(SystemStrings.str_disableMoving) != null ||

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ni.game.based;
 using ni.game.logic;
 using ni.events;
@@ -65,9 +66,8 @@ namespace ni.game.logic.features
 
         private ElapsedCallback createLambda(Entity from)
         {
-            // One flag per bound entity, shared across every target, so crossings are tracked for
-            // the whole group, not per target.
-            bool bMore = true;
+            // The targets within the distance, so a crossing is tracked for each target on its own.
+            HashSet<Entity> near = new HashSet<Entity>();
             TransformComponent tdcFrom = from.GetComponent<TransformComponent>(TransformComponent.TypeIndex);
 
             return elapsed => {
@@ -111,18 +111,14 @@ namespace ni.game.logic.features
 
                         // Actions fire only on a crossing, not every tick; a distance exactly
                         // equal to myDistance changes nothing.
-                        if (positionDifference.magnitude < myDistance && bMore)
+                        if (positionDifference.magnitude < myDistance && near.Add(To))
                         {
-                            bMore = false;
-
                             // "actWithTo" chooses whether the actions apply to the target entity
                             // or to the bound source.
                             ActionBase.processAllActions(this, myActionsLess, myActWithTo ? To : from, () => { });
                         }
-                        else if (positionDifference.magnitude > myDistance && !bMore)
+                        else if (positionDifference.magnitude > myDistance && near.Remove(To))
                         {
-                            bMore = true;
-
                             ActionBase.processAllActions(this, myActionsMore, myActWithTo ? To : from, () => { });
                         }
                     }

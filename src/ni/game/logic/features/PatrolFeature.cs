@@ -101,6 +101,8 @@ public class PatrolFeature : FeatureBase
 		var blackboardComponent = entity.GetComponent<WorkDataComponent>(WorkDataComponent.TypeId);
 		var meshAnimatorComponent = entity.GetComponent<MeshAnimationState>(MeshAnimationState.TypeIndex);
 		var orientationComponent = entity.GetComponent<CompassDirection>(CompassDirection.TypeIndex);
+		// An idle job still pending from an earlier bind is cancelled, as unbind does.
+		GameContext.SecondaryTicker.Cancel(blackboardComponent.data.Get(str_idleJobPatrol) as Job);
 		// Patrol needs two distinct spots; if both dots map to the same spot the entity only idles
 		// in place periodically.
 		if (spotA != null && spotB != null && spotA != spotB)
