@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using App.Jobs;
 using egypt;
 using egypt.ui;
+using ni.animation.mesh;
 using ni.events;
 using ni.game.based;
 using ni.game.based.ui;
@@ -177,6 +178,16 @@ namespace Game.Tests
 			Assert.Equal("gmico0", find<NIButtonMesh>("PlayLevelButton2").myMeshAnimator.getName().String);
 			Assert.False(find<NIButtonMesh>("PlayLevelButton2").isEnabled());
 			Assert.True(find<NIButtonMesh>("PlayLevelButton1").isEnabled());
+
+			// Played, the pharaoh's two-frame loop at 30 fps ends 15 times a second, and an end
+			// hook that keeps the sequence fires once for each end.
+			MeshAnimator pharaoh = find<MeshAnimatorObject>("pharaoh").myMeshAnimator;
+			int ends = 0;
+			pharaoh.setEndAnimationHook(() => ends++);
+			pharaoh.DeltaTimeUpdaterComponent.Play();
+			myGame.Frames(60);
+			pharaoh.DeltaTimeUpdaterComponent.SetRunning(false);
+			Assert.InRange(ends, 14, 16);
 		}
 
 		[Fact]
@@ -266,6 +277,19 @@ namespace Game.Tests
 			myGame.Frames(10);
 			Assert.False(UnitWorkQueue.isEntityMarked(farm()));
 			Assert.Equal(3f, variable("gold"));
+
+			// A cost already covered at bind runs the actions at once, and with
+			// unlistenAfterCompleted a later change of the cost variable runs them no more.
+			FeatureBase autoCheck = FeatureFabric.loadFromJson(JsonSerializer.createFromText("{\"name\": \"autoCheckCost\", \"cost\": \"gold=1\", "
+				+ "\"unlistenAfterCompleted\": true, \"actions\": [{\"action\": \"changeVariables\", \"variables\": \"stone+1\"}]}"));
+			setVariable("stone", 0);
+			autoCheck.bind(farm());
+			myGame.Frames(2);
+			Assert.Equal(1f, variable("stone"));
+			setVariable("gold", 4);
+			myGame.Frames(2);
+			Assert.Equal(1f, variable("stone"));
+			autoCheck.unbind(farm());
 		}
 
 		private static App.Editor.Events.Entity farm()

@@ -817,13 +817,12 @@ namespace ni.animation
 				Str targetName = children.getItem(i).getStr("targetName");
 				Str targetCategory = children.getItem(i).getStr("targetCategory");
 				Str hideIntoCategory = children.getItem(i).getStr("hideIntoCategory");
-				// The "sequences" array is read from the root, not from the current mapping entry.
-				JsonSerializer.Array sequences = serializer.getArray("sequences");
+				JsonSerializer.Array sequences = children.getItem(i).getArray("sequences");
 				LookupMap<Str, Str> seqMap = null;
 				if (sequences != null) {
 					seqMap = new LookupMap<Str, Str>();
 					for (int k = 0; k < sequences.size(); k++) {
-						seqMap.Put(children.getItem(i).getStr("name"), children.getItem(i).getStr("targetName"));
+						seqMap.Put(sequences.getItem(k).getStr("name"), sequences.getItem(k).getStr("targetName"));
 					}
 				}
 				// Several mappings may share a source name, and each one is added to that name's
@@ -885,9 +884,8 @@ namespace ni.animation
 				}
 				
 				if (prepare) {
-					// The texture key is the folder without the Common prefix, so this lookup only
-					// resolves under Common.
-					Str txtPath = Str.create(d.Replace("Assets/Resources/Common/", string.Empty) + "/" + name);
+					// The texture key is the folder without the resource folder's prefix.
+					Str txtPath = Str.create(d.Replace(localePath + "/", string.Empty) + "/" + name);
 					ResourceHandle<Texture2D> tex = GameContext.ProfileStore.GetResourceOrFail<Texture2D>(txtPath);
 					if (tex == null) {
 						Debug.LogError("cannot load texture: " + txtPath);

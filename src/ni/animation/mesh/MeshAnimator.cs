@@ -1115,14 +1115,15 @@ namespace ni.animation.mesh
 				CurFrameTime = mySequenceFrameTime - dt;
 				CurFrameIndex += frameCount;
 				
-				// The end check fires on reaching the last frame, not on passing it. When an end
-				// delegate ran and returned true, the index is held on the last frame; otherwise it
-				// wraps with a modulo so the loop continues.
+				// The end check fires on reaching the last frame, not on passing it, so a step
+				// from the last frame only wraps. When an end delegate ran and returned true, the
+				// index is held on the last frame; otherwise it wraps with a modulo so the loop
+				// continues.
 				if (CurFrameIndex >= SequenceFrameCount - 1)
 				{
 					// A true result comes from a one-shot _sys_endOfAnimationDelegate that holds the
 					// end, as set up for outro clips, so the sequence stops on its final frame.
-					if (_sys_processEndOfAnimationDelegate(myCurrentSequence))
+					if (CurFrameIndex - frameCount < SequenceFrameCount - 1 && _sys_processEndOfAnimationDelegate(myCurrentSequence))
 					{
 						CurFrameIndex = SequenceFrameCount - 1;
 					}

@@ -474,6 +474,7 @@ namespace ni.animation.mesh
 		protected override void onDestroyEvent()
 		{
 			MeshUtils.freeMesh(myMesh);
+			MaterialUtils.freeMaterialHSBA(material);
 			base.onDestroyEvent();
 		}
 	}

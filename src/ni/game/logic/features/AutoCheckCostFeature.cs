@@ -87,16 +87,26 @@ namespace ni.game.logic.features
                 }
 
                 // Checked once at construction so a condition that is already met fires at bind
-                // time, before any value changes.
+                // time, before any value changes, and with unlistenAfterCompleted listens no more.
                 bool canDoActions = myFeature.canDoActions();
 
                 if (!myFeature.myIsRevertCondition && canDoActions)
                 {
                     myFeature.doActions(myEntity);
+
+                    if (myFeature.myUnlistenAfterCompleted)
+                    {
+                        unbind();
+                    }
                 }
                 else if (myFeature.myIsRevertCondition && !canDoActions)
                 {
                     myFeature.doActions(myEntity);
+
+                    if (myFeature.myUnlistenAfterCompleted)
+                    {
+                        unbind();
+                    }
                 }
             }
 
